@@ -1,0 +1,10 @@
+namespace ZalviRa.Interfaces
+{
+    interface IMultiDataValidator
+    {
+        /// <summary>
+        /// Returns whether the given COM port name passes validation.
+        /// </summary>
+        bool ValidateComPort(string comPort);
+    }
+}
