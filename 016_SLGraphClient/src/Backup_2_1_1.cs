@@ -227,7 +227,7 @@ namespace SLGraphClient
         public int GetConfiguration(out string configuration)
         {
             configuration = _configuration;
-            return (int)S_OK.S_OK;
+            return HR.S_OK;
         }
 
         /// <summary>
@@ -267,12 +267,12 @@ namespace SLGraphClient
                     Configuration = configuration;
                     _isInitialized = true;
                     UpdateBriefInfo();
-                    return (int)S_OK.S_OK;
+                    return HR.S_OK;
                 }
             }
             catch
             { }
-            return (int)E_FAIL.E_FAIL;
+            return HR.E_FAIL;
         }
 
         /// <summary>
@@ -296,12 +296,12 @@ namespace SLGraphClient
                     xmlResponseDoc.LoadXml(strResponseData);
                     update(xmlResponseDoc.DocumentElement);
                     UpdateBriefInfo();
-                    return (int)S_OK.S_OK;
+                    return HR.S_OK;
                 }
             }
             catch
             { }
-            return (int)E_FAIL.E_FAIL;
+            return HR.E_FAIL;
         }
 
         /// <summary>
@@ -336,20 +336,20 @@ namespace SLGraphClient
                     XmlNode xmlResultNode = XmlHelper.GetFirtsElementByName(xmlResponseDoc.ChildNodes, XmlTags.Result);
                     if (xmlResultNode == null)
                     {
-                        return (int)E_FAIL.E_FAIL;
+                        return HR.E_FAIL;
                     }
                     XmlAttribute xmlStatistics = XmlHelper.GetAttributeByName(xmlResultNode, XmlTags.Statistics);
                     if (xmlStatistics == null)
                     {
-                        return (int)E_FAIL.E_FAIL;
+                        return HR.E_FAIL;
                     }
                     statistics = xmlStatistics.Value;
-                    return (int)S_OK.S_OK;
+                    return HR.S_OK;
                 }
             }
             catch
             { }
-            return (int)E_FAIL.E_FAIL;
+            return HR.E_FAIL;
         }
 
         /// <summary>
@@ -373,9 +373,9 @@ namespace SLGraphClient
                 // An index already taken on the device is rejected with E_INVALIDARG before any
                 // request is sent. So are a null device, an empty name, and PID arrays that are
                 // empty or of unequal length.
-                if ((device == null) || (string.IsNullOrEmpty(name)) || (inputPIDs == null) || (outputPIDs == null) || (inputPIDs.Length < 1) || (inputPIDs.Length != outputPIDs.Length) || (device.GetProgamByIndex(index, out program) == (int)S_OK.S_OK))
+                if ((device == null) || (string.IsNullOrEmpty(name)) || (inputPIDs == null) || (outputPIDs == null) || (inputPIDs.Length < 1) || (inputPIDs.Length != outputPIDs.Length) || (device.GetProgamByIndex(index, out program) == HR.S_OK))
                 {
-                    return (int)E_INVALIDARG.E_INVALIDARG;
+                    return HR.E_INVALIDARG;
                 }
                 XmlDocument xmlRequestDoc = new XmlDocument();
                 XmlNode xmlRequestNode = xmlRequestDoc.AppendChild(xmlRequestDoc.CreateElement(XmlTags.Request));
@@ -406,18 +406,18 @@ namespace SLGraphClient
                     XmlNode xmlResultNode = XmlHelper.GetFirtsElementByName(xmlResponseDoc.ChildNodes, XmlTags.Result);
                     if (xmlResultNode == null)
                     {
-                        return (int)E_FAIL.E_FAIL;
+                        return HR.E_FAIL;
                     }
                     string programId = XmlHelper.GetAttributeByName(xmlResultNode, XmlTags.Id).Value;
                     SLGInputProgram inputProgram = _graph.GetInputProgram(this);
                     SLGOutputProgram outputProgram = new SLGOutputProgram(_scheduler, device, programId, index, pid, pidPCR, name, provider, inputProgram, inputPIDs, outputPIDs);
                     _outputPrograms.Add(outputProgram);
-                    return (int)S_OK.S_OK;
+                    return HR.S_OK;
                 }
             }
             catch
             { }
-            return (int)E_FAIL.E_FAIL;
+            return HR.E_FAIL;
         }
         /// <summary>
         /// Adds output program.
@@ -438,9 +438,9 @@ namespace SLGraphClient
                 _errorInfo.Clear();
                 // Same checks as AddOutputProgram2: the index must be unused on the device and the
                 // two PID arrays must be non-empty and of equal length.
-                if ((device == null) || (string.IsNullOrEmpty(name)) || (inputPIDs == null) || (outputPIDs == null) || (inputPIDs.Length < 1) || (inputPIDs.Length != outputPIDs.Length) || (device.GetProgamByIndex(index, out program) == (int)S_OK.S_OK))
+                if ((device == null) || (string.IsNullOrEmpty(name)) || (inputPIDs == null) || (outputPIDs == null) || (inputPIDs.Length < 1) || (inputPIDs.Length != outputPIDs.Length) || (device.GetProgamByIndex(index, out program) == HR.S_OK))
                 {
-                    return (int)E_INVALIDARG.E_INVALIDARG;
+                    return HR.E_INVALIDARG;
                 }
                 XmlDocument xmlRequestDoc = new XmlDocument();
                 XmlNode xmlRequestNode = xmlRequestDoc.AppendChild(xmlRequestDoc.CreateElement(XmlTags.Request));
@@ -467,18 +467,18 @@ namespace SLGraphClient
                     XmlNode xmlResultNode = XmlHelper.GetFirtsElementByName(xmlResponseDoc.ChildNodes, XmlTags.Result);
                     if (xmlResultNode == null)
                     {
-                        return (int)E_FAIL.E_FAIL;
+                        return HR.E_FAIL;
                     }
                     string programId = XmlHelper.GetAttributeByName(xmlResultNode, XmlTags.Id).Value;
                     SLGInputProgram inputProgram = _graph.GetInputProgram(this);
                     SLGOutputProgram outputProgram = new SLGOutputProgram(_scheduler, device, programId, index, pid, name, provider, inputProgram, inputPIDs, outputPIDs);
                     _outputPrograms.Add(outputProgram);
-                    return (int)S_OK.S_OK;
+                    return HR.S_OK;
                 }
             }
             catch
             { }
-            return (int)E_FAIL.E_FAIL;
+            return HR.E_FAIL;
         }
 
         /// <summary>
@@ -487,7 +487,7 @@ namespace SLGraphClient
         public int GetOutputProgramsEnumerator(out IEnumerator progEnum)
         {
             progEnum = _outputPrograms.GetEnumerator();
-            return (int)S_OK.S_OK;
+            return HR.S_OK;
         }
 
         /// <summary>
@@ -504,20 +504,20 @@ namespace SLGraphClient
                 // different object for the same device still finds the program.
                 if (device == null)
                 {
-                    return ((int)E_FAIL.E_FAIL);
+                    return (HR.E_FAIL);
                 }
                 foreach (SLGOutputProgram program in _outputPrograms)
                 {
                     if ((program.Device.Id == device.Id) && (program.Index == index))
                     {
                         outputProgram = program;
-                        return ((int)S_OK.S_OK);
+                        return (HR.S_OK);
                     }
                 }
             }
             catch
             { }
-            return ((int)E_FAIL.E_FAIL);
+            return (HR.E_FAIL);
         }
 
         /// <summary>
@@ -532,9 +532,9 @@ namespace SLGraphClient
                 // This lookup matches by device Id and index and replaces the argument with the
                 // instance held in _outputPrograms. The List.Remove calls below compare by
                 // reference, so they need that stored instance.
-                if (this.GetOutputProgram(outputProgram.Device, outputProgram.Index, out outputProgram) != (int)S_OK.S_OK)
+                if (this.GetOutputProgram(outputProgram.Device, outputProgram.Index, out outputProgram) != HR.S_OK)
                 {
-                    return (int)E_FAIL.E_FAIL;
+                    return HR.E_FAIL;
                 }
                 XmlDocument xmlRequestDoc = new XmlDocument();
                 XmlNode xmlRequestNode = xmlRequestDoc.AppendChild(xmlRequestDoc.CreateElement(XmlTags.Request));
@@ -549,12 +549,12 @@ namespace SLGraphClient
                 {
                     _outputPrograms.Remove(outputProgram);
                     outputProgram.Device.OutputPrograms.Remove(outputProgram);
-                    return (int)S_OK.S_OK;
+                    return HR.S_OK;
                 }
             }
             catch
             { }
-            return (int)E_FAIL.E_FAIL;
+            return HR.E_FAIL;
         }
 
         /// <summary>
@@ -576,11 +576,11 @@ namespace SLGraphClient
 
                 xmlDoc.Save(fileName);
 
-                return ((int)S_OK.S_OK);
+                return (HR.S_OK);
             }
             catch
             { }
-            return ((int)E_FAIL.E_FAIL);
+            return (HR.E_FAIL);
         }
 
         public int GetLastErrorInfo(out int code, out string description, out string details)
@@ -591,11 +591,11 @@ namespace SLGraphClient
 
             // S_FALSE means no error is recorded; S_OK means code and details describe the last
             // failure.
-            if (_errorInfo.code == (int)E_OK.E_OK)
+            if (_errorInfo.code == HR.S_OK)
             {
-                return ((int)S_FALSE.S_FALSE);
+                return (HR.S_FALSE);
             }
-            return ((int)S_OK.S_OK);
+            return (HR.S_OK);
         }
 
         #endregion

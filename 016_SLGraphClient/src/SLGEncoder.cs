@@ -219,7 +219,7 @@ namespace SLGraphClient
 				if ((videoPreset != null && !object.ReferenceEquals(videoType, videoPreset.EncoderType)) ||
 					(audioPreset != null && !object.ReferenceEquals(audioType, audioPreset.EncoderType)))
 				{
-					return ErrorCodes.E_INVALIDARG;
+					return HR.E_INVALIDARG;
 				}
 				XmlDocument xmlRequest = new XmlDocument();
 				XmlNode xmlRoot = xmlRequest.AppendChild(xmlRequest.CreateElement(XmlTags.Request));
@@ -241,13 +241,13 @@ namespace SLGraphClient
 					_audioConfiguration = audioConfig;
 					_isInitialized = true;
 					UpdateBriefInfo();
-					return ErrorCodes.S_OK;
+					return HR.S_OK;
 				}
 			}
 			catch
 			{
 			}
-			return ErrorCodes.E_FAIL;
+			return HR.E_FAIL;
 		}
 
 		public int UpdateConfiguration()
@@ -265,7 +265,7 @@ namespace SLGraphClient
 				// string sent with it.
 				if (!_scheduler.ProcessRequest(_xmlObjString, request, out xmlResponse, _errorInfo))
 				{
-					return ErrorCodes.E_FAIL;
+					return HR.E_FAIL;
 				}
 				XmlDocument xmlResult = new XmlDocument();
 				xmlResult.LoadXml(xmlResponse);
@@ -273,12 +273,12 @@ namespace SLGraphClient
 				// catch below turns that into E_FAIL.
 				update(xmlResult.DocumentElement);
 				UpdateBriefInfo();
-				return ErrorCodes.S_OK;
+				return HR.S_OK;
 			}
 			catch
 			{
 			}
-			return ErrorCodes.E_FAIL;
+			return HR.E_FAIL;
 		}
 
 		public int GetStatistics(out string statistics)
@@ -295,7 +295,7 @@ namespace SLGraphClient
 				string request = XmlHelper.WriteToString(xmlRequest);
 				if (!_scheduler.ProcessRequest(_xmlObjString, request, out xmlResponse, _errorInfo))
 				{
-					return ErrorCodes.E_FAIL;
+					return HR.E_FAIL;
 				}
 				XmlDocument xmlResult = new XmlDocument();
 				xmlResult.LoadXml(xmlResponse);
@@ -304,20 +304,20 @@ namespace SLGraphClient
 				XmlNode xmlResultNode = XmlHelper.GetFirtsElementByName(xmlResult.ChildNodes, XmlTags.Result);
 				if (xmlResultNode == null)
 				{
-					return ErrorCodes.E_FAIL;
+					return HR.E_FAIL;
 				}
 				XmlAttribute xmlAttStat = XmlHelper.GetAttributeByName(xmlResultNode, XmlTags.Statistics);
 				if (xmlAttStat == null)
 				{
-					return ErrorCodes.E_FAIL;
+					return HR.E_FAIL;
 				}
 				statistics = xmlAttStat.Value;
-				return ErrorCodes.S_OK;
+				return HR.S_OK;
 			}
 			catch
 			{
 			}
-			return ErrorCodes.E_FAIL;
+			return HR.E_FAIL;
 		}
 
 		/// <summary>
@@ -335,12 +335,12 @@ namespace SLGraphClient
 				// arrays need the same length, with at least one entry.
 				if (device == null || string.IsNullOrEmpty(name) || inputPIDs == null || outputPIDs == null || inputPIDs.Length < 1 || inputPIDs.Length != outputPIDs.Length)
 				{
-					return ErrorCodes.E_INVALIDARG;
+					return HR.E_INVALIDARG;
 				}
 				// check if program with such index already exists
-				if (device.GetProgamByIndex(index, out program) == ErrorCodes.S_OK)
+				if (device.GetProgamByIndex(index, out program) == HR.S_OK)
 				{
-					return ErrorCodes.E_INVALIDARG;
+					return HR.E_INVALIDARG;
 				}
 				XmlDocument xmlRequest = new XmlDocument();
 				XmlNode xmlRoot = xmlRequest.AppendChild(xmlRequest.CreateElement(XmlTags.Request));
@@ -368,7 +368,7 @@ namespace SLGraphClient
 					XmlNode xmlNode = XmlHelper.GetFirtsElementByName(xmlResult.ChildNodes, XmlTags.Result);
 					if (xmlNode == null)
 					{
-						return ErrorCodes.E_FAIL;
+						return HR.E_FAIL;
 					}
 					// The program id comes from the server response rather than from the client,
 					// so the local object is built only once that reply has been parsed.
@@ -377,19 +377,19 @@ namespace SLGraphClient
 					SLGOutputProgram newProgram = new SLGOutputProgram(
 						_scheduler, device, newProgramId, index, pid, pidPCR, name, provider, inputProgram, inputPIDs, outputPIDs);
 					_outputPrograms.Add(newProgram);
-					return ErrorCodes.S_OK;
+					return HR.S_OK;
 				}
 			}
 			catch
 			{
 			}
-			return ErrorCodes.E_FAIL;
+			return HR.E_FAIL;
 		}
 
 		public int GetOutputProgramsEnumerator(out IEnumerator progEnum)
 		{
 			progEnum = _outputPrograms.GetEnumerator();
-			return ErrorCodes.S_OK;
+			return HR.S_OK;
 		}
 
 
@@ -400,7 +400,7 @@ namespace SLGraphClient
 			{
 				if (device == null)
 				{
-					return ErrorCodes.E_FAIL;
+					return HR.E_FAIL;
 				}
 				foreach (SLGOutputProgram program in _outputPrograms)
 				{
@@ -408,14 +408,14 @@ namespace SLGraphClient
 					if (program.Device.Id == device.Id && program.Index == index)
 					{
 						outputProgram = program;
-						return ErrorCodes.S_OK;
+						return HR.S_OK;
 					}
 				}
 			}
 			catch
 			{
 			}
-			return ErrorCodes.E_FAIL;
+			return HR.E_FAIL;
 		}
 
 		public int AddOutputProgram(SLGOutputDevice device, uint index, uint pid, string name,
@@ -427,12 +427,12 @@ namespace SLGraphClient
 				_errorInfo.Clear();
 				if (device == null || string.IsNullOrEmpty(name) || inputPIDs == null || outputPIDs == null || inputPIDs.Length < 1 || inputPIDs.Length != outputPIDs.Length)
 				{
-					return ErrorCodes.E_INVALIDARG;
+					return HR.E_INVALIDARG;
 				}
 				// check if program with such index already exists
-				if (device.GetProgamByIndex(index, out program) == ErrorCodes.S_OK)
+				if (device.GetProgamByIndex(index, out program) == HR.S_OK)
 				{
-					return ErrorCodes.E_INVALIDARG;
+					return HR.E_INVALIDARG;
 				}
 				XmlDocument xmlRequest = new XmlDocument();
 				XmlNode xmlRoot = xmlRequest.AppendChild(xmlRequest.CreateElement(XmlTags.Request));
@@ -459,20 +459,20 @@ namespace SLGraphClient
 					XmlNode xmlNode = XmlHelper.GetFirtsElementByName(xmlResult.ChildNodes, XmlTags.Result);
 					if (xmlNode == null)
 					{
-						return ErrorCodes.E_FAIL;
+						return HR.E_FAIL;
 					}
 					string newProgramId = XmlHelper.GetAttributeByName(xmlNode, XmlTags.Id).Value;
 					SLGInputProgram inputProgram = _graph.GetInputProgram(this);
 					SLGOutputProgram newProgram = new SLGOutputProgram(
 						_scheduler, device, newProgramId, index, pid, name, provider, inputProgram, inputPIDs, outputPIDs);
 					_outputPrograms.Add(newProgram);
-					return ErrorCodes.S_OK;
+					return HR.S_OK;
 				}
 			}
 			catch
 			{
 			}
-			return ErrorCodes.E_FAIL;
+			return HR.E_FAIL;
 		}
 
 		public int RemoveOutputProgram(SLGOutputProgram outputProgram)
@@ -481,9 +481,9 @@ namespace SLGraphClient
 			{
 				_errorInfo.Clear();
 				// check if such program exists
-				if (GetOutputProgram(outputProgram.Device, outputProgram.Index, out outputProgram) != ErrorCodes.S_OK)
+				if (GetOutputProgram(outputProgram.Device, outputProgram.Index, out outputProgram) != HR.S_OK)
 				{
-					return ErrorCodes.E_FAIL;
+					return HR.E_FAIL;
 				}
 				XmlDocument xmlRequest = new XmlDocument();
 				XmlNode xmlRoot = xmlRequest.AppendChild(xmlRequest.CreateElement(XmlTags.Request));
@@ -499,13 +499,13 @@ namespace SLGraphClient
 					// and only after the server confirms the removal.
 					_outputPrograms.Remove(outputProgram);
 					outputProgram.Device.OutputPrograms.Remove(outputProgram);
-					return ErrorCodes.S_OK;
+					return HR.S_OK;
 				}
 			}
 			catch
 			{
 			}
-			return ErrorCodes.E_FAIL;
+			return HR.E_FAIL;
 		}
 
 		public int ExportConfiguration(string fileName)
@@ -520,12 +520,12 @@ namespace SLGraphClient
 				saveConfigToXml(xmlConfig.DocumentElement, _videoType, _videoPreset, _videoConfiguration,
 					_audioType, _audioPreset, _audioConfiguration);
 				xmlConfig.Save(fileName);
-				return ErrorCodes.S_OK;
+				return HR.S_OK;
 			}
 			catch
 			{
 			}
-			return ErrorCodes.E_FAIL;
+			return HR.E_FAIL;
 		}
 
 		public int GetLastErrorInfo(out int code, out string description, out string details)
@@ -535,7 +535,7 @@ namespace SLGraphClient
 			details = _errorInfo.details;
 			// The HRESULT convention here is S_FALSE when no error is recorded and S_OK when there
 			// is one to report.
-			return (_errorInfo.code == ErrorCodes.S_OK) ? ErrorCodes.S_FALSE : ErrorCodes.S_OK;
+			return (_errorInfo.code == HR.S_OK) ? HR.S_FALSE : HR.S_OK;
 		}
 		#endregion // Client API, visible from COM
 

@@ -386,7 +386,7 @@ namespace SLGraphClient
                 XmlNode     xmlRequest = xmlDoc.AppendChild(xmlDoc.CreateElement(XmlTags.Request));
                 XmlHelper.AppendAttribute(xmlRequest, XmlTags.Request, XmlTags.AddTitleEngine);
                 // Any value other than Standard is sent as the HD type.
-                if (type == SLGTitleEngineType.Standard)
+                if (type == SLGTitleEngineType.SD)
                     XmlHelper.AppendAttribute(xmlRequest, XmlTags.Type, XmlTags.SD);
                 else
                     XmlHelper.AppendAttribute(xmlRequest, XmlTags.Type, XmlTags.HD);

@@ -61,7 +61,7 @@ namespace SLGraphClient
 
                 if (!_scheduler.ProcessRequest(_xmlObjString, requestXml, out resultXml, _errorInfo))
                 {
-                    return SLG2ClientReturnCode.E_FAIL;
+                    return HR.E_FAIL;
                 }
 
                 _tasks.Clear();
@@ -73,7 +73,7 @@ namespace SLGraphClient
                 XmlNode resultNode = XmlHelper.GetFirtsElementByName(xmlDoc.ChildNodes, XmlTags.Result);
                 if (resultNode == null)
                 {
-                    return SLG2ClientReturnCode.E_FAIL;
+                    return HR.E_FAIL;
                 }
 
                 foreach (XmlNode taskNode in resultNode.ChildNodes)
@@ -200,20 +200,20 @@ namespace SLGraphClient
                     }
                 }
 
-                return SLG2ClientReturnCode.S_OK;
+                return HR.S_OK;
             }
             catch
             {
 
             }
 
-            return SLG2ClientReturnCode.E_FAIL;
+            return HR.E_FAIL;
         }
 
         public int GetTaskEnumerator(out System.Collections.IEnumerator tasksEnum)
         {
             tasksEnum = _tasks.GetEnumerator();
-            return SLG2ClientReturnCode.S_OK;
+            return HR.S_OK;
         }
 
         public int AddTask(SLGTask task, DateTime startTime, DateTime stopTime, bool bDaily, out SLGScheduleTask scheduleTask)
@@ -226,7 +226,7 @@ namespace SLGraphClient
 
                 if (task == null)
                 {
-                    return SLG2ClientReturnCode.E_FAIL;
+                    return HR.E_FAIL;
                 }
 
                 XmlDocument xmlDoc = new XmlDocument();
@@ -265,26 +265,26 @@ namespace SLGraphClient
 
                 if (!_scheduler.ProcessRequest(_xmlObjString, requestXml, out resultXml, _errorInfo))
                 {
-                    return SLG2ClientReturnCode.E_FAIL;
+                    return HR.E_FAIL;
                 }
 
                 xmlDoc.LoadXml(resultXml);
                 XmlNode resultNode = XmlHelper.GetFirtsElementByName(xmlDoc.ChildNodes, XmlTags.Result);
                 if (resultNode == null)
                 {
-                    return SLG2ClientReturnCode.E_FAIL;
+                    return HR.E_FAIL;
                 }
 
                 XmlNode taskResultNode = XmlHelper.GetFirtsElementByName(resultNode.ChildNodes, XmlTags.Task);
                 if (taskResultNode == null)
                 {
-                    return SLG2ClientReturnCode.E_FAIL;
+                    return HR.E_FAIL;
                 }
 
                 XmlAttribute idAttribute = XmlHelper.GetAttributeByName(taskResultNode, XmlTags.Id);
                 if (idAttribute == null)
                 {
-                    return SLG2ClientReturnCode.E_FAIL;
+                    return HR.E_FAIL;
                 }
 
                 // A new task is recorded locally as Stopped; its real state is only learned on the
@@ -292,14 +292,14 @@ namespace SLGraphClient
                 scheduleTask = new SLGScheduleTask(idAttribute.Value, task, SLGTaskState.Stopped, startTime, stopTime, bDaily);
                 _tasks.Add(scheduleTask);
 
-                return SLG2ClientReturnCode.S_OK;
+                return HR.S_OK;
             }
             catch
             {
 
             }
 
-            return SLG2ClientReturnCode.E_FAIL;
+            return HR.E_FAIL;
         }
 
         public int RemoveTask(SLGScheduleTask task)
@@ -313,7 +313,7 @@ namespace SLGraphClient
                 // before any request is sent.
                 if (task == null || !_tasks.Contains(task))
                 {
-                    return SLG2ClientReturnCode.E_FAIL;
+                    return HR.E_FAIL;
                 }
 
                 XmlDocument xmlDoc = new XmlDocument();
@@ -328,21 +328,21 @@ namespace SLGraphClient
 
                 if (!_scheduler.ProcessRequest(_xmlObjString, requestXml, out resultXml, _errorInfo))
                 {
-                    return SLG2ClientReturnCode.E_FAIL;
+                    return HR.E_FAIL;
                 }
 
                 // The local entry is dropped only after the server accepted the request, so a
                 // failed request leaves both sides unchanged.
                 _tasks.Remove(task);
 
-                return SLG2ClientReturnCode.S_OK;
+                return HR.S_OK;
             }
             catch
             {
 
             }
 
-            return SLG2ClientReturnCode.E_FAIL;
+            return HR.E_FAIL;
         }
 
         public int ModifyTask(SLGScheduleTask task, System.DateTime startTime, System.DateTime stopTime, bool bDaily)
@@ -353,7 +353,7 @@ namespace SLGraphClient
 
                 if (task == null)
                 {
-                    return SLG2ClientReturnCode.E_FAIL;
+                    return HR.E_FAIL;
                 }
 
                 XmlDocument xmlDoc = new XmlDocument();
@@ -388,21 +388,21 @@ namespace SLGraphClient
 
                 if (!_scheduler.ProcessRequest(_xmlObjString, requestXml, out resultXml, _errorInfo))
                 {
-                    return SLG2ClientReturnCode.E_FAIL;
+                    return HR.E_FAIL;
                 }
 
                 // The local copy changes only after the server accepted the change. Unlike
                 // RemoveTask, this method does not check that the task belongs to this schedule.
                 task.SetTime(startTime, stopTime, bDaily);
 
-                return SLG2ClientReturnCode.S_OK;
+                return HR.S_OK;
             }
             catch
             {
 
             }
 
-            return SLG2ClientReturnCode.E_FAIL;
+            return HR.E_FAIL;
         }
 
         public int AddTask2(SLGTask task, List<DayOfWeek> dayOfWeeks, List<DateTime> startTimes, List<DateTime> stopTimes, out SLGScheduleTask scheduleTask)
@@ -415,7 +415,7 @@ namespace SLGraphClient
 
                 if (task == null)
                 {
-                    return SLG2ClientReturnCode.E_FAIL;
+                    return HR.E_FAIL;
                 }
 
                 // The three lists are parallel: entry i of each describes one weekday slot.
@@ -424,7 +424,7 @@ namespace SLGraphClient
                 // entries.
                 if (dayOfWeeks.Count != startTimes.Count || startTimes.Count != stopTimes.Count)
                 {
-                    return SLG2ClientReturnCode.E_FAIL;
+                    return HR.E_FAIL;
                 }
 
                 XmlDocument xmlDoc = new XmlDocument();
@@ -486,26 +486,26 @@ namespace SLGraphClient
 
                 if (!_scheduler.ProcessRequest(_xmlObjString, requestXml, out resultXml, _errorInfo))
                 {
-                    return SLG2ClientReturnCode.E_FAIL;
+                    return HR.E_FAIL;
                 }
 
                 xmlDoc.LoadXml(resultXml);
                 XmlNode resultNode = XmlHelper.GetFirtsElementByName(xmlDoc.ChildNodes, XmlTags.Result);
                 if (resultNode == null)
                 {
-                    return SLG2ClientReturnCode.E_FAIL;
+                    return HR.E_FAIL;
                 }
 
                 XmlNode taskResultNode = XmlHelper.GetFirtsElementByName(resultNode.ChildNodes, XmlTags.Task);
                 if (taskResultNode == null)
                 {
-                    return SLG2ClientReturnCode.E_FAIL;
+                    return HR.E_FAIL;
                 }
 
                 XmlAttribute idAttribute = XmlHelper.GetAttributeByName(taskResultNode, XmlTags.Id);
                 if (idAttribute == null)
                 {
-                    return SLG2ClientReturnCode.E_FAIL;
+                    return HR.E_FAIL;
                 }
 
                 // The weekday times are applied to the local object in the same order they were
@@ -518,14 +518,14 @@ namespace SLGraphClient
 
                 _tasks.Add(scheduleTask);
 
-                return SLG2ClientReturnCode.S_OK;
+                return HR.S_OK;
             }
             catch
             {
 
             }
 
-            return SLG2ClientReturnCode.E_FAIL;
+            return HR.E_FAIL;
         }
 
         public int ModifyTask2(SLGScheduleTask task, List<DayOfWeek> dayOfWeeks, List<DateTime> startTimes, List<DateTime> stopTimes)
@@ -536,12 +536,12 @@ namespace SLGraphClient
 
                 if (task == null)
                 {
-                    return SLG2ClientReturnCode.E_FAIL;
+                    return HR.E_FAIL;
                 }
 
                 if (dayOfWeeks.Count != startTimes.Count || startTimes.Count != stopTimes.Count)
                 {
-                    return SLG2ClientReturnCode.E_FAIL;
+                    return HR.E_FAIL;
                 }
 
                 XmlDocument xmlDoc = new XmlDocument();
@@ -601,7 +601,7 @@ namespace SLGraphClient
 
                 if (!_scheduler.ProcessRequest(_xmlObjString, requestXml, out resultXml, _errorInfo))
                 {
-                    return SLG2ClientReturnCode.E_FAIL;
+                    return HR.E_FAIL;
                 }
 
                 // Existing weekday times are cleared first so that slots left out of this call do
@@ -614,14 +614,14 @@ namespace SLGraphClient
                     task.SetTime(dayOfWeeks[i], startTimes[i], stopTimes[i]);
                 }
 
-                return SLG2ClientReturnCode.S_OK;
+                return HR.S_OK;
             }
             catch
             {
 
             }
 
-            return SLG2ClientReturnCode.E_FAIL;
+            return HR.E_FAIL;
         }
 
         internal void RemoveAllTasks(SLGTask task)
@@ -655,12 +655,12 @@ namespace SLGraphClient
             description = _scheduler.GetErrorString(_errorInfo.code);
             details = _errorInfo.details;
 
-            if (_errorInfo.code == SLG2ClientReturnCode.S_OK)
+            if (_errorInfo.code == HR.S_OK)
             {
-                return SLG2ClientReturnCode.S_FALSE;
+                return HR.S_FALSE;
             }
 
-            return SLG2ClientReturnCode.S_OK;
+            return HR.S_OK;
         }
 
     }

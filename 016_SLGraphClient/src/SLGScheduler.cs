@@ -286,7 +286,7 @@ namespace SLGraphClient
             }
             catch
             {}
-            return Misc.E_FAIL;
+            return HR.E_FAIL;
         }
 
         #region ISLGScheduler Members
@@ -354,7 +354,7 @@ namespace SLGraphClient
                     string result = "";
                     string request = XmlHelper.WriteToString(doc);
                     if (!ProcessRequest(_xmlObjString, request, out result, _errorInfo))
-                        return Misc.E_FAIL;
+                        return HR.E_FAIL;
 
                     // if success parse resulted xml
                     XmlDocument resultDoc = new XmlDocument();
@@ -446,7 +446,7 @@ namespace SLGraphClient
                     string result = "";
                     string request = XmlHelper.WriteToString(doc);
                     if (!ProcessRequest(_xmlObjString, request, out result, _errorInfo))
-                        return Misc.E_FAIL;
+                        return HR.E_FAIL;
 
                     // if success parse resulted xml
                     XmlDocument resultDoc = new XmlDocument();
@@ -482,7 +482,7 @@ namespace SLGraphClient
                 MessageBox.Show(e.Message, @"SLGraphScheduler", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 DisconnectInternal();
             }
-            return Misc.E_FAIL;
+            return HR.E_FAIL;
         }
 
         public int Disconnect()
@@ -491,13 +491,13 @@ namespace SLGraphClient
             {
                 DisconnectInternal();
             }
-            return Misc.S_OK;
+            return HR.S_OK;
         }
 
         public int GetServersEnumerator(out System.Collections.IEnumerator serversEnum)
         {
             serversEnum = _servers.GetEnumerator();
-            return Misc.S_OK;
+            return HR.S_OK;
         }
 
         public int GetServer(string serverName, out SelreNix server)
@@ -510,14 +510,14 @@ namespace SLGraphClient
                     if(s.Name == serverName)
                     {
                         server = s;
-                        return Misc.S_OK;
+                        return HR.S_OK;
                     }
                 }
             }
             catch
             {
             }
-            return Misc.E_FAIL;
+            return HR.E_FAIL;
         }
 
         /// <summary>
@@ -538,14 +538,14 @@ namespace SLGraphClient
                 string result = "";
                 string request = XmlHelper.WriteToString(doc);
                 if(!ProcessRequest(_xmlObjString, request, out result, _errorInfo))
-                    return Misc.E_FAIL;
+                    return HR.E_FAIL;
 
                 // if success parse resulted xml
                 XmlDocument resultDoc = new XmlDocument();
                 resultDoc.LoadXml(result);
                 XmlNode resultNode = XmlHelper.GetFirtsElementByName(resultDoc.ChildNodes, XmlTags.Result);
                 if(resultNode == null)
-                    return Misc.E_FAIL;
+                    return HR.E_FAIL;
 
                 foreach(XmlNode taskNode in resultNode.ChildNodes)
                 {
@@ -558,11 +558,11 @@ namespace SLGraphClient
                     }
                 }
 
-                return Misc.S_OK;
+                return HR.S_OK;
             }
             catch
             {}
-            return Misc.E_FAIL;
+            return HR.E_FAIL;
         }
 
         /// <summary>
@@ -583,27 +583,27 @@ namespace SLGraphClient
                 string result = "";
                 string request = XmlHelper.WriteToString(doc);
                 if(!ProcessRequest(_xmlObjString, request, out result, _errorInfo))
-                    return Misc.E_FAIL;
+                    return HR.E_FAIL;
 
                 // if success parse resulted xml
                 XmlDocument resultDoc = new XmlDocument();
                 resultDoc.LoadXml(result);
                 XmlNode resultNode = XmlHelper.GetFirtsElementByName(resultDoc.ChildNodes, XmlTags.Result);
                 if(resultNode == null)
-                    return Misc.E_FAIL;
+                    return HR.E_FAIL;
 
                 XmlNode taskNode = XmlHelper.GetFirtsElementByName(resultNode.ChildNodes, XmlTags.Task);
                 if(taskNode == null)
-                    return Misc.E_FAIL;
+                    return HR.E_FAIL;
 
                 task = new SLGTask(taskNode, this);
                 _tasks.Add(task);
 
-                return Misc.S_OK;
+                return HR.S_OK;
             }
             catch
             {}
-            return Misc.E_FAIL;
+            return HR.E_FAIL;
         }
 
         /// <summary>
@@ -616,8 +616,8 @@ namespace SLGraphClient
             {
                 _errorInfo.Clear();
                 SLGTask task;
-                if(GetTask(taskName, out task) != Misc.S_OK)
-                    return Misc.E_FAIL;
+                if(GetTask(taskName, out task) != HR.S_OK)
+                    return HR.E_FAIL;
 
                 XmlDocument doc = new XmlDocument();
                 XmlNode node = doc.AppendChild(doc.CreateElement(XmlTags.Request));
@@ -627,7 +627,7 @@ namespace SLGraphClient
                 string result = "";
                 string request = XmlHelper.WriteToString(doc);
                 if(!ProcessRequest(_xmlObjString, request, out result, _errorInfo))
-                    return Misc.E_FAIL;
+                    return HR.E_FAIL;
 
                 // remove task from schedule
                 _schedule.RemoveAllTasks(task);
@@ -644,18 +644,18 @@ namespace SLGraphClient
 
                 _tasks.Remove(task);
 
-                return Misc.S_OK;
+                return HR.S_OK;
             }
             catch
             {
             }
-            return Misc.E_FAIL;
+            return HR.E_FAIL;
         }
 
         public int GetTasksEnumerator(out System.Collections.IEnumerator tasksEnum)
         {
             tasksEnum = _tasks.GetEnumerator();
-            return Misc.S_OK;
+            return HR.S_OK;
         }
 
         public int GetTask(string taskName, out SLGTask task)
@@ -670,14 +670,14 @@ namespace SLGraphClient
                     if(String.Compare(t.Name, taskName, true) == 0)
                     {
                         task = t;
-                        return Misc.S_OK;
+                        return HR.S_OK;
                     }
                 }
             }
             catch
             {
             }
-            return Misc.E_FAIL;
+            return HR.E_FAIL;
         }
 
         #endregion
@@ -723,8 +723,8 @@ namespace SLGraphClient
             description = GetErrorString(_errorInfo.code);
             details = _errorInfo.details;
             if(_errorInfo.code == 0)
-                return Misc.S_FALSE;
-            return Misc.S_OK;
+                return HR.S_FALSE;
+            return HR.S_OK;
         }
 
         #endregion

@@ -222,7 +222,7 @@ namespace SLGraphClient {
 			else {
 				configuration = _configuration;
 			}
-			return SLGErrors.ERROR_SUCCESS;
+			return HR.S_OK;
 		}
 		/// <summary>
 		/// Set title engine configuration
@@ -262,7 +262,7 @@ namespace SLGraphClient {
 
 					UpdateBriefInfo( );
 
-					return SLGErrors.ERROR_SUCCESS;
+					return HR.S_OK;
 				}
 			}
 			catch { }
@@ -303,7 +303,7 @@ namespace SLGraphClient {
 				_configuration = configurationAttribute.Value;
 				UpdateBriefInfo( );
 
-				return SLGErrors.ERROR_SUCCESS;
+				return HR.S_OK;
 			}
 			catch { }
 			return E_FAIL;
@@ -316,7 +316,7 @@ namespace SLGraphClient {
 		/// <returns>ERROR_SUCCESS if successfull</returns>
 		public int GetBriefInfo( out string info ) {
 			info = _briefInfo;
-			return SLGErrors.ERROR_SUCCESS;
+			return HR.S_OK;
 		}
 
 		/// <summary>
@@ -353,7 +353,7 @@ namespace SLGraphClient {
 					return E_FAIL;
 
 				statistics = configurationAttribute.Value;
-				return SLGErrors.ERROR_SUCCESS;
+				return HR.S_OK;
 			}
 			catch { }
 
@@ -367,7 +367,7 @@ namespace SLGraphClient {
 		/// <returns>ERROR_SUCCESS if successfull</returns>
 		public int GetEncodersEnumerator( out IEnumerator encoderEnum ) {
 			encoderEnum = _encoders.GetEnumerator( );
-			return SLGErrors.ERROR_SUCCESS;
+			return HR.S_OK;
 		}
 		/// <summary>
 		/// Add new encoder
@@ -422,7 +422,7 @@ namespace SLGraphClient {
 				encoder = new SLGEncoder( _graph, id, videoType, videoPreset, videoConfig, audioType, audioPreset, audioConfig );
 				_encoders.Add( encoder );
 
-				return SLGErrors.ERROR_SUCCESS;
+				return HR.S_OK;
 			}
 			catch { }
 
@@ -459,7 +459,7 @@ namespace SLGraphClient {
 				// remove encoder from enocder's list
 				_encoders.Remove( encoder );
 
-				return SLGErrors.ERROR_SUCCESS;
+				return HR.S_OK;
 			}
 			catch { }
 
@@ -484,7 +484,7 @@ namespace SLGraphClient {
 					 ( outputPIDs == null ) ||
 					 ( inputPIDs.Length < 1 ) ||
 					 ( inputPIDs.Length != outputPIDs.Length ) ||
-					 ( device.GetProgamByIndex( index, out program ) == SLGErrors.ERROR_SUCCESS ) ) {
+					 ( device.GetProgamByIndex( index, out program ) == HR.S_OK ) ) {
 					return E_INVALIDARG;
 				}
 
@@ -524,7 +524,7 @@ namespace SLGraphClient {
 					_outputPrograms.Add( outputProgram );
 					program = outputProgram;
 
-					return SLGErrors.ERROR_SUCCESS;
+					return HR.S_OK;
 				}
 
 			}
@@ -540,7 +540,7 @@ namespace SLGraphClient {
 		/// <returns>ERROR_SUCCESS if successfull</returns>
 		public int GetOutputProgramsEnumerator( out IEnumerator progEnum ) {
 			progEnum = _outputPrograms.GetEnumerator( );
-			return SLGErrors.ERROR_SUCCESS;
+			return HR.S_OK;
 		}
 		/// <summary>
 		/// Get output program of the title engine by output device
@@ -560,7 +560,7 @@ namespace SLGraphClient {
 				if ( ( string.Compare( prog.Device.Id, device.Id, true ) == 0 ) &&
 					 ( prog.Index == index ) ) {
 					outputProgram = prog;
-					return SLGErrors.ERROR_SUCCESS;
+					return HR.S_OK;
 				}
 			}
 
@@ -594,7 +594,7 @@ namespace SLGraphClient {
 					 ( outputPIDs == null ) ||
 					 ( inputPIDs.Length < 1 ) ||
 					 ( inputPIDs.Length != outputPIDs.Length ) ||
-					 ( device.GetProgamByIndex( index, out program ) == SLGErrors.ERROR_SUCCESS ) ) {
+					 ( device.GetProgamByIndex( index, out program ) == HR.S_OK ) ) {
 					return E_INVALIDARG;
 				}
 
@@ -631,7 +631,7 @@ namespace SLGraphClient {
 					_outputPrograms.Add( outputProgram );
 					program = outputProgram;
 
-					return SLGErrors.ERROR_SUCCESS;
+					return HR.S_OK;
 				}
 
 			}
@@ -669,7 +669,7 @@ namespace SLGraphClient {
 				if ( _scheduler.ProcessRequest( _xmlObjString, XmlHelper.WriteToString( requestDoc ), out result, _errorInfo ) ) {
 					_outputPrograms.Remove( outputProgram );
 					outputProgram.Device.OutputPrograms.Remove( outputProgram );
-					return SLGErrors.ERROR_SUCCESS;
+					return HR.S_OK;
 				}
 
 			}
@@ -692,7 +692,7 @@ namespace SLGraphClient {
 				document.LoadXml( "<?xml version=\"1.0\" encoding=\"utf-8\" standalone=\"yes\"?><TitleEngine Type=\"" +
 								  ( ( _titleEngineType == SLGTitleEngineType.SD ) ? XmlTags.SD : XmlTags.HD ) + "\">" + _configuration + "</TitleEngine>" );
 				document.Save( fileName );
-				return SLGErrors.ERROR_SUCCESS;
+				return HR.S_OK;
 			}
 			catch { }
 			return E_FAIL;
@@ -709,10 +709,10 @@ namespace SLGraphClient {
 
 			// The return values are inverted: 1 means there is no error to report, and
 			// ERROR_SUCCESS means an error is available.
-			if ( _errorInfo.code == SLGErrors.ERROR_SUCCESS )
+			if ( _errorInfo.code == HR.S_OK )
 				return 1;
 
-			return SLGErrors.ERROR_SUCCESS;
+			return HR.S_OK;
 		}
 		//
 		#endregion ISLGTitleEngine

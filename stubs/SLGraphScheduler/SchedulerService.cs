@@ -1,0 +1,467 @@
+// Stand-in for the SLGraphScheduler service (not in the repository). Keeps sessions, the one server
+// ("localhost"), its device types, encoder types, presets and splicer settings (ServerData.xml),
+// graphs, tasks and schedules in memory, and answers the XML requests 016_SLGraphClient sends.
+// It holds no licences. Graph and component requests go to one place, GraphHandler.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using System.Xml;
+
+namespace SLGraphScheduler
+{
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
+    public class SchedulerService : ISLGraphScheduler
+    {
+        public const string ServerName = "localhost";
+
+        class Task { public string Name; public List<string> Graphs = new List<string>(); public Dictionary<string, List<string>> Dependencies = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase); }
+        class TimeDesc { public DateTime Start, Stop; public bool Daily; public DayOfWeek? Day; }
+        class Entry { public string Id, Task; public DateTime Start, Stop; public bool Daily; public List<TimeDesc> Times = new List<TimeDesc>(); }
+
+        readonly object _lock = new object();
+        readonly string _address;
+        readonly Dictionary<Guid, DateTime> _sessions = new Dictionary<Guid, DateTime>();
+        readonly List<Task> _tasks = new List<Task>();
+        readonly List<Entry> _schedule = new List<Entry>();
+        readonly XmlDocument _data = new XmlDocument();
+        internal readonly GraphStore Graphs;
+
+        /// <summary>
+        /// Where Graph, InputDevice, InputProgram, Encoder, TitleEngine, Splicer, OutputDevice and
+        /// OutputProgram requests are answered. The in-memory GraphStore by default.
+        /// </summary>
+        public IGraphRequestHandler GraphHandler { get; set; }
+
+        public SchedulerService(string address)
+        {
+            _address = address;
+            using (Stream s = typeof(SchedulerService).Assembly.GetManifestResourceStream("SLGraphScheduler.ServerData.xml"))
+                _data.Load(s);
+            Graphs = new GraphStore(this);
+            GraphHandler = Graphs;
+        }
+
+        #region Sessions
+
+        public bool OpenSession(out Guid sessionId, int secondsToDeath)
+        {
+            lock (_lock)
+            {
+                sessionId = Guid.NewGuid();
+                _sessions[sessionId] = DateTime.UtcNow.AddSeconds(secondsToDeath);
+                return true;
+            }
+        }
+
+        public bool CloseSession(Guid sessionId)
+        {
+            lock (_lock)
+            {
+                Graphs.ReleaseSession(sessionId);
+                return _sessions.Remove(sessionId);
+            }
+        }
+
+        public bool UpdateSessionState(Guid sessionId, int secondsToDeath)
+        {
+            lock (_lock)
+            {
+                if (!IsAlive(sessionId))
+                    return false;
+                _sessions[sessionId] = DateTime.UtcNow.AddSeconds(secondsToDeath);
+                return true;
+            }
+        }
+
+        internal bool IsAlive(Guid sessionId)
+        {
+            DateTime death;
+            return _sessions.TryGetValue(sessionId, out death) && death > DateTime.UtcNow;
+        }
+
+        #endregion
+
+        public bool ProcessRequest(out string result, Guid sessionId, string obj, string request)
+        {
+            XmlDocument doc = new XmlDocument();
+            XmlElement res = (XmlElement)doc.AppendChild(doc.CreateElement("Result"));
+            bool ok;
+            lock (_lock)
+            {
+                try
+                {
+                    if (!IsAlive(sessionId))
+                        throw new RequestException(2, "Session is not open.");
+                    XmlDocument objDoc = new XmlDocument(), reqDoc = new XmlDocument();
+                    objDoc.LoadXml(obj);
+                    reqDoc.LoadXml(request);
+                    XmlElement o = objDoc.DocumentElement, r = reqDoc.DocumentElement;
+                    switch (o.Name)
+                    {
+                        case "GraphScheduler": ok = Scheduler(o, r, res); break;
+                        case "Server": ok = Server(sessionId, r, res); break;
+                        case "Task": ok = TaskRequest(o, r, res); break;
+                        case "Schedule": ok = Schedule(r, res); break;
+                        default: ok = GraphHandler.ProcessRequest(sessionId, o, r, res); break;
+                    }
+                }
+                catch (RequestException e) { ok = Fail(res, e.Code, e.Message); }
+                catch (Exception e) { ok = Fail(res, 1, e.Message); }
+            }
+            result = doc.OuterXml;
+            return ok;
+        }
+
+        internal static bool Fail(XmlElement res, int code, string details)
+        {
+            res.RemoveAll();
+            X.Set(res, "MessageCode", code.ToString(CultureInfo.InvariantCulture));
+            X.Set(res, "Details", details);
+            return false;
+        }
+
+        static RequestException Invalid(XmlElement r) { return new RequestException(2, "Unknown request " + X.Get(r, "Request") + "."); }
+
+        #region GraphScheduler requests
+
+        bool Scheduler(XmlElement o, XmlElement r, XmlElement res)
+        {
+            switch (X.Get(r, "Request"))
+            {
+                case "ListServers":
+                    X.Add(res, "Server", "Name", ServerName, "Address", _address);
+                    return true;
+                case "ListTasks":
+                    foreach (Task t in _tasks)
+                        TaskNode(res, t);
+                    return true;
+                case "CreateTask":
+                    {
+                        string name = X.Get(r, "Name");
+                        if (string.IsNullOrEmpty(name) || FindTask(name) != null)
+                            throw new RequestException(2, "Task " + name + " exists.");
+                        Task t = new Task { Name = name };
+                        _tasks.Add(t);
+                        TaskNode(res, t);
+                        return true;
+                    }
+                case "DeleteTask":
+                    {
+                        Task t = GetTask(X.Get(r, "Name"));
+                        _tasks.Remove(t);
+                        _schedule.RemoveAll(e => e.Task == t.Name);
+                        return true;
+                    }
+            }
+            throw Invalid(r);
+        }
+
+        void TaskNode(XmlElement res, Task t)
+        {
+            XmlElement n = X.Add(res, "Task", "Name", t.Name, "State", IsActive(t) ? "Running" : "Stopped");
+            foreach (string g in t.Graphs)
+                X.Add(n, "Graph", "Name", g, "Server", ServerName);
+        }
+
+        Task FindTask(string name) { return _tasks.FirstOrDefault(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase)); }
+
+        Task GetTask(string name)
+        {
+            Task t = FindTask(name);
+            if (t == null)
+                throw new RequestException(2, "No task " + name + ".");
+            return t;
+        }
+
+        #endregion
+
+        #region Server requests
+
+        bool Server(Guid session, XmlElement r, XmlElement res)
+        {
+            switch (X.Get(r, "Request"))
+            {
+                case "ListLicences":
+                    return true; // this server holds no licences
+                case "ListInputDevices":
+                case "ListOutputDevices":
+                    {
+                        string kind = X.Get(r, "Request") == "ListInputDevices" ? "InputDevice" : "OutputDevice";
+                        foreach (XmlElement d in _data.DocumentElement[kind + "s"].ChildNodes.OfType<XmlElement>())
+                        {
+                            XmlElement n = X.Add(res, kind, "FilterName", X.Get(d, "FilterName"), "DisplayName", X.Get(d, "DisplayName"),
+                                "TypeDevice", X.Get(d, "TypeDevice"), "SubtypeDevice", X.Get(d, "SubtypeDevice"));
+                            X.Set(n, "Configuration", d.InnerXml);
+                        }
+                        return true;
+                    }
+                case "ListSplicers":
+                    X.Add(res, "Splicer", "Configuration", _data.DocumentElement["Splicer"].InnerXml);
+                    return true;
+                case "ListEncoders":
+                    foreach (XmlElement e in _data.DocumentElement["Encoders"].ChildNodes.OfType<XmlElement>())
+                    {
+                        XmlElement n = X.Add(res, "Encoder", "Id", X.Get(e, "Id"), "Type", X.Get(e, "Type"));
+                        foreach (XmlElement p in X.Children(e, "Preset"))
+                            X.Add(n, "Preset", "Id", X.Get(p, "Id"));
+                    }
+                    return true;
+                case "GetEncoderConfig":
+                    {
+                        XmlElement e = Encoder(X.Get(r, "Id"));
+                        X.Set(res, "Name", X.Get(e, "Name"));
+                        foreach (XmlElement s in X.Children(e, "Settings"))
+                            res.AppendChild(res.OwnerDocument.ImportNode(s, true));
+                        return true;
+                    }
+                case "GetEncoderPresetConfig":
+                    {
+                        XmlElement p = X.Children(Encoder(X.Get(r, "Encoder")), "Preset").FirstOrDefault(x => X.Get(x, "Id") == X.Get(r, "Preset"));
+                        if (p == null)
+                            throw new RequestException(2, "No preset " + X.Get(r, "Preset") + ".");
+                        X.Set(res, "Name", X.Get(p, "Name"));
+                        res.InnerXml = p.InnerXml;
+                        return true;
+                    }
+                default:
+                    return Graphs.ServerRequest(session, r, res);
+            }
+        }
+
+        XmlElement Encoder(string id)
+        {
+            XmlElement e = _data.DocumentElement["Encoders"].ChildNodes.OfType<XmlElement>().FirstOrDefault(x => X.Get(x, "Id") == id);
+            if (e == null)
+                throw new RequestException(2, "No encoder " + id + ".");
+            return e;
+        }
+
+        #endregion
+
+        #region Task requests
+
+        bool TaskRequest(XmlElement o, XmlElement r, XmlElement res)
+        {
+            Task t = GetTask(X.Get(o, "Task"));
+            switch (X.Get(r, "Request"))
+            {
+                case "SetConfiguration":
+                    {
+                        string name = X.Get(r, "Name");
+                        if (string.IsNullOrEmpty(name) || (FindTask(name) != null && FindTask(name) != t))
+                            throw new RequestException(2, "Task " + name + " exists.");
+                        foreach (Entry e in _schedule.Where(e => e.Task == t.Name))
+                            e.Task = name;
+                        t.Name = name;
+                        return true;
+                    }
+                case "ListGraphs":
+                    foreach (string g in t.Graphs)
+                    {
+                        XmlElement n = X.Add(res, "Graph", "Name", g, "Server", ServerName);
+                        List<string> deps;
+                        if (t.Dependencies.TryGetValue(g, out deps))
+                            foreach (string d in deps)
+                                X.Add(n, "Dependecy", "Graph", d, "Server", ServerName);
+                    }
+                    return true;
+                case "AddGraph":
+                    {
+                        string g = Graphs.Get(X.Get(r, "Name")).Name;
+                        if (TaskOf(g) != null)
+                            throw new RequestException(2, "Graph " + g + " is in a task.");
+                        t.Graphs.Add(g);
+                        return true;
+                    }
+                case "RemoveGraph":
+                    {
+                        string g = t.Graphs.FirstOrDefault(x => string.Equals(x, X.Get(r, "Name"), StringComparison.OrdinalIgnoreCase));
+                        if (g == null)
+                            throw new RequestException(2, "Graph " + X.Get(r, "Name") + " is not in the task.");
+                        t.Graphs.Remove(g);
+                        t.Dependencies.Remove(g);
+                        foreach (List<string> deps in t.Dependencies.Values)
+                            deps.RemoveAll(d => string.Equals(d, g, StringComparison.OrdinalIgnoreCase));
+                        return true;
+                    }
+                case "SetGraphDependencies":
+                    {
+                        string g = X.Get(r, "Graph");
+                        List<string> deps = X.Children(r, "Dependecy").Select(d => X.Get(d, "Graph")).ToList();
+                        if (!t.Graphs.Contains(g, StringComparer.OrdinalIgnoreCase) || deps.Any(d => !t.Graphs.Contains(d, StringComparer.OrdinalIgnoreCase)))
+                            throw new RequestException(2, "Dependencies must be graphs of the task.");
+                        t.Dependencies[g] = deps;
+                        return true;
+                    }
+            }
+            throw Invalid(r);
+        }
+
+        internal string TaskOf(string graph)
+        {
+            Task t = _tasks.FirstOrDefault(x => x.Graphs.Contains(graph, StringComparer.OrdinalIgnoreCase));
+            return t == null ? null : t.Name;
+        }
+
+        internal void GraphRenamed(string oldName, string newName)
+        {
+            foreach (Task t in _tasks)
+            {
+                t.Graphs = t.Graphs.Select(g => string.Equals(g, oldName, StringComparison.OrdinalIgnoreCase) ? newName : g).ToList();
+                t.Dependencies = t.Dependencies.ToDictionary(
+                    p => string.Equals(p.Key, oldName, StringComparison.OrdinalIgnoreCase) ? newName : p.Key,
+                    p => p.Value.Select(g => string.Equals(g, oldName, StringComparison.OrdinalIgnoreCase) ? newName : g).ToList(),
+                    StringComparer.OrdinalIgnoreCase);
+            }
+        }
+
+        internal void GraphDeleted(string name)
+        {
+            Task t = FindTask(TaskOf(name) ?? "");
+            if (t != null)
+            {
+                t.Graphs.RemoveAll(g => string.Equals(g, name, StringComparison.OrdinalIgnoreCase));
+                t.Dependencies.Remove(name);
+            }
+        }
+
+        /// <summary>A task runs while one of its schedule entries covers the present moment.</summary>
+        internal bool IsActive(string taskName)
+        {
+            Task t = taskName == null ? null : FindTask(taskName);
+            return t != null && IsActive(t);
+        }
+
+        bool IsActive(Task t) { return _schedule.Where(e => e.Task == t.Name).Any(IsActive); }
+
+        static bool IsActive(Entry e)
+        {
+            DateTime now = DateTime.Now;
+            if (e.Times.Count > 0)
+                return e.Times.Any(d => (d.Day == null || d.Day == now.DayOfWeek) && InDay(d.Start, d.Stop, now));
+            if (e.Daily)
+                return InDay(e.Start, e.Stop, now);
+            return Local(e.Start) <= now && now < Local(e.Stop);
+        }
+
+        static DateTime Local(DateTime t) { return t.Kind == DateTimeKind.Utc ? t.ToLocalTime() : t; }
+
+        static bool InDay(DateTime start, DateTime stop, DateTime now)
+        {
+            TimeSpan a = Local(start).TimeOfDay, b = Local(stop).TimeOfDay, n = now.TimeOfDay;
+            return a <= b ? a <= n && n < b : n >= a || n < b;
+        }
+
+        #endregion
+
+        #region Schedule requests
+
+        bool Schedule(XmlElement r, XmlElement res)
+        {
+            XmlElement n = X.Child(r, "Task");
+            switch (X.Get(r, "Request"))
+            {
+                case "ListTasks":
+                    foreach (Entry e in _schedule)
+                    {
+                        XmlElement t = X.Add(res, "Task", "Id", e.Id, "Task", e.Task, "State", IsActive(e) ? "Running" : "Stopped",
+                            "StartTime", Bin(e.Start), "StopTime", Bin(e.Stop), "Daily", e.Daily ? "1" : "0");
+                        foreach (TimeDesc d in e.Times)
+                            X.Add(t, "TaskTimeDesc", "StartTime", Bin(d.Start), "StopTime", Bin(d.Stop), "DayOfWeek", d.Day == null ? null : d.Day.ToString());
+                    }
+                    return true;
+                case "AddTask":
+                    {
+                        Entry e = new Entry { Id = Guid.NewGuid().ToString(), Task = GetTask(X.Get(n, "Task")).Name };
+                        ReadTimes(e, n);
+                        _schedule.Add(e);
+                        X.Add(res, "Task", "Id", e.Id);
+                        return true;
+                    }
+                case "ModifyTask":
+                    ReadTimes(GetEntry(X.Get(n, "Id")), n);
+                    return true;
+                case "RemoveTask":
+                    _schedule.Remove(GetEntry(X.Get(n, "Id")));
+                    return true;
+            }
+            throw Invalid(r);
+        }
+
+        Entry GetEntry(string id)
+        {
+            Entry e = _schedule.FirstOrDefault(x => x.Id == id);
+            if (e == null)
+                throw new RequestException(2, "No schedule entry " + id + ".");
+            return e;
+        }
+
+        static string Bin(DateTime t) { return t.ToBinary().ToString(CultureInfo.InvariantCulture); }
+
+        static DateTime Time(XmlElement n, string name)
+        {
+            string v = X.Get(n, name);
+            return v == null ? DateTime.MinValue : DateTime.FromBinary(Convert.ToInt64(v, CultureInfo.InvariantCulture));
+        }
+
+        static void ReadTimes(Entry e, XmlElement n)
+        {
+            e.Start = Time(n, "StartTime");
+            e.Stop = Time(n, "StopTime");
+            e.Daily = X.Get(n, "Daily") == "1";
+            e.Times = X.Children(n, "TaskTimeDesc").Select(d => new TimeDesc
+            {
+                Start = Time(d, "StartTime"),
+                Stop = Time(d, "StopTime"),
+                Day = X.Get(d, "DayOfWeek") == null ? (DayOfWeek?)null : (DayOfWeek)Enum.Parse(typeof(DayOfWeek), X.Get(d, "DayOfWeek"))
+            }).ToList();
+        }
+
+        #endregion
+    }
+
+    /// <summary>A request the service refuses: MessageCode and Details of the reply.</summary>
+    public class RequestException : Exception
+    {
+        public int Code { get; }
+        public RequestException(int code, string details) : base(details) { Code = code; }
+    }
+
+    /// <summary>Case-insensitive XML helpers, as 016 matches names.</summary>
+    static class X
+    {
+        public static string Get(XmlElement e, string name)
+        {
+            if (e == null) return null;
+            XmlAttribute a = e.Attributes.Cast<XmlAttribute>().FirstOrDefault(x => string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase));
+            return a == null ? null : a.Value;
+        }
+
+        public static void Set(XmlElement e, string name, string value)
+        {
+            XmlAttribute a = e.Attributes.Cast<XmlAttribute>().FirstOrDefault(x => string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase));
+            if (value == null) { if (a != null) e.Attributes.Remove(a); return; }
+            if (a == null) a = e.Attributes.Append(e.OwnerDocument.CreateAttribute(name));
+            a.Value = value;
+        }
+
+        public static IEnumerable<XmlElement> Children(XmlElement e, string name)
+        {
+            return e.ChildNodes.OfType<XmlElement>().Where(x => string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase)).ToList();
+        }
+
+        public static XmlElement Child(XmlElement e, string name) { return Children(e, name).FirstOrDefault(); }
+
+        /// <summary>Appends an element with attribute name/value pairs (null values are left out).</summary>
+        public static XmlElement Add(XmlElement parent, string name, params string[] attrs)
+        {
+            XmlElement e = (XmlElement)parent.AppendChild(parent.OwnerDocument.CreateElement(name));
+            for (int i = 0; i + 1 < attrs.Length; i += 2)
+                Set(e, attrs[i], attrs[i + 1]);
+            return e;
+        }
+    }
+}

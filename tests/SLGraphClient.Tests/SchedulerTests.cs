@@ -1,0 +1,229 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.ServiceModel;
+using SLGraphClient;
+using Xunit;
+
+namespace SLGraphClient.Tests
+{
+    /// <summary>
+    /// Starts the SLGraphScheduler stand-in on a loopback address of this test assembly's own:
+    /// SLGraphClient always uses port 8732, so test assemblies differ by address instead.
+    /// </summary>
+    public class StandIn : IDisposable
+    {
+        public const string Address = "127.0.0.16";
+        public readonly ServiceHost Host = SLGraphScheduler.Program.Start("http://" + Address + ":8732/SLGraphScheduler", new SLGraphScheduler.SchedulerService(Address));
+        public void Dispose() { Host.Close(); }
+    }
+
+    public class SchedulerTests : IClassFixture<StandIn>
+    {
+        static SLGScheduler Connect(out SelreNix server)
+        {
+            SLGScheduler s = new SLGScheduler();
+            Assert.Equal(0, s.Initialize(1033));
+            Assert.Equal(0, s.ConnectWithException(StandIn.Address));
+            Assert.Equal(0, s.GetServer("localhost", out server));
+            return s;
+        }
+
+        static List<T> All<T>(IEnumerator<T> e) { var l = new List<T>(); while (e.MoveNext()) l.Add(e.Current); return l; }
+
+        static string Unique(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 8); }
+
+        [Fact]
+        public void ConnectListsServerAndDisconnects()
+        {
+            SelreNix server;
+            SLGScheduler s = Connect(out server);
+            Assert.True(s.IsConnected);
+            Assert.Equal(StandIn.Address, server.Address);
+            Assert.Equal(HR.E_FAIL, s.GetServer("elsewhere", out server));
+            s.Disconnect();
+            Assert.False(s.IsConnected);
+        }
+
+        [Fact]
+        public void ServerThatIsNotThereFails()
+        {
+            SLGScheduler s = new SLGScheduler();
+            Assert.ThrowsAny<Exception>(() => s.ConnectWithException("no-such-host.invalid"));
+            Assert.False(s.IsConnected);
+            SLGTask task;
+            Assert.Equal(HR.E_FAIL, s.CreateTask("t", out task));
+        }
+
+        [Fact]
+        public void ServerListsNoFreeLicences()
+        {
+            SelreNix server;
+            SLGScheduler s = Connect(out server);
+            Assert.Equal(0, server.UpdateLicences());
+            Assert.Empty(All(server.GetLicencesEnumerator()));
+            s.Disconnect();
+        }
+
+        [Fact]
+        public void GraphsCreateRenameSaveLoadConfigureAndDelete()
+        {
+            SelreNix server;
+            SLGScheduler s = Connect(out server);
+            string name = Unique("g"), renamed = Unique("r");
+            SLGGraph graph;
+            Assert.Equal(0, server.CreateGraph(name, out graph));
+            Assert.NotEqual(0, server.CreateGraph(name, out graph)); // exists: code 4
+            int code; string text, details;
+            server.GetLastErrorInfo(out code, out text, out details);
+            Assert.Equal(4, code);
+            Assert.Equal("Failed to create graph.", text);
+
+            Assert.Equal(0, server.GetGraphByName(name, out graph));
+            Assert.Equal(0, graph.SetConfiguration(renamed));
+            string file = Path.GetTempFileName();
+            Assert.Equal(0, graph.Save(file));
+            File.WriteAllText(file, File.ReadAllText(file).Replace(renamed, name));
+            SLGGraph loaded;
+            Assert.Equal(0, server.LoadGraphFromFile(file, out loaded));
+
+            File.WriteAllText(file, "<Graph Name=\"T\"><InputDevice DisplayName=\"in\"><InputProgram Name=\"p\" Number=\"1\" /></InputDevice></Graph>");
+            SLGGraphTemplate template = new SLGGraphTemplate();
+            Assert.Equal(0, template.Load(file));
+            Assert.Contains("Id=", template.Configuration);
+            SLGGraph fromTemplate;
+            Assert.Equal(0, server.CreateGraph(Unique("t"), template, out fromTemplate));
+
+            Assert.Equal(0, graph.UpdateLog());
+            Assert.Equal(0, graph.BeginConfigure());
+            Assert.Equal(0, server.UpdateGraphs());
+            Assert.Equal(SLGGraphState.Configuration, graph.State);
+            Assert.Equal(0, graph.SetCPUUsage(64, 1));
+            uint priority; ulong mask, system;
+            Assert.Equal(0, graph.UpdateCPUUsage(out priority, out mask, out system));
+            Assert.Equal(64u, priority);
+            Assert.Equal(0, graph.CheckChanges());
+            Assert.Equal(0, graph.EndConfigure(true));
+            Assert.Equal(0, graph.UpdateLog());
+            Assert.Contains("Graph configuration was started.", graph.Log);
+
+            Assert.Equal(0, server.DeleteGraph(renamed));
+            Assert.NotEqual(0, server.GetGraphByName(renamed, out graph));
+            File.Delete(file);
+            s.Disconnect();
+        }
+
+        [Fact]
+        public void DevicesAndComponentsAddConfigureAndRemove()
+        {
+            SelreNix server;
+            SLGScheduler s = Connect(out server);
+            SLGGraph graph;
+            Assert.Equal(0, server.CreateGraph(Unique("d"), out graph));
+            Assert.Equal(0, server.UpdateInputDevices());
+            Assert.Equal(0, server.UpdateOutputDevices());
+            Assert.Equal(0, server.UpdateEncodersTypes());
+            Assert.Equal(0, server.UpdateSplicers());
+            SLGDeviceType inType = All(server.GetInputDevicesEnumenator())[0], outType = All(server.GetOutputDevicesEnumenator())[0];
+            string cfg;
+            inType.GetConfiguration(out cfg);
+
+            SLGInputDevice input; SLGOutputDevice output;
+            Assert.Equal(0, graph.AddInputDevice(inType, "in", cfg, out input));
+            Assert.Equal(0, graph.AddOutputDevice(outType, "out", cfg, out output));
+            Assert.Equal(0, input.SetConfiguration("in2", inType, cfg.Replace("1234", "4321")));
+            Assert.Equal(0, input.UpdateConfiguration());
+            Assert.Equal(0, input.GetConfiguration(out cfg));
+            Assert.Contains("4321", cfg);
+            string stats;
+            Assert.Equal(0, input.GetStatistics(out stats));
+
+            Assert.Equal(0, graph.ParseProgram());
+            SLGInputProgram program;
+            Assert.Equal(HR.E_INVALIDARG, input.AddInputProgram("p", 9, new uint[] { 256 }, new[] { true }, out program));
+            Assert.Equal(0, input.AddInputProgram("p", 1, new uint[] { 256, 257 }, new[] { true, true }, out program));
+            Assert.True(program.IsInitialized);
+
+            List<SLGEncoderType> types = All(server.GetEncodersTypesEnumenator());
+            SLGEncoderType video = types.Find(t => t.DataType == "Video"), audio = types.Find(t => t.DataType == "Audio");
+            SLGEncoder encoder; SLGTitleEngine titleEngine; SLGSplicer splicer; SLGOutputProgram outProgram;
+            Assert.Equal(0, program.AddEncoder(video, null, video.Configuration, audio, null, audio.Configuration, out encoder));
+            Assert.Equal(0, encoder.UpdateConfiguration());
+            Assert.Equal(video, encoder.VideoType);
+            Assert.Equal(0, program.AddTitleEngine(SLGTitleEngineType.SD, "", out titleEngine));
+            string splicerCfg;
+            server.GetSplicerConfiguration(out splicerCfg);
+            Assert.Equal(0, program.AddSplicer(splicerCfg, out splicer));
+            Assert.Equal(0, program.AddOutputProgram(output, 1, 100, "out", "me", new uint[] { 256 }, new uint[] { 300 }, out outProgram));
+            Assert.Equal(0, encoder.GetStatistics(out stats));
+
+            Assert.Equal(0, program.RemoveOutputProgram(outProgram));
+            Assert.Equal(0, program.RemoveEncoder(encoder));
+            Assert.Equal(0, program.RemoveTitleEngine(titleEngine));
+            Assert.Equal(0, program.RemoveSplicer(splicer));
+            Assert.Equal(0, graph.Update());
+            Assert.Single(All(graph.GetInputDevicesEnumerator()));
+            Assert.Empty(All(All(All(graph.GetInputDevicesEnumerator())[0].GetInputProgramsEnumerator())[0].GetEncodersEnumerator()));
+            Assert.Equal(0, graph.RemoveOutputDevice(output));
+            Assert.Equal(0, graph.RemoveInputDevice(All(graph.GetInputDevicesEnumerator())[0]));
+            Assert.Equal(0, graph.UpdateInputDevices());
+            Assert.Empty(All(graph.GetInputDevicesEnumerator()));
+            s.Disconnect();
+        }
+
+        [Fact]
+        public void TasksAndSchedulesRunGraphs()
+        {
+            SelreNix server;
+            SLGScheduler s = Connect(out server);
+            SLGGraph g1, g2;
+            Assert.Equal(0, server.CreateGraph(Unique("a"), out g1));
+            Assert.Equal(0, server.CreateGraph(Unique("b"), out g2));
+            string name = Unique("task");
+            SLGTask task;
+            Assert.Equal(0, s.CreateTask(name, out task));
+            Assert.Equal(0, task.AddGraph(g1));
+            Assert.Equal(0, task.AddGraph(g2));
+            Assert.Equal(0, task.SetGraphDependencies(g1, new[] { g2 }));
+            Assert.Equal(0, task.RemoveGraph(g2));
+            Assert.Equal(0, s.UpdateTaskList());
+            Assert.Equal(0, s.GetTask(name, out task));
+            Assert.Single(All(task.GetGraphsEnumerator()));
+
+            SLGScheduleTask entry, weekly;
+            DateTime now = DateTime.Now;
+            Assert.Equal(0, s.Schedule.AddTask(task, now.AddHours(-1), now.AddHours(1), false, out entry));
+            Assert.Equal(0, s.Schedule.AddTask2(task, new List<DayOfWeek> { now.AddDays(1).DayOfWeek }, new List<DateTime> { now }, new List<DateTime> { now.AddHours(1) }, out weekly));
+            Assert.Equal(0, server.UpdateGraphs());
+            Assert.Equal(SLGGraphState.Running, g1.State);
+            Assert.NotEqual(0, g1.BeginConfigure()); // a running graph: code 8
+            int code; string text, details;
+            g1.GetLastErrorInfo(out code, out text, out details);
+            Assert.Equal(8, code);
+            Assert.Equal("Graph is not stopped.", text);
+
+            Assert.Equal(0, s.Schedule.ModifyTask(entry, now.AddHours(1), now.AddHours(2), true));
+            Assert.Equal(0, s.Schedule.RemoveTask(weekly));
+            Assert.Equal(0, server.UpdateGraphs());
+            Assert.Equal(SLGGraphState.Stopped, g1.State);
+            Assert.Equal(0, task.SetConfiguration(name + "x"));
+            Assert.Equal(0, s.DeleteTask(name + "x"));
+            Assert.Null(g1.Task);
+            s.Disconnect();
+        }
+
+        [Fact]
+        public void EncoderPresetConvertsSettings()
+        {
+            SelreNix server;
+            SLGScheduler s = Connect(out server);
+            Assert.Equal(0, server.UpdateEncodersTypes());
+            SLGEncoderType video = All(server.GetEncodersTypesEnumenator()).Find(t => t.DataType == "Video");
+            SLGEncoderPreset preset = video.GetPresetsById("SD");
+            string simple = preset.ConvertToSimple(video.Configuration);
+            Assert.Contains("Value=\"4000\"", simple);
+            Assert.Contains("Value=\"3000000\"", preset.ConvertToAdvanced(simple.Replace("4000", "3000")));
+            s.Disconnect();
+        }
+    }
+}
