@@ -2,6 +2,7 @@
 using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
+using BeltaDexDialogLib;
 
 namespace BeltaDex
 {
@@ -19,7 +20,7 @@ namespace BeltaDex
             // _aboutObj stays null. Show then returns false and SetAddInfo does nothing.
             try
             {
-                _aboutObj = Activator.CreateInstance(Type.GetTypeFromCLSID(CLSID));
+                _aboutObj = new ShowAboutDlg();
             }
             catch
             {
@@ -76,7 +77,7 @@ namespace BeltaDex
             {
                 // The as cast yields null both when creation failed and when the object lacks this
                 // interface. Either way nothing is shown.
-                IShowAboutDlgDispatch showAboutDlg = _aboutObj as IShowAboutDlgDispatch;
+                BeltaDexDialogLib.IShowAboutDlgDispatch showAboutDlg = _aboutObj as BeltaDexDialogLib.IShowAboutDlgDispatch;
                 if (showAboutDlg == null)
                 {
                     return false;
@@ -84,39 +85,39 @@ namespace BeltaDex
 
                 // This interface is optional. Without it the dialog shows with its own default
                 // strings.
-                IBeltaDexSetString pAboutSetString = _aboutObj as IBeltaDexSetString;
+                BeltaDexDialogLib.IBeltaDexSetString pAboutSetString = _aboutObj as BeltaDexDialogLib.IBeltaDexSetString;
                 if (pAboutSetString != null)
                 {
                     // Null or empty properties are not sent, so the dialog's default text stays
                     // for that field.
                     if (!string.IsNullOrEmpty(AboutDlgTitle))
                     {
-                        pAboutSetString.SetString((int)AboutDlgAttr.AboutDlgTitle, AboutDlgTitle);
+                        pAboutSetString.SetString((int)eBeltaDexInfoType.eSLAInfoAboutDlgTitle, AboutDlgTitle);
                     }
 
                     if (!string.IsNullOrEmpty(ProgramName))
                     {
-                        pAboutSetString.SetString((int)AboutDlgAttr.ProgramName, ProgramName);
+                        pAboutSetString.SetString((int)eBeltaDexInfoType.eSLAInfoProgramName, ProgramName);
                     }
 
                     if (!string.IsNullOrEmpty(VersionNum))
                     {
-                        pAboutSetString.SetString((int)AboutDlgAttr.VersionNum, VersionNum);
+                        pAboutSetString.SetString((int)eBeltaDexInfoType.eSLAInfoVersionNum, VersionNum);
                     }
 
                     if (!string.IsNullOrEmpty(ProgramDescr))
                     {
-                        pAboutSetString.SetString((int)AboutDlgAttr.ProgramDescr, ProgramDescr);
+                        pAboutSetString.SetString((int)eBeltaDexInfoType.eSLAInfoProgramDescr, ProgramDescr);
                     }
 
                     if (!string.IsNullOrEmpty(CopyrightStr))
                     {
-                        pAboutSetString.SetString((int)AboutDlgAttr.CopyrightStr, CopyrightStr);
+                        pAboutSetString.SetString((int)eBeltaDexInfoType.eSLAInfoCopyrightStr, CopyrightStr);
                     }
 
                     if (!string.IsNullOrEmpty(CopyrightCompany))
                     {
-                        pAboutSetString.SetString((int)AboutDlgAttr.CopyrightCompany, CopyrightCompany);
+                        pAboutSetString.SetString((int)eBeltaDexInfoType.eSLAInfoCopyrightCompany, CopyrightCompany);
                     }
                 }
 
@@ -187,7 +188,8 @@ namespace BeltaDex
             {
                 if (_aboutObj != null)
                 {
-                    Marshal.ReleaseComObject(_aboutObj);
+                    if (Marshal.IsComObject(_aboutObj))
+                        Marshal.ReleaseComObject(_aboutObj);
                     _aboutObj = null;
                 }
 

@@ -44,6 +44,15 @@ namespace BeltaDex
             eSLAInfoSoftwareTitle
         }
 
+    /// <summary>
+    /// lUserLicenseRequire values of IShowAboutDlgDispatch.ShowAboutDlg2: show the user licence or not.
+    /// </summary>
+    public enum LICENSE
+    {
+        TRIAL = 2,
+        USER = 3
+    }
+
     [Guid("424ED810-EE03-4BC1-8058-E882B1C6E330")]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     [TypeLibType((short)128)]

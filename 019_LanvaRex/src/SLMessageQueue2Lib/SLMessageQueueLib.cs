@@ -9,7 +9,6 @@ namespace SLMessageQueue2Lib
   /// </summary>
   [ComImport()]
   [Guid("FDED91F0-91B7-446C-B753-9C6AC1F9B686")]
-  [TypeIdentifier()]
   public interface ISLMSQueue
   {
     
@@ -71,9 +70,8 @@ namespace SLMessageQueue2Lib
   }
 
   /// <summary>
-  /// Scope GUID and name tie this enum to the COM library; its values must match exactly.
+  /// Values of the COM library's enum; they must match exactly.
   /// </summary>
-  [TypeIdentifier("80418eb6-3e79-4f86-ab75-9549d4f38bd8", "SLMessageQueue2Lib.SLMSErrorCode")]
   public enum SLMSErrorCode
   {
     
@@ -98,9 +96,8 @@ namespace SLMessageQueue2Lib
   }
 
   /// <summary>
-  /// Same scope GUID as SLMSErrorCode; values must equal those of the COM library.
+  /// Values must equal those of the COM library.
   /// </summary>
-  [TypeIdentifier("80418eb6-3e79-4f86-ab75-9549d4f38bd8", "SLMessageQueue2Lib.SLMSMessageType")]
   public enum SLMSMessageType
   {
     
