@@ -101,8 +101,7 @@ namespace DRANEZA.Common.Log
                 StackFrame previousFrame = new StackFrame(1);
                 var methodInfo = previousFrame.GetMethod();
 
-                MessageBox.Show(message + "\n\r\n\rExeption: " + ex.Message, methodInfo.Name,
-                    MessageBoxButton.OK, MessageBoxImage.Error);
+                ShowMessage(message + "\n\r\n\rExeption: " + ex.Message, methodInfo.Name);
 
             }
 
@@ -124,12 +123,19 @@ namespace DRANEZA.Common.Log
                     caption = methodInfo.Name;
                 }
 
-                MessageBox.Show(message, caption,
-                    MessageBoxButton.OK, MessageBoxImage.Error);
+                ShowMessage(message, caption);
 
             }
 
             DevSrc.TraceEvent(TraceEventType.Error, 5, "Exception: " + ex.ToString());
+        }
+
+        /// <summary>
+        /// The dialog is shown from its own method, so the logger's other paths run without WPF (under Mono).
+        /// </summary>
+        private static void ShowMessage(string text, string caption)
+        {
+            MessageBox.Show(text, caption, MessageBoxButton.OK, MessageBoxImage.Error);
         }
     }
 }

@@ -10,7 +10,7 @@ namespace DRANEZA.Common.Security
         public static readonly uint SLTelephoneSoftwareId2 = 22102;
 
         /// <summary>
-        /// Asks the licence component created from the CLSID to accept either software id. The
+        /// Asks the licence component (the message-queue connection) to accept either software id. The
         /// second id is checked only when the first yields zero. Any exception, including during
         /// creation, returns false.
         /// </summary>
@@ -18,8 +18,8 @@ namespace DRANEZA.Common.Security
         {
             try
             {
-                Guid slmsConnectionClassGUID = new Guid(@"F392FA1B-1348-4AAD-8A0E-F1B0FFE6A893");
-                ISLRemoteSecurity remoteSecurity = Activator.CreateInstance(Type.GetTypeFromCLSID(slmsConnectionClassGUID)) as ISLRemoteSecurity;
+                // The connection coclass (CLSID F392FA1B-1348-4AAD-8A0E-F1B0FFE6A893), created by its name.
+                ISLRemoteSecurity remoteSecurity = new SLMSConnection() as ISLRemoteSecurity;
 
                 if (remoteSecurity == null)
                     return false;

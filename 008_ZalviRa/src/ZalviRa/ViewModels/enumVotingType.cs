@@ -1,8 +1,6 @@
 using System;
 
-using DRANEZA.Common.Collections;
 using DRANEZA.Common.Helpers;
-using DRANEZA.Common.DRANEZASrv.DRANEZAConfig;
 
 namespace ZalviRa.ViewModels
 {
