@@ -49,7 +49,7 @@ namespace TitlePluginsInterfaces
                 throw new ArgumentNullException("xamlParams");
             // The delimiter and quote come from the caller, so the same file can be read with
             // different separators.
-            CsvConfiguration configuration = new CsvConfiguration
+            Configuration configuration = new Configuration
             {
                 Delimiter = delimiter, Quote = quote
             };
@@ -85,11 +85,11 @@ namespace TitlePluginsInterfaces
                     }
                 }
             }
-            catch(CsvParserException pex)
+            catch(ParserException pex)
             {
                 _logger?.LogText("Error during csv parsing. " + pex.Message + ".");
             }
-            catch (CsvReaderException rex)
+            catch (ReaderException rex)
             {
                 _logger?.LogText("Error during csv reading. " + rex.Message + ".");
             }

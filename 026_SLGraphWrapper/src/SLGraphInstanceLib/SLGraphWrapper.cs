@@ -8,7 +8,6 @@ namespace SLGraphInstanceLib
 	/// vtable exactly. Inserting, removing or reordering a method shifts every slot after it.
 	/// </summary>
 	[ComImport]
-	[TypeIdentifier]
 	[Guid("0C7A67DD-E962-4DA9-9DFC-7E3EA51C0FE8")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface ISLAffinityMaskEx : ISLAffinityMask
@@ -33,7 +32,6 @@ namespace SLGraphInstanceLib
 	[ComImport]
 	[Guid("C207F3FA-1496-473E-A89A-A3F6CA6E518E")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-	[TypeIdentifier]
 	public interface ISLClockOwner
 	{
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
@@ -42,7 +40,6 @@ namespace SLGraphInstanceLib
 
 	[ComImport]
 	[Guid("572A8CAB-9A1A-443D-8176-37B5B12A385C")]
-	[TypeIdentifier]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface ISLDSDProgramInfo2 : ISLDSDProgramInfo
 	{
@@ -62,7 +59,6 @@ namespace SLGraphInstanceLib
 	[ComImport]
 	[Guid("CD1F8D11-41AD-4699-AB5E-6F7C0E9B364A")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-	[TypeIdentifier]
 	public interface ISLDSDProgramInfo3 : ISLDSDProgramInfo2
 	{
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
@@ -72,7 +68,6 @@ namespace SLGraphInstanceLib
 	[ComImport]
 	[Guid("3585B09B-AD64-4B7F-9705-67FDDA355A54")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-	[TypeIdentifier]
 	public interface ISLDeviceStatistics
 	{
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
@@ -81,11 +76,8 @@ namespace SLGraphInstanceLib
 	}
 
 	/// <summary>
-	/// TypeIdentifier with a scope GUID and a full name is an embedded interop type. The runtime
-	/// treats it as the same type as any other copy that carries the same identifier, so neither
-	/// argument may change.
+	/// State of an engine graph as GetState reports it.
 	/// </summary>
-	[TypeIdentifier("157d3b8d-a71e-4043-86b8-42aa193afdb0", "SLGraphInstanceLib.SLGraphState")]
 	public enum SLGraphState
 	{
 		GS_STOPPED,
@@ -94,7 +86,6 @@ namespace SLGraphInstanceLib
 
 	[ComImport]
 	[Guid("A59FC2B8-D173-4C06-86BA-0D3CFA5703CE")]
-	[TypeIdentifier]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface ISLGraph
 	{
@@ -138,7 +129,6 @@ namespace SLGraphInstanceLib
 
 	[ComImport]
 	[Guid("4F6C918C-ACCB-489E-9D4A-F31D8303A1A2")]
-	[TypeIdentifier]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface ISLGraph2 : ISLGraph
 	{
@@ -150,7 +140,6 @@ namespace SLGraphInstanceLib
 	[ComImport]
 	[Guid("36B09938-DDD4-4163-8AAF-DE82B214EE5B")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-	[TypeIdentifier]
 	public interface ISLOutputProgram
 	{
 		/// <summary>
@@ -172,7 +161,6 @@ namespace SLGraphInstanceLib
 	[ComImport]
 	[Guid("D2CC6211-218A-4EFE-BC70-C6C76147B90B")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-	[TypeIdentifier]
 	public interface ISLParser
 	{
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
@@ -198,7 +186,6 @@ namespace SLGraphInstanceLib
 	[ComImport]
 	[Guid("7F661BF3-A69A-48FC-B26B-447B16400720")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-	[TypeIdentifier]
 	public interface ISLProgram
 	{
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
@@ -235,7 +222,6 @@ namespace SLGraphInstanceLib
 
 	[ComImport]
 	[Guid("4E9C8B75-9640-4603-BF17-23139690ED78")]
-	[TypeIdentifier]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface ISLProgram2 : ISLProgram
 	{
@@ -246,7 +232,6 @@ namespace SLGraphInstanceLib
 	[ComImport]
 	[Guid("B5AF155F-CCCB-4E25-8457-734A84A56164")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-	[TypeIdentifier]
 	public interface ISLStream
 	{
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
@@ -272,21 +257,18 @@ namespace SLGraphInstanceLib
 	[ComImport]
 	[Guid("B7B2599D-CD1E-413C-9CD1-B14C4E2B376E")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-	[TypeIdentifier]
 	public interface ISLSystemInfo
 	{
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
 		uint GetCurrentProcessId();
 	}
 
-	[TypeIdentifier("157d3b8d-a71e-4043-86b8-42aa193afdb0", "SLGraphInstanceLib.SLTitleEngineType")]
 	public enum SLTitleEngineType
 	{
 		SL_TitleEngine_SD,
 		SL_TitleEngine_HD
 	}
 
-	[TypeIdentifier("157d3b8d-a71e-4043-86b8-42aa193afdb0", "SLGraphInstanceLib.SLTypeEncoder")]
 	public enum SLTypeEncoder
 	{
 		SL_ENCODER_AVC,
@@ -305,7 +287,6 @@ namespace SLGraphInstanceLib
 	/// value moves the field offsets, and the engine would then read the wrong fields.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential, Pack = 4)]
-	[TypeIdentifier("157d3b8d-a71e-4043-86b8-42aa193afdb0", "SLGraphInstanceLib.tagSLProgramInfo")]
 	public struct tagSLProgramInfo
 	{
 		[MarshalAs(UnmanagedType.BStr)]
@@ -333,7 +314,6 @@ namespace SLGraphServiceLib
 	[ComImport]
 	[Guid("A08E994C-8AD8-4985-81D5-CF95061F5D91")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-	[TypeIdentifier]
 	public interface ISLConfig
 	{
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
@@ -347,7 +327,6 @@ namespace SLGraphServiceLib
 	[ComImport]
 	[Guid("905803D4-F895-4C07-8BF6-8CE9E1738370")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-	[TypeIdentifier]
 	public interface ISLDeviceMgr
 	{
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
@@ -368,7 +347,6 @@ namespace SLGraphServiceLib
 	[ComImport]
 	[Guid("CE07E88D-7EFA-4FFC-AB83-BC1B7E4BA6D4")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-	[TypeIdentifier]
 	public interface ISLGraphMgr
 	{
 		/// <summary>
@@ -404,7 +382,6 @@ namespace SLGraphServiceLib
 	}
 
 	[ComImport]
-	[TypeIdentifier]
 	[Guid("E0851B8F-598F-4C1F-B91E-61F93915B886")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface ISLInputDevice
@@ -420,7 +397,6 @@ namespace SLGraphServiceLib
 	[ComImport]
 	[Guid("AF95100D-349D-4075-BEF0-6D9680AEC05E")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-	[TypeIdentifier]
 	public interface ISLInputDeviceEx
 	{
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
@@ -430,7 +406,6 @@ namespace SLGraphServiceLib
 	[ComImport]
 	[Guid("D53CEC92-0F36-4076-9412-53336B33A3FE")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-	[TypeIdentifier]
 	public interface ISLLicence
 	{
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
@@ -442,7 +417,6 @@ namespace SLGraphServiceLib
 	}
 
 	[ComImport]
-	[TypeIdentifier]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	[Guid("9970C327-C917-4AE0-924E-FDC87ECF1E3F")]
 	public interface ISLLicenceMgr
@@ -457,7 +431,6 @@ namespace SLGraphServiceLib
 
 	[ComImport]
 	[Guid("9ECDDC64-7C76-409B-B6E0-6D47CD5E8637")]
-	[TypeIdentifier]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface ISLOutputDevice
 	{
@@ -467,7 +440,6 @@ namespace SLGraphServiceLib
 
 	[ComImport]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-	[TypeIdentifier]
 	[Guid("B5A69D08-1EAA-4D73-8EB6-78EAAC9BC806")]
 	public interface ISLOutputDeviceEx
 	{
@@ -478,7 +450,6 @@ namespace SLGraphServiceLib
 	[ComImport]
 	[Guid("5C54FC90-5384-4E9F-8B8B-D11B37984CD5")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-	[TypeIdentifier]
 	public interface ISLPersist
 	{
 		/// <summary>
@@ -489,7 +460,6 @@ namespace SLGraphServiceLib
 		Guid GetClassID();
 	}
 
-	[TypeIdentifier("5fc79f74-bc2d-42fb-b26b-868d6b9c6650", "SLGraphServiceLib.SLSubtypeDevice")]
 	public enum SLSubtypeDevice
 	{
 		STD_CAPTURE_RAW,
@@ -508,7 +478,6 @@ namespace SLGraphServiceLib
 		STD_RENDER_RAW_TS_EX
 	}
 
-	[TypeIdentifier("5fc79f74-bc2d-42fb-b26b-868d6b9c6650", "SLGraphServiceLib.SLTypeDevice")]
 	public enum SLTypeDevice
 	{
 		TD_CAPTURE_RAW,

@@ -45,7 +45,7 @@ namespace SLGraphWrapper
         {
             // Each call creates and releases its own device manager COM object, so no state is
             // shared between requests.
-            ISLDeviceMgr slDeviceMgr = (SLDeviceMgr)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new System.Guid("{014AC3FB-475D-465E-A522-FBBB763288BB}")));
+            ISLDeviceMgr slDeviceMgr = new SLDeviceMgr();
             try
             {
                 int nCount = slDeviceMgr.GetCountOutputDevice();
@@ -93,7 +93,7 @@ namespace SLGraphWrapper
                         {
                             // Only the device object is released; the extended and config views
                             // are the same RCW and need no separate release.
-                            Marshal.ReleaseComObject(slOutputDevice);
+                            if (Marshal.IsComObject(slOutputDevice)) Marshal.ReleaseComObject(slOutputDevice);
                         }
                     }
                 }
@@ -101,7 +101,7 @@ namespace SLGraphWrapper
             finally
             {
                 // Released in finally so the manager is freed even if counting devices throws.
-                Marshal.ReleaseComObject(slDeviceMgr);
+                if (Marshal.IsComObject(slDeviceMgr)) Marshal.ReleaseComObject(slDeviceMgr);
             }
             return true;
         }
@@ -112,7 +112,7 @@ namespace SLGraphWrapper
         /// </summary>
         private static bool ListInputDevices(XmlNode xmlRequest, XmlDocument xmlDocRes, XmlNode xmlResult)
         {
-            ISLDeviceMgr slDeviceMgr = (SLDeviceMgr)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new System.Guid("{014AC3FB-475D-465E-A522-FBBB763288BB}")));
+            ISLDeviceMgr slDeviceMgr = new SLDeviceMgr();
             try
             {
                 int nCount = slDeviceMgr.GetCountInputDevice();
@@ -154,14 +154,14 @@ namespace SLGraphWrapper
                     {
                         if (slInputDevice != null)
                         {
-                            Marshal.ReleaseComObject(slInputDevice);
+                            if (Marshal.IsComObject(slInputDevice)) Marshal.ReleaseComObject(slInputDevice);
                         }
                     }
                 }
             }
             finally
             {
-                Marshal.ReleaseComObject(slDeviceMgr);
+                if (Marshal.IsComObject(slDeviceMgr)) Marshal.ReleaseComObject(slDeviceMgr);
             }
             return true;
         }

@@ -191,13 +191,13 @@ namespace SLGraphWrapper
                     catch
                     {
                     }
-                    Marshal.ReleaseComObject(slEncoder);
+                    if (Marshal.IsComObject(slEncoder)) Marshal.ReleaseComObject(slEncoder);
                 }
                 return null;
             }
             finally
             {
-                Marshal.ReleaseComObject(slEnumEncoder);
+                if (Marshal.IsComObject(slEnumEncoder)) Marshal.ReleaseComObject(slEnumEncoder);
             }
         }
 
@@ -338,7 +338,7 @@ namespace SLGraphWrapper
         {
             // Looks the live graph up by name on each call; if the graph or the matching encoder
             // is gone, false is returned.
-            ISLGraphMgr slGraphMgr = (SLGraphMgr)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new System.Guid("{53DEE675-F843-4976-B43F-B738C17BB1D9}")));
+            ISLGraphMgr slGraphMgr = new SLGraphMgr();
             ISLGraph slGraph = null;
             SLEncoder slEncoder = null;
             try
@@ -368,13 +368,13 @@ namespace SLGraphWrapper
             {
                 if (slEncoder != null)
                 {
-                    Marshal.ReleaseComObject(slEncoder);
+                    if (Marshal.IsComObject(slEncoder)) Marshal.ReleaseComObject(slEncoder);
                 }
                 if (slGraph != null)
                 {
-                    Marshal.ReleaseComObject(slGraph);
+                    if (Marshal.IsComObject(slGraph)) Marshal.ReleaseComObject(slGraph);
                 }
-                Marshal.ReleaseComObject(slGraphMgr);
+                if (Marshal.IsComObject(slGraphMgr)) Marshal.ReleaseComObject(slGraphMgr);
             }
         }
 
@@ -549,7 +549,7 @@ namespace SLGraphWrapper
                         _componentId = (slEncoder as ISLPersist).GetClassID();
                         break;
                     }
-                    Marshal.ReleaseComObject(slEncoder);
+                    if (Marshal.IsComObject(slEncoder)) Marshal.ReleaseComObject(slEncoder);
                     // Cleared so the finally block does not release it a second time.
                     slEncoder = null;
                 }
@@ -580,11 +580,11 @@ namespace SLGraphWrapper
             {
                 if (slEnumEncoder != null)
                 {
-                    Marshal.ReleaseComObject(slEnumEncoder);
+                    if (Marshal.IsComObject(slEnumEncoder)) Marshal.ReleaseComObject(slEnumEncoder);
                 }
                 if (slEncoder != null)
                 {
-                    Marshal.ReleaseComObject(slEncoder);
+                    if (Marshal.IsComObject(slEncoder)) Marshal.ReleaseComObject(slEncoder);
                 }
             }
         }

@@ -253,7 +253,7 @@ namespace SLGraphWrapper
             // half-built graph registered under this name. The method then returns false with
             // error code 4.
             ISLGraph slGraph = null;
-            SLGraphMgr slGraphMgr = (SLGraphMgr)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("53DEE675-F843-4976-B43F-B738C17BB1D9")));
+            SLGraphMgr slGraphMgr = new SLGraphMgr();
             try
             {
                 XmlAttribute attr = XmlHelper.GetAttributeByName(xmlGraph, "Name");
@@ -328,9 +328,9 @@ namespace SLGraphWrapper
                 // stays alive in the manager and is found again later by name.
                 if (slGraph != null)
                 {
-                    Marshal.ReleaseComObject(slGraph);
+                    if (Marshal.IsComObject(slGraph)) Marshal.ReleaseComObject(slGraph);
                 }
-                Marshal.ReleaseComObject(slGraphMgr);
+                if (Marshal.IsComObject(slGraphMgr)) Marshal.ReleaseComObject(slGraphMgr);
             }
 
             return true;
@@ -343,7 +343,7 @@ namespace SLGraphWrapper
         /// </summary>
         private void LoadComponents(ISLGraph slGraph)
         {
-            SLLicenceMgr slLicenceMgr = (SLLicenceMgr)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("B8E53040-2C0C-4CDA-8251-9CAE78DAFC7D")));
+            SLLicenceMgr slLicenceMgr = new SLLicenceMgr();
             try
             {
                 // add licences except necessary input objects
@@ -484,13 +484,13 @@ namespace SLGraphWrapper
                     }
                     finally
                     {
-                        Marshal.ReleaseComObject(islLicence);
+                        if (Marshal.IsComObject(islLicence)) Marshal.ReleaseComObject(islLicence);
                     }
                 }
             }
             finally
             {
-                Marshal.ReleaseComObject(slLicenceMgr);
+                if (Marshal.IsComObject(slLicenceMgr)) Marshal.ReleaseComObject(slLicenceMgr);
             }
 
             bool okParse;
@@ -553,23 +553,23 @@ namespace SLGraphWrapper
             {
                 if (titleEngineEnumDecode != null)
                 {
-                    Marshal.ReleaseComObject(titleEngineEnumDecode);
+                    if (Marshal.IsComObject(titleEngineEnumDecode)) Marshal.ReleaseComObject(titleEngineEnumDecode);
                 }
                 if (titleEngineEnumEncode != null)
                 {
-                    Marshal.ReleaseComObject(titleEngineEnumEncode);
+                    if (Marshal.IsComObject(titleEngineEnumEncode)) Marshal.ReleaseComObject(titleEngineEnumEncode);
                 }
                 if (enumEncoderEncode != null)
                 {
-                    Marshal.ReleaseComObject(enumEncoderEncode);
+                    if (Marshal.IsComObject(enumEncoderEncode)) Marshal.ReleaseComObject(enumEncoderEncode);
                 }
                 if (enumEncoderDecode != null)
                 {
-                    Marshal.ReleaseComObject(enumEncoderDecode);
+                    if (Marshal.IsComObject(enumEncoderDecode)) Marshal.ReleaseComObject(enumEncoderDecode);
                 }
                 if (enumSplicerEncode != null)
                 {
-                    Marshal.ReleaseComObject(enumSplicerEncode);
+                    if (Marshal.IsComObject(enumSplicerEncode)) Marshal.ReleaseComObject(enumSplicerEncode);
                 }
             }
 
@@ -1045,7 +1045,7 @@ namespace SLGraphWrapper
                 return false;
             }
 
-            SLGraphMgr slGraphMgr = (SLGraphMgr)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("53DEE675-F843-4976-B43F-B738C17BB1D9")));
+            SLGraphMgr slGraphMgr = new SLGraphMgr();
             ISLGraph slGraph = null;
             try
             {
@@ -1072,10 +1072,10 @@ namespace SLGraphWrapper
             }
             finally
             {
-                Marshal.ReleaseComObject(slGraphMgr);
+                if (Marshal.IsComObject(slGraphMgr)) Marshal.ReleaseComObject(slGraphMgr);
                 if (slGraph != null)
                 {
-                    Marshal.ReleaseComObject(slGraph);
+                    if (Marshal.IsComObject(slGraph)) Marshal.ReleaseComObject(slGraph);
                 }
             }
 
@@ -1093,7 +1093,7 @@ namespace SLGraphWrapper
                 return false;
             }
 
-            SLGraphMgr slGraphMgr = (SLGraphMgr)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("53DEE675-F843-4976-B43F-B738C17BB1D9")));
+            SLGraphMgr slGraphMgr = new SLGraphMgr();
             ISLGraph slGraph = null;
             try
             {
@@ -1107,10 +1107,10 @@ namespace SLGraphWrapper
             }
             finally
             {
-                Marshal.ReleaseComObject(slGraphMgr);
+                if (Marshal.IsComObject(slGraphMgr)) Marshal.ReleaseComObject(slGraphMgr);
                 if (slGraph != null)
                 {
-                    Marshal.ReleaseComObject(slGraph);
+                    if (Marshal.IsComObject(slGraph)) Marshal.ReleaseComObject(slGraph);
                 }
             }
 
@@ -1127,7 +1127,7 @@ namespace SLGraphWrapper
                 return false;
             }
 
-            SLGraphMgr slGraphMgr = (SLGraphMgr)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("53DEE675-F843-4976-B43F-B738C17BB1D9")));
+            SLGraphMgr slGraphMgr = new SLGraphMgr();
             ISLGraph slGraph = null;
             try
             {
@@ -1153,10 +1153,10 @@ namespace SLGraphWrapper
             }
             finally
             {
-                Marshal.ReleaseComObject(slGraphMgr);
+                if (Marshal.IsComObject(slGraphMgr)) Marshal.ReleaseComObject(slGraphMgr);
                 if (slGraph != null)
                 {
-                    Marshal.ReleaseComObject(slGraph);
+                    if (Marshal.IsComObject(slGraph)) Marshal.ReleaseComObject(slGraph);
                 }
             }
 
@@ -1315,7 +1315,7 @@ namespace SLGraphWrapper
                                 {
                                     Utils.FreeAMMediaType(mediaType);
                                 }
-                                Marshal.ReleaseComObject(islStream);
+                                if (Marshal.IsComObject(islStream)) Marshal.ReleaseComObject(islStream);
                             }
                         }
                     }
@@ -1324,10 +1324,10 @@ namespace SLGraphWrapper
                     }
                     finally
                     {
-                        Marshal.ReleaseComObject(slProgram);
+                        if (Marshal.IsComObject(slProgram)) Marshal.ReleaseComObject(slProgram);
                         if (iPersistInput != null)
                         {
-                            Marshal.ReleaseComObject(iPersistInput);
+                            if (Marshal.IsComObject(iPersistInput)) Marshal.ReleaseComObject(iPersistInput);
                         }
                     }
                 }
@@ -1336,7 +1336,7 @@ namespace SLGraphWrapper
             {
                 if (enumProgram != null)
                 {
-                    Marshal.ReleaseComObject(enumProgram);
+                    if (Marshal.IsComObject(enumProgram)) Marshal.ReleaseComObject(enumProgram);
                 }
             }
 
@@ -1354,7 +1354,7 @@ namespace SLGraphWrapper
                 return false;
             }
 
-            SLGraphMgr slGraphMgr = (SLGraphMgr)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("53DEE675-F843-4976-B43F-B738C17BB1D9")));
+            SLGraphMgr slGraphMgr = new SLGraphMgr();
             ISLGraph slGraph = null;
             try
             {
@@ -1372,10 +1372,10 @@ namespace SLGraphWrapper
             }
             finally
             {
-                Marshal.ReleaseComObject(slGraphMgr);
+                if (Marshal.IsComObject(slGraphMgr)) Marshal.ReleaseComObject(slGraphMgr);
                 if (slGraph != null)
                 {
-                    Marshal.ReleaseComObject(slGraph);
+                    if (Marshal.IsComObject(slGraph)) Marshal.ReleaseComObject(slGraph);
                 }
             }
         }
@@ -1391,7 +1391,7 @@ namespace SLGraphWrapper
                 return false;
             }
 
-            SLGraphMgr slGraphMgr = (SLGraphMgr)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("53DEE675-F843-4976-B43F-B738C17BB1D9")));
+            SLGraphMgr slGraphMgr = new SLGraphMgr();
             ISLGraph slGraph = null;
             try
             {
@@ -1414,10 +1414,10 @@ namespace SLGraphWrapper
             }
             finally
             {
-                Marshal.ReleaseComObject(slGraphMgr);
+                if (Marshal.IsComObject(slGraphMgr)) Marshal.ReleaseComObject(slGraphMgr);
                 if (slGraph != null)
                 {
-                    Marshal.ReleaseComObject(slGraph);
+                    if (Marshal.IsComObject(slGraph)) Marshal.ReleaseComObject(slGraph);
                 }
             }
         }
@@ -1473,7 +1473,7 @@ namespace SLGraphWrapper
                 return false;
             }
 
-            SLGraphMgr slGraphMgr = (SLGraphMgr)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("53DEE675-F843-4976-B43F-B738C17BB1D9")));
+            SLGraphMgr slGraphMgr = new SLGraphMgr();
             ISLAffinityMaskEx slGraph = null;
             try
             {
@@ -1487,10 +1487,10 @@ namespace SLGraphWrapper
             }
             finally
             {
-                Marshal.ReleaseComObject(slGraphMgr);
+                if (Marshal.IsComObject(slGraphMgr)) Marshal.ReleaseComObject(slGraphMgr);
                 if (slGraph != null)
                 {
-                    Marshal.ReleaseComObject(slGraph);
+                    if (Marshal.IsComObject(slGraph)) Marshal.ReleaseComObject(slGraph);
                 }
             }
         }
@@ -1502,7 +1502,7 @@ namespace SLGraphWrapper
                 return false;
             }
 
-            SLGraphMgr slGraphMgr = (SLGraphMgr)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("53DEE675-F843-4976-B43F-B738C17BB1D9")));
+            SLGraphMgr slGraphMgr = new SLGraphMgr();
             ISLAffinityMaskEx slGraph = null;
             try
             {
@@ -1516,10 +1516,10 @@ namespace SLGraphWrapper
             }
             finally
             {
-                Marshal.ReleaseComObject(slGraphMgr);
+                if (Marshal.IsComObject(slGraphMgr)) Marshal.ReleaseComObject(slGraphMgr);
                 if (slGraph != null)
                 {
-                    Marshal.ReleaseComObject(slGraph);
+                    if (Marshal.IsComObject(slGraph)) Marshal.ReleaseComObject(slGraph);
                 }
             }
         }
@@ -1626,7 +1626,7 @@ namespace SLGraphWrapper
             SLGraphMgr slGraphMgr = null;
             try
             {
-                slGraphMgr = (SLGraphMgr)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("53DEE675-F843-4976-B43F-B738C17BB1D9")));
+                slGraphMgr = new SLGraphMgr();
                 // The delete is attempted even if the graph is already gone. Errors are ignored so
                 // that local state is still reset.
                 slGraphMgr.DeleteGraphByName(GraphName);
@@ -1637,7 +1637,7 @@ namespace SLGraphWrapper
             }
             if (slGraphMgr != null)
             {
-                Marshal.ReleaseComObject(slGraphMgr);
+                if (Marshal.IsComObject(slGraphMgr)) Marshal.ReleaseComObject(slGraphMgr);
             }
 
             // 2. Remove input devices
@@ -1759,7 +1759,7 @@ namespace SLGraphWrapper
                 return false;
             }
 
-            SLGraphMgr slGraphMgr = (SLGraphMgr)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("53DEE675-F843-4976-B43F-B738C17BB1D9")));
+            SLGraphMgr slGraphMgr = new SLGraphMgr();
             ISLGraph slGraph = null;
             try
             {
@@ -1781,10 +1781,10 @@ namespace SLGraphWrapper
             }
             finally
             {
-                Marshal.ReleaseComObject(slGraphMgr);
+                if (Marshal.IsComObject(slGraphMgr)) Marshal.ReleaseComObject(slGraphMgr);
                 if (slGraph != null)
                 {
-                    Marshal.ReleaseComObject(slGraph);
+                    if (Marshal.IsComObject(slGraph)) Marshal.ReleaseComObject(slGraph);
                 }
             }
 
@@ -1802,7 +1802,7 @@ namespace SLGraphWrapper
                 return false;
             }
 
-            SLGraphMgr slGraphMgr = (SLGraphMgr)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("53DEE675-F843-4976-B43F-B738C17BB1D9")));
+            SLGraphMgr slGraphMgr = new SLGraphMgr();
             ISLGraph slGraph = null;
             ISLInputDevice slInputDevice = null;
             try
@@ -1843,14 +1843,14 @@ namespace SLGraphWrapper
             }
             finally
             {
-                Marshal.ReleaseComObject(slGraphMgr);
+                if (Marshal.IsComObject(slGraphMgr)) Marshal.ReleaseComObject(slGraphMgr);
                 if (slGraph != null)
                 {
-                    Marshal.ReleaseComObject(slGraph);
+                    if (Marshal.IsComObject(slGraph)) Marshal.ReleaseComObject(slGraph);
                 }
                 if (slInputDevice != null)
                 {
-                    Marshal.ReleaseComObject(slInputDevice);
+                    if (Marshal.IsComObject(slInputDevice)) Marshal.ReleaseComObject(slInputDevice);
                 }
             }
 
@@ -1865,7 +1865,7 @@ namespace SLGraphWrapper
             }
 
             // Get existing graph
-            SLGraphMgr slGraphMgr = (SLGraphMgr)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("53DEE675-F843-4976-B43F-B738C17BB1D9")));
+            SLGraphMgr slGraphMgr = new SLGraphMgr();
             ISLGraph slGraph = null;
             try
             {
@@ -1882,10 +1882,10 @@ namespace SLGraphWrapper
             }
             finally
             {
-                Marshal.ReleaseComObject(slGraphMgr);
+                if (Marshal.IsComObject(slGraphMgr)) Marshal.ReleaseComObject(slGraphMgr);
                 if (slGraph != null)
                 {
-                    Marshal.ReleaseComObject(slGraph);
+                    if (Marshal.IsComObject(slGraph)) Marshal.ReleaseComObject(slGraph);
                 }
             }
 
@@ -1899,7 +1899,7 @@ namespace SLGraphWrapper
         private bool CheckChanges(XmlNode xmlRequest, XmlDocument xmlDocRes, XmlNode xmlResult)
         {
             // Get existing graph
-            SLGraphMgr slGraphMgr = (SLGraphMgr)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("53DEE675-F843-4976-B43F-B738C17BB1D9")));
+            SLGraphMgr slGraphMgr = new SLGraphMgr();
             ISLGraph slGraph = null;
             try
             {
@@ -1946,10 +1946,10 @@ namespace SLGraphWrapper
             }
             finally
             {
-                Marshal.ReleaseComObject(slGraphMgr);
+                if (Marshal.IsComObject(slGraphMgr)) Marshal.ReleaseComObject(slGraphMgr);
                 if (slGraph != null)
                 {
-                    Marshal.ReleaseComObject(slGraph);
+                    if (Marshal.IsComObject(slGraph)) Marshal.ReleaseComObject(slGraph);
                 }
             }
 

@@ -152,13 +152,13 @@ namespace SLGraphWrapper
                             // Released even after AddInputDevice; the graph is expected to hold
                             // its own reference.
                             if (pInput != null)
-                                Marshal.ReleaseComObject(pInput);
+                                if (Marshal.IsComObject(pInput)) Marshal.ReleaseComObject(pInput);
                         }
                     }
                 }
                 finally
                 {
-                    Marshal.ReleaseComObject(pDeviceMgr);
+                    if (Marshal.IsComObject(pDeviceMgr)) Marshal.ReleaseComObject(pDeviceMgr);
                 }
             }
             // Cria os programas a decodificar 
@@ -202,13 +202,13 @@ namespace SLGraphWrapper
                     catch
                     {
                     }
-                    Marshal.ReleaseComObject(inputDevice);
+                    if (Marshal.IsComObject(inputDevice)) Marshal.ReleaseComObject(inputDevice);
                 }
                 return null;
             }
             finally
             {
-                Marshal.ReleaseComObject(pEnumInput);
+                if (Marshal.IsComObject(pEnumInput)) Marshal.ReleaseComObject(pEnumInput);
             }
         }
         public string Id
@@ -268,17 +268,17 @@ namespace SLGraphWrapper
                     finally
                     {
                         if (pPersist2 != null)
-                            Marshal.ReleaseComObject(pPersist2);
+                            if (Marshal.IsComObject(pPersist2)) Marshal.ReleaseComObject(pPersist2);
                     }
                     if (slProgram != null)
-                        Marshal.ReleaseComObject(slProgram);
+                        if (Marshal.IsComObject(slProgram)) Marshal.ReleaseComObject(slProgram);
                 }
                 return null;
             }
             finally
             {
                 if (pPersist != null)
-                    Marshal.ReleaseComObject(pPersist);
+                    if (Marshal.IsComObject(pPersist)) Marshal.ReleaseComObject(pPersist);
             }
         }
         /// <summary>
@@ -317,10 +317,10 @@ namespace SLGraphWrapper
                 finally
                 {
                     if (pPersist2 != null)
-                        Marshal.ReleaseComObject(pPersist2);
+                        if (Marshal.IsComObject(pPersist2)) Marshal.ReleaseComObject(pPersist2);
                 }
                 if (slProgram != null)
-                    Marshal.ReleaseComObject(slProgram);
+                    if (Marshal.IsComObject(slProgram)) Marshal.ReleaseComObject(slProgram);
             }
             return null;
         }
@@ -412,14 +412,14 @@ namespace SLGraphWrapper
                     finally
                     {
                         if (pInput != null)
-                            Marshal.ReleaseComObject(pInput);
+                            if (Marshal.IsComObject(pInput)) Marshal.ReleaseComObject(pInput);
                     }
                 }
                 return null;
             }
             finally
             {
-                Marshal.ReleaseComObject(pDeviceMgr);
+                if (Marshal.IsComObject(pDeviceMgr)) Marshal.ReleaseComObject(pDeviceMgr);
             }
         }
         /// <summary>
@@ -498,10 +498,10 @@ namespace SLGraphWrapper
             finally
             {
                 if (pInterfaceConfig != null)
-                    Marshal.ReleaseComObject(pInterfaceConfig);
+                    if (Marshal.IsComObject(pInterfaceConfig)) Marshal.ReleaseComObject(pInterfaceConfig);
                 if (pSLGraph != null)
-                    Marshal.ReleaseComObject(pSLGraph);
-                Marshal.ReleaseComObject(pGraphMgr);
+                    if (Marshal.IsComObject(pSLGraph)) Marshal.ReleaseComObject(pSLGraph);
+                if (Marshal.IsComObject(pGraphMgr)) Marshal.ReleaseComObject(pGraphMgr);
             }
         }
         bool SetConfiguration(XmlNode xmlRequest, XmlNode xmlResult)
@@ -587,10 +587,10 @@ namespace SLGraphWrapper
             finally
             {
                 if (pInterfaceConfig != null)
-                    Marshal.ReleaseComObject(pInterfaceConfig);
+                    if (Marshal.IsComObject(pInterfaceConfig)) Marshal.ReleaseComObject(pInterfaceConfig);
                 if (pSLGraph != null)
-                    Marshal.ReleaseComObject(pSLGraph);
-                Marshal.ReleaseComObject(pGraphMgr);
+                    if (Marshal.IsComObject(pSLGraph)) Marshal.ReleaseComObject(pSLGraph);
+                if (Marshal.IsComObject(pGraphMgr)) Marshal.ReleaseComObject(pGraphMgr);
             }
         }
         bool GetStatistics(XmlNode xmlResult)
@@ -619,10 +619,10 @@ namespace SLGraphWrapper
             finally
             {
                 if (pInputConfig != null)
-                    Marshal.ReleaseComObject(pInputConfig);
+                    if (Marshal.IsComObject(pInputConfig)) Marshal.ReleaseComObject(pInputConfig);
                 if (pSLGraph != null)
-                    Marshal.ReleaseComObject(pSLGraph);
-                Marshal.ReleaseComObject(pGraphMgr);
+                    if (Marshal.IsComObject(pSLGraph)) Marshal.ReleaseComObject(pSLGraph);
+                if (Marshal.IsComObject(pGraphMgr)) Marshal.ReleaseComObject(pGraphMgr);
             }
         }
         bool RemoveProgram(XmlNode xmlRequest, XmlNode xmlResult)
@@ -740,7 +740,7 @@ namespace SLGraphWrapper
                 finally
                 {
                     if (slConfig != null)
-                        Marshal.ReleaseComObject(slConfig);
+                        if (Marshal.IsComObject(slConfig)) Marshal.ReleaseComObject(slConfig);
                 }
             }
         }
@@ -763,7 +763,7 @@ namespace SLGraphWrapper
             finally
             {
                 if (pSLInputDevice != null)
-                    Marshal.ReleaseComObject(pSLInputDevice);
+                    if (Marshal.IsComObject(pSLInputDevice)) Marshal.ReleaseComObject(pSLInputDevice);
             }
         }
         internal void LoadComponents2(ISLGraph slGraph, SLEnumTitleEngine slSDTEEnum, SLEnumTitleEngine slHDTEEnum, SLEnumEncoder slMPEG2Enum, SLEnumEncoder slAVCEnum, SLEnumSplicer slSplicerEnum)
@@ -781,7 +781,7 @@ namespace SLGraphWrapper
             finally
             {
                 if (pSLInputDevice != null)
-                    Marshal.ReleaseComObject(pSLInputDevice);
+                    if (Marshal.IsComObject(pSLInputDevice)) Marshal.ReleaseComObject(pSLInputDevice);
             }
         }
         internal void RemoveOutputProgramsLocal(OutputDevice outputDevice)

@@ -456,18 +456,18 @@ namespace SLGraphWrapper
                     {
                         // Each stream object is released even when reading it failed, so the loop
                         // never leaves a COM reference behind.
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(stream);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(stream)) System.Runtime.InteropServices.Marshal.ReleaseComObject(stream);
                     }
                 }
                 return true;
             }
             finally
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(slGraphMgr);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(slGraphMgr)) System.Runtime.InteropServices.Marshal.ReleaseComObject(slGraphMgr);
                 if (slProgram != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(slProgram);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(slProgram)) System.Runtime.InteropServices.Marshal.ReleaseComObject(slProgram);
                 if (slGraph != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(slGraph);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(slGraph)) System.Runtime.InteropServices.Marshal.ReleaseComObject(slGraph);
             }
         }
 
@@ -566,7 +566,7 @@ namespace SLGraphWrapper
                     }
                     finally
                     {
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(stream);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(stream)) System.Runtime.InteropServices.Marshal.ReleaseComObject(stream);
                     }
                 }
                 // check if all streams in use exists in new configuration
@@ -598,11 +598,11 @@ namespace SLGraphWrapper
             }
             finally
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(slGraphMgr);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(slGraphMgr)) System.Runtime.InteropServices.Marshal.ReleaseComObject(slGraphMgr);
                 if (slProgram != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(slProgram);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(slProgram)) System.Runtime.InteropServices.Marshal.ReleaseComObject(slProgram);
                 if (slGraph != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(slGraph);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(slGraph)) System.Runtime.InteropServices.Marshal.ReleaseComObject(slGraph);
             }
         }
 
@@ -670,7 +670,7 @@ namespace SLGraphWrapper
                         }
                         if (mediaType != null)
                             Utils.FreeAMMediaType(mediaType);
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(stream);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(stream)) System.Runtime.InteropServices.Marshal.ReleaseComObject(stream);
                     }
                 }
 
@@ -679,11 +679,11 @@ namespace SLGraphWrapper
             }
             finally
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(slGraphMgr);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(slGraphMgr)) System.Runtime.InteropServices.Marshal.ReleaseComObject(slGraphMgr);
                 if (slProgram != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(slProgram);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(slProgram)) System.Runtime.InteropServices.Marshal.ReleaseComObject(slProgram);
                 if (slGraph != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(slGraph);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(slGraph)) System.Runtime.InteropServices.Marshal.ReleaseComObject(slGraph);
             }
         }
 
@@ -1066,7 +1066,7 @@ namespace SLGraphWrapper
                     finally
                     {
                         if (slStream != null)
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(slStream);
+                            if (System.Runtime.InteropServices.Marshal.IsComObject(slStream)) System.Runtime.InteropServices.Marshal.ReleaseComObject(slStream);
                     }
                 }
 
@@ -1086,7 +1086,7 @@ namespace SLGraphWrapper
             finally
             {
                 if (slProgram != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(slProgram);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(slProgram)) System.Runtime.InteropServices.Marshal.ReleaseComObject(slProgram);
             }
         }
 
@@ -1130,7 +1130,7 @@ namespace SLGraphWrapper
                     finally
                     {
                         if (slStream != null)
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(slStream);
+                            if (System.Runtime.InteropServices.Marshal.IsComObject(slStream)) System.Runtime.InteropServices.Marshal.ReleaseComObject(slStream);
                     }
                 }
 
@@ -1157,7 +1157,7 @@ namespace SLGraphWrapper
             finally
             {
                 if (slProgram != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(slProgram);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(slProgram)) System.Runtime.InteropServices.Marshal.ReleaseComObject(slProgram);
             }
         }
 

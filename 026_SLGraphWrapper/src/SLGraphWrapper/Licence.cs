@@ -72,13 +72,13 @@ namespace SLGraphWrapper
                     {
                         // Released after every iteration, including the matching one, since break
                         // still runs this finally block.
-                        Marshal.ReleaseComObject(licence1);
+                        if (Marshal.IsComObject(licence1)) Marshal.ReleaseComObject(licence1);
                     }
                 }
             }
             finally
             {
-                Marshal.ReleaseComObject(licenceMgr);
+                if (Marshal.IsComObject(licenceMgr)) Marshal.ReleaseComObject(licenceMgr);
             }
             return licence;
         }

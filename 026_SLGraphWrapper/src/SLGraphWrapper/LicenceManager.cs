@@ -99,7 +99,7 @@ namespace SLGraphWrapper
                             // no object, so release is skipped rather than failing.
                             if (licenece != null)
                             {
-                                Marshal.ReleaseComObject(licenece);
+                                if (Marshal.IsComObject(licenece)) Marshal.ReleaseComObject(licenece);
                             }
                         }
                     }
@@ -108,7 +108,7 @@ namespace SLGraphWrapper
                 {
                     if (liceneceMgr != null)
                     {
-                        Marshal.ReleaseComObject(liceneceMgr);
+                        if (Marshal.IsComObject(liceneceMgr)) Marshal.ReleaseComObject(liceneceMgr);
                     }
                 }
                 return true;

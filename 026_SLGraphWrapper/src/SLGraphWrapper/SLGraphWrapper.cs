@@ -20,6 +20,7 @@ namespace SLGraphWrapper
     {
         Configuration,
         Running,
+        Check = Configuration,
     }
     internal enum EncoderDataType
     {
