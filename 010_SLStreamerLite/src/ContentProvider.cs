@@ -4,6 +4,7 @@ namespace SLStreamerLite
   using System.Collections.Generic;
   using System.Linq;
   using System.Xml;
+  using DradaTia;
 
   /// <summary>
   /// Representes an enumeration value.

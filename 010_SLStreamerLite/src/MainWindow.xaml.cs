@@ -13,6 +13,7 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using Microsoft.Win32;
 using SLGraphClient;
+using DradaTia;
 
 namespace SLStreamerLite
 {
@@ -278,7 +279,7 @@ namespace SLStreamerLite
                 MessageBox.Show(this, StringResources.TaskExistsError, StringResources.ErrorCap, MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return;
             }
-            if (server.CreateGraph(dialog.GraphName, dialog.Preset, out graph) != 0)
+            if (server.CreateGraph(dialog.GraphName, dialog.GraphTemplate, out graph) != 0)
             {
                 ErrorMessageBox.Show(Window.GetWindow(this), StringResources.CreateGraphError, server);
                 return;
@@ -536,7 +537,7 @@ namespace SLStreamerLite
             try
             {
                 // Any failure to create or show the COM about dialog falls back to AboutWindow.
-                BeltaDexDialogLib.IShowAboutDlgDispatch aboutDialog = (BeltaDexDialogLib.IShowAboutDlgDispatch)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("92B01CAD-E832-4516-AE94-EB0BD965EDB6")));
+                BeltaDexDialogLib.IShowAboutDlgDispatch aboutDialog = new BeltaDexDialogLib.ShowAboutDlg();
                 BeltaDexDialogLib.IBeltaDexSetString stringSetter = aboutDialog as BeltaDexDialogLib.IBeltaDexSetString;
                 if (stringSetter != null)
                 {
@@ -637,7 +638,7 @@ namespace SLStreamerLite
             if (control.ScheduleTask == null)
             {
                 startButton.IsEnabled = control.Graph.State == SLGGraphState.Stopped;
-                configureCheckBox.IsEnabled = control.Graph.State == SLGGraphState.Stopped || (control.Graph.State == SLGGraphState.Configuring && cfgGraphControl == control);
+                configureCheckBox.IsEnabled = control.Graph.State == SLGGraphState.Stopped || (control.Graph.State == SLGGraphState.Configuration && cfgGraphControl == control);
                 stopButton.IsEnabled = false;
                 return;
             }

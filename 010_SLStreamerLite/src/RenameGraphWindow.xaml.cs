@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows;
+using DradaTia;
 
 namespace SLStreamerLite
 {

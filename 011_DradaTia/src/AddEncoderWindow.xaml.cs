@@ -11,7 +11,6 @@ namespace DradaTia
 	using System.ServiceModel;
 	using System.Linq;
 	using System.Collections;
-	using Mpeg2Mux;
 	using SLGraphClient;
 	using Microsoft.Win32;
 	

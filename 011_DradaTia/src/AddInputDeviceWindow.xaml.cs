@@ -10,7 +10,6 @@ namespace DradaTia
 	using System.Security.Principal;
 	using System.ServiceModel;
 	using System.Collections;
-	using Mpeg2Mux;
 	using SLGraphClient;
 	using Microsoft.Win32;
 	

@@ -65,16 +65,39 @@ namespace DradaTia {
 
 		void _okButton_Click(object sender, RoutedEventArgs e) {
 			// Only an empty name is rejected. Whitespace-only names are accepted.
-			if(string.IsNullOrEmpty(_nameTextBox.Text)) {
+			if(string.IsNullOrWhiteSpace(_nameTextBox.Text)) {
 				MessageBox.Show(this, StringResources.EmptyNameError, StringResources.ErrorCap, MessageBoxButton.OK, MessageBoxImage.Warning);
 				_nameTextBox.Focus();
 				return;
 			}
 
-			_graphName = _nameTextBox.Text;
+			// The name must also be free of path, directory, volume and path-list separators.
+			foreach(char ch in System.IO.Path.GetInvalidPathChars()) {
+				if(ContainsInvalidSymbol(ch)) {
+					return;
+				}
+			}
+			if(ContainsInvalidSymbol(System.IO.Path.DirectorySeparatorChar) || ContainsInvalidSymbol(System.IO.Path.AltDirectorySeparatorChar) ||
+				ContainsInvalidSymbol(System.IO.Path.PathSeparator) || ContainsInvalidSymbol(System.IO.Path.VolumeSeparatorChar)) {
+				return;
+			}
+
+			_graphName = _nameTextBox.Text.Trim();
 			_template = _templateComboBox.SelectedItem as SLGraphClient.SLGGraphTemplate;
 			this.DialogResult = true;
 			this.Close();
+		}
+
+		/// <summary>
+		/// Shows an error and focuses the name box when ch is present; callers stop at the first hit.
+		/// </summary>
+		bool ContainsInvalidSymbol(char ch) {
+			if(_nameTextBox.Text.IndexOf(ch) >= 0) {
+				MessageBox.Show(this, string.Format(StringResources.Err_InvalidChar, ch), StringResources.ErrorCap, MessageBoxButton.OK, MessageBoxImage.Error);
+				_nameTextBox.Focus();
+				return true;
+			}
+			return false;
 		}
 
 		void _templateComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {

@@ -309,7 +309,7 @@ namespace DradaTia
 
 			// Encoder outputs are always offered as MPEG-2 transport; the encoder's existing
 			// output programs are passed in as well.
-			AddOutputProgramWindow form = new AddOutputProgramWindow(_panel, SLGraphClient.eDataType.DT_MPEG2_TRANSPORT, inputProgram.Component, _component.GetOutputProgramsEnumerator());
+			AddOutputProgramWindow form = new AddOutputProgramWindow(_panel, SLGraphClient.eDataType.Encoded, inputProgram.Component, _component.GetOutputProgramsEnumerator());
 			form.Owner = Window.GetWindow(this);
 			if (form.ShowDialog() != true)
 				return;
@@ -375,7 +375,7 @@ namespace DradaTia
 			else
 			{
 				_statisticsMenuItem.Visibility = Visibility.Visible;
-				_statisticsMenuItem.IsEnabled = _component.Graph.State == SLGraphClient.SLGGraphState.GS_STARTED;
+				_statisticsMenuItem.IsEnabled = _component.Graph.State == SLGraphClient.SLGGraphState.Running;
 			}
 
 			// Structural edits and import are offered only while configuring. Export is always

@@ -119,7 +119,7 @@ namespace DradaTia
             {
                 Header = string.Format(StringResources.TaskNodeFormat, _graph.Name, StringResources.Stopped);
             }
-            else if (_graph.State == SLGraphClient.SLGGraphState.Configure)
+            else if (_graph.State == SLGraphClient.SLGGraphState.Configuration)
             {
                 Header = string.Format(StringResources.TaskNodeFormat, _graph.Name, StringResources.Configuration);
             }

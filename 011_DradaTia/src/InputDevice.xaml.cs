@@ -162,7 +162,7 @@ namespace DradaTia
 		{
 			// The graph is redrawn only when removal succeeds; on failure the panel is left as it
 			// is.
-			if (_panel.Graph.RemoveInputDevice(_component) != (int)SLStatus.SL_OK)
+			if (_panel.Graph.RemoveInputDevice(_component) != (int)HR.S_OK)
 			{
 				ErrorMessageBox.Show(
 					Window.GetWindow(this),
@@ -216,7 +216,7 @@ namespace DradaTia
 		{
 			// Status starts as E_FAIL, so any exception swallowed by the empty catch still ends in
 			// the error message.
-			int status = (int)SLStatus.E_FAIL;
+			int status = (int)HR.E_FAIL;
 			try
 			{
 				// select file
@@ -238,7 +238,7 @@ namespace DradaTia
 			catch { }
 
 			// check status
-			if (status != (int)SLStatus.SL_OK)
+			if (status != (int)HR.S_OK)
 			{
 				System.Windows.MessageBox.Show(
 					Window.GetWindow(this),
@@ -250,7 +250,7 @@ namespace DradaTia
 		}
 		private void _importPropertiesMenuItem_Click(object sender, RoutedEventArgs e)
 		{
-			int status = (int)SLStatus.E_FAIL;
+			int status = (int)HR.E_FAIL;
 			try
 			{
 				// select file
@@ -348,10 +348,10 @@ namespace DradaTia
 				// Only the children of the root are passed as configuration. Status is taken from
 				// SetConfiguration alone, so a later parse failure still counts as a successful
 				// import.
-				if ((status = _component.SetConfiguration(null, typeOfDevice, document.DocumentElement.InnerXml)) == (int)SLStatus.SL_OK)
+				if ((status = _component.SetConfiguration(null, typeOfDevice, document.DocumentElement.InnerXml)) == (int)HR.S_OK)
 				{
 					// parse program
-					if (_component.Graph.ParseProgram() != (int)SLStatus.SL_OK)
+					if (_component.Graph.ParseProgram() != (int)HR.S_OK)
 					{
 						// The parse error is reported, but the import is not rolled back.
 						ErrorMessageBox.Show(Window.GetWindow(this), StringResources.ParseError, _component.Graph);
@@ -365,7 +365,7 @@ namespace DradaTia
 			catch { }
 			
 			// check status
-			if (status != (int)SLStatus.SL_OK)
+			if (status != (int)HR.S_OK)
 			{
 				System.Windows.MessageBox.Show(
 					Window.GetWindow(this),
@@ -386,7 +386,7 @@ namespace DradaTia
 			// The statistics item is enabled only while the graph is running. An empty result
 			// shows a notice instead of an empty window.
 			int status = _component.GetStatistics(out stats);
-			if (status == (int)SLStatus.SL_OK)
+			if (status == (int)HR.S_OK)
 			{
 				if(string.IsNullOrEmpty(stats))
 				{
@@ -418,7 +418,7 @@ namespace DradaTia
 		private void _setClocksMenuItem_Click(object sender, RoutedEventArgs e)
 		{
 			// set device device clock to host clock
-			if (_component.SetClocks() != (int)SLStatus.SL_OK)
+			if (_component.SetClocks() != (int)HR.S_OK)
 			{
 				ErrorMessageBox.Show(
 					Window.GetWindow(this),
@@ -455,7 +455,7 @@ namespace DradaTia
 			else
 			{
 				_statisticsMenuItem.Visibility = Visibility.Visible;
-				_statisticsMenuItem.IsEnabled = _component.Graph.State == SLGGraphState.SLGGRAPH_STATE_RUN;
+				_statisticsMenuItem.IsEnabled = _component.Graph.State == SLGGraphState.Running;
 			}
 
 			// configuration

@@ -74,7 +74,7 @@ namespace DradaTia
 			// Setting Text raises TextChanged. It comes after the combo box is filled, so OK is
 			// enabled against the final item count.
 			_nameTextBox.Text = inputDevice.Name;
-			_propertiesButton.IsEnabled = (inputDevice.DeviceType != null && inputDevice.DeviceType.HasConfiguration() == (int)SLStatus.SL_OK);
+			_propertiesButton.IsEnabled = (inputDevice.DeviceType != null && inputDevice.DeviceType.HasConfiguration() == (int)HR.S_OK);
 		}
 		private void _okButton_Click(object sender, RoutedEventArgs e)
 		{
@@ -85,7 +85,7 @@ namespace DradaTia
 				if (_inputDevice.SetConfiguration(
 					_nameTextBox.Text, 
 					_typeComboBox.SelectedItem as SLGDeviceType, 
-					_configuration) != (int)SLStatus.SL_OK)
+					_configuration) != (int)HR.S_OK)
 				{
 					// On failure the window stays open so the values can be corrected.
 					ErrorMessageBox.Show(this, StringResources.ApplyCfgError, _inputDevice);
@@ -94,7 +94,7 @@ namespace DradaTia
 				}
 
 				// parse program
-				if (_inputDevice.Graph.ParseProgram() != (int)SLStatus.SL_OK)
+				if (_inputDevice.Graph.ParseProgram() != (int)HR.S_OK)
 				{
 					// The window still closes with true, so the caller refreshes the graph.
 					ErrorMessageBox.Show(this, StringResources.ParseError, _inputDevice.Graph);
@@ -136,7 +136,7 @@ namespace DradaTia
 			_configuration = _defaultConfiguration;
 
 			// update UI
-			_propertiesButton.IsEnabled = (newType.HasConfiguration() == (int)SLStatus.SL_OK);
+			_propertiesButton.IsEnabled = (newType.HasConfiguration() == (int)HR.S_OK);
 		}
 		private void Window_Loaded(object sender, RoutedEventArgs e)
 		{

@@ -10,7 +10,6 @@ namespace DradaTia
 	using System.IO;
 	using System.Security.Principal;
 	using System.ServiceModel;
-	using Mpeg2Mux;
 	using SLGraphClient;
 	using Microsoft.Win32;
 	

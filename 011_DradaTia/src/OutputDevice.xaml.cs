@@ -335,7 +335,7 @@ namespace DradaTia
             else
             {
                 _statisticsMenuItem.Visibility = Visibility.Visible;
-                _statisticsMenuItem.IsEnabled = _component.Graph.State == SLGGraphState.SLGGS_RUNNING;
+                _statisticsMenuItem.IsEnabled = _component.Graph.State == SLGGraphState.Running;
             }
             const Visibility flag = Visibility.Visible;
             _deleteMenuItem.Visibility = (_panel.IsConfiguring ? flag : Visibility.Collapsed);

@@ -191,13 +191,13 @@ namespace DradaTia
             // States not listed here leave the previous text in place.
             switch (_task.State)
             {
-                case SLGTaskState.TASK_STATE_ERROR:
+                case SLGTaskState.Error:
                     State = StringResources.Error;
                     break;
-                case SLGTaskState.TASK_STATE_RUNNING:
+                case SLGTaskState.Running:
                     State = StringResources.Running;
                     break;
-                case SLGTaskState.TASK_STATE_STOPPED:
+                case SLGTaskState.Stopped:
                     State = StringResources.Stopped;
                     break;
             }

@@ -82,7 +82,7 @@ namespace DradaTia
             if (prog != null)
             {
                 int err = prog.Component.RemoveSplicer(_component);
-                if (err != Constants.S_OK) { ErrorMessageBox.Show(Window.GetWindow(this), StringResources.DeleteSplicerError, _component); return; }
+                if (err != HR.S_OK) { ErrorMessageBox.Show(Window.GetWindow(this), StringResources.DeleteSplicerError, _component); return; }
                 _panel.UpdateGraph(false);
             }
         }
@@ -120,7 +120,7 @@ namespace DradaTia
         {
             // hr starts as E_FAIL, so an exception swallowed below still shows the error.
             // Cancelling the file dialog returns before any message.
-            int hr = Constants.E_FAIL;
+            int hr = HR.E_FAIL;
             try
             {
                 SaveFileDialog dlg = new SaveFileDialog();
@@ -138,7 +138,7 @@ namespace DradaTia
             }
             catch { }
 
-            if (hr != Constants.S_OK)
+            if (hr != HR.S_OK)
             {
                 MessageBox.Show(Window.GetWindow(this), StringResources.ExportPropertiesError, StringResources.ErrorCap, MessageBoxButton.OK, MessageBoxImage.Error);
             }
@@ -148,7 +148,7 @@ namespace DradaTia
         {
             // Same failure rule as export: any exception leaves E_FAIL and shows the generic
             // import error.
-            int hr = Constants.E_FAIL;
+            int hr = HR.E_FAIL;
             try
             {
                 OpenFileDialog dlg = new OpenFileDialog();
@@ -173,11 +173,11 @@ namespace DradaTia
                 }
 
                 // The graph is refreshed only when the component accepted the configuration.
-                if ((hr = _component.SetConfiguration(XmlHelper.GetChildsXml(doc.DocumentElement, "Settings"))) == Constants.S_OK) _panel.UpdateGraph(false);
+                if ((hr = _component.SetConfiguration(XmlHelper.GetChildsXml(doc.DocumentElement, "Settings"))) == HR.S_OK) _panel.UpdateGraph(false);
             }
             catch { }
 
-            if (hr != Constants.S_OK)
+            if (hr != HR.S_OK)
             {
                 MessageBox.Show(Window.GetWindow(this), StringResources.ImportPropertiesError, StringResources.ErrorCap, MessageBoxButton.OK, MessageBoxImage.Error);
             }
@@ -186,7 +186,7 @@ namespace DradaTia
         private void _statisticsMenuItem_Click(object sender, RoutedEventArgs e)
         {
             string statistics;
-            if (_component.GetStatistics(out statistics) == Constants.S_OK)
+            if (_component.GetStatistics(out statistics) == HR.S_OK)
             {
                 // A successful call with no data shows a notice instead of an empty statistics
                 // window.
@@ -228,12 +228,12 @@ namespace DradaTia
             if (prog == null) { return; }
 
             // The data type is fixed to MPEG-2 TS here.
-            AddOutputProgramWindow wnd = new AddOutputProgramWindow(_panel, eDataType.dtMPEG2TS, prog.Component, _component.GetOutputProgramsEnumerator());
+            AddOutputProgramWindow wnd = new AddOutputProgramWindow(_panel, eDataType.Encoded, prog.Component, _component.GetOutputProgramsEnumerator());
             wnd.Owner = Window.GetWindow(this);
             if (wnd.ShowDialog() != true) { return; }
 
             SLGOutputProgram outputProgram;
-            if (_component.AddOutputProgram2(wnd.OutputDevice, wnd.Index, wnd.PID, wnd.PidPCR, wnd.ProgramName, wnd.ProgramProvider, wnd.InputPIDs, wnd.OutputPIDs, out outputProgram) != Constants.S_OK)
+            if (_component.AddOutputProgram2(wnd.OutputDevice, wnd.Index, wnd.PID, wnd.PidPCR, wnd.ProgramName, wnd.ProgramProvider, wnd.InputPIDs, wnd.OutputPIDs, out outputProgram) != HR.S_OK)
             {
                 ErrorMessageBox.Show(Window.GetWindow(this), StringResources.AddOutputProgramError, _component);
                 return;
@@ -258,7 +258,7 @@ namespace DradaTia
             else
             {
                 _statisticsMenuItem.Visibility = Visibility.Visible;
-                _statisticsMenuItem.IsEnabled = _component.Graph.State == SLGGraphState.sgsRunning;
+                _statisticsMenuItem.IsEnabled = _component.Graph.State == SLGGraphState.Running;
             }
 
             // Editing commands and their separators appear only while configuring.

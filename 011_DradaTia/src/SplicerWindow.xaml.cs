@@ -156,7 +156,7 @@ namespace DradaTia
 
             // Applied only when a splicer is attached. If the splicer rejects it, the dialog stays
             // open with the edits intact.
-            if (_splicer != null && obj != null && !_isReadOnly && _splicer.SetConfiguration(_configuration) != Constants.S_OK)
+            if (_splicer != null && obj != null && !_isReadOnly && _splicer.SetConfiguration(_configuration) != HR.S_OK)
             {
                 ErrorMessageBox.Show(this, StringResources.ApplyCfgError, _splicer);
                 return;

@@ -108,7 +108,7 @@ namespace DradaTia
 
             string statistics;
             // A failed request leaves the last shown values in place.
-            if (_component.GetStatistics(out statistics) == Constants.S_OK)
+            if (_component.GetStatistics(out statistics) == HR.S_OK)
             {
                 ObjectClass obj = new ObjectClass(statistics, "Statistics", false);
                 _propertyGrid.SelectedObject = obj;

@@ -151,6 +151,10 @@ namespace DradaTia
         public static string RenameGraph { get { return Application.Current.FindResource("RenameGraph") as string; } }
 
         public static string Graph { get { return Application.Current.FindResource("Graph") as string; } }
+        public static string Configuring { get { return Application.Current.FindResource("Configuring") as string; } }
+        public static string DeleteCap { get { return Application.Current.FindResource("DeleteCap") as string; } }
+        public static string EmptyGraphNameError { get { return (Application.Current.FindResource("EmptyGraphNameError") as string).Replace("\\n", "\n"); } }
+        public static string GraphHeaderToolTip { get { return Application.Current.FindResource("GraphHeaderToolTip") as string; } }
         public static string GraphHeader { get { return Application.Current.FindResource("GraphHeader") as string; } }
         public static string MainWindowTitle { get { return Application.Current.FindResource("MainWindowTitle") as string; } }
         public static string ConnectedMainWindowTitle { get { return Application.Current.FindResource("ConnectedMainWindowTitle") as string; } }

@@ -82,7 +82,7 @@ namespace DradaTia
 		public override void Update()
 		{
 			// Any state other than running is shown as Stopped.
-			if (_task.State == SLGTaskState.eSLGTaskStateRunning)
+			if (_task.State == SLGTaskState.Running)
 			{
 				Header = String.Format(StringResources.TaskNodeFormat, _task.Name, StringResources.Running);
 			}

@@ -254,7 +254,7 @@ namespace DradaTia
 				XmlAttribute attr = XmlHelper.GetAttributeByName(doc.DocumentElement, "Type");
 				// Only a Type of exactly "HD" selects HD. A missing attribute or any other value
 				// gives SD.
-				SLGTitleEngineType type = ((attr != null) && (attr.Value == "HD")) ? SLGTitleEngineType.eTitleEngineTypeHD : SLGTitleEngineType.eTitleEngineTypeSD;
+				SLGTitleEngineType type = ((attr != null) && (attr.Value == "HD")) ? SLGTitleEngineType.HD : SLGTitleEngineType.SD;
 
 				// Only the root's inner XML is sent. The type travels as a separate argument.
 				if ((ret = _component.SetConfiguration(type, doc.DocumentElement.InnerXml)) == 0)
@@ -338,7 +338,7 @@ namespace DradaTia
 			}
 
 			// The dialog receives this engine's existing output programs.
-			AddOutputProgramWindow addOutputProgramPropWindow = new AddOutputProgramWindow(_panel, eDataType.eDataTypeTS,
+			AddOutputProgramWindow addOutputProgramPropWindow = new AddOutputProgramWindow(_panel, eDataType.Encoded,
 				inputProgram.Component, _component.GetOutputProgramsEnumerator());
 			addOutputProgramPropWindow.Owner = Window.GetWindow(this);
 
@@ -416,7 +416,7 @@ namespace DradaTia
 			else
 			{
 				_statisticsMenuItem.Visibility = System.Windows.Visibility.Visible;
-				_statisticsMenuItem.IsEnabled = _component.Graph.State == SLGGraphState.eGraphStateRunning;
+				_statisticsMenuItem.IsEnabled = _component.Graph.State == SLGGraphState.Running;
 			}
 
 			// Editing commands appear only in configuring mode. Collapsed removes their space from

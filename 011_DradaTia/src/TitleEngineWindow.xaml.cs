@@ -36,7 +36,7 @@ namespace DradaTia
 
 			// Any type other than HD maps to index 0. The indexes follow the XAML item order SD,
 			// HD.
-			_typeComboBox.SelectedIndex = titleEngine.TitleEngineType == SLGTitleEngineType.eTitleEngineTypeHD ? 1 : 0;
+			_typeComboBox.SelectedIndex = titleEngine.TitleEngineType == SLGTitleEngineType.HD ? 1 : 0;
 			_typeComboBox.IsEnabled = !_isReadOnly;
 
 			_propertyGrid = new System.Windows.Forms.PropertyGrid();
@@ -195,7 +195,7 @@ namespace DradaTia
 
 			// The type is read even when read-only, but it is sent to the engine only when
 			// writable.
-			_titleEngineType = _typeComboBox.SelectedIndex == 1 ? SLGTitleEngineType.eTitleEngineTypeHD : SLGTitleEngineType.eTitleEngineTypeSD;
+			_titleEngineType = _typeComboBox.SelectedIndex == 1 ? SLGTitleEngineType.HD : SLGTitleEngineType.SD;
 
 			if (_titleEngine != null && obj != null && !_isReadOnly)
 			{

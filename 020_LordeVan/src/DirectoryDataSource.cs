@@ -163,7 +163,7 @@ namespace LordeVan
             if (column < 0 || column >= row.Length)
                 return null;
 
-            return Path.GetFileName(row[column]);
+            return System.IO.Path.GetFileName(row[column]);
         }
 
         /// <summary>

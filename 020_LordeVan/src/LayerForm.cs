@@ -88,6 +88,12 @@ namespace LordeVan
         /// </summary>
         public TitlesLayer TitlesLayer { get; private set; }
 
+        protected override string GetPersistString()
+        {
+            // MainForm.GetDockContent finds the layer by the Id after the type name.
+            return GetType().ToString() + " " + TitlesLayer.Id;
+        }
+
         /// <summary>
         /// Размер иконок шаблонов титров.
         /// </summary>

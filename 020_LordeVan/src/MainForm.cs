@@ -232,6 +232,7 @@ namespace LordeVan
 					try
 					{
 						_dockPanel = new WeifenLuo.WinFormsUI.Docking.DockPanel();
+						_dockPanel.Theme = new WeifenLuo.WinFormsUI.Docking.PlainTheme();
 						_dockPanel.DockTopPortion = 0.1;
 						_mainPanel.Controls.Add(_dockPanel);
 						_dockPanel.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -575,6 +576,7 @@ namespace LordeVan
             // The dock panel is created after the forms but before RestoreWindows, which shows
             // them in it.
             _dockPanel = new WeifenLuo.WinFormsUI.Docking.DockPanel();
+            _dockPanel.Theme = new WeifenLuo.WinFormsUI.Docking.PlainTheme();
 			_dockPanel.DockTopPortion = 0.1;
 			_mainPanel.Controls.Add(_dockPanel);
             _dockPanel.Dock = System.Windows.Forms.DockStyle.Fill;

@@ -13,7 +13,6 @@ using WeifenLuo.WinFormsUI.Docking;
 using LordeVan.Resources;
 using SLTitleHelperLib;
 
-using DranoVia.Misc;
 
 namespace LordeVan
 {

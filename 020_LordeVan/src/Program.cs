@@ -34,7 +34,7 @@ namespace LordeVan
                         string path = Application.CommonAppDataPath;
                         // CommonAppDataPath ends in a version folder, so dropping the last segment
                         // gives a data folder shared by all versions.
-                        path = path.Substring(0, path.LastIndexOf('\\'));
+                        path = Path.GetDirectoryName(path);
                         if (key != null)
                         {
                             // A DefaultDir value in the machine key overrides the folder; without
@@ -121,7 +121,12 @@ namespace LordeVan
                     using (System.Threading.Mutex mutex = new System.Threading.Mutex(true, Application.ProductName + " " + instance, out createNew_))
                     {
                         if (createNew_)
+                        {
+                            // The probe gives its mutex back, so the name is free again for the
+                            // mutex held for the whole run below.
+                            mutex.ReleaseMutex();
                             break;
+                        }
                     }
                 }
             }

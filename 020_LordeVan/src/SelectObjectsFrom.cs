@@ -39,6 +39,8 @@ namespace LordeVan
 
 		private SLTMTitleCommon.TitleObjectBase _selectedTitleObject;
 
+		private TitleRegionBase _selectedTitleElement;
+
 		private TableLayoutPanel tableLayoutPanel2;
 
 		/// <summary>
@@ -75,6 +77,7 @@ namespace LordeVan
 			{
 				this._tableLayoutPanel1.Controls.Remove((Control)this._dockPanel);
 				this._dockPanel = new DockPanel();
+				this._dockPanel.Theme = new PlainTheme();
 				this._tableLayoutPanel1.Controls.Add((Control)this._dockPanel, 0, 0);
 				this._dockPanel.ActiveAutoHideContent = (IDockContent)null;
 				this._dockPanel.Dock = DockStyle.Fill;
@@ -253,7 +256,7 @@ namespace LordeVan
 			windowGradient.InactiveTabGradient = tabGradient5;
 			dockPaneStripSkin.ToolWindowGradient = windowGradient;
 			dockPanelSkin.DockPaneStripSkin = dockPaneStripSkin;
-			this._dockPanel.Skin = dockPanelSkin;
+			this._dockPanel.Theme = new PlainTheme();
 			this.AcceptButton = (IButtonControl)this._okButton;
 			resources.ApplyResources((object)this, "$this");
 			this.AutoScaleMode = AutoScaleMode.Font;

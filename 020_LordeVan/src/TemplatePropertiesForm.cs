@@ -310,7 +310,7 @@ namespace LordeVan
             dockPaneStripToolWindowGradient1.InactiveTabGradient = tabGradient7;
             dockPaneStripSkin1.ToolWindowGradient = dockPaneStripToolWindowGradient1;
             dockPanelSkin1.DockPaneStripSkin = dockPaneStripSkin1;
-            _dockPanel.Skin = dockPanelSkin1;
+            _dockPanel.Theme = new PlainTheme();
             // 
             // TemplatePropertiesForm
             // 

@@ -256,9 +256,9 @@ namespace LordeVan
                     // A new element gets only this mode's region. The other mode stays null until
                     // that mode is updated.
                     if (mode == ViewMode.Preview)
-                        _titleElements.Add(new TemplateTitleElement(this, enumerator.Current as TitleRegionRunTime, null));
+                        _titleElements.Add(new TemplateTitleElement(this, new TitleRegionRunTime[] { enumerator.Current as TitleRegionRunTime, null }));
                     else
-                        _titleElements.Add(new TemplateTitleElement(this, null, enumerator.Current as TitleRegionRunTime));
+                        _titleElements.Add(new TemplateTitleElement(this, new TitleRegionRunTime[] { null, enumerator.Current as TitleRegionRunTime }));
                 }
             }
         }

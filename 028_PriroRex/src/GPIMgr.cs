@@ -104,8 +104,7 @@ namespace PriroRex
 				try
 				{
 					// Получение Com-объекта
-					Type objectType = Type.GetTypeFromCLSID(new Guid("01C24032-4ABD-4750-9507-C248814E6759"));
-					_gpiMgr = (SLGPIMgr)Activator.CreateInstance(objectType);
+					_gpiMgr = new SLGPIMgr();	// CLSID 01C24032-4ABD-4750-9507-C248814E6759
 					_bInitialized = true;	// если дошли до сюда - не произошло никаких исключений
 				}
 				catch (Exception)

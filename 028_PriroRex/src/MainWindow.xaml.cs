@@ -7,11 +7,9 @@ using System.Windows.Data;
 using PriroRex.Properties;
 using System.Runtime.CompilerServices;
 using RenraLio;
-using SLSportAPILib;
 using PriroRex.Log;
 using System.Xml.Serialization;
 using System.Windows.Threading;
-using PriroRex.Common;
 
 
 namespace PriroRex
@@ -256,6 +254,7 @@ namespace PriroRex
             dlg.StartGPIDesc = this.Settings.StartGPIDesc;
             dlg.StopGPIDesc = this.Settings.StopGPIDesc;
             dlg.UseBoardsGoals = this.Settings.UseBoardsGoals;
+            dlg.UseBoardsFouls = this.Settings.UseBoardsFouls;
             dlg.UseBoardsPenalties = this.Settings.UseBoardPenalties;
             dlg.UsePenaltyID = this.Settings.UsePenaltyID;
 
@@ -269,6 +268,7 @@ namespace PriroRex
                 this.Settings.VhlInfoAddr = dlg.VhlInfoAddr;
                 this.Settings.UseBoard = dlg.UseBoard;
                 this.Settings.UseBoardsGoals = dlg.UseBoardsGoals;
+                this.Settings.UseBoardsFouls = dlg.UseBoardsFouls;
                 this.Settings.UseBoardPenalties = dlg.UseBoardsPenalties;
                 this.Settings.UsePenaltyID = dlg.UsePenaltyID;
                 this.Settings.StartGPIDesc = dlg.StartGPIDesc;

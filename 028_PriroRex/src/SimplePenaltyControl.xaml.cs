@@ -1,4 +1,3 @@
-using SLTimeClient;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,3 @@
-using SLTimeClient;
 using System.Windows.Controls;
 using System.Windows.Threading;
 

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
-using SLGetFENVEREXInfoNS;
+using SLGetVHLInfoNS;
 using DalvaVia;
 
 namespace PriroRex
@@ -64,14 +64,14 @@ namespace PriroRex
 			get { return _bTableExist; }
 		}
 
-		private FenverexInfoInternal _fenverexInfoInternal = new FenverexInfoInternal();
+		private VhlInfoInternal _vhlInfoInternal = new VhlInfoInternal();
 
-		public FenverexInfoInternal FenverexInfoInternal
+		public VhlInfoInternal VhlInfoInternal
 		{
-			get { return _fenverexInfoInternal; }
+			get { return _vhlInfoInternal; }
 		}
 
-		private FenverexInfoMgr _fenverexInfoMgr;
+		private VhlInfoMgr _vhlInfoMgr;
 
 		private Settings _settings;
 
@@ -94,27 +94,24 @@ namespace PriroRex
 
 		#region Constructors
 
-		public TimeMgr(FenverexInfoMgr fenverexInfoMgr, Settings settings, GameDesc localGameDesc, DatabaseMgr databaseMgr)
+		public TimeMgr(VhlInfoMgr vhlInfoMgr, Settings settings, GameDesc localGameDesc, DatabaseMgr databaseMgr)
 		{
-			_fenverexInfoInternal.TimeMgr = this;
+			_vhlInfoInternal.TimeMgr = this;
 
-			_fenverexInfoMgr = fenverexInfoMgr;
+			_vhlInfoMgr = vhlInfoMgr;
 			_settings = settings;
 			_localGameDesc = localGameDesc;
 			_databaseMgr = databaseMgr;
 
-			_fenverexInfoInternal.IsReverseTime = localGameDesc.IsReverseTime;
+			_vhlInfoInternal.IsReverseTime = localGameDesc.IsReverseTime;
 
-			_fenverexInfoInternal.MaxPenaltyCount = localGameDesc.MaxPenaltyCount;
+			_vhlInfoInternal.MaxPenaltyCount = localGameDesc.MaxPenaltyCount;
 
 			try
 			{
-				// The scoreboard is a COM object created from its CLSID. If creation fails, the
-				// station can run only its own clock.
-				_sportTime =
-					(SLSportTime)
-						Activator.CreateInstance(
-							Marshal.GetTypeFromCLSID(new Guid("4084B7CB-B2DD-49FC-98B1-BBD364DEF274")));
+				// The scoreboard is the SLSportTime object (CLSID 4084B7CB-B2DD-49FC-98B1-BBD364DEF274).
+				// If creation fails, the station can run only its own clock.
+				_sportTime = new SLSportTime();
 				_bTableExist = true;
 			}
 			catch
@@ -131,14 +128,14 @@ namespace PriroRex
 		{
 			// The period advances only while LimitPeriod leaves it unchanged, which means the
 			// game's period limit has not been passed yet.
-			if (_localGameDesc.LimitPeriod(_fenverexInfoInternal.Period) == _fenverexInfoInternal.Period)
-				StartNextPeriod(_fenverexInfoInternal.Period + 1, false);
+			if (_localGameDesc.LimitPeriod(_vhlInfoInternal.Period) == _vhlInfoInternal.Period)
+				StartNextPeriod(_vhlInfoInternal.Period + 1, false);
 		}
 
 		public void PrevPeriod()
 		{
-			if (_fenverexInfoInternal.Period > 1)
-				StartNextPeriod(_fenverexInfoInternal.Period - 1, true);
+			if (_vhlInfoInternal.Period > 1)
+				StartNextPeriod(_vhlInfoInternal.Period - 1, true);
 		}
 
 		public double GetPeriodDuration(int nPeriodIndex)
@@ -148,10 +145,10 @@ namespace PriroRex
 
 		public double GetCurrentPeriodDuration()
 		{
-			lock (FenverexInfoInternal)
+			lock (VhlInfoInternal)
 			{
 				// Periods are 1-based and the duration index is 0-based.
-				return GetPeriodDuration(_fenverexInfoInternal.Period - 1);
+				return GetPeriodDuration(_vhlInfoInternal.Period - 1);
 			}
 		}
 
@@ -160,8 +157,8 @@ namespace PriroRex
 			if (_bStarted)
 				return;
 
-			if (_fenverexInfoMgr == null)
-				throw new InvalidOperationException("FenverexInfoMgr must not be null.");
+			if (_vhlInfoMgr == null)
+				throw new InvalidOperationException("VhlInfoMgr must not be null.");
 
 			if (_settings.UseBoard)
 			{
@@ -171,9 +168,9 @@ namespace PriroRex
 				}
 			}
 
-			_fenverexInfoMgr.InitChannelFactory();
+			_vhlInfoMgr.InitChannelFactory();
 
-			_fenverexInfoInternal.LastStartTime = DateTime.Now;
+			_vhlInfoInternal.LastStartTime = DateTime.Now;
 
 			_timeUpdateThreadStopEvent.Reset();
 
@@ -209,7 +206,7 @@ namespace PriroRex
 			_bStarted = false;
 			_bPaused = true;
 
-			_fenverexInfoMgr.DeinitChannelFactory();
+			_vhlInfoMgr.DeinitChannelFactory();
 
 			OnStatusChanged(_bStarted, _bPaused);
 		}
@@ -246,7 +243,7 @@ namespace PriroRex
 		{
 			_bPaused = false;
 
-			_fenverexInfoInternal.LastStartTime = DateTime.Now;
+			_vhlInfoInternal.LastStartTime = DateTime.Now;
 
 			_timeUpdateThreadPauseEvent.Set();
 
@@ -258,7 +255,7 @@ namespace PriroRex
 			if (!(_sportTime is ISLSportPenaltyReset))
 				return false;
 
-			return FenverexInfoInternal.Penalties.Count() > 0;
+			return VhlInfoInternal.Penalties.Count() > 0;
 		}
 
 		public bool ResetPenalty(bool bIsOwn, int nPlayerNumber, Window parent, string title)
@@ -269,7 +266,7 @@ namespace PriroRex
 			if (sportPenaltyReset == null || sportPenaltyTime == null)
 				return false;
 
-			for (uint count = 0; count < FenverexInfoInternal.MaxPenaltyCount; count++)
+			for (uint count = 0; count < VhlInfoInternal.MaxPenaltyCount; count++)
 			{
 				int playerNumber;
 				double time;
@@ -306,7 +303,7 @@ namespace PriroRex
 
 			ISLSportPenaltyTime sportPenaltyTime = _sportTime as ISLSportPenaltyTime;
 
-			for (uint count = 0; count < FenverexInfoInternal.MaxPenaltyCount; count++)
+			for (uint count = 0; count < VhlInfoInternal.MaxPenaltyCount; count++)
 			{
 				if (sportPenaltyTime != null)
 				{
@@ -325,13 +322,13 @@ namespace PriroRex
 						if (_databaseMgr != null)
 							playerTeamName = bTeam2 ? _databaseMgr.Team2TableRowDesc.Name : _databaseMgr.Team1TableRowDesc.Name;
 
-						_fenverexInfoInternal.AddPenalty(!bTeam2, playerTeamName, playerNumber, Math.Round(time),
-							Math.Round(_fenverexInfoInternal.ForwardTime), true);
+						_vhlInfoInternal.AddPenalty(!bTeam2, playerTeamName, playerNumber, Math.Round(time),
+							Math.Round(_vhlInfoInternal.ForwardTime), true);
 					}
 				}
 			}
 
-			_fenverexInfoInternal.RemoveNonexistentPenalty(!bTeam2, listTablePlayerNumbers);
+			_vhlInfoInternal.RemoveNonexistentPenalty(!bTeam2, listTablePlayerNumbers);
 		}
 
 		private void SetTableFouls()
@@ -350,14 +347,14 @@ namespace PriroRex
 					if (!decimal.TryParse(ret, out dValue))
 						dValue = 0;
 
-					_fenverexInfoInternal.Team1Fouls = (int) dValue;
+					_vhlInfoInternal.Team1Fouls = (int) dValue;
 
 					sportTimeEx.GetInfo(10, out ret);
 
 					if (!decimal.TryParse(ret, out dValue))
 						dValue = 0;
 
-					_fenverexInfoInternal.Team2Fouls = (int) dValue;
+					_vhlInfoInternal.Team2Fouls = (int) dValue;
 				}
 			}
 			catch (Exception e)
@@ -383,38 +380,38 @@ namespace PriroRex
 
 					// The score list is sized to exactly Period entries before any indexing, so
 					// that Period - 1 is valid.
-					while (_fenverexInfoInternal.Period > _fenverexInfoInternal.Team1PeriodsScore.Count)
+					while (_vhlInfoInternal.Period > _vhlInfoInternal.Team1PeriodsScore.Count)
 					{
-						_fenverexInfoInternal.Team1PeriodsScore.Add(0);
+						_vhlInfoInternal.Team1PeriodsScore.Add(0);
 					}
 
-					while (_fenverexInfoInternal.Period < _fenverexInfoInternal.Team1PeriodsScore.Count)
+					while (_vhlInfoInternal.Period < _vhlInfoInternal.Team1PeriodsScore.Count)
 					{
-						_fenverexInfoInternal.Team1PeriodsScore.RemoveAt(_fenverexInfoInternal.Team1PeriodsScore.Count - 1);
+						_vhlInfoInternal.Team1PeriodsScore.RemoveAt(_vhlInfoInternal.Team1PeriodsScore.Count - 1);
 					}
 
-					if (_fenverexInfoInternal.Period == 1)
+					if (_vhlInfoInternal.Period == 1)
 					{
-						_fenverexInfoInternal.Team1PeriodsScore[_fenverexInfoInternal.Period - 1] = (int) dValue;
+						_vhlInfoInternal.Team1PeriodsScore[_vhlInfoInternal.Period - 1] = (int) dValue;
 					}
 					else
 					{
 						// The board total has fallen below the sum of the earlier periods, meaning
 						// the board was reset. All earlier periods are zeroed and the whole board
 						// total goes into the current period.
-						if (dValue < Helper.GetTotalScoreExcludingLastPeriod(_fenverexInfoInternal.Team1PeriodsScore))
+						if (dValue < Helper.GetTotalScoreExcludingLastPeriod(_vhlInfoInternal.Team1PeriodsScore))
 						{
-							for (int count = 0; count < _fenverexInfoInternal.Team1PeriodsScore.Count; count++)
+							for (int count = 0; count < _vhlInfoInternal.Team1PeriodsScore.Count; count++)
 							{
-								_fenverexInfoInternal.Team1PeriodsScore[count] = 0;
+								_vhlInfoInternal.Team1PeriodsScore[count] = 0;
 							}
-							_fenverexInfoInternal.Team1PeriodsScore[_fenverexInfoInternal.Period - 1] = (int) dValue;
+							_vhlInfoInternal.Team1PeriodsScore[_vhlInfoInternal.Period - 1] = (int) dValue;
 						}
 						else
 						{
 							// The current period gets the board total minus the earlier periods.
 							// For example, a total of 5 with 1+2 scored before gives 2.
-							_fenverexInfoInternal.Team1PeriodsScore[_fenverexInfoInternal.Period - 1] = (int)dValue - Helper.GetTotalScoreExcludingLastPeriod(_fenverexInfoInternal.Team1PeriodsScore);
+							_vhlInfoInternal.Team1PeriodsScore[_vhlInfoInternal.Period - 1] = (int)dValue - Helper.GetTotalScoreExcludingLastPeriod(_vhlInfoInternal.Team1PeriodsScore);
 						}
 					}
 				}
@@ -434,33 +431,33 @@ namespace PriroRex
 					if (!decimal.TryParse(ret, out dValue))
 						dValue = 0;
 
-					while (_fenverexInfoInternal.Period > _fenverexInfoInternal.Team2PeriodsScore.Count)
+					while (_vhlInfoInternal.Period > _vhlInfoInternal.Team2PeriodsScore.Count)
 					{
-						_fenverexInfoInternal.Team2PeriodsScore.Add(0);
+						_vhlInfoInternal.Team2PeriodsScore.Add(0);
 					}
 
-					while (_fenverexInfoInternal.Period < _fenverexInfoInternal.Team2PeriodsScore.Count)
+					while (_vhlInfoInternal.Period < _vhlInfoInternal.Team2PeriodsScore.Count)
 					{
-						_fenverexInfoInternal.Team2PeriodsScore.RemoveAt(_fenverexInfoInternal.Team2PeriodsScore.Count - 1);
+						_vhlInfoInternal.Team2PeriodsScore.RemoveAt(_vhlInfoInternal.Team2PeriodsScore.Count - 1);
 					}
 
-					if (_fenverexInfoInternal.Period == 1)
+					if (_vhlInfoInternal.Period == 1)
 					{
-						_fenverexInfoInternal.Team2PeriodsScore[_fenverexInfoInternal.Period - 1] = (int) dValue;
+						_vhlInfoInternal.Team2PeriodsScore[_vhlInfoInternal.Period - 1] = (int) dValue;
 					}
 					else
 					{
-						if (dValue < Helper.GetTotalScoreExcludingLastPeriod(_fenverexInfoInternal.Team2PeriodsScore))
+						if (dValue < Helper.GetTotalScoreExcludingLastPeriod(_vhlInfoInternal.Team2PeriodsScore))
 						{
-							for (int count = 0; count < _fenverexInfoInternal.Team2PeriodsScore.Count; count++)
+							for (int count = 0; count < _vhlInfoInternal.Team2PeriodsScore.Count; count++)
 							{
-								_fenverexInfoInternal.Team2PeriodsScore[count] = 0;
+								_vhlInfoInternal.Team2PeriodsScore[count] = 0;
 							}
-							_fenverexInfoInternal.Team2PeriodsScore[_fenverexInfoInternal.Period - 1] = (int) dValue;
+							_vhlInfoInternal.Team2PeriodsScore[_vhlInfoInternal.Period - 1] = (int) dValue;
 						}
 						else
 						{
-							_fenverexInfoInternal.Team2PeriodsScore[_fenverexInfoInternal.Period - 1] = (int)dValue - Helper.GetTotalScoreExcludingLastPeriod(_fenverexInfoInternal.Team2PeriodsScore);
+							_vhlInfoInternal.Team2PeriodsScore[_vhlInfoInternal.Period - 1] = (int)dValue - Helper.GetTotalScoreExcludingLastPeriod(_vhlInfoInternal.Team2PeriodsScore);
 						}
 					}
 				}
@@ -472,65 +469,64 @@ namespace PriroRex
 
 		public void ResetBacktimer()
 		{
-			lock (_fenverexInfoInternal)
+			lock (_vhlInfoInternal)
 			{
-				_fenverexInfoInternal.BackTimerTime = _localGameDesc.BackTimerDuration;
-				_fenverexInfoInternal.StartBackTimerTime = _localGameDesc.BackTimerDuration;
-				_fenverexInfoInternal.BackTimeStartTime = DateTime.Now;
-				_fenverexInfoInternal.BackTimerLastUpdateTime = DateTime.Now;
+				_vhlInfoInternal.BackTimerTime = _localGameDesc.BackTimerDuration;
+				_vhlInfoInternal.StartBackTimerTime = _localGameDesc.BackTimerDuration;
+				_vhlInfoInternal.BackTimeStartTime = DateTime.Now;
+				_vhlInfoInternal.BackTimerLastUpdateTime = DateTime.Now;
 			}
 		}
 
 		private void StartNextTablePeriod(int period)
 		{
-			_fenverexInfoInternal.Period = period;
+			_vhlInfoInternal.Period = period;
 
-			foreach (var penalty in _fenverexInfoInternal.PenaltiesInternal)
+			foreach (var penalty in _vhlInfoInternal.PenaltiesInternal)
 			{
 				penalty.StartPenaltyTime = Math.Round(penalty.CurrentPenaltyTime);
 				penalty.StartTime = 0;
 			}
 
-			_databaseMgr.CreateScores(_fenverexInfoInternal);
+			_databaseMgr.CreateScores(_vhlInfoInternal);
 
-			if (_fenverexInfoInternal.Period == 1)
+			if (_vhlInfoInternal.Period == 1)
 			{
-				_fenverexInfoInternal.Team1PeriodsScore.Clear();
-				_fenverexInfoInternal.Team2PeriodsScore.Clear();
-			}
-			else
-			{
-				while (_fenverexInfoInternal.Team1PeriodsScore.Count < _fenverexInfoInternal.Period)
-				{
-					_fenverexInfoInternal.Team1PeriodsScore.Add(0);
-					_fenverexInfoInternal.Team2PeriodsScore.Add(0);
-				}
+				_vhlInfoInternal.Team1PeriodsScore.Clear();
+				_vhlInfoInternal.Team2PeriodsScore.Clear();
 			}
 
-			while (_fenverexInfoInternal.Team1PeriodsScore.Count > _fenverexInfoInternal.Period)
+			// Pads both lists so that index Period - 1 exists, period 1 included.
+			while (_vhlInfoInternal.Team1PeriodsScore.Count < _vhlInfoInternal.Period)
 			{
-				_fenverexInfoInternal.Team1PeriodsScore.RemoveAt(_fenverexInfoInternal.Team1PeriodsScore.Count - 1);
-				_fenverexInfoInternal.Team2PeriodsScore.RemoveAt(_fenverexInfoInternal.Team2PeriodsScore.Count - 1);
+				_vhlInfoInternal.Team1PeriodsScore.Add(0);
+				_vhlInfoInternal.Team2PeriodsScore.Add(0);
 			}
 
-			_fenverexInfoInternal.Team1PeriodsScore[_fenverexInfoInternal.Period - 1] = 0;
-			_fenverexInfoInternal.Team2PeriodsScore[_fenverexInfoInternal.Period - 1] = 0;
+			while (_vhlInfoInternal.Team1PeriodsScore.Count > _vhlInfoInternal.Period)
+			{
+				_vhlInfoInternal.Team1PeriodsScore.RemoveAt(_vhlInfoInternal.Team1PeriodsScore.Count - 1);
+				_vhlInfoInternal.Team2PeriodsScore.RemoveAt(_vhlInfoInternal.Team2PeriodsScore.Count - 1);
+			}
+
+			_vhlInfoInternal.Team1PeriodsScore[_vhlInfoInternal.Period - 1] = 0;
+			_vhlInfoInternal.Team2PeriodsScore[_vhlInfoInternal.Period - 1] = 0;
 
 			OnDataUpdated();
 		}
 
 		public void StartNextPeriod(int period, bool bContinue)
 		{
-			_fenverexInfoInternal.StartTime = DateTime.Now;
-			_fenverexInfoInternal.StartFenverexTime = 0;
-			_fenverexInfoInternal.IsRunning = true;
-			_fenverexInfoInternal.Time = 0;
+			_vhlInfoInternal.StartTime = DateTime.Now;
+			_vhlInfoInternal.StartVhlTime = 0;
+			_vhlInfoInternal.IsRunning = true;
+			_vhlInfoInternal.Time = 0;
 			ResetBacktimer();
-			_fenverexInfoInternal.Period = period;
-			_fenverexInfoInternal.Team1Fouls = 0;
-			_fenverexInfoInternal.Team2Fouls = 0;
+			_vhlInfoInternal.Period = period;
+			_vhlInfoInternal.Team1Fouls = 0;
+			_vhlInfoInternal.Team2Fouls = 0;
 
-			foreach (var penalty in _fenverexInfoInternal.PenaltiesInternal)
+			foreach (var penalty in _vhlInfoInternal.PenaltiesInternal)
 			{
 				penalty.StartPenaltyTime = Math.Round(penalty.CurrentPenaltyTime);
 				penalty.StartTime = 0;
@@ -539,31 +535,30 @@ namespace PriroRex
 			// Не продолжение и не с таблицы
 			if (!bContinue)
 			{
-				_databaseMgr.CreateScores(_fenverexInfoInternal);
+				_databaseMgr.CreateScores(_vhlInfoInternal);
 
-				if (_fenverexInfoInternal.Period == 1)
+				if (_vhlInfoInternal.Period == 1)
 				{
-					_fenverexInfoInternal.Team1PeriodsScore.Clear();
-					_fenverexInfoInternal.Team2PeriodsScore.Clear();
-				}
-				else
-				{
-					while (_fenverexInfoInternal.Team1PeriodsScore.Count < _fenverexInfoInternal.Period)
-					{
-						_fenverexInfoInternal.Team1PeriodsScore.Add(0);
-						_fenverexInfoInternal.Team2PeriodsScore.Add(0);
-					}
+					_vhlInfoInternal.Team1PeriodsScore.Clear();
+					_vhlInfoInternal.Team2PeriodsScore.Clear();
 				}
 
-				_fenverexInfoInternal.Team1PeriodsScore[_fenverexInfoInternal.Period - 1] = 0;
-				_fenverexInfoInternal.Team2PeriodsScore[_fenverexInfoInternal.Period - 1] = 0;
+				// Pads both lists so that index Period - 1 exists, period 1 included.
+				while (_vhlInfoInternal.Team1PeriodsScore.Count < _vhlInfoInternal.Period)
+				{
+					_vhlInfoInternal.Team1PeriodsScore.Add(0);
+					_vhlInfoInternal.Team2PeriodsScore.Add(0);
+				}
+
+				_vhlInfoInternal.Team1PeriodsScore[_vhlInfoInternal.Period - 1] = 0;
+				_vhlInfoInternal.Team2PeriodsScore[_vhlInfoInternal.Period - 1] = 0;
 			}
 
 			// When going back, the scores of later periods are dropped.
-			while (_fenverexInfoInternal.Team1PeriodsScore.Count > _fenverexInfoInternal.Period)
+			while (_vhlInfoInternal.Team1PeriodsScore.Count > _vhlInfoInternal.Period)
 			{
-				_fenverexInfoInternal.Team1PeriodsScore.RemoveAt(_fenverexInfoInternal.Team1PeriodsScore.Count - 1);
-				_fenverexInfoInternal.Team2PeriodsScore.RemoveAt(_fenverexInfoInternal.Team2PeriodsScore.Count - 1);
+				_vhlInfoInternal.Team1PeriodsScore.RemoveAt(_vhlInfoInternal.Team1PeriodsScore.Count - 1);
+				_vhlInfoInternal.Team2PeriodsScore.RemoveAt(_vhlInfoInternal.Team2PeriodsScore.Count - 1);
 			}
 
 			OnDataUpdated();
@@ -572,39 +567,39 @@ namespace PriroRex
 		public void GameFinish()
 		{
 			_bFinished = true;
-			lock (_fenverexInfoInternal)
+			lock (_vhlInfoInternal)
 			{
 				_bPaused = true;
 
 				// Finishing marks every period as played and moves to the last one. A reverse
 				// local clock shows full time and anything else shows 0.
 				_nLastValidPeriodIndex = _localGameDesc.PeriodsCount - 1;
-				_fenverexInfoInternal.Period = _localGameDesc.PeriodsCount;
+				_vhlInfoInternal.Period = _localGameDesc.PeriodsCount;
 
-				_fenverexInfoInternal.Time = (_fenverexInfoInternal.IsReverseTime && !_settings.UseBoard)
-					? Helper.SecondsInMinutes*_localGameDesc.PeriodDuration(_fenverexInfoInternal.Period - 1)
+				_vhlInfoInternal.Time = (_vhlInfoInternal.IsReverseTime && !_settings.UseBoard)
+					? Helper.SecondsInMinutes*_localGameDesc.PeriodDuration(_vhlInfoInternal.Period - 1)
 					: 0.0;
 
-				_fenverexInfoInternal.IsRunning = false;
+				_vhlInfoInternal.IsRunning = false;
 
 				ResetBacktimer();
 
-				_fenverexInfoInternal.Penalties.Clear();
-				_fenverexInfoInternal.PenaltiesInternal.Clear();
+				_vhlInfoInternal.Penalties.Clear();
+				_vhlInfoInternal.PenaltiesInternal.Clear();
 
-				while (_fenverexInfoInternal.Team1PeriodsScore.Count < _fenverexInfoInternal.Period)
+				while (_vhlInfoInternal.Team1PeriodsScore.Count < _vhlInfoInternal.Period)
 				{
-					_fenverexInfoInternal.Team1PeriodsScore.Add(0);
-					_fenverexInfoInternal.Team2PeriodsScore.Add(0);
+					_vhlInfoInternal.Team1PeriodsScore.Add(0);
+					_vhlInfoInternal.Team2PeriodsScore.Add(0);
 				}
 
-				_fenverexInfoInternal.Team1PeriodsScore[_fenverexInfoInternal.Period - 1] = 0;
-				_fenverexInfoInternal.Team2PeriodsScore[_fenverexInfoInternal.Period - 1] = 0;
+				_vhlInfoInternal.Team1PeriodsScore[_vhlInfoInternal.Period - 1] = 0;
+				_vhlInfoInternal.Team2PeriodsScore[_vhlInfoInternal.Period - 1] = 0;
 
-				while (_fenverexInfoInternal.Team1PeriodsScore.Count > _fenverexInfoInternal.Period)
+				while (_vhlInfoInternal.Team1PeriodsScore.Count > _vhlInfoInternal.Period)
 				{
-					_fenverexInfoInternal.Team1PeriodsScore.RemoveAt(_fenverexInfoInternal.Team1PeriodsScore.Count - 1);
-					_fenverexInfoInternal.Team2PeriodsScore.RemoveAt(_fenverexInfoInternal.Team2PeriodsScore.Count - 1);
+					_vhlInfoInternal.Team1PeriodsScore.RemoveAt(_vhlInfoInternal.Team1PeriodsScore.Count - 1);
+					_vhlInfoInternal.Team2PeriodsScore.RemoveAt(_vhlInfoInternal.Team2PeriodsScore.Count - 1);
 				}
 			}
 			OnDataUpdated();
@@ -612,7 +607,7 @@ namespace PriroRex
 
 		public void Reset()
 		{
-			lock (_fenverexInfoInternal)
+			lock (_vhlInfoInternal)
 			{
 				try
 				{
@@ -627,21 +622,21 @@ namespace PriroRex
 
 				// The index -1 means that no period has been played yet.
 				_nLastValidPeriodIndex = -1;
-				_fenverexInfoInternal.Period = 1;
-				_fenverexInfoInternal.StartTime = DateTime.Now;
-				_fenverexInfoInternal.StartFenverexTime = 0;
-				_fenverexInfoInternal.IsRunning = true;
-				_fenverexInfoInternal.Time = 0;
+				_vhlInfoInternal.Period = 1;
+				_vhlInfoInternal.StartTime = DateTime.Now;
+				_vhlInfoInternal.StartVhlTime = 0;
+				_vhlInfoInternal.IsRunning = true;
+				_vhlInfoInternal.Time = 0;
 				ResetBacktimer();
 
-				_fenverexInfoInternal.Penalties.Clear();
-				_fenverexInfoInternal.PenaltiesInternal.Clear();
+				_vhlInfoInternal.Penalties.Clear();
+				_vhlInfoInternal.PenaltiesInternal.Clear();
 
-				_databaseMgr.CreateScores(_fenverexInfoInternal);
-				_fenverexInfoInternal.Team1PeriodsScore.Clear();
-				_fenverexInfoInternal.Team2PeriodsScore.Clear();
-				_fenverexInfoInternal.Team1PeriodsScore.Add(0);
-				_fenverexInfoInternal.Team2PeriodsScore.Add(0);
+				_databaseMgr.CreateScores(_vhlInfoInternal);
+				_vhlInfoInternal.Team1PeriodsScore.Clear();
+				_vhlInfoInternal.Team2PeriodsScore.Clear();
+				_vhlInfoInternal.Team1PeriodsScore.Add(0);
+				_vhlInfoInternal.Team2PeriodsScore.Add(0);
 			}
 			OnDataUpdated();
 		}
@@ -652,13 +647,13 @@ namespace PriroRex
 
 		private void TimeUpdateThread()
 		{
-			_databaseMgr.LoadScores(_fenverexInfoInternal);
+			_databaseMgr.LoadScores(_vhlInfoInternal);
 
-			bool bContinue = (_fenverexInfoInternal.Period != 1);
+			bool bContinue = (_vhlInfoInternal.Period != 1);
 
 			// Scores are loaded before the period is chosen. A stored period other than 1 resumes
 			// that period without recreating its scores.
-			StartNextPeriod((bContinue) ? _fenverexInfoInternal.Period : 1, bContinue);
+			StartNextPeriod((bContinue) ? _vhlInfoInternal.Period : 1, bContinue);
 
 			// A value of -1 means the board did not report a direction, and the GUI's
 			// IsReverseTime decides instead.
@@ -680,17 +675,17 @@ namespace PriroRex
 				{
 					if (_bFinished)
 					{
-						lock (_fenverexInfoInternal)
+						lock (_vhlInfoInternal)
 						{
-							_fenverexInfoMgr.PrepareFENVEREXInfo(_fenverexInfoInternal);
+							_vhlInfoMgr.PrepareVHLInfo(_vhlInfoInternal);
 						}
 					}
 					else if (_bPaused)
 					{
-						lock (_fenverexInfoInternal)
+						lock (_vhlInfoInternal)
 						{
-							_fenverexInfoInternal.IsRunning = false;
-							_fenverexInfoMgr.PrepareFENVEREXInfo(_fenverexInfoInternal);
+							_vhlInfoInternal.IsRunning = false;
+							_vhlInfoMgr.PrepareVHLInfo(_vhlInfoInternal);
 						}
 					}
 					else
@@ -702,22 +697,22 @@ namespace PriroRex
 						{
 							if (!_settings.UseBoard)
 							{
-								lock (_fenverexInfoInternal)
+								lock (_vhlInfoInternal)
 								{
-									_fenverexInfoInternal.IsRunning = true;
-									_fenverexInfoInternal.StartTime = DateTime.Now;
-									_fenverexInfoInternal.StartFenverexTime = _fenverexInfoInternal.Time;
-									_fenverexInfoInternal.LastUpdateTime = DateTime.Now;
-									_fenverexInfoInternal.StartBackTimerTime = _fenverexInfoInternal.BackTimerTime;
-									_fenverexInfoInternal.BackTimeStartTime = DateTime.Now;
-									_fenverexInfoInternal.BackTimerLastUpdateTime = DateTime.Now;
+									_vhlInfoInternal.IsRunning = true;
+									_vhlInfoInternal.StartTime = DateTime.Now;
+									_vhlInfoInternal.StartVhlTime = _vhlInfoInternal.Time;
+									_vhlInfoInternal.LastUpdateTime = DateTime.Now;
+									_vhlInfoInternal.StartBackTimerTime = _vhlInfoInternal.BackTimerTime;
+									_vhlInfoInternal.BackTimeStartTime = DateTime.Now;
+									_vhlInfoInternal.BackTimerLastUpdateTime = DateTime.Now;
 								}
 							}
 						}
 
-						lock (_fenverexInfoInternal)
+						lock (_vhlInfoInternal)
 						{
-							_fenverexInfoInternal.LastUpdateTime = DateTime.Now;
+							_vhlInfoInternal.LastUpdateTime = DateTime.Now;
 
 							if (_settings.UseBoard)
 							{
@@ -733,7 +728,7 @@ namespace PriroRex
 
 									if (sportTime2 != null)
 									{
-										long nLastTicks = _fenverexInfoInternal.LastUpdateTime.ToFileTime();
+										long nLastTicks = _vhlInfoInternal.LastUpdateTime.ToFileTime();
 										sportTime2.GetEstPlayTime((ulong) nLastTicks, out nRequestPeriodNum, out fSecondTime);
 									}
 								}
@@ -773,7 +768,7 @@ namespace PriroRex
 													// first period. It is taken from PeriodDuration(0)
 													// without the conversion to seconds that
 													// GetPeriodDuration applies.
-													fSecondTime = (nTimeDir == 0 || (nTimeDir == -1 && _fenverexInfoInternal.IsReverseTime))
+													fSecondTime = (nTimeDir == 0 || (nTimeDir == -1 && _vhlInfoInternal.IsReverseTime))
 														? _localGameDesc.PeriodDuration(0)
 														: 0.0; //= сбросим время на конец первого периода при обратном времени, иначе на 0
 													break;
@@ -793,7 +788,7 @@ namespace PriroRex
 													// counting up. A negative index falls back to period
 													// 1.
 													nRequestPeriodNum = (uint) (1 + ((_nLastValidPeriodIndex < 0) ? 0 : _nLastValidPeriodIndex));
-													fSecondTime = (nTimeDir == 0 || (nTimeDir == -1 && _fenverexInfoInternal.IsReverseTime))
+													fSecondTime = (nTimeDir == 0 || (nTimeDir == -1 && _vhlInfoInternal.IsReverseTime))
 														? 0.0
 														: _localGameDesc.PeriodDuration(_nLastValidPeriodIndex);
 													break;
@@ -809,7 +804,7 @@ namespace PriroRex
 											case 'E':
 												{
 													nRequestPeriodNum = (uint) _localGameDesc.PeriodsCount;
-													fSecondTime = (nTimeDir == 0 || (nTimeDir == -1 && _fenverexInfoInternal.IsReverseTime))
+													fSecondTime = (nTimeDir == 0 || (nTimeDir == -1 && _vhlInfoInternal.IsReverseTime))
 														? 0.0
 														: _localGameDesc.PeriodDuration(_localGameDesc.PeriodsCount - 1);
 													break;
@@ -826,19 +821,19 @@ namespace PriroRex
 								if (nRequestPeriodNum < 1)
 									nRequestPeriodNum = 1;
 
-								_fenverexInfoInternal.Time = fSecondTime;
+								_vhlInfoInternal.Time = fSecondTime;
 
 								// У нас IsReverseTime описанное в ГУИ должно учитывать пользователя чтобы время было корректно
-								if (nTimeDir == 0 || (nTimeDir == -1 && _fenverexInfoInternal.IsReverseTime))
+								if (nTimeDir == 0 || (nTimeDir == -1 && _vhlInfoInternal.IsReverseTime))
 								{
 									// The board reports remaining time when it counts down, so
 									// forward time is the period length minus that value. For
 									// example, 1200 - 450 = 750 s elapsed.
-									_fenverexInfoInternal.ForwardTime = GetPeriodDuration((int) nRequestPeriodNum - 1) - fSecondTime;
+									_vhlInfoInternal.ForwardTime = GetPeriodDuration((int) nRequestPeriodNum - 1) - fSecondTime;
 								}
 								else
 								{
-									_fenverexInfoInternal.ForwardTime = fSecondTime;
+									_vhlInfoInternal.ForwardTime = fSecondTime;
 								}
 
 								ISLSportAttackTime sportAttackTime = _sportTime as ISLSportAttackTime;
@@ -852,43 +847,43 @@ namespace PriroRex
 									sportAttackTime.GetAttackTimeInfo(out nBckTimerDir, out nBckTimerArrowDir, out nBckTimerIsPlayBld,
 										out fBckTimerTime);
 
-									_fenverexInfoInternal.BackTimerTime = (fBckTimerTime < 0) ? 0.0 : fBckTimerTime;
+									_vhlInfoInternal.BackTimerTime = (fBckTimerTime < 0) ? 0.0 : fBckTimerTime;
 
-									_fenverexInfoInternal.BackTimerLastUpdateTime = DateTime.Now;
+									_vhlInfoInternal.BackTimerLastUpdateTime = DateTime.Now;
 								}
 								else
 								{
 									// ищет дистанцию между изначальным значением на момент запуска таймера и
 									// тем когда начали его запускать. Ищет разницу между началом обратного отсчета.
-									double fBckTimerTime = _fenverexInfoInternal.StartBackTimerTime -
-									                       ((DateTime.Now.Ticks - _fenverexInfoInternal.BackTimeStartTime.Ticks)/10000000.0);
+									double fBckTimerTime = _vhlInfoInternal.StartBackTimerTime -
+									                       ((DateTime.Now.Ticks - _vhlInfoInternal.BackTimeStartTime.Ticks)/10000000.0);
 
-									_fenverexInfoInternal.BackTimerTime = (fBckTimerTime < 0) ? 0.0 : fBckTimerTime;
+									_vhlInfoInternal.BackTimerTime = (fBckTimerTime < 0) ? 0.0 : fBckTimerTime;
 
-									_fenverexInfoInternal.BackTimerLastUpdateTime = DateTime.Now;
+									_vhlInfoInternal.BackTimerLastUpdateTime = DateTime.Now;
 								}
 
 								// StatusChanged fires only when the board's run state flips.
 								// LastStartTime restarts on each start so that NonStopTime
 								// measures only the current run.
-								if (_fenverexInfoInternal.IsRunning != (isPlayTime != 0))
+								if (_vhlInfoInternal.IsRunning != (isPlayTime != 0))
 								{
 									if (isPlayTime != 0)
-										_fenverexInfoInternal.LastStartTime = DateTime.Now;
+										_vhlInfoInternal.LastStartTime = DateTime.Now;
 
 									OnStatusChanged(_bStarted, !(isPlayTime != 0));
 								}
 
-								_fenverexInfoInternal.IsRunning = (isPlayTime != 0);
+								_vhlInfoInternal.IsRunning = (isPlayTime != 0);
 
-								_fenverexInfoInternal.NonStopTime = (isPlayTime != 0)
-									? ((DateTime.Now.Ticks - _fenverexInfoInternal.LastStartTime.Ticks)/10000000.0)
+								_vhlInfoInternal.NonStopTime = (isPlayTime != 0)
+									? ((DateTime.Now.Ticks - _vhlInfoInternal.LastStartTime.Ticks)/10000000.0)
 									: 0;
 
 								// A change of period on the board replaces the local period and
 								// its score slot. StartNextTablePeriod does not reset the clock or
 								// the fouls, because these come from the board.
-								if (_fenverexInfoInternal.Period != (int) nRequestPeriodNum)
+								if (_vhlInfoInternal.Period != (int) nRequestPeriodNum)
 								{
 									StartNextTablePeriod((int) nRequestPeriodNum);
 								}
@@ -900,7 +895,7 @@ namespace PriroRex
 								}
 								else
 								{
-									_fenverexInfoInternal.ProcessPenaltiesTimes();
+									_vhlInfoInternal.ProcessPenaltiesTimes();
 								}
 
 								if (_settings.UseBoardsGoals)
@@ -913,16 +908,16 @@ namespace PriroRex
 									SetTableFouls();
 								}
 
-								_fenverexInfoMgr.PrepareFENVEREXInfo(_fenverexInfoInternal);
+								_vhlInfoMgr.PrepareVHLInfo(_vhlInfoInternal);
 							}
 							else
 							{
-								double fBckTimerTime = _fenverexInfoInternal.StartBackTimerTime -
-								                       ((DateTime.Now.Ticks - _fenverexInfoInternal.BackTimeStartTime.Ticks)/10000000.0);
-								_fenverexInfoInternal.BackTimerTime = (fBckTimerTime < 0) ? 0.0 : fBckTimerTime;
-								_fenverexInfoInternal.BackTimerLastUpdateTime = DateTime.Now;
+								double fBckTimerTime = _vhlInfoInternal.StartBackTimerTime -
+								                       ((DateTime.Now.Ticks - _vhlInfoInternal.BackTimeStartTime.Ticks)/10000000.0);
+								_vhlInfoInternal.BackTimerTime = (fBckTimerTime < 0) ? 0.0 : fBckTimerTime;
+								_vhlInfoInternal.BackTimerLastUpdateTime = DateTime.Now;
 
-								_fenverexInfoInternal.NonStopTime = ((DateTime.Now.Ticks - _fenverexInfoInternal.LastStartTime.Ticks)/10000000.0);
+								_vhlInfoInternal.NonStopTime = ((DateTime.Now.Ticks - _vhlInfoInternal.LastStartTime.Ticks)/10000000.0);
 
 								// Т.к. мы не подключаем доску, время идет согласно времени в котором набраны очки
 								double dPeriodDuration = GetCurrentPeriodDuration();
@@ -930,24 +925,24 @@ namespace PriroRex
 								// is reached; there it is clamped to the period duration and the
 								// manager pauses itself, so the operator must unpause or start the
 								// next period.
-								if (_fenverexInfoInternal.Time < dPeriodDuration)
+								if (_vhlInfoInternal.Time < dPeriodDuration)
 								{
-									_fenverexInfoInternal.ForwardTime = _fenverexInfoInternal.StartFenverexTime +
-									                               ((_fenverexInfoInternal.LastUpdateTime.Ticks - _fenverexInfoInternal.StartTime.Ticks)/
+									_vhlInfoInternal.ForwardTime = _vhlInfoInternal.StartVhlTime +
+									                               ((_vhlInfoInternal.LastUpdateTime.Ticks - _vhlInfoInternal.StartTime.Ticks)/
 									                               10000000.0); // Подсчитали ForwardTime
-									_fenverexInfoInternal.Time = _fenverexInfoInternal.ForwardTime;
-									_fenverexInfoInternal.ProcessPenaltiesTimes();
+									_vhlInfoInternal.Time = _vhlInfoInternal.ForwardTime;
+									_vhlInfoInternal.ProcessPenaltiesTimes();
 
-									_fenverexInfoMgr.PrepareFENVEREXInfo(_fenverexInfoInternal);
+									_vhlInfoMgr.PrepareVHLInfo(_vhlInfoInternal);
 								}
 								else
 								{
-									_fenverexInfoInternal.IsRunning = false;
-									_fenverexInfoInternal.ForwardTime = dPeriodDuration;
-									_fenverexInfoInternal.Time = dPeriodDuration;
+									_vhlInfoInternal.IsRunning = false;
+									_vhlInfoInternal.ForwardTime = dPeriodDuration;
+									_vhlInfoInternal.Time = dPeriodDuration;
 									PauseTimeUpdate();
 
-									_fenverexInfoMgr.PrepareFENVEREXInfo(_fenverexInfoInternal);
+									_vhlInfoMgr.PrepareVHLInfo(_vhlInfoInternal);
 								}
 							}
 
@@ -956,15 +951,15 @@ namespace PriroRex
 							// only once its forward time passes the midpoint plus ten seconds, for
 							// example beyond 610 s of a 1200 s period. The fallback branch applies
 							// when the period index has gone backwards.
-							if (_fenverexInfoInternal.Period != _nLastValidPeriodIndex + 1)
+							if (_vhlInfoInternal.Period != _nLastValidPeriodIndex + 1)
 							{
-								if (_fenverexInfoInternal.Period >= _nLastValidPeriodIndex)
+								if (_vhlInfoInternal.Period >= _nLastValidPeriodIndex)
 								{
-									if (_fenverexInfoInternal.ForwardTime * 2.0 > GetCurrentPeriodDuration() + 10.0)
+									if (_vhlInfoInternal.ForwardTime * 2.0 > GetCurrentPeriodDuration() + 10.0)
 									{
-										_nLastValidPeriodIndex = _fenverexInfoInternal.Period - 1;
+										_nLastValidPeriodIndex = _vhlInfoInternal.Period - 1;
 										Trace.WriteLine(String.Format(" ++++++++++++++++ _nLastValidPeriodIndex = {0}, ForwardTime={1}/{2}",
-											_nLastValidPeriodIndex, _fenverexInfoInternal.ForwardTime,
+											_nLastValidPeriodIndex, _vhlInfoInternal.ForwardTime,
 											GetCurrentPeriodDuration()));
 									}
 								}
@@ -974,18 +969,18 @@ namespace PriroRex
 									// new period is taken as valid only while its forward time is
 									// still under the midpoint minus ten seconds, for example
 									// below 595 s of a 1200 s period.
-									if (_fenverexInfoInternal.ForwardTime * 2.0 + 10.0 < GetCurrentPeriodDuration())
+									if (_vhlInfoInternal.ForwardTime * 2.0 + 10.0 < GetCurrentPeriodDuration())
 									{
-										_nLastValidPeriodIndex = _fenverexInfoInternal.Period - 1;
+										_nLastValidPeriodIndex = _vhlInfoInternal.Period - 1;
 										Trace.WriteLine(String.Format(" ---------------- _nLastValidPeriodIndex = {0}, ForwardTime={1}/{2}",
-											_nLastValidPeriodIndex, _fenverexInfoInternal.ForwardTime,
+											_nLastValidPeriodIndex, _vhlInfoInternal.ForwardTime,
 											GetCurrentPeriodDuration()));
 									}
 								}
 							}
 						}
 					}
-					_fenverexInfoMgr.SendFENVEREXInfo();
+					_vhlInfoMgr.SendVHLInfo();
 				}
 				catch
 				{
@@ -998,7 +993,7 @@ namespace PriroRex
 				{
 					// Scores are saved and listeners notified on every iteration, including failed
 					// ones.
-					_databaseMgr.UpdateScores(_fenverexInfoInternal);
+					_databaseMgr.UpdateScores(_vhlInfoInternal);
 					OnDataUpdated();
 				}
 			} while (!(_timeUpdateThreadStopEvent.WaitOne(_cWaitTimeout)));

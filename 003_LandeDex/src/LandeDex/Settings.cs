@@ -11,8 +11,8 @@ namespace LandeDex
 
 	#region Settings
 	/// <summary>
-	/// Per-user settings kept under HKCU. Load and Save write only the two addresses and
-	/// StopTimeDuringAddTime to the registry; the GPI descriptors go through GPIDesc.Load/Save
+	/// Per-user settings kept under HKCU. Load and Save write only the two addresses,
+	/// StopTimeDuringAddTime and ReverseTime to the registry; the GPI descriptors go through GPIDesc.Load/Save
 	/// under their own names.
 	/// </summary>
 	public class Settings : INotifyPropertyChanged
@@ -115,6 +115,11 @@ namespace LandeDex
 						bVal = false;
 					}
 					StopTimeDuringAddTime = bVal;
+					if (!Boolean.TryParse(registryKey.GetValue(_cReverseTime, Boolean.FalseString).ToString(), out bVal))
+					{
+						bVal = false;
+					}
+					ReverseTime = bVal;
 				}
 			}
 			// Any exception is swallowed, so a failure loading StartGPI also skips StopGPI.
@@ -140,6 +145,7 @@ namespace LandeDex
 					registryKey.SetValue(_cVhlInfoAddr, VhlInfoAddr, Microsoft.Win32.RegistryValueKind.String);
 					// Stored as text so that Load can read it back with Boolean.TryParse.
 					registryKey.SetValue(_cStopTimeDuringAddTime, StopTimeDuringAddTime.ToString(), Microsoft.Win32.RegistryValueKind.String);
+					registryKey.SetValue(_cReverseTime, ReverseTime.ToString(), Microsoft.Win32.RegistryValueKind.String);
 				}
 			}
 			// As in Load, a failure saving StartGPI also skips StopGPI.

@@ -33,10 +33,10 @@ namespace LandeDex
         private bool _bIsAddTimeShow = false;
 
         /// <summary>
-        /// One entry per kick, five kicks per team, all starting as INIT.
+        /// One entry per kick, five kicks per team, all starting as Initial.
         /// </summary>
-        public ShootoutState[] _team1ShootoutsState = new ShootoutState[5] { ShootoutState.INIT, ShootoutState.INIT, ShootoutState.INIT, ShootoutState.INIT, ShootoutState.INIT };
-        public ShootoutState[] _team2ShootoutsState = new ShootoutState[5] { ShootoutState.INIT, ShootoutState.INIT, ShootoutState.INIT, ShootoutState.INIT, ShootoutState.INIT };
+        public ShootoutState[] _team1ShootoutsState = new ShootoutState[5] { ShootoutState.Initial, ShootoutState.Initial, ShootoutState.Initial, ShootoutState.Initial, ShootoutState.Initial };
+        public ShootoutState[] _team2ShootoutsState = new ShootoutState[5] { ShootoutState.Initial, ShootoutState.Initial, ShootoutState.Initial, ShootoutState.Initial, ShootoutState.Initial };
         public bool _bIsShootouts = false;
 
         private int _currPeriodTeam1Score = 0;

@@ -1,4 +1,3 @@
-using SLSportAPILib;
 
 namespace PriroRex.Log
 {

@@ -1,5 +1,4 @@
 using System;
-using SLSportAPILib;
 using System.Diagnostics;
 using System.Text;
 

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-namespace SLStreamerLite
+namespace DradaTia
 {
 	/// <summary>
 	/// Connector on a graph item. Its GraphItem is whatever UserControl it gets as DataContext.

@@ -1,4 +1,4 @@
-namespace SLStreamerLite
+namespace DradaTia
 {
   using System;
   using System.Windows;

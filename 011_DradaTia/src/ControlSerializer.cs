@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace SLStreamerLite
+namespace DradaTia
 {
     class ControlSerializer
     {
