@@ -84,11 +84,10 @@ namespace ExtSQLDynamicInfoSource
                 AddTable(node);
                 cnt++;
             }
-            // Column tags are not added to cnt, so a SqlSelect holding only Column tags still
-            // triggers the "at least one tag" warning, although the column requests are loaded.
             foreach ( XmlNode node in command.SelectNodes(s_tagColumn) )
             {
                 AddColumn(node);
+                cnt++;
             }
             foreach ( XmlNode node in command.SelectNodes(s_tagRow) )
             {

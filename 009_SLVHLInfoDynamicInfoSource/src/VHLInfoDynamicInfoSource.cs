@@ -279,8 +279,7 @@ namespace SLVHLInfoDynamicInfoSource
             {
                 UpdateTimeoutsAndFouls(bLoad);
                 UpdateVolleyballParams(bLoad);
-                // Goalkeeper usage is not part of this sequence, so its value stays at the enum
-                // default.
+                UpdateGoalkeeperUsageParams(bLoad);
                 UpdatePeriod(bLoad);
                 // InfoLoaded is raised inside the lock and after every section has been read, so a
                 // handler sees a complete snapshot; a handler that blocks here also stalls the

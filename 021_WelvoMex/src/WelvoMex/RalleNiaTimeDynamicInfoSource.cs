@@ -22,7 +22,7 @@ namespace WelvoMex
         public const string s_team2IdStr = "1";
 
         //------------------------------------------------------------------------
-        private IRalleNiaPlayerInfo _ralleNiaPlayerInfo;
+        private ISLSportPlayerInfo _ralleNiaPlayerInfo;
         /// <summary>
         /// Guards the COM reference and _gameRTInfo together, so Infos never sees a half-applied
         /// update.
@@ -43,7 +43,7 @@ namespace WelvoMex
                 lock (_ralleNiaPlayerInfoLock)
                 {
                     // Creates the COM object only once; an existing instance is kept.
-                    _ralleNiaPlayerInfo = _ralleNiaPlayerInfo ?? Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("4084B7CB-B2DD-49FC-98B1-BBD364DEF274"))) as IRalleNiaPlayerInfo;
+                    _ralleNiaPlayerInfo = _ralleNiaPlayerInfo ?? new SLSportTime();
                     if (_ralleNiaPlayerInfo != null)
                     {
                         _ralleNiaPlayerInfo.GetMaxNumPlayers(out int x);

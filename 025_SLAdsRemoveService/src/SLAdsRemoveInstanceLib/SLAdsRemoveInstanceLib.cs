@@ -10,7 +10,6 @@ namespace SLAdsRemoveInstanceLib
     [ComImport]
     [Guid("2315FD07-8FFE-4269-8468-7C03694C7663")]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-    [TypeIdentifier]
     public interface ISLAdsRemPlayer
     {
         /// <summary>
@@ -132,7 +131,6 @@ namespace SLAdsRemoveInstanceLib
     /// Type-equivalence identity; scope GUID and full name must match the type library for the
     /// embedded enum to unify with the engine's.
     /// </summary>
-    [TypeIdentifier("938c6511-cc65-4598-8f58-4ecd83a4457d", "SLAdsRemoveInstanceLib.eSLAdsRemoverState")]
     public enum eSLAdsRemoverState
     {
         /// <summary>

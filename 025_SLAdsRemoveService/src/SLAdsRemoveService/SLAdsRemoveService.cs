@@ -46,7 +46,9 @@ namespace SLAdsRemoveService
                 try
                 {
                     Trace.WriteLine("SLAdsRemoveService::Check FDExtMgr");
-                    Marshal.ReleaseComObject(new FDExtMgr());
+                    FDExtMgr pFDExtMgr = new FDExtMgr();
+                    if (Marshal.IsComObject(pFDExtMgr))
+                        Marshal.ReleaseComObject(pFDExtMgr);
                 }
                 catch (Exception x)
                 {
@@ -59,7 +61,9 @@ namespace SLAdsRemoveService
                 try
                 {
                     Trace.WriteLine("SLAdsRemoveService::Check SLTMVideoPlayer4TE_OEM");
-                    Marshal.ReleaseComObject(new SLTMVideoPlayer4TE_OEM());
+                    SLTMVideoPlayer4TE_OEM pPlayer = new SLTMVideoPlayer4TE_OEM();
+                    if (Marshal.IsComObject(pPlayer))
+                        Marshal.ReleaseComObject(pPlayer);
                 }
                 catch (Exception x)
                 {
@@ -72,7 +76,9 @@ namespace SLAdsRemoveService
                 try
                 {
                     Trace.WriteLine("SLAdsRemoveService::Check SLGPIMgr");
-                    Marshal.ReleaseComObject(new SLGPIMgr());
+                    SLGPIMgr pGPIMgr = new SLGPIMgr();
+                    if (Marshal.IsComObject(pGPIMgr))
+                        Marshal.ReleaseComObject(pGPIMgr);
                 }
                 catch (Exception x)
                 {
@@ -116,7 +122,7 @@ namespace SLAdsRemoveService
                 }
                 m_Players.Clear();
 
-                if (m_MLCreator != null)
+                if (m_MLCreator != null && Marshal.IsComObject(m_MLCreator))
                 {
                     Marshal.ReleaseComObject(m_MLCreator);
                     m_MLCreator = null;
@@ -309,7 +315,7 @@ namespace SLAdsRemoveService
             {
                 FDExtMgr pFDExtMgr = new FDExtMgr();
 
-                int cnt = pFDExtMgr.get_FDObjectsCount();
+                int cnt = pFDExtMgr.FDObjectsCount;
                 int idx = 0;
                 while (idx < cnt)
                 {
@@ -329,7 +335,8 @@ namespace SLAdsRemoveService
                         break;
                     }
                 }
-                Marshal.ReleaseComObject(pFDExtMgr);
+                if (Marshal.IsComObject(pFDExtMgr))
+                    Marshal.ReleaseComObject(pFDExtMgr);
             }
             catch { }
 
@@ -361,7 +368,8 @@ namespace SLAdsRemoveService
 
                     szSignals += string.Format("{0}\t{0}\n", szGPIName); 
                 }
-                Marshal.ReleaseComObject(pGPIMgr);
+                if (Marshal.IsComObject(pGPIMgr))
+                    Marshal.ReleaseComObject(pGPIMgr);
             }
             catch { }
             return szSignals;
@@ -407,7 +415,8 @@ namespace SLAdsRemoveService
                     {
                         pFakePlayer.GetLicInfo(out nTotal, out nFree, out nUsed);
 
-                        Marshal.ReleaseComObject(pFakePlayer);
+                        if (Marshal.IsComObject(pFakePlayer))
+                            Marshal.ReleaseComObject(pFakePlayer);
                     }
                 }
                 catch
@@ -561,169 +570,5 @@ namespace SLAdsRemoveService
 			this.Installers.Add(serviceInstaller);
 			this.Installers.Add(processInstaller);
 		}
-	}
-}
-namespace FDExtSrvdLib
-{
-	[StructLayoutAttribute(LayoutKind.Sequential, Pack = 8)]
-	[TypeIdentifierAttribute("c03de31d-62ba-4114-ab08-06f493fb98ff", "FDExtSrvdLib.CBoardVideoParams")]
-	public struct CBoardVideoParams
-	{
-		public int m_DX;
-
-		public int m_DY;
-
-		public double m_FrameRate;
-
-		public double m_UpperFieldTimerShift;
-
-		public double m_LowerFieldTimerShift;
-
-		public int m_UpperFirst;
-	}
-
-	[TypeIdentifierAttribute("c03de31d-62ba-4114-ab08-06f493fb98ff", "FDExtSrvdLib.CFDCaptureVideoFormat")]
-	public enum CFDCaptureVideoFormat
-	{
-		FDCaptureVideoFormat_BGRA,
-		FDCaptureVideoFormat_BGR,
-		FDCaptureVideoFormat_UYVY,
-		FDCaptureVideoFormat_YUY2
-	}
-
-	[TypeIdentifierAttribute("c03de31d-62ba-4114-ab08-06f493fb98ff", "FDExtSrvdLib.CFDObjType")]
-	public enum CFDObjType
-	{
-		FDObjType_Any,
-		FDObjType_Board,
-		FDObjType_VideoSrc,
-		FDObjType_VideoOut,
-		FDObjType_TitleTarget,
-		FDObjType_ASISrc,
-		FDObjType_RawASISrc,
-		FDObjType_ASIOut,
-		FDObjType_RawASIOut,
-		FDObjType_VideoMixSrc,
-		FDObjType_VideoPreviewSrc,
-		FDObjType_VideoStereoSrc,
-		FDObjType_WatchDog,
-		FDObjType_GenlockSrc,
-		FDObjType_ColorKeyer,
-		FDObjType_AudioSrc,
-		FDObjType_AudioMixSrc,
-		FDObjType_SoundOut,
-		FDObjType_AudioAuxSrc,
-		FDObjType_RawSDISrc,
-		FDObjType_SyncGen,
-		FDObjType_FreeRunVideoSrc,
-		FDObjType_FreeRunAudioSrc,
-		FDObjType_Total
-	}
-
-	[StructLayoutAttribute(LayoutKind.Sequential, Pack = 4)]
-	[TypeIdentifierAttribute("c03de31d-62ba-4114-ab08-06f493fb98ff", "FDExtSrvdLib.CFDObjectInfo")]
-	public struct CFDObjectInfo
-	{
-		public int m_Valid;
-
-		public CFDObjType m_FDObjType;
-
-		[MarshalAsAttribute(UnmanagedType.ByValArray, SizeConst = 128, ArraySubType = (UnmanagedType)80)]
-		public ushort[] m_FDObjRegName;
-
-		[MarshalAsAttribute(UnmanagedType.ByValArray, SizeConst = 128, ArraySubType = (UnmanagedType)80)]
-		public ushort[] m_FDObjName;
-
-		[MarshalAsAttribute(UnmanagedType.ByValArray, SizeConst = 128, ArraySubType = (UnmanagedType)80)]
-		public ushort[] m_FDObjFriendlyName;
-
-		public int m_BoardIndex;
-
-		public int m_IndexInBoard;
-
-		public int m_ObjTypeChannel;
-
-		public int m_SoundChannels;
-
-		[MarshalAsAttribute(UnmanagedType.ByValArray, SizeConst = 128, ArraySubType = (UnmanagedType)80)]
-		public ushort[] m_BoardName;
-
-		[MarshalAsAttribute(UnmanagedType.ByValArray, SizeConst = 128, ArraySubType = (UnmanagedType)80)]
-		public ushort[] m_BoardType;
-	}
-
-	[GuidAttribute("B0DB2F49-3FEC-4547-A259-219C25962984")]
-	[ComImportAttribute()]
-	[InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIUnknown)]
-	[TypeIdentifierAttribute]
-	public interface IFDCaptureVideo
-	{
-		[MethodImplAttribute(MethodImplOptions.InternalCall)]
-		void FDReadVideoFieldData(out byte Buffer, [InAttribute] uint cb, [InAttribute(), OutAttribute()] ref ulong pFrameNumber, out ulong pWSSFlags, [InAttribute()] CFDCaptureVideoFormat DataFormat, [InAttribute()] sbyte UpperField);
-
-		[MethodImplAttribute(MethodImplOptions.InternalCall)]
-		void FDGetVideoTime(out ulong pFrameNumber, out ulong pFrameTime);
-
-		[MethodImplAttribute(MethodImplOptions.InternalCall)]
-		void FDGetVideoParams(out CBoardVideoParams pVideoParams);
-	}
-}
-namespace MovieListLibraryLib
-{
-	[GuidAttribute("B5DA3527-A763-4D17-9D32-1A019FFF69BF")]
-	[ComImportAttribute()]
-	[InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIUnknown)]
-	[TypeIdentifierAttribute]
-	public interface ISLTMMovie
-	{
-		[MethodImplAttribute(MethodImplOptions.InternalCall)]
-		int Prepare([InAttribute] int targetUpperFieldFirst);
-
-		[MethodImplAttribute(MethodImplOptions.InternalCall)]
-		IntPtr GetCurrShot(out int pCx, out int pCy);
-	}
-
-	[GuidAttribute("DF794EA2-A568-44DA-BEF4-0B2FD59E1E10")]
-	[ComImportAttribute()]
-	[TypeIdentifierAttribute]
-	public interface ISLTMMovieCreator
-	{
-		[return: MarshalAsAttribute(UnmanagedType.Interface)]
-		[DispIdAttribute(3)]
-		[MethodImplAttribute(MethodImplOptions.InternalCall)]
-		ISLTMMovie CreateMovie([InAttribute] SLTMMovieType type, [InAttribute()] [MarshalAsAttribute(UnmanagedType.BStr)] string fileName, [InAttribute] int duration, [InAttribute] int fadeIn, [InAttribute] int fadeOut);
-	}
-
-	[GuidAttribute("C01820EB-B64E-4FA8-8583-F903956C21DA")]
-	[ComImportAttribute()]
-	[TypeIdentifierAttribute]
-	public interface ISLTMMovieTypes
-	{
-		[return: MarshalAsAttribute(UnmanagedType.BStr)]
-		[DispIdAttribute(1)]
-		[MethodImplAttribute(MethodImplOptions.InternalCall)]
-		string GetFilter([InAttribute] SLTMMovieType type);
-	}
-
-	[GuidAttribute("B4BC9F0D-9A1D-4251-95D9-E519939724CB")]
-	[TypeIdentifierAttribute("3b5e52d4-8ad2-4dde-8a9c-45b5987ae03c", "MovieListLibraryLib.SLTMMovieType")]
-	public enum SLTMMovieType
-	{
-		eMovieType_VideoAndAudio = -5,
-		eMovieType_AllAudio = -4,
-		eMovieType_AllImages = -3,
-		eMovieType_Film = -2,
-		eMovieType_AllMovies = -2,
-		eMovieType_All = -1,
-		eMovieType_Pause = 0,
-		eMovieType_Image = 1,
-		eMovieType_Avi = 2,
-		eMovieType_Mpeg2 = 3,
-		eMovieType_ASF = 4,
-		eMovieType_QT = 5,
-		eMovieType_Mxf = 6,
-		eMovieType_FFMpeg = 7,
-		eMovieType_Wav = 8,
-		eMovieType_Count = 9
 	}
 }

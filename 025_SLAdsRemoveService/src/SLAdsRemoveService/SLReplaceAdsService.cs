@@ -178,17 +178,20 @@ namespace SLAdsRemoveService
 #if !DEBUG
       if(m_Player != null)
       {
-        Marshal.ReleaseComObject(m_Player);
+        if(Marshal.IsComObject(m_Player))
+          Marshal.ReleaseComObject(m_Player);
         m_Player = null;
       }
       if(m_OutputPreview != null)
       {
-        Marshal.ReleaseComObject(m_OutputPreview);
+        if(Marshal.IsComObject(m_OutputPreview))
+          Marshal.ReleaseComObject(m_OutputPreview);
         m_OutputPreview = null;
       }
       if(m_InputPreview != null)
       {
-        Marshal.ReleaseComObject(m_InputPreview);
+        if(Marshal.IsComObject(m_InputPreview))
+          Marshal.ReleaseComObject(m_InputPreview);
         m_InputPreview = null;
       }
 #endif
@@ -220,7 +223,7 @@ namespace SLAdsRemoveService
         m_szDevice = szInfo[nTypeIndex[nCfgParamType]].Substring(szCfgParamName[nCfgParamType].Length).TrimEnd(charsToTrim);
 #if !DEBUG
         step = "Create SLAdsRemPlayer object";
-        m_Player = (SLAdsRemoveInstanceLib.ISLAdsRemPlayer)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("15DC69CC-87E6-4243-B9BB-954EF0D0E30B")));
+        m_Player = new SLAdsRemoveInstanceLib.SLAdsRemPlayer();
 
         step = "Find title engine object";
         FDExtSrvdLib.CFDObjectInfo oiObj = new FDExtSrvdLib.CFDObjectInfo();
@@ -228,7 +231,7 @@ namespace SLAdsRemoveService
         string szTitleEngineName = "";
         try
         {
-          FDExtSrvdLib.FDExtMgr mgrFDExt = (FDExtSrvdLib.FDExtMgr)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("2934125D-8DB2-483F-BCFC-0FEE30F2E533")));
+          FDExtSrvdLib.FDExtMgr mgrFDExt = new FDExtSrvdLib.FDExtMgr();
           int nObjCount = mgrFDExt.FDObjectsCount;
           for(int i = 0; i < nObjCount; )
           {
@@ -248,7 +251,8 @@ namespace SLAdsRemoveService
               break;
             }
           }
-		  Marshal.ReleaseComObject(mgrFDExt);
+		  if(Marshal.IsComObject(mgrFDExt))
+		    Marshal.ReleaseComObject(mgrFDExt);
         }
         catch
         {
@@ -305,7 +309,7 @@ namespace SLAdsRemoveService
         object objFDPreview_Output = null;
         try
         {
-          FDExtSrvdLib.FDExtMgr mgrFDExt = (FDExtSrvdLib.FDExtMgr)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("2934125D-8DB2-483F-BCFC-0FEE30F2E533")));
+          FDExtSrvdLib.FDExtMgr mgrFDExt = new FDExtSrvdLib.FDExtMgr();
           int nObjCount = mgrFDExt.FDObjectsCount;
           string szComposerOutName = wchar2string(oiObj.m_FDObjFriendlyName);
           for(int i = 0; i < nObjCount; )
@@ -324,7 +328,8 @@ namespace SLAdsRemoveService
               break;
             }
           }
-		  Marshal.ReleaseComObject(mgrFDExt);
+		  if(Marshal.IsComObject(mgrFDExt))
+		    Marshal.ReleaseComObject(mgrFDExt);
         }
         catch
         {
@@ -344,7 +349,7 @@ namespace SLAdsRemoveService
         {
           try
           {
-            FDExtSrvdLib.FDExtMgr mgrFDExt = (FDExtSrvdLib.FDExtMgr)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("2934125D-8DB2-483F-BCFC-0FEE30F2E533")));
+            FDExtSrvdLib.FDExtMgr mgrFDExt = new FDExtSrvdLib.FDExtMgr();
             int nObjCount = mgrFDExt.FDObjectsCount;
             for (int i = 0; i < nObjCount; )
             {
@@ -362,7 +367,8 @@ namespace SLAdsRemoveService
                 break;
               }
             }
-			Marshal.ReleaseComObject(mgrFDExt);
+			if(Marshal.IsComObject(mgrFDExt))
+			  Marshal.ReleaseComObject(mgrFDExt);
           }
           catch
           {
@@ -714,6 +720,58 @@ namespace SLAdsRemoveService
       SetCfgError("");
     }
 
+    // source 0: the logo file; 1: the input, 2: the output, one field scaled down; a JPEG (null when there is none)
+    public byte[] GetImage(MovieListLibraryLib.ISLTMMovieCreator pMLCreator, int nSourceType, ref uint nFrameIndex)
+    {
+      if(!m_bInited || (m_Player == null))
+        return null;
+      try
+      {
+        if(nSourceType == 0)
+        {
+          if(m_pLogo == null && m_szLogo != "" && pMLCreator != null)
+          {
+            MovieListLibraryLib.ISLTMMovie pLogo = pMLCreator.CreateMovie(MovieListLibraryLib.SLTMMovieType.eMovieType_Image, m_szLogo, 0, 0, 0);
+            int cx, cy;
+            pLogo.Prepare(1);
+            m_pLogo = EncodeImage(pLogo.GetCurrShot(out cx, out cy), cx, cy, 96, 96);
+            if(Marshal.IsComObject(pLogo))
+              Marshal.ReleaseComObject(pLogo);
+          }
+          return m_pLogo;
+        }
+
+        FDExtSrvdLib.IFDCaptureVideo pCapture = nSourceType == 1 ? m_InputPreview : m_OutputPreview;
+        if(pCapture == null)
+          return null;
+        FDExtSrvdLib.CBoardVideoParams oiViewBuf;
+        pCapture.FDGetVideoParams(out oiViewBuf);
+        ulong nFrame = m_nPreviewFrameNumber, nWSSFlags;
+        pCapture.FDReadVideoFieldData(out m_pBuffer4Image[0], (uint)m_nImageSize, ref nFrame, out nWSSFlags, FDExtSrvdLib.CFDCaptureVideoFormat.FDCaptureVideoFormat_BGRA, 1);
+        nFrameIndex = (uint)nFrame;
+        unsafe
+        {
+          fixed(byte* ptr = m_pBuffer4Image)
+          { // the field (dx x dy/2): SD to dx/2 x dy/2, HD to dx/4 x dy/4
+            int dx = oiViewBuf.m_DX / 2, dy = oiViewBuf.m_DY / 2;
+            if(oiViewBuf.m_DX > 1024)
+            {
+              dx = oiViewBuf.m_DX / 4;
+              dy = oiViewBuf.m_DY / 4;
+              Scale_4x2(ptr, dx, dy);
+            }
+            else
+              Scale_2x1(ptr, dx, dy);
+            return EncodeImage((IntPtr)ptr, dx, dy, 96, 96);
+          }
+        }
+      }
+      catch
+      {
+      }
+      return null;
+    }
+
     unsafe void Scale_2x1(byte* ptr, int dx, int dy)
     {
       byte* pLine_In = ptr;
@@ -757,19 +815,19 @@ namespace SLAdsRemoveService
 
     byte[] EncodeImage(IntPtr buffer, int dx, int dy, double dpiX, double dpiY)
     {
-
-      System.Windows.Media.Imaging.BitmapSource bitmapSource_out = System.Windows.Media.Imaging.BitmapSource.Create(dx, dy, dpiX, dpiY,
-        System.Windows.Media.PixelFormats.Pbgra32, null, buffer, dy * dx * 4, dx * 4);
-
-      System.Windows.Media.Imaging.JpegBitmapEncoder enc = new System.Windows.Media.Imaging.JpegBitmapEncoder();
-      enc.QualityLevel = 60;
-      enc.Frames.Clear();
-      enc.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(bitmapSource_out));
-      enc.FlipVertical = true;
-      MemoryStream ms = new MemoryStream(m_pBuffer4Encode);
-      enc.Save(ms);
-      ms.SetLength(ms.Position);
-      return ms.ToArray();
+      // GDI+ (System.Drawing), which Mono has, rather than WPF imaging
+      using(System.Drawing.Bitmap bitmap_out = new System.Drawing.Bitmap(dx, dy, dx * 4, System.Drawing.Imaging.PixelFormat.Format32bppRgb, buffer))
+      {
+        bitmap_out.SetResolution((float)dpiX, (float)dpiY);
+        bitmap_out.RotateFlip(System.Drawing.RotateFlipType.RotateNoneFlipY);
+        System.Drawing.Imaging.ImageCodecInfo enc = System.Drawing.Imaging.ImageCodecInfo.GetImageEncoders().First(c => c.FormatID == System.Drawing.Imaging.ImageFormat.Jpeg.Guid);
+        System.Drawing.Imaging.EncoderParameters quality = new System.Drawing.Imaging.EncoderParameters(1);
+        quality.Param[0] = new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 60L);
+        MemoryStream ms = new MemoryStream(m_pBuffer4Encode);
+        bitmap_out.Save(ms, enc, quality);
+        ms.SetLength(ms.Position);
+        return ms.ToArray();
+      }
     }
 
     private void Dispose(bool disposing)
@@ -781,17 +839,20 @@ namespace SLAdsRemoveService
         {
           if(m_Player != null)
           {
-            Marshal.ReleaseComObject(m_Player);
+            if(Marshal.IsComObject(m_Player))
+              Marshal.ReleaseComObject(m_Player);
             m_Player = null;
           }
           if(m_OutputPreview != null)
           {
-            Marshal.ReleaseComObject(m_OutputPreview);
+            if(Marshal.IsComObject(m_OutputPreview))
+              Marshal.ReleaseComObject(m_OutputPreview);
             m_OutputPreview = null;
           }
           if(m_InputPreview != null)
           {
-            Marshal.ReleaseComObject(m_InputPreview);
+            if(Marshal.IsComObject(m_InputPreview))
+              Marshal.ReleaseComObject(m_InputPreview);
             m_InputPreview = null;
           }
         }

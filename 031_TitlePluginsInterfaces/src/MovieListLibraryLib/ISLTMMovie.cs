@@ -7,7 +7,6 @@ namespace MovieListLibraryLib
     [Guid("B5DA3527-A763-4D17-9D32-1A019FFF69BF")]
     [ComImport()]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-    [TypeIdentifier]
     public interface ISLTMMovie
     {
         [MethodImpl(MethodImplOptions.InternalCall)]

@@ -6,7 +6,6 @@ namespace MovieListLibraryLib
 {
     [ComImport()]
     [Guid("DF794EA2-A568-44DA-BEF4-0B2FD59E1E10")]
-    [TypeIdentifier]
     public interface ISLTMMovieCreator
     {
         /// <summary>

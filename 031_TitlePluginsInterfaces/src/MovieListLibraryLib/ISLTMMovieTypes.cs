@@ -6,7 +6,6 @@ namespace MovieListLibraryLib
 {
     [Guid("C01820EB-B64E-4FA8-8583-F903956C21DA")]
     [ComImport()]
-    [TypeIdentifier]
     public interface ISLTMMovieTypes
     {
         [return: MarshalAs(UnmanagedType.BStr)]

@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 namespace MovieListLibraryLib
 {
     [Guid("B4BC9F0D-9A1D-4251-95D9-E519939724CB")]
-    [TypeIdentifier("3b5e52d4-8ad2-4dde-8a9c-45b5987ae03c", "MovieListLibraryLib.SLTMMovieType")]
     public enum SLTMMovieType
     {
         /// <summary>
