@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.ServiceModel;
 using System.Threading;
-using LorriTix.FensaZo;
+using FensaZo;
 
 namespace LorriTix
 {

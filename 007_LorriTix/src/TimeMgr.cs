@@ -81,7 +81,7 @@ namespace LorriTix
         {
             try
             {
-                _sportTime = (SLSportTime)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("4084B7CB-B2DD-49FC-98B1-BBD364DEF274")));
+                _sportTime = new SLSportTime();
                 // These casts give null when the object lacks the interface, so every later use
                 // has to check for null.
                 _sportAttackTime = _sportTime as ISLSportAttackTime;

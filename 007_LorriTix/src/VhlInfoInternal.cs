@@ -34,8 +34,8 @@ namespace LorriTix
     /// <summary>
     /// Five entries each; VhlInfoMgr sends at most _cShootoutCount of them.
     /// </summary>
-    public SLGetVHLInfoNS.ShootoutState[] _team1ShootoutsState = new SLGetVHLInfoNS.ShootoutState[] { SLGetVHLInfoNS.ShootoutState.NonActive, SLGetVHLInfoNS.ShootoutState.NonActive, SLGetVHLInfoNS.ShootoutState.NonActive, SLGetVHLInfoNS.ShootoutState.NonActive, SLGetVHLInfoNS.ShootoutState.NonActive };
-    public SLGetVHLInfoNS.ShootoutState[] _team2ShootoutsState = new SLGetVHLInfoNS.ShootoutState[] { SLGetVHLInfoNS.ShootoutState.NonActive, SLGetVHLInfoNS.ShootoutState.NonActive, SLGetVHLInfoNS.ShootoutState.NonActive, SLGetVHLInfoNS.ShootoutState.NonActive, SLGetVHLInfoNS.ShootoutState.NonActive };
+    public SLGetVHLInfoNS.ShootoutState[] _team1ShootoutsState = new SLGetVHLInfoNS.ShootoutState[] { SLGetVHLInfoNS.ShootoutState.NONE_ACTIVE_STATE, SLGetVHLInfoNS.ShootoutState.NONE_ACTIVE_STATE, SLGetVHLInfoNS.ShootoutState.NONE_ACTIVE_STATE, SLGetVHLInfoNS.ShootoutState.NONE_ACTIVE_STATE, SLGetVHLInfoNS.ShootoutState.NONE_ACTIVE_STATE };
+    public SLGetVHLInfoNS.ShootoutState[] _team2ShootoutsState = new SLGetVHLInfoNS.ShootoutState[] { SLGetVHLInfoNS.ShootoutState.NONE_ACTIVE_STATE, SLGetVHLInfoNS.ShootoutState.NONE_ACTIVE_STATE, SLGetVHLInfoNS.ShootoutState.NONE_ACTIVE_STATE, SLGetVHLInfoNS.ShootoutState.NONE_ACTIVE_STATE, SLGetVHLInfoNS.ShootoutState.NONE_ACTIVE_STATE };
 
     private readonly System.Collections.Generic.List<int> _team1PeriodsScore = new System.Collections.Generic.List<int>();
     public System.Collections.Generic.IReadOnlyList<int> Team1PeriodsScore { get { return (_team1PeriodsScore); } }

@@ -94,30 +94,30 @@ namespace TelvaVo
         }
 
         /// <summary>
-        /// Returns an HResult. The lists are cleared first so that a refill does not hit
+        /// Returns an HR. The lists are cleared first so that a refill does not hit
         /// Dictionary.Add on an existing key. Two listed devices with the same display name would
         /// still make Add throw.
         /// </summary>
         private int fillInputDeviceCmb()
         {
             if (Scheduler == null)
-                return HResult.E_FAIL;
+                return HR.E_FAIL;
 
             cmbInputDevice.Items.Clear();
             m_inputDevicesDict.Clear();
             m_inputDevicesDefaultDict.Clear();
 
-            int hr = HResult.S_OK;
+            int hr = HR.S_OK;
 
             SelreNix server;
-            // A failed lookup that still returned a server passes on its HResult. A null server
+            // A failed lookup that still returned a server passes on its HR. A null server
             // always gives E_FAIL, even when GetServer returned S_OK.
-            if ((hr = Scheduler.GetServer(Server, out server)) != HResult.S_OK || server == null)
+            if ((hr = Scheduler.GetServer(Server, out server)) != HR.S_OK || server == null)
             {
                 if (server != null)
                     return hr;
                 else
-                    return HResult.E_FAIL;
+                    return HR.E_FAIL;
             }
 
             // Refreshes the server's device list before enumerating it.
@@ -129,11 +129,11 @@ namespace TelvaVo
             foreach (var deviceType in inputDevices)
             {
                 eDataType type;
-                if (deviceType.GetDataType(deviceType.DeviceType, out type) == HResult.S_OK)
+                if (deviceType.GetDataType(deviceType.DeviceType, out type) == HR.S_OK)
                 {
                     // Input devices are accepted when the Video flag is set among other flags.
                     // Output devices, further down, must be exactly Video.
-                    if ((type & eDataType.Video) == eDataType.Video)
+                    if ((type & eDataType.Raw) == eDataType.Raw)
                     {
                         cmbInputDevice.Items.Add(deviceType.DisplayName);
 
@@ -156,13 +156,13 @@ namespace TelvaVo
 
             cmbInputDevice.SelectedItem = InputDeviceName;
 
-            return HResult.S_OK;
+            return HR.S_OK;
         }
 
         private int fillOutputDeviceCmb()
         {
             if (Scheduler == null)
-                return HResult.E_FAIL;
+                return HR.E_FAIL;
 
             cmbOutputDevice.Items.Clear();
             m_outputDevicesDict.Clear();
@@ -170,14 +170,14 @@ namespace TelvaVo
 
             SelreNix server;
 
-            int hr = HResult.S_OK;
+            int hr = HR.S_OK;
 
-            if ((hr = Scheduler.GetServer(Server, out server)) != HResult.S_OK || server == null)
+            if ((hr = Scheduler.GetServer(Server, out server)) != HR.S_OK || server == null)
             {
                 if (server != null)
                     return hr;
                 else
-                    return HResult.E_FAIL;
+                    return HR.E_FAIL;
             }
 
             server.UpdateOutputDevices();
@@ -187,10 +187,10 @@ namespace TelvaVo
             foreach (var deviceType in outputDevices)
             {
                 eDataType type;
-                if (deviceType.GetDataType(deviceType.DeviceType, out type) == HResult.S_OK)
+                if (deviceType.GetDataType(deviceType.DeviceType, out type) == HR.S_OK)
                 {
                     // IsValidFilter restricts outputs to the listed filter names.
-                    if (type == eDataType.Video && IsValidFilter(deviceType.FilterName))
+                    if (type == eDataType.Raw && IsValidFilter(deviceType.FilterName))
                     {
                         cmbOutputDevice.Items.Add(deviceType.DisplayName);
 
@@ -207,7 +207,7 @@ namespace TelvaVo
                 }
             }
             cmbOutputDevice.SelectedItem = OutputDeviceName;
-            return HResult.S_OK;
+            return HR.S_OK;
         }
 
         /// <summary>

@@ -139,8 +139,7 @@ namespace TelvaVo
 
 			try
 			{
-				SLRegServiceLib.ISLDefaultDirectories defaultDir_ = (SLRegServiceLib.ISLDefaultDirectories)
-					Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("AF581F2B-A951-489B-AFE6-8D6D9D2D0B16")));
+				SLRegServiceLib.ISLDefaultDirectories defaultDir_ = new SLRegServiceLib.SLDefaultDirectories();
 				if (defaultDir_ != null)
 				{
 					_initDirectory = defaultDir_.GetDefaultDirectory();
@@ -190,7 +189,7 @@ namespace TelvaVo
 
 			try
 			{
-				m_msConnecton = (SLMSConnection)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("F392FA1B-1348-4AAD-8A0E-F1B0FFE6A893")));
+				m_msConnecton = new SLMSConnection();
 			}
 			catch (COMException ex)
 			{
@@ -225,7 +224,8 @@ namespace TelvaVo
 
 			if (m_msConnecton != null)
 			{
-				Marshal.ReleaseComObject(m_msConnecton);
+				if (Marshal.IsComObject(m_msConnecton))
+					Marshal.ReleaseComObject(m_msConnecton);
 				m_msConnecton = null;
 			}
 		}
@@ -279,7 +279,7 @@ namespace TelvaVo
 				Close();
 			}
 
-			var defaultDir = (SLRegServiceLib.ISLDefaultDirectories)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("AF581F2B-A951-489B-AFE6-8D6D9D2D0B16")));
+			var defaultDir = new SLRegServiceLib.SLDefaultDirectories();
 			string configFileName = String.Format("{0}\\{1}{2}{3}",
 				Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
 				Properties.Resources.Path_ApplSettings,
@@ -404,7 +404,7 @@ namespace TelvaVo
 
 			try
 			{
-				var defaultDir = (SLRegServiceLib.ISLDefaultDirectories)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("AF581F2B-A951-489B-AFE6-8D6D9D2D0B16")));
+				var defaultDir = new SLRegServiceLib.SLDefaultDirectories();
 				string unitDir = String.Format("{0}\\{1}",
 					Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
 					Properties.Resources.Path_ApplSettings);
@@ -1768,7 +1768,7 @@ namespace TelvaVo
 						server.GetGraphByName(task.Task.Name, out graph);
 						server.UpdateGraphs();
 
-						if (graph.State != SLGGraphState.SLGGraphState_Stop)
+						if (graph.State != SLGGraphState.Stopped)
 						{
 							throw new Exception(Properties.Resources.Err_EditInStopMode);
 						}
@@ -2032,7 +2032,7 @@ namespace TelvaVo
 					Cursor.Current = Cursors.WaitCursor;
 					// This waits up to 19 sleeps of 500 ms, about 9.5 s, for the graph to stop.
 					// Then the task and graph are deleted anyway.
-					while (graph != null && graph.State != SLGGraphState.SLGGraphState_Stop && ++graphCheckIndex < 20)
+					while (graph != null && graph.State != SLGGraphState.Stopped && ++graphCheckIndex < 20)
 					{
 						Thread.Sleep(500);
 						server.UpdateGraphs();
@@ -2208,8 +2208,7 @@ namespace TelvaVo
 		{
 			try
 			{
-				BeltaDexDialogLib.IShowAboutDlgDispatch oAbout = (BeltaDexDialogLib.IShowAboutDlgDispatch)Activator.CreateInstance(
-					Type.GetTypeFromCLSID(new Guid("92B01CAD-E832-4516-AE94-EB0BD965EDB6")));
+				BeltaDexDialogLib.IShowAboutDlgDispatch oAbout = new BeltaDexDialogLib.ShowAboutDlg();
 
 				BeltaDexDialogLib.IBeltaDexSetString oAboutString = oAbout as BeltaDexDialogLib.IBeltaDexSetString;
 				if (oAboutString != null)

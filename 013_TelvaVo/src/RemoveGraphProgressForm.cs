@@ -10,7 +10,6 @@ using System.Security.Authentication;
 using System.Threading;
 using System.Windows.Forms;
 using SLGraphClient;
-using SLRemoteFolderDialog;
 
 namespace TelvaVo
 {
@@ -87,7 +86,7 @@ namespace TelvaVo
                 // The condition is tested at most 20 times, so this waits up to 19 × 500 ms = 9.5
                 // s for the graph to stop, blocking the UI thread meanwhile because the tick runs
                 // on it.
-                while (graph != null && graph.State != SLGGraphState.SLGGS_STOPPED && ++count < 20)
+                while (graph != null && graph.State != SLGGraphState.Stopped && ++count < 20)
                 {
                     Thread.Sleep(500);
                     m_server.UpdateGraphs();

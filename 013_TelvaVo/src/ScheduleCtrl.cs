@@ -8,7 +8,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using SLGraphClient;
-using SLRemoteFolderDialog;
 using SLRegServiceLib;
 
 namespace TelvaVo
@@ -54,7 +53,7 @@ namespace TelvaVo
             InitializeComponent();
             // The COM class registered under this CLSID supplies the default directory; if it
             // returns null or empty, the user's Personal folder is used.
-            ISLDefaultDirectories defDirectories = (ISLDefaultDirectories)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("AF581F2B-A951-489B-AFE6-8D6D9D2D0B16")));
+            ISLDefaultDirectories defDirectories = new SLDefaultDirectories();
             PrevFolder = defDirectories.GetDefaultDirectory();
             if (String.IsNullOrEmpty(PrevFolder))
             {

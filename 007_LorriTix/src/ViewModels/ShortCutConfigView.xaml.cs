@@ -2,9 +2,10 @@ using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
-using AlnoLia.Commands;
-using RalleNiaTitler.Models;
+using SLBasketballFIBAReferee.Commands;
+using SLSportTitler.Models;
 using ShortCutsHelper.Implementations;
+using TitlePluginsInterfaces;
 
 namespace LorriTix.ViewModels {
 	internal class ShortCutConfigViewModel : INotifyPropertyChanged {

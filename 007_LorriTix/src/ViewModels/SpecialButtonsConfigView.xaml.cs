@@ -1,10 +1,11 @@
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using AlnoLia.Models;
+using SLBasketballFIBAReferee.Models;
 using System.Collections.Generic;
 using System.Linq;
-using RalleNiaTitler.Models;
+using SLSportTitler.Models;
+using ShortCutsHelper.Implementations;
 
 namespace LorriTix.ViewModels {
 	internal class SpecialButtonsConfigViewModel : INotifyPropertyChanged, IEditableObject {

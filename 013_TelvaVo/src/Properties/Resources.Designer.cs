@@ -479,6 +479,12 @@ namespace TelvaVo.Properties {
             }
         }
         
+        internal static string FilterName {
+            get {
+                return ResourceManager.GetString("FilterName", resourceCulture);
+            }
+        }
+        
         internal static string Format_DateTimePicker {
             get {
                 return ResourceManager.GetString("Format_DateTimePicker", resourceCulture);

@@ -43,4 +43,49 @@ namespace LanvaRex
     void HeapMinimize();
   }
 
+  /// <summary>
+  /// The shell's computer picker, rooted at the network neighbourhood.
+  /// </summary>
+  static class ComputerBrowser
+  {
+    private const int CSIDL_NETWORK = 0x0012;
+    private const int BIF_BROWSEFORCOMPUTER = 0x1000;
+    private const int MAX_PATH = 260;
+
+    [DllImport("shell32.dll")]
+    private static extern int SHGetMalloc(out IMalloc ppMalloc);
+    [DllImport("shell32.dll")]
+    private static extern int SHGetSpecialFolderLocation(IntPtr hwndOwner, int nFolder, out IntPtr ppidl);
+    [DllImport("shell32.dll")]
+    private static extern IntPtr SHBrowseForFolder(ref BrowseInfo bi);
+
+    /// <summary>
+    /// Returns the chosen computer's name, or null when the user cancels.
+    /// </summary>
+    public static string GetComputerName(string title)
+    {
+      IMalloc malloc;
+      IntPtr root = IntPtr.Zero, pidl = IntPtr.Zero;
+      SHGetMalloc(out malloc);
+      try
+      {
+        SHGetSpecialFolderLocation(IntPtr.Zero, CSIDL_NETWORK, out root);
+        BrowseInfo bi = new BrowseInfo();
+        bi.pidlRoot = root;
+        bi.displayName = new string('\0', MAX_PATH);
+        bi.title = title;
+        bi.flags = BIF_BROWSEFORCOMPUTER;
+        pidl = SHBrowseForFolder(ref bi);
+        return pidl != IntPtr.Zero ? bi.displayName : null;
+      }
+      finally
+      {
+        if (pidl != IntPtr.Zero)
+          malloc.Free(pidl);
+        if (root != IntPtr.Zero)
+          malloc.Free(root);
+      }
+    }
+  }
+
 }

@@ -249,8 +249,7 @@ namespace LanvaRex
             // Any COM failure is swallowed, so the About menu then does nothing.
             try
             {
-                System.Type ShowAboutDlgType = System.Type.GetTypeFromCLSID(new Guid("92B01CAD-E832-4516-AE94-EB0BD965EDB6"));
-                BeltaDexDialogLib.IShowAboutDlgDispatch ShowAboutDlg = Activator.CreateInstance(ShowAboutDlgType) as BeltaDexDialogLib.IShowAboutDlgDispatch;
+                BeltaDexDialogLib.IShowAboutDlgDispatch ShowAboutDlg = new BeltaDexDialogLib.ShowAboutDlg();
                 BeltaDexDialogLib.IBeltaDexSetString lShowAboutDlg2 = ShowAboutDlg as BeltaDexDialogLib.IBeltaDexSetString;
                 // The description string is set only when the second interface is available.
                 if (lShowAboutDlg2 != null)
@@ -826,7 +825,7 @@ namespace LanvaRex
             {
                 // If the GPI manager cannot be created, _gpiMgr stays null. Start and stop of the
                 // GPI thread then do nothing.
-                _gpiMgr = (CalroZo.SLGPIMgr)Activator.CreateInstance(System.Type.GetTypeFromCLSID(new Guid("01C24032-4ABD-4750-9507-C248814E6759")));
+                _gpiMgr = new CalroZo.SLGPIMgr();
                 _gpiMgr.Rescan(4096);
             }
             catch (Exception ex)
@@ -838,7 +837,7 @@ namespace LanvaRex
             // an OnAirButtons element.
             PrepareLayout();
 
-            SLRegServiceLib.SLDefaultDirectories lDefaultDirectories = (SLRegServiceLib.SLDefaultDirectories)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("AF581F2B-A951-489B-AFE6-8D6D9D2D0B16")));
+            SLRegServiceLib.SLDefaultDirectories lDefaultDirectories = new SLRegServiceLib.SLDefaultDirectories();
 
             string fullName = String.Format("{0}{1}{2}", lDefaultDirectories.GetSettingsDirectory(), System.IO.Path.DirectorySeparatorChar, "CallaTo.cfg");
             // Must follow manager creation, because buttons are built with _gpiMgr.
@@ -857,8 +856,7 @@ namespace LanvaRex
             }
             catch { }
 
-            SLRegServiceLib.SLDefaultDirectories lDefaultDirectories = (SLRegServiceLib.SLDefaultDirectories)Activator.CreateInstance(Type.GetTypeFromCLSID
-                (new Guid("AF581F2B-A951-489B-AFE6-8D6D9D2D0B16")));
+            SLRegServiceLib.SLDefaultDirectories lDefaultDirectories = new SLRegServiceLib.SLDefaultDirectories();
             string fullName = String.Format("{0}{1}{2}", lDefaultDirectories.GetSettingsDirectory(), System.IO.Path.DirectorySeparatorChar, "CallaTo.cfg");
             Save(fullName);
             SavePosition();

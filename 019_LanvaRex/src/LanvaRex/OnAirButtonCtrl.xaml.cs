@@ -499,14 +499,14 @@ namespace LanvaRex
             StringBuilder sb = new StringBuilder();
             int errCount = 0;
             // A communicator counts as failing if it has error text or if its status is anything
-            // other than Succeeded. For example, with three communicators where one is still
+            // other than Ok. For example, with three communicators where one is still
             // connecting, errCount is 1 and the tile stays in error. An empty list clears the
             // flag.
             foreach (OnAirCommunicator communicator in _communicators)
             {
                 sb.AppendLine(string.Format("{0} : {1} : {2}", communicator.OnAirSettings.Alias, communicator.ConnectionStatus, communicator.ErrorStateStr));
                 if (!string.IsNullOrEmpty(communicator.ErrorStateStr) 
-                    || communicator.ConnectionStatus != OnAirCommunicator.ConnectionState.Succeeded)
+                    || communicator.ConnectionStatus != OnAirCommunicator.enum_ConnectionStatus.Ok)
                 {
                     HaveErrors = true;
                     errCount++;

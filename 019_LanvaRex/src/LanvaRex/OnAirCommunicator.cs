@@ -350,12 +350,14 @@ namespace LanvaRex
                 return;
             if (_msConnecton != null)
             {
-                Marshal.ReleaseComObject(_msConnecton);
+                if (Marshal.IsComObject(_msConnecton))
+                    Marshal.ReleaseComObject(_msConnecton);
                 _msConnecton = null;
             }
             if (_msQueue != null)
             {
-                Marshal.ReleaseComObject(_msQueue);
+                if (Marshal.IsComObject(_msQueue))
+                    Marshal.ReleaseComObject(_msQueue);
                 _msQueue = null;
             }
             _onAirSettings.SetDefault();
@@ -492,7 +494,8 @@ namespace LanvaRex
                 return false;
             if (_msQueue != null)
             {
-                Marshal.ReleaseComObject(_msQueue);
+                if (Marshal.IsComObject(_msQueue))
+                    Marshal.ReleaseComObject(_msQueue);
                 _msQueue = null;
             }
             object lpQueue = null;
@@ -654,7 +657,7 @@ namespace LanvaRex
                         int resultCode;
                         string lpName, lpLabel, lpBody, lpCreationTime;
                         _msQueue.GetMessage(out errorCode, out resultCode,out type, out param1, out param2, out param3, out param4, 
-                            out lpName, out lpLabel, out lpCreationTime, out lpBody);
+                            out lpCreationTime, out lpLabel, out lpName, out lpBody);
                         _lastErrorCode = errorCode;
                         _lastResultCode = resultCode;
 
@@ -709,7 +712,8 @@ namespace LanvaRex
             }    
             if (!createNewQueue(this._onAirSettings.OnAirQueueName))
             {
-                Marshal.ReleaseComObject(_msConnecton);
+                if (Marshal.IsComObject(_msConnecton))
+                    Marshal.ReleaseComObject(_msConnecton);
                 _msConnecton = null;
                 string err = string.Format(Helper.ResolveString("CallaTo:Strings:Err_Queue_CreationFail"), _onAirSettings.OnAirQueueName);
                 this.ErrorStateStr = err;

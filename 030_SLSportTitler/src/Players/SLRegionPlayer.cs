@@ -18,7 +18,7 @@ namespace SLSportTitler.Players
     /// </summary>
     class SLRegionPlayer : IPlayer
     {
-        readonly SLResourceHolder _resourceHolder = (SLResourceHolder)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("D24014E7-AF25-4D11-8EFC-45F63B24B267")));
+        readonly SLResourceHolder _resourceHolder = new SLResourceHolder();
 
         SLTitleTarget _titleTarget;
         ISLTitleRegion _titleRegion;
@@ -413,7 +413,10 @@ namespace SLSportTitler.Players
             CloseRegion(_titleRegion);
             // Close must follow Start. The region is released and set to null, so later Pause and
             // Unpause calls return early.
-            Marshal.ReleaseComObject(_titleRegion);
+            if (Marshal.IsComObject(_titleRegion))
+            {
+                Marshal.ReleaseComObject(_titleRegion);
+            }
 
             _titleRegion = null;
         }

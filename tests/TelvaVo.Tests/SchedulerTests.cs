@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.ServiceModel;
+using System.Xml.Linq;
+using SLGraphClient;
+using Xunit;
+
+namespace TelvaVo.Tests
+{
+    /// <summary>Hosts the scheduler stand-in once for the tests (one host at a time on port 8732).</summary>
+    public sealed class SchedulerHost : IDisposable
+    {
+        public const string Address = "127.0.0.24";
+        readonly ServiceHost _host = SLGraphScheduler.Program.Start("http://" + Address + ":8732/SLGraphScheduler", new SLGraphScheduler.SchedulerService(Address));
+        public void Dispose() { _host.Close(); }
+    }
+
+    /// <summary>
+    /// The jobs behind the licence check (which the message-queue stand-in refuses), run through
+    /// MainForm, ScheduleCtrl and the helpers against the scheduler stand-in.
+    /// </summary>
+    public class SchedulerTests : IClassFixture<SchedulerHost>
+    {
+        const string BaseName = "TelvaVo.Base.news";
+        const string BaseGraph =
+            "<Graph Name=\"" + BaseName + "\">" +
+            "<OutputDevice Id=\"out1\" FilterName=\"SLWMEWriter\" DisplayName=\"Writer\" TypeDevice=\"0\" SubtypeDevice=\"0\">" +
+            "<Settings Id=\"1\" Name=\"Writer\"><Param ParamID=\"FileName\" Name=\"File name\" Value=\"base.wmv\"/>" +
+            "<Param ParamID=\"Split\" Name=\"File splitting interval\" Value=\"60\"/></Settings></OutputDevice></Graph>";
+
+        static SLGScheduler Connect(MainForm form)
+        {
+            var scheduler = new SLGScheduler();
+            Assert.Equal(0, scheduler.Connect(SchedulerHost.Address));
+            typeof(MainForm).GetField("m_scheduler", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, scheduler);
+            return scheduler;
+        }
+
+        /// <summary>
+        /// Add a recording to a base graph: the sub-graph copies the base graph with the new file
+        /// name, its schedule entry shows in the schedule tab, editing the base graph keeps the
+        /// sub-graph's file, and the tasks file written from it reads back equal.
+        /// </summary>
+        [Fact]
+        public void RecordingIsScheduledListedAndSaved()
+        {
+            using (var form = new MainForm())
+            {
+                SLGScheduler scheduler = Connect(form);
+                SelreNix server = scheduler.EnumerateServers().Single();
+                SLGGraph baseGraph, subGraph;
+                Assert.Equal(0, server.LoadGraph(BaseGraph, out baseGraph));
+                Assert.Equal("SLWMEWriter", GraphOperationHelper.FindOutputFilterName(baseGraph));
+
+                string file = Path.Combine(Path.GetTempPath(), "evening");
+                Assert.Equal(0, form.createSubGraph(server, baseGraph, file, 0, string.Empty, out subGraph));
+                Assert.StartsWith(BaseName + "_", subGraph.Name);
+                SLGScheduleTask entry;
+                DateTime start = DateTime.Now.AddHours(1);
+                Assert.Equal(0, scheduler.Schedule.AddTask(subGraph.Task, start, start.AddMinutes(30), true, out entry));
+
+                var tab = new ScheduleCtrl() { Scheduler = scheduler, ServerName = server.Name, GraphName = BaseName };
+                tab.ScheduleView.Columns.AddRange(Enumerable.Range(0, 5).Select(i => new System.Windows.Forms.ColumnHeader()).ToArray());
+                Assert.True(tab.updateSchedule());
+                var row = tab.ScheduleView.Items.Cast<System.Windows.Forms.ListViewItem>().Single();
+                Assert.Equal(file + ".wmv", row.Text);
+                Assert.Equal("Every day", row.SubItems[4].Text);
+                Assert.Equal(entry.Id, ((ScheduleTaskInfo)row.Tag).Id);
+
+                var gop = new GraphOperationHelper(scheduler, server, baseGraph, null);
+                Assert.True(gop.beginBaseGraphConfigure2());
+                Assert.True(gop.endBaseGraphConfigure2(true));
+                Assert.Equal(0, gop.updateSubgraphsConfiguration());
+                server.GetGraphByName(subGraph.Name, out subGraph);
+                string xml;
+                subGraph.GetXmlConfiguration(out xml);
+                Assert.Equal(file + ".wmv", XmlGraphConfigParser.getDeviceFileName(xml, "SLWMEWriter"));
+
+                string tasksFile = Path.GetTempFileName();
+                new ScheduleTaskCollection(new ScheduleTask(entry, file + ".wmv")).Save(tasksFile);
+                var loaded = ScheduleTaskCollection.FromXElement(XDocument.Load(tasksFile).Descendants("Schedule").First());
+                File.Delete(tasksFile);
+                Assert.True(loaded.ScheduleTasks.Single().Compare(new ScheduleTask(entry, file + ".wmv")));
+                scheduler.Disconnect();
+            }
+        }
+
+        /// <summary>Weekly and daily time patterns as the task-time dialog and the list read them.</summary>
+        [Fact]
+        public void WeeklyPatternIsRecognised()
+        {
+            DateTime start = DateTime.Today.AddHours(8), stop = DateTime.Today.AddHours(12);
+            var days = new List<DayOfWeek> { DayOfWeek.Monday, DayOfWeek.Tuesday, DayOfWeek.Wednesday, DayOfWeek.Thursday, DayOfWeek.Friday };
+            bool wd, we;
+            TimeSpan wdStart, wdStop, weStart, weStop;
+            Assert.True(TaskTimeHelper.IsWeekly(days, days.Select(d => start).ToList(), days.Select(d => stop).ToList(), out wd, out we, out wdStart, out wdStop, out weStart, out weStop));
+            Assert.True(wd && !we);
+            Assert.Equal(TimeSpan.FromHours(8), wdStart);
+            var starts = days.Select(d => start).ToList();
+            starts[2] = start.AddHours(1);
+            Assert.False(TaskTimeHelper.IsWeekly(days, starts, days.Select(d => stop).ToList(), out wd, out we, out wdStart, out wdStop, out weStart, out weStop));
+            Assert.Equal(TaskTimeType.Normal, TaskTimeType.Custom);
+        }
+
+        /// <summary>
+        /// Error paths of the recording job: no file name, no scheduler; base graphs are those with
+        /// the prefixes and no sub-graph number.
+        /// </summary>
+        [Fact]
+        public void SubGraphErrorsAndBaseGraphNames()
+        {
+            using (var form = new MainForm())
+            {
+                SLGGraph graph;
+                Assert.Equal(unchecked((int)0x80070057), form.createSubGraph(null, null, "", out graph));
+                Assert.Equal(unchecked((int)0x80004003), form.createSubGraph(null, null, "x", out graph));
+                MethodInfo isBase = typeof(MainForm).GetMethod("isBaseGraph", BindingFlags.NonPublic | BindingFlags.Instance);
+                Assert.True((bool)isBase.Invoke(form, new object[] { BaseName }));
+                Assert.False((bool)isBase.Invoke(form, new object[] { BaseName + "_3" }));
+                Assert.False((bool)isBase.Invoke(form, new object[] { "news" }));
+            }
+        }
+    }
+}
