@@ -343,7 +343,7 @@ namespace BriviTor
                         }
                         catch
                         {
-                            ReadCSV(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(dbfile), @"CSV\GameEvent.csv"), 
+                            ReadCSV(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(fileDB), @"CSV\GameEvent.csv"), 
                                 dgvGameEvent);
                         }
                         cmd.CommandText = "SELECT Key, Value FROM GameInfo ORDER BY id";

@@ -573,12 +573,12 @@ namespace BriviTor
         public Point BeginLocation { get; set; }
         public Size BeginSize { get; set; }
         private string FibaLogFile = "";
-        private string WELRIRIOInputPath = "";
-        private string WELRIRIOInputLogin = "";
-        private string WELRIRIOInputPassword = "";
-        private string WELRIRIOStatFile = "";
-        private string WELRIRIOStatLogin = "";
-        private string WELRIRIOStatPassword = "";
+        private string KHLInputPath = "";
+        private string KHLInputLogin = "";
+        private string KHLInputPassword = "";
+        private string KHLStatFile = "";
+        private string KHLStatLogin = "";
+        private string KHLStatPassword = "";
         private string oldJson = "";
         bool IsFIBA;
         private DataGridView sdgv;

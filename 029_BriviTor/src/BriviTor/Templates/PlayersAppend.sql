@@ -1,0 +1,1 @@
+CREATE INDEX IF NOT EXISTS pl_number ON Players(TeamID, Number);

@@ -1,0 +1,1 @@
+CREATE INDEX IF NOT EXISTS tm_name ON Teams(Name);
