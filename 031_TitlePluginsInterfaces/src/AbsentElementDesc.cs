@@ -38,6 +38,9 @@ namespace TitlePluginsInterfaces
             _bPresent = bPresent;
             _bCritical = bCritical;
         }
+        public AbsentElementDesc(string text, bool bPresent) : this(text, bPresent, false)
+        {
+        }
         #endregion
     }
 }

@@ -59,10 +59,10 @@ namespace ShootoutPluginNS
         /// </summary>
         private ShootoutState[]                 _currShootoutState = new ShootoutState[5 * 2]
                                                                     {
-                                                                        ShootoutState.Init, ShootoutState.Init, ShootoutState.Init, 
-                                                                        ShootoutState.Init, ShootoutState.Init, ShootoutState.Init, 
-                                                                        ShootoutState.Init, ShootoutState.Init, ShootoutState.Init,
-                                                                        ShootoutState.Init
+                                                                        ShootoutState.Initial, ShootoutState.Initial, ShootoutState.Initial, 
+                                                                        ShootoutState.Initial, ShootoutState.Initial, ShootoutState.Initial, 
+                                                                        ShootoutState.Initial, ShootoutState.Initial, ShootoutState.Initial,
+                                                                        ShootoutState.Initial
                                                                     };
         private DataSet                         m_dataBaseSet = new DataSet();
 
@@ -207,7 +207,7 @@ namespace ShootoutPluginNS
         {
             for (int i = 0; i < _currShootoutState.Length; i++)
             { 
-                _currShootoutState[i] = ShootoutState.Init;
+                _currShootoutState[i] = ShootoutState.Initial;
             }
         }
 
@@ -247,7 +247,7 @@ namespace ShootoutPluginNS
                         // A return to Init queues a reset animation. Hit and Miss are queued only
                         // on a transition into that state, and the new state is recorded either
                         // way.
-                        if (state == ShootoutState.Init)
+                        if (state == ShootoutState.Initial)
                         {
                             _storyboardQueue.Enqueue(new StoryboardDesc(ShootoutWindow.StoryboardType.Init, nTeam, nShoot));
                         }
@@ -601,7 +601,7 @@ namespace ShootoutPluginNS
             }
 
             ShootoutWindow checkWnd = new ShootoutWindow(this);
-            checkWnd.CheckXaml(fileName, elements, ref state);
+            checkWnd.CheckXaml(fileName, elements, out state);
         }
 
         public void CheckXAML(List<AbsentElementDesc> elementDescs, out PluginState state)
@@ -746,7 +746,7 @@ namespace ShootoutPluginNS
                             // skips rendering.
                             do
                             {
-                                m_regionFifo.GetFreeBuffer(ref buffer);
+                                m_regionFifo.GetFreeBuffer(out buffer);
 
                                 if (buffer == null &&
                                     WaitHandle.WaitAny(new WaitHandle[] { m_regionFifo.HasFreeEvent, m_animationStopEvent }) != 0)

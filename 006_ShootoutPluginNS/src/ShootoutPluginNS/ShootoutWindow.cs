@@ -382,7 +382,7 @@ namespace ShootoutPluginNS
 
         protected override void CheckXamlInternal(String fileName, List<AbsentElementDesc> absentElements, out PluginState state)
         {
-            state = PluginState.Default;
+            state = PluginState.Ok;
             absentElements.Clear();
 
             using (System.IO.StreamReader reader = new System.IO.StreamReader(fileName))
@@ -393,11 +393,11 @@ namespace ShootoutPluginNS
                 context.BaseUri = new Uri(System.IO.Path.GetDirectoryName(fileName) + "\\");
 
                 // XAML parse errors are not caught here and reach the caller. A root that is not a
-                // UserControl gives InvalidXamlFormat with an empty list.
+                // UserControl gives Error with an empty list.
                 UserControl ctrl = System.Windows.Markup.XamlReader.Load(reader.BaseStream, context) as UserControl;
                 if (ctrl == null)
                 {
-                    state = PluginState.InvalidXamlFormat;
+                    state = PluginState.Error;
                     return;
                 }
 
