@@ -44,6 +44,8 @@ namespace SLSportTitler
             ITitlePluginExt plugin = (ITitlePluginExt)Activator.CreateInstance(pluginType);
             IAnimator animator = (IAnimator)plugin;
             Console.WriteLine("Title plugin: {0} ({1})", plugin.Name, pluginType.FullName);
+            // The scoreboard (sport-time server) is the timer object the titler hands its plugins.
+            (plugin as ITimerUser)?.SetTimerObject(new DalvaVia.SLSportTime());
 
             string projectFile = Path.GetFullPath(args[1]);
             GridModel grid = new GridModel();
