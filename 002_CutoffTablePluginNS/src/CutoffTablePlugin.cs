@@ -13,7 +13,7 @@ using Ski123Client;
 
 using TitlePluginsInterfaces;
 
-using TablesManager;
+using TablesManagerNS;
 
 using System.IO;
 
@@ -151,7 +151,7 @@ namespace CutoffTablePluginNS
             {
                 throw new ArgumentNullException("elements");
             }
-            new CutoffTableWindow(0, this).CheckXaml(fileName, elements, ref state);
+            new CutoffTableWindow(0, this).CheckXaml(fileName, elements, out state);
         }
 
         /// <summary>
@@ -523,7 +523,7 @@ namespace CutoffTablePluginNS
         {
             _rankingParticipants.Clear();
 
-            CsvConfiguration config = new CsvConfiguration();
+            Configuration config = new Configuration();
 
             config.Delimiter = delimiter;
             config.Quote = quote;
@@ -586,12 +586,12 @@ namespace CutoffTablePluginNS
                     }
                 }
             }
-            catch(CsvParserException e)
+            catch(ParserException e)
             {
                 if (_logger != null)
                     _logger.LogText("Error during csv parsing. " + e.Message + ".");
             }
-            catch (CsvReaderException e)
+            catch (ReaderException e)
             {
                 if (_logger != null)
                     _logger.LogText("Error during csv reading. " + e.Message + ".");
@@ -1330,7 +1330,7 @@ namespace CutoffTablePluginNS
                 buffer = null;
                 do
                 {
-                    m_regionFifo.GetFreeBuffer(ref buffer);
+                    m_regionFifo.GetFreeBuffer(out buffer);
                     int res;
                     if ((buffer == null) && ((res = WaitHandle.WaitAny(_waitHandles)) != 0))
                     {

@@ -228,11 +228,11 @@ namespace CutoffTablePluginNS
 
         /// <summary>
         /// Reports each required element as present or absent, then derives the state from that
-        /// list. The state stays ErrorInXaml if the file does not load as a UserControl.
+        /// list. The state stays Error if the file does not load as a UserControl.
         /// </summary>
         protected override void CheckXamlInternal(string fileName, List<AbsentElementDesc> absentElements, out PluginState state)
         {
-            state = PluginState.ErrorInXaml;
+            state = PluginState.Error;
             absentElements.Clear();
 
             using (StreamReader reader = new StreamReader(fileName))
@@ -244,7 +244,7 @@ namespace CutoffTablePluginNS
                 UserControl ctrl = XamlReader.Load(reader.BaseStream, context) as UserControl;
                 if (ctrl == null)
                 {
-                    state = PluginState.ErrorInXaml;
+                    state = PluginState.Error;
                     return;
                 }
 

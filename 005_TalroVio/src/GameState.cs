@@ -1,11 +1,18 @@
- namespace TalroVio
+using System.Collections.Generic;
+using TitlePluginsInterfaces.Helpers;
+using SOLVOVEXWindow;
+
+namespace TalroVio
 {
-    internal enum enumGameState
+    public enum enumGameState
     {
         Normal,
-        SetPoint,
-        MatchPoint,
-        Timeout,
+        Team1SetPoint,
+        Team2SetPoint,
+        Team1MatchPoint,
+        Team2MatchPoint,
+        Team1Timeout,
+        Team2Timeout,
         TechnicalTimeout,
         ChallengeSystem
     };
@@ -40,6 +47,193 @@
             Team1ScoreInGames = string.Empty;
             Team2ScoreInGames = string.Empty;
             IsTeam1Feeding = true;
+        }
+
+        /// <summary>
+        /// Cleared by a change of state that passes bCanChangeStateAfter = false (the stop); the
+        /// plugin sets it again when data updating starts.
+        /// </summary>
+        public bool CanChangeState { get; set; }
+
+        /// <summary>
+        /// Queues the overlay storyboards of a change of state on the overlay queue of the plugin;
+        /// nextLock is the plugin's lock of the animation threads, which take from that queue.
+        /// </summary>
+        public void SetState(enumGameState state, bool bCanChangeStateAfter, Queue<QueuedStoryboard<TitleWindowStoryboardTypes>> overlays, object nextLock)
+        {
+            // Once a call passes bCanChangeStateAfter = false, as StopInternal does, later
+            // calls are ignored until StartDataUpdating sets the flag again.
+            if (!CanChangeState)
+                return;
+
+            // Asking for the current state again queues nothing, so an overlay is not
+            // replayed.
+            if (state == State)
+                return;
+
+            // The order matters. First stale queue entries are cleared, then the old overlay's
+            // disappearance is queued, then the new overlay's appearance.
+            ResetTransition(overlays, nextLock);
+            TransiteFromPrevState(overlays);
+            TransitTo(state, overlays);
+            CanChangeState = bCanChangeStateAfter;
+        }
+
+        private void ResetTransition(Queue<QueuedStoryboard<TitleWindowStoryboardTypes>> overlays, object nextLock)
+        {
+            // Removing the waiting end storyboard for last transition
+            if (overlays.Count > 0)
+            {
+                lock (nextLock)
+                {
+                    QueuedStoryboard<SOLVOVEXWindow.TitleWindowStoryboardTypes> storyboard = overlays.Dequeue();
+                    overlays.Clear();
+
+                    // Only a pending disappearance storyboard is kept in the queue
+                    if (storyboard != null)
+                    {
+                        switch (storyboard.SbType)
+                        {
+                            case TitleWindowStoryboardTypes.Team1SetPointDisappearance:
+                            case TitleWindowStoryboardTypes.Team2SetPointDisappearance:
+                            case TitleWindowStoryboardTypes.Team1MatchPointDisappearance:
+                            case TitleWindowStoryboardTypes.Team2MatchPointDisappearance:
+                            case TitleWindowStoryboardTypes.Team1TimeoutDisappearance:
+                            case TitleWindowStoryboardTypes.Team2TimeoutDisappearance:
+                            case TitleWindowStoryboardTypes.TechnicalTimeoutDisappearance:
+                            case TitleWindowStoryboardTypes.ChallengeSystemDisappearance:
+                                overlays.Enqueue(storyboard);
+                                break;
+                            default:
+                                return;
+                        }
+                    }
+                }
+            }
+        }
+
+        private void TransitTo(enumGameState newState, Queue<QueuedStoryboard<TitleWindowStoryboardTypes>> overlays)
+        {
+            QueuedStoryboard<TitleWindowStoryboardTypes> st = null;
+
+            switch (newState)
+            {
+                case enumGameState.Team1SetPoint:
+                    st = new QueuedStoryboard
+                       <TitleWindowStoryboardTypes>(
+                            TitleWindowStoryboardTypes.Team1SetPoint,
+                            null);
+                    break;
+                case enumGameState.Team2SetPoint:
+                    st = new QueuedStoryboard
+                       <TitleWindowStoryboardTypes>(
+                            TitleWindowStoryboardTypes.Team2SetPoint,
+                            null);
+                    break;
+                case enumGameState.Team1MatchPoint:
+                    st = new QueuedStoryboard
+                       <TitleWindowStoryboardTypes>(
+                            TitleWindowStoryboardTypes.Team1MatchPoint,
+                            null);
+                    break;
+                case enumGameState.Team2MatchPoint:
+                    st = new QueuedStoryboard
+                       <TitleWindowStoryboardTypes>(
+                            TitleWindowStoryboardTypes.Team2MatchPoint,
+                            null);
+                    break;
+                case enumGameState.Team1Timeout:
+                    st = new QueuedStoryboard
+                       <TitleWindowStoryboardTypes>(
+                            TitleWindowStoryboardTypes.Team1Timeout,
+                            null);
+                    break;
+                case enumGameState.Team2Timeout:
+                    st = new QueuedStoryboard
+                       <TitleWindowStoryboardTypes>(
+                            TitleWindowStoryboardTypes.Team2Timeout,
+                            null);
+                    break;
+                case enumGameState.TechnicalTimeout:
+                    st = new QueuedStoryboard
+                       <TitleWindowStoryboardTypes>(
+                            TitleWindowStoryboardTypes.TechnicalTimeout,
+                            null);
+                    break;
+                case enumGameState.ChallengeSystem:
+                    st = new QueuedStoryboard
+                       <TitleWindowStoryboardTypes>(
+                            TitleWindowStoryboardTypes.ChallengeSystem,
+                            null);
+                    break;
+            }
+
+            if (st != null)
+                overlays.Enqueue(st);
+
+            State = newState;
+        }
+
+        private void TransiteFromPrevState(Queue<QueuedStoryboard<TitleWindowStoryboardTypes>> overlays)
+        {
+            QueuedStoryboard<TitleWindowStoryboardTypes> st = null;
+
+            switch (State)
+            {
+                case enumGameState.Team1SetPoint:
+                    st = new QueuedStoryboard
+                       <TitleWindowStoryboardTypes>(
+                            TitleWindowStoryboardTypes.Team1SetPointDisappearance,
+                            null);
+                    break;
+                case enumGameState.Team2SetPoint:
+                    st = new QueuedStoryboard
+                       <TitleWindowStoryboardTypes>(
+                            TitleWindowStoryboardTypes.Team2SetPointDisappearance,
+                            null);
+                    break;
+                case enumGameState.Team1MatchPoint:
+                    st = new QueuedStoryboard
+                       <TitleWindowStoryboardTypes>(
+                            TitleWindowStoryboardTypes.Team1MatchPointDisappearance,
+                            null);
+                    break;
+                case enumGameState.Team2MatchPoint:
+                    st = new QueuedStoryboard
+                       <TitleWindowStoryboardTypes>(
+                            TitleWindowStoryboardTypes.Team2MatchPointDisappearance,
+                            null);
+                    break;
+                case enumGameState.Team1Timeout:
+                    st = new QueuedStoryboard
+                       <TitleWindowStoryboardTypes>(
+                            TitleWindowStoryboardTypes.Team1TimeoutDisappearance,
+                            null);
+                    break;
+                case enumGameState.Team2Timeout:
+                    st = new QueuedStoryboard
+                       <TitleWindowStoryboardTypes>(
+                            TitleWindowStoryboardTypes.Team2TimeoutDisappearance,
+                            null);
+                    break;
+                case enumGameState.TechnicalTimeout:
+                    st = new QueuedStoryboard
+                       <TitleWindowStoryboardTypes>(
+                            TitleWindowStoryboardTypes.TechnicalTimeoutDisappearance,
+                            null);
+                    break;
+                case enumGameState.ChallengeSystem:
+                    st = new QueuedStoryboard
+                       <TitleWindowStoryboardTypes>(
+                            TitleWindowStoryboardTypes.ChallengeSystemDisappearance,
+                            null);
+                    break;
+                default:
+                    return;
+            }
+
+            if (st != null)
+                overlays.Enqueue(st);
         }
     }
 }

@@ -90,7 +90,6 @@ namespace TalroVio
 
 		private readonly object _stateLock = new object();
 		private readonly GameState _gameState = new GameState(); 
-		private bool _bCanChangeState = false;
 
 		public ObvaRio()
 		{
@@ -186,7 +185,7 @@ namespace TalroVio
 			_storyboardsQueues[s_lastSbIndex].Clear();
 
 			_gameState.Reset();
-			_bCanChangeState = true;
+			_gameState.CanChangeState = true;
 
 			_tableManager.CreateDatabaseMgr();
 			LoadDataBase();
@@ -373,7 +372,7 @@ namespace TalroVio
 
 		public void CheckXAML(string fileName, List<AbsentElementDesc> elements, out PluginState state)
 		{
-			state = PluginState.OK;
+			state = PluginState.Ok;
 
 			if (elements == null)
 			{
@@ -418,11 +417,11 @@ namespace TalroVio
 
 			_vhlInfoSrc = new SLVHLInfoDynamicInfoSource.VHLInfoDynamicInfoSource();
 			_vhlInfoSrc.SetVHLInfoObject(SportTime);
-			_dynInfoSrcMgr.RegisterSource(_vhlInfoSrc, updatedFieldsOnly: true);
+			_dynInfoSrcMgr.RegisterSource(_vhlInfoSrc, true);
 
 			_tableMgrInfoSrc = new TableManagerDynamicInfoSource.TableManagerDynamicInfoSource();
 			_tableMgrInfoSrc.SetTableManager(_tableManager);
-			_dynInfoSrcMgr.RegisterSource(_tableMgrInfoSrc, updatedFieldsOnly: true);
+			_dynInfoSrcMgr.RegisterSource(_tableMgrInfoSrc, true);
 		}
 
 		private void InitializeDynamicInfoLoader()
@@ -495,7 +494,7 @@ namespace TalroVio
 				buffer = null;
 				do
 				{
-					m_regionFifo.GetFreeBuffer(ref buffer);
+					m_regionFifo.GetFreeBuffer(out buffer);
 
 					// WaitAny returns 0 when a free buffer is signalled, so the loop retries. Any
 					// other result (the stop event) leaves buffer null and the frame is skipped.
@@ -685,180 +684,8 @@ namespace TalroVio
 		{
 			lock (_stateLock)
 			{
-				// Once a call passes bCanChangeStateAfter = false, as StopInternal does, later
-				// calls are ignored until StartDataUpdating sets the flag again.
-				if (!_bCanChangeState)
-					return;
-
-				// Asking for the current state again queues nothing, so an overlay is not
-				// replayed.
-				if (state == _gameState.State)
-					return;
-
-				// The order matters. First stale queue entries are cleared, then the old overlay's
-				// disappearance is queued, then the new overlay's appearance.
-				ResetTransition();
-				TransiteFromPrevState();
-				TransitTo(state);
-				_bCanChangeState = bCanChangeStateAfter;
+				_gameState.SetState(state, bCanChangeStateAfter, _storyboardsQueues[s_lastSbIndex], _nextLock);
 			}
-		}
-
-		private void ResetTransition()
-		{
-			// Removing the waiting end storyboard for last transition
-			if (_storyboardsQueues[s_lastSbIndex].Count > 0)
-			{
-				lock (_nextLock)
-				{
-					QueuedStoryboard<SOLVOVEXWindow.TitleWindowStoryboardTypes> storyboard = _storyboardsQueues[s_lastSbIndex].Dequeue();
-					_storyboardsQueues[s_lastSbIndex].Clear();
-
-					// Only a pending disappearance storyboard is kept in the queue
-					if (storyboard != null)
-					{
-						switch (storyboard.SbType)
-						{
-							case TitleWindowStoryboardTypes.Team1SetPointDisappearance:
-							case TitleWindowStoryboardTypes.Team2SetPointDisappearance:
-							case TitleWindowStoryboardTypes.Team1MatchPointDisappearance:
-							case TitleWindowStoryboardTypes.Team2MatchPointDisappearance:
-							case TitleWindowStoryboardTypes.Team1TimeoutDisappearance:
-							case TitleWindowStoryboardTypes.Team2TimeoutDisappearance:
-							case TitleWindowStoryboardTypes.TechnicalTimeoutDisappearance:
-							case TitleWindowStoryboardTypes.ChallengeSystemDisappearance:
-								_storyboardsQueues[s_lastSbIndex].Enqueue(storyboard);
-								break;
-							default:
-								return;
-						}
-					}
-				}
-			}
-		}
-
-		private void TransitTo(enumGameState newState)
-		{
-			QueuedStoryboard<TitleWindowStoryboardTypes> st = null;
-
-			switch (newState)
-			{
-				case enumGameState.Team1SetPoint:
-					st = new QueuedStoryboard
-					   <TitleWindowStoryboardTypes>(
-							TitleWindowStoryboardTypes.Team1SetPoint,
-							null);
-					break;
-				case enumGameState.Team2SetPoint:
-					st = new QueuedStoryboard
-					   <TitleWindowStoryboardTypes>(
-							TitleWindowStoryboardTypes.Team2SetPoint,
-							null);
-					break;
-				case enumGameState.Team1MatchPoint:
-					st = new QueuedStoryboard
-					   <TitleWindowStoryboardTypes>(
-							TitleWindowStoryboardTypes.Team1MatchPoint,
-							null);
-					break;
-				case enumGameState.Team2MatchPoint:
-					st = new QueuedStoryboard
-					   <TitleWindowStoryboardTypes>(
-							TitleWindowStoryboardTypes.Team2MatchPoint,
-							null);
-					break;
-				case enumGameState.Team1Timeout:
-					st = new QueuedStoryboard
-					   <TitleWindowStoryboardTypes>(
-							TitleWindowStoryboardTypes.Team1Timeout,
-							null);
-					break;
-				case enumGameState.Team2Timeout:
-					st = new QueuedStoryboard
-					   <TitleWindowStoryboardTypes>(
-							TitleWindowStoryboardTypes.Team2Timeout,
-							null);
-					break;
-				case enumGameState.TechnicalTimeout:
-					st = new QueuedStoryboard
-					   <TitleWindowStoryboardTypes>(
-							TitleWindowStoryboardTypes.TechnicalTimeout,
-							null);
-					break;
-				case enumGameState.ChallengeSystem:
-					st = new QueuedStoryboard
-					   <TitleWindowStoryboardTypes>(
-							TitleWindowStoryboardTypes.ChallengeSystem,
-							null);
-					break;
-			}
-
-			if (st != null)
-				_storyboardsQueues[s_lastSbIndex].Enqueue(st);
-
-			_gameState.State = newState;
-		}
-
-		private void TransiteFromPrevState()
-		{
-			QueuedStoryboard<TitleWindowStoryboardTypes> st = null;
-
-			switch (_gameState.State)
-			{
-				case enumGameState.Team1SetPoint:
-					st = new QueuedStoryboard
-					   <TitleWindowStoryboardTypes>(
-							TitleWindowStoryboardTypes.Team1SetPointDisappearance,
-							null);
-					break;
-				case enumGameState.Team2SetPoint:
-					st = new QueuedStoryboard
-					   <TitleWindowStoryboardTypes>(
-							TitleWindowStoryboardTypes.Team2SetPointDisappearance,
-							null);
-					break;
-				case enumGameState.Team1MatchPoint:
-					st = new QueuedStoryboard
-					   <TitleWindowStoryboardTypes>(
-							TitleWindowStoryboardTypes.Team1MatchPointDisappearance,
-							null);
-					break;
-				case enumGameState.Team2MatchPoint:
-					st = new QueuedStoryboard
-					   <TitleWindowStoryboardTypes>(
-							TitleWindowStoryboardTypes.Team2MatchPointDisappearance,
-							null);
-					break;
-				case enumGameState.Team1Timeout:
-					st = new QueuedStoryboard
-					   <TitleWindowStoryboardTypes>(
-							TitleWindowStoryboardTypes.Team1TimeoutDisappearance,
-							null);
-					break;
-				case enumGameState.Team2Timeout:
-					st = new QueuedStoryboard
-					   <TitleWindowStoryboardTypes>(
-							TitleWindowStoryboardTypes.Team2TimeoutDisappearance,
-							null);
-					break;
-				case enumGameState.TechnicalTimeout:
-					st = new QueuedStoryboard
-					   <TitleWindowStoryboardTypes>(
-							TitleWindowStoryboardTypes.TechnicalTimeoutDisappearance,
-							null);
-					break;
-				case enumGameState.ChallengeSystem:
-					st = new QueuedStoryboard
-					   <TitleWindowStoryboardTypes>(
-							TitleWindowStoryboardTypes.ChallengeSystemDisappearance,
-							null);
-					break;
-				default:
-					return;
-			}
-
-			if (st != null)
-				_storyboardsQueues[s_lastSbIndex].Enqueue(st);
 		}
 
 		public void GetState(out enumGameState state)
@@ -882,16 +709,14 @@ namespace TalroVio
 
 		public void SetTeam1ScoreInGames(string score)
 		{
-			// Game scores are stored in the same Team1Score field as period scores, so whichever
-			// setter ran last wins.
-			_gameState.Team1Score = score;
+			_gameState.Team1ScoreInGames = score;
 			foreach (var wnd in _titleWnds)
 				wnd?.SetTeam1ScoreInGame(score);
 		}
 
 		public void SetTeam2ScoreInGames(string score)
 		{
-			_gameState.Team2Score = score;
+			_gameState.Team2ScoreInGames = score;
 			foreach (var wnd in _titleWnds)
 				wnd?.SetTeam2ScoreInGame(score);
 		}

@@ -7,42 +7,44 @@ using System.Windows.Documents;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 using TitlePluginsInterfaces;
+using TalroVio;
 
-namespace TalroVio
+namespace SOLVOVEXWindow
 {
+    public enum TitleWindowStoryboardTypes
+    {
+        Stopped=0,
+        AppearanceSb=1,
+        DisappearanceSb=2,
+        IdleSb=3,
+        Team1GoalInSb=4,
+        Team1GoalOutSb=5,
+        Team2GoalInSb=6,
+        Team2GoalOutSb=7,
+        Team1SetPoint=8,
+        Team2SetPoint=9,
+        Team1MatchPoint=10,
+        Team2MatchPoint=11,
+        Team1Timeout=12,
+        Team2Timeout=13,
+        TechnicalTimeout=14,
+        ChallengeSystem=15,
+        Team1SetPointDisappearance=16,
+        Team2SetPointDisappearance=17,
+        Team1MatchPointDisappearance=18,
+        Team2MatchPointDisappearance=19,
+        Team1TimeoutDisappearance=20,
+        Team2TimeoutDisappearance=21,
+        TechnicalTimeoutDisappearance=22,
+        ChallengeSystemDisappearance=23
+    }
+
     /// <summary>
     /// Title window for volleyball graphics; binds named text blocks and storyboards from a loaded
     /// layout control and drives storyboards frame by frame from externally supplied states.
     /// </summary>
     internal class SOLVOVEXWindow : TitleWindowBase
     {
-        public enum TitleWindowStoryboardTypes
-        {
-            Stopped=0,
-            AppearanceSb=1,
-            DisappearanceSb=2,
-            IdleSb=3,
-            Team1GoalInSb=4,
-            Team1GoalOutSb=5,
-            Team2GoalInSb=6,
-            Team2GoalOutSb=7,
-            Team1SetPoint=8,
-            Team2SetPoint=9,
-            Team1MatchPoint=10,
-            Team2MatchPoint=11,
-            Team1Timeout=12,
-            Team2Timeout=13,
-            TechnicalTimeout=14,
-            ChallengeSystem=15,
-            Team1SetPointDisappearance=16,
-            Team2SetPointDisappearance=17,
-            Team1MatchPointDisappearance=18,
-            Team2MatchPointDisappearance=19,
-            Team1TimeoutDisappearance=20,
-            Team2TimeoutDisappearance=21,
-            TechnicalTimeoutDisappearance=22,
-            ChallengeSystemDisappearance=23
-        }
         /// <summary>
         /// These names must match storyboard keys in the layout file; renaming one here breaks
         /// lookup for that animation.
@@ -82,12 +84,12 @@ namespace TalroVio
         static readonly string s_team2Feeding = "Team_2_Feeding";
 
         /// <summary>
-        /// Storyboards built without the third argument are constructed with its default, unlike
-        /// the event storyboards below which pass false.
+        /// Appearance, disappearance and idle are critical (required in the layout), unlike the
+        /// event storyboards below which pass false.
         /// </summary>
-        readonly StoryboardDesc<TitleWindowStoryboardTypes> _appearanceSB = new StoryboardDesc<TitleWindowStoryboardTypes>(s_appearanceStoryboard, TitleWindowStoryboardTypes.AppearanceSb);
-        readonly StoryboardDesc<TitleWindowStoryboardTypes> _disappearanceSB = new StoryboardDesc<TitleWindowStoryboardTypes>(s_disappearanceStoryboard, TitleWindowStoryboardTypes.DisappearanceSb);
-        readonly StoryboardDesc<TitleWindowStoryboardTypes> _idleSB = new StoryboardDesc<TitleWindowStoryboardTypes>(s_idleStoryboard, TitleWindowStoryboardTypes.IdleSb);
+        readonly StoryboardDesc<TitleWindowStoryboardTypes> _appearanceSB = new StoryboardDesc<TitleWindowStoryboardTypes>(s_appearanceStoryboard, TitleWindowStoryboardTypes.AppearanceSb, true);
+        readonly StoryboardDesc<TitleWindowStoryboardTypes> _disappearanceSB = new StoryboardDesc<TitleWindowStoryboardTypes>(s_disappearanceStoryboard, TitleWindowStoryboardTypes.DisappearanceSb, true);
+        readonly StoryboardDesc<TitleWindowStoryboardTypes> _idleSB = new StoryboardDesc<TitleWindowStoryboardTypes>(s_idleStoryboard, TitleWindowStoryboardTypes.IdleSb, true);
         readonly StoryboardDesc<TitleWindowStoryboardTypes> _team1GoalInSB = new StoryboardDesc<TitleWindowStoryboardTypes>(s_team1GoalInStoryboard, TitleWindowStoryboardTypes.Team1GoalInSb, false);
         readonly StoryboardDesc<TitleWindowStoryboardTypes> _team1GoalOutSB = new StoryboardDesc<TitleWindowStoryboardTypes>(s_team1GoalOutStoryboard, TitleWindowStoryboardTypes.Team1GoalOutSb, false);
         readonly StoryboardDesc<TitleWindowStoryboardTypes> _team2GoalInSB = new StoryboardDesc<TitleWindowStoryboardTypes>(s_team2GoalInStoryboard, TitleWindowStoryboardTypes.Team2GoalInSb, false);
@@ -233,15 +235,15 @@ namespace TalroVio
         }
         protected override void CheckXamlInternal(string fileName, List<AbsentElementDesc> absentElements, out PluginState state)
         {
-            // Starts as Corrupted so an exception from reading or parsing leaves that state.
-            state = PluginState.Corrupted;
+            // Starts as Error so an exception from reading or parsing leaves that state.
+            state = PluginState.Error;
             absentElements.Clear();
             using (System.IO.StreamReader sr = new System.IO.StreamReader(fileName))
             {
                 // The base URI with a trailing separator lets relative resources in the layout
                 // resolve against the file's own folder.
                 var ctrl = System.Windows.Markup.XamlReader.Load(sr.BaseStream, new System.Windows.Markup.ParserContext { BaseUri = new Uri(System.IO.Path.GetDirectoryName(fileName) + "\\") }) as UserControl;
-                if (ctrl == null) { state = PluginState.Corrupted; return; }
+                if (ctrl == null) { state = PluginState.Error; return; }
                 // The layout must contain a Canvas named mainCanvas; its presence is recorded as a
                 // required entry.
                 absentElements.Add(new AbsentElementDesc(string.Format("<Canvas x:Name='{0}' />", "mainCanvas"), ctrl.FindName("mainCanvas") is Canvas, true));

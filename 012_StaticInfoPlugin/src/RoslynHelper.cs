@@ -89,7 +89,9 @@ namespace StaticInfoPlugin
 
                         // The domain is assigned before the assembly is loaded, so a failure after
                         // this point still needs the catch to clear it.
-                        _domain = AppDomain.CreateDomain(Path.GetRandomFileName());
+                        // The domain probes the plug-in's folder, so the script's reference to this
+                        // assembly resolves wherever the host loaded the plug-in from.
+                        _domain = AppDomain.CreateDomain(Path.GetRandomFileName(), null, new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(typeof(AssemblyCreatorHelper).Assembly.Location) });
 
                         byte[] bytes = ms.ToArray();
                         // The helper is created inside the new domain so the raw bytes are loaded

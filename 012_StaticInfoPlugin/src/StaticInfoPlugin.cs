@@ -647,7 +647,7 @@ namespace StaticInfoPlugin
         {
             IEnumerable<TablesManager.PlayerDesc> players = null;
 
-            if (group.ColumnValue != "")
+            if (!string.IsNullOrEmpty(group.ColumnValue))
             {
                 players = teamPlayers.Where(p =>
                 {
@@ -837,6 +837,13 @@ namespace StaticInfoPlugin
         public override bool SupportedMultithreading { get { return true; } }
         public override bool SupportedRunTimeConfig { get { return _configModel.UseReplaces; } }
 
+        /// <summary>
+        /// Data is loaded once per start (StartDataUpdating); there is no update thread.
+        /// </summary>
+        protected override void UpdateThread()
+        {
+        }
+
         protected override void OnFifoPlayerPaused()
         {
             _bPaused = true;
@@ -887,7 +894,7 @@ namespace StaticInfoPlugin
                 
                 // The last argument is the number of appearance frames still to come, and 0 for
                 // any other storyboard. For example, frame 3 of 10 passes 7.
-                NextBuffer(ref globalShotNum, ref buffer, ((TitleWindowStoryboardTypes.AppearanceSb == sbType) && (frameNum < frameMax)) ? (frameMax - frameNum) : 0);
+                NextBuffer(out globalShotNum, out buffer, ((TitleWindowStoryboardTypes.AppearanceSb == sbType) && (frameNum < frameMax)) ? (frameMax - frameNum) : 0);
             }
             // A null buffer means no buffer was handed out for this shot, so nothing is rendered.
             if (buffer != null)
@@ -929,7 +936,7 @@ namespace StaticInfoPlugin
         {
             _dynInfoSrcMgr = new DynamicInfoSourceManager();
             _dynInfoSrcMgr.InfoLoaded += _dynInfoSrcMgr_InfoLoaded;
-            _dynInfoSrcMgr.RegisterSource(new SLSportTimeDynamicInfoSource(), false);
+            _dynInfoSrcMgr.RegisterSource(new RalleNiaTimeDynamicInfoSource(), false);
             
             _vhlInfoSrc = new VHLInfoDynamicInfoSource();
             _vhlInfoSrc.SetVHLInfoObject(SportTime);
@@ -1145,7 +1152,7 @@ namespace StaticInfoPlugin
                 {
                     LoadGroups(GetFullPath(_configModel.GroupsFile), _groups);
                 }
-                catch (ConfigFormatException exception)
+                catch (TitlePluginException exception)
                 {
                     // A malformed group file is only logged. The groups kept are whatever
                     // LoadGroups had added before the failure.
@@ -1436,7 +1443,8 @@ namespace StaticInfoPlugin
             var xamlParamName = string.Format(StandartXamlParamsSource.s_teamParamTemplate, info.TeamId, info.Name);
             _dynInfoParams[xamlParamName] = info.Value;
 
-            if (info.TeamId == _selectedTeamId)
+            // Team infos carry the XAML ids ("1", "2"); _selectedTeamId is a base id ("0", "1").
+            if (info.TeamId == (_selectedTeamId == Constants.s_team1BaseId ? Constants.s_team1XamlId : Constants.s_team2XamlId))
             {
                 xamlParamName = string.Format(StandartXamlParamsSource.s_teamParamTemplate, Constants.s_teamNXamlId, info.Name);
                 _dynInfoParams[xamlParamName] = info.Value;

@@ -10,7 +10,7 @@ namespace PlayerViewPluginNS {
     using System.Windows.Controls;
     using System.Windows.Data;
     using System.Windows.Markup;
-    using TablesManager;
+    using TablesManagerNS;
     using TitlePluginsInterfaces;
     using System.Windows.Media;
 

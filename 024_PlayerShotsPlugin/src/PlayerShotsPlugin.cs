@@ -345,7 +345,7 @@ namespace PlayerShotsPlugin
 		{
 			_dynInfoSrcMgr = new DynamicInfoSourceManager();
 			_dynInfoSrcMgr.InfoLoaded += _dynInfoSrcMgr_InfoLoaded;
-			_dynInfoSrcMgr.RegisterSource(new SLSportTimeDynamicInfoSource(), false);
+			_dynInfoSrcMgr.RegisterSource(new RalleNiaTimeDynamicInfoSource(), false);
 
 			_vhlInfoSrc = new VHLInfoDynamicInfoSource();
 			_vhlInfoSrc.SetVHLInfoObject(SportTime);
@@ -402,7 +402,7 @@ namespace PlayerShotsPlugin
 				ProcessFirstStoryboardFrame(sb_i);
 
 				// Skip NONE Storyboard
-				if (_sbStates[sb_i].SbType != TitleWindowStoryboardTypes.None)
+				if (_sbStates[sb_i].SbType != TitleWindowStoryboardTypes.Stopped)
 				{
 					// A storyboard that has reached its duration is switched to the next state;
 					// otherwise only the frame counter advances.
@@ -706,7 +706,7 @@ namespace PlayerShotsPlugin
 				// Only an unfinished appearance storyboard asks for its remaining frames, e.g. 20
 				// frames with 5 played gives 15; every other state passes 0.
 				int count = (TitleWindowStoryboardTypes.AppearanceSb == sbType && frameNum < durationInFrames) ? (durationInFrames - frameNum) : 0;
-				NextBuffer(ref globalShot, ref buffer, count);
+				NextBuffer(out globalShot, out buffer, count);
 			}
 
 			if (buffer != null)
@@ -734,7 +734,7 @@ namespace PlayerShotsPlugin
 			}
 
 			// Animation is continuing
-			if (_sbStatesForAnimationThread[threadNum][s_simpleSbIndex].SbType != TitleWindowStoryboardTypes.None && _bRunning)
+			if (_sbStatesForAnimationThread[threadNum][s_simpleSbIndex].SbType != TitleWindowStoryboardTypes.Stopped && _bRunning)
 			{
 				// The next frame is queued on this thread's dispatcher rather than looped, so the
 				// thread keeps handling other work between frames.

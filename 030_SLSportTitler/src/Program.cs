@@ -30,7 +30,7 @@ namespace SLSportTitler
         {
             if (args.Length < 2)
             {
-                Console.Error.WriteLine("Usage: SLSportTitler <plugin assembly> <project.xml>");
+                Console.Error.WriteLine("Usage: SLSportTitler <plugin assembly> <project.xml> [view plugin assembly ...]");
                 return 2;
             }
 
@@ -46,6 +46,14 @@ namespace SLSportTitler
             Console.WriteLine("Title plugin: {0} ({1})", plugin.Name, pluginType.FullName);
             // The scoreboard (sport-time server) is the timer object the titler hands its plugins.
             (plugin as ITimerUser)?.SetTimerObject(new DalvaVia.SLSportTime());
+            // View plugins (the player selection) are handed to the title plugin as its data object.
+            foreach (Type viewType in args.Skip(2).SelectMany(path => FindPlugins(path, typeof(IsTitleViewPluginAttribute))))
+            {
+                ITitleViewPlugin view = (ITitleViewPlugin)Activator.CreateInstance(viewType);
+                view.SetCurrentProjectPath(Path.GetDirectoryName(Path.GetFullPath(args[1])));
+                view.FillView();
+                (plugin as ITitleDataObjectUser)?.SetDataObject(view as ITitleDataObject);
+            }
 
             string projectFile = Path.GetFullPath(args[1]);
             GridModel grid = new GridModel();
@@ -98,10 +106,18 @@ namespace SLSportTitler
         }
 
         /// <summary>
-        /// The classes of the assembly that are marked [IsTitlePlugin]. Types that fail to load
-        /// (such as those that need an assembly that is not there) are passed over.
+        /// The classes of the assembly that are marked [IsTitlePlugin].
         /// </summary>
         internal static IList<Type> FindTitlePlugins(string assemblyPath)
+        {
+            return FindPlugins(assemblyPath, typeof(IsTitlePluginAttribute));
+        }
+
+        /// <summary>
+        /// The classes of the assembly that are marked with the given attribute. Types that fail to
+        /// load (such as those that need an assembly that is not there) are passed over.
+        /// </summary>
+        static IList<Type> FindPlugins(string assemblyPath, Type marker)
         {
             Assembly assembly = Assembly.LoadFrom(assemblyPath);
             IEnumerable<Type> types;
@@ -113,7 +129,7 @@ namespace SLSportTitler
             {
                 types = e.Types.Where(t => t != null);
             }
-            return types.Where(t => t.IsClass && !t.IsAbstract && t.IsDefined(typeof(IsTitlePluginAttribute), false)).ToList();
+            return types.Where(t => t.IsClass && !t.IsAbstract && t.IsDefined(marker, false)).ToList();
         }
     }
 }

@@ -11,6 +11,8 @@ namespace TitlePluginsInterfaces
         private static readonly string s_columnValue = "ColumnValue";
         private static readonly string s_sorted = "Sorted";
         private static readonly string s_sortedStartPos = "SortedStartPos";
+        private static readonly string s_sortByInt = "SortByInt";
+        private static readonly string s_sortByStr = "SortByStr";
 
         /// <summary>
         /// One shared mutable instance with all numbers 0 and the strings null; changing its
@@ -27,6 +29,11 @@ namespace TitlePluginsInterfaces
         public string ColumnValue { get; set; }
         public int Sorted { get; set; }
         public int SortedStartPos { get; set; }
+        /// <summary>
+        /// Optional column to sort a sorted group by, as integers or as strings; "" when absent.
+        /// </summary>
+        public string SortByInt { get; set; } = "";
+        public string SortByStr { get; set; } = "";
         /// <summary>
         /// Min, Max and ColumnName are required. A sorted group also requires SortedStartPos, and
         /// an unsorted one requires ColumnValue. When an attribute is missing or bad, the load
@@ -69,6 +76,8 @@ namespace TitlePluginsInterfaces
             if (!Int32.TryParse(attribute?.Value ?? "0", out sorted))
                 sorted = 0;
             Sorted = sorted;
+            SortByInt = groupElement.Attribute(s_sortByInt)?.Value ?? "";
+            SortByStr = groupElement.Attribute(s_sortByStr)?.Value ?? "";
             if (Sorted != 0)
             { // SortedStartPos
                 attribute = groupElement.Attribute(s_sortedStartPos);

@@ -107,7 +107,7 @@ namespace PlayerShotsPlugin.Views
                         // picked stays set.
                         try
                         {
-                            Plugin.CheckXAML(ViewModel.XamlFile4Dialog, ae, ref state);
+                            Plugin.CheckXAML(ViewModel.XamlFile4Dialog, ae, out state);
 
                             CheckingResultWindow resDlg = new CheckingResultWindow(ae, ViewModel.XamlFile4Dialog) { Owner = this };
 
