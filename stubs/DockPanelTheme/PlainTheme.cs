@@ -16,10 +16,32 @@ namespace WeifenLuo.WinFormsUI.Docking
             foreach (PropertyInfo factory in typeof(DockPanelExtender).GetProperties())
                 if (factory.CanWrite && factory.GetValue(Extender, null) == null)
                     factory.SetValue(Extender, factory.GetValue(builtIn.Extender, null), null);
+            // The auto-hide strip covers the whole panel and relies on a window region to let the
+            // docked windows show through; Mono paints it over them, so it is kept hidden (the
+            // plain theme has no captions to auto-hide a window with).
+            Extender.AutoHideStripFactory = new BackAutoHideStripFactory(Extender.AutoHideStripFactory);
             Skin = builtIn.Skin;
             ColorPalette = builtIn.ColorPalette;
             ImageService = builtIn.ImageService;
             PaintingService = builtIn.PaintingService;
+        }
+
+        class BackAutoHideStripFactory : DockPanelExtender.IAutoHideStripFactory
+        {
+            private readonly DockPanelExtender.IAutoHideStripFactory _inner;
+
+            public BackAutoHideStripFactory(DockPanelExtender.IAutoHideStripFactory inner)
+            {
+                _inner = inner;
+            }
+
+            public AutoHideStripBase CreateAutoHideStrip(DockPanel panel)
+            {
+                AutoHideStripBase strip = _inner.CreateAutoHideStrip(panel);
+                strip.VisibleChanged += delegate { if (strip.Visible) strip.Visible = false; };
+                strip.Visible = false;
+                return strip;
+            }
         }
     }
 }

@@ -11,6 +11,7 @@ using Xunit;
 
 namespace LordeVan.Tests
 {
+	[Collection("LordeVan")]
 	public class ProjectTests : IDisposable
 	{
 		readonly string _dir = Path.Combine(Path.GetTempPath(), "LordeVanTests" + Guid.NewGuid().ToString("N"));

@@ -80,7 +80,10 @@ namespace LordeVan.DataSources
 				return;
 			}
 			if (Path == null)
+			{
+				_errorProvider.SetError(_timerComboBox, Resources.Strings.TimerSource);
 				return;
+			}
 			DialogResult = DialogResult.OK;
 		}
 	}
