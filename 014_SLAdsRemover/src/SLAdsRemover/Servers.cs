@@ -361,7 +361,7 @@ namespace SLAdsRemover
                 BrowseResult(info);
         }
 
-        protected override ComWrappers.IErrInfo Connect()
+        protected override SLCommonWork.ComWrappers.IErrInfo Connect()
         {
             IServer = new Com_SLAdsRemoveClient(Server.Sets.Str);
             if (IServer.Valid)
