@@ -752,7 +752,7 @@ namespace BriviTor
                 var onum = dgv.RowCount;
                 // The order number is read before the row is removed so the numbers above it can
                 // be closed up.
-                int opn = (int)(dgv[2, dgv.SelectedCells[0].RowIndex].Value ?? -1);
+                int opn = Convert.ToInt32(dgv[2, dgv.SelectedCells[0].RowIndex].Value ?? -1);
                 int idx = dgv.SelectedCells[0].RowIndex;
                 int col = dgv.SelectedCells[0].ColumnIndex;
                 dgv.Rows.RemoveAt(idx);
@@ -764,9 +764,9 @@ namespace BriviTor
                 {
                     foreach (DataGridViewRow row in dgv.Rows)
                     {
-                        if ((int)(row.Cells[2].Value ?? -1) == i)
+                        if (Convert.ToInt32(row.Cells[2].Value ?? -1) == i)
                         {
-                            row.Cells[2].Value = (int)row.Cells[2].Value - 1;
+                            row.Cells[2].Value = Convert.ToInt32(row.Cells[2].Value) - 1;
                             break;
                         }
                     }

@@ -359,7 +359,10 @@ namespace BriviTor
 			{
 				// IndexOf compares with Equals, so the cell value and the combo item must have the
 				// same boxed type. No match selects index 0, meaning all players.
-				var num = iDTeamSelect.Items.IndexOf(dgvTeams["fldTid", e.RowIndex].Value);
+				// Mono raises RowEnter while Rows.Add has not filled the row yet, and its IndexOf
+				// throws on null: such a row counts as no match.
+				var id = dgvTeams["fldTid", e.RowIndex].Value;
+				var num = id == null ? -1 : iDTeamSelect.Items.IndexOf(id);
 				iDTeamSelect.SelectedIndex = num < 0 ? 0 : num;
 			}
 		}
