@@ -19,9 +19,10 @@ namespace DradaTia
 
         /// <summary>
         /// Configuration stays null unless OK is pressed in editable mode. In read-only mode all
-        /// three buttons are hidden.
+        /// three buttons are hidden. As a wizard step (isWizard) the buttons are Back (result true)
+        /// and Next (result false), and both return the configuration.
         /// </summary>
-        public PropertiesWindow(string configuration, string defaultConfiguration, bool isReadOnly)
+        public PropertiesWindow(string configuration, string defaultConfiguration, bool isReadOnly, bool isWizard = false)
         {
             InitializeComponent();
 
@@ -60,6 +61,12 @@ namespace DradaTia
                 _restoreDefaultButton.Visibility = Visibility.Collapsed;
                 _okButton.Visibility = Visibility.Collapsed;
                 _cancelButton.Visibility = Visibility.Collapsed;
+            }
+            if (isWizard)
+            {
+                _okButton.Content = "Back";
+                _cancelButton.Content = "Next";
+                _cancelButton.Click += (s, e) => { _configuration = (_propertyGrid.SelectedObject as PropertyGrid.ObjectClass)?.GetXml(); DialogResult = false; };
             }
 
             // restore settings

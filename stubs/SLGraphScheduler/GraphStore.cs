@@ -3,7 +3,9 @@
 // TitleEngine, Encoder, Splicer, OutputDevice links; Graph > OutputDevice), with configuration
 // sessions, transactions, CPU settings and the graph log. No media flows: every input device
 // carries one plain program (number 1, video PID 256, audio PID 257). Graphs with title engines or
-// encoders need licences, which this server does not hold, so they do not run.
+// encoders need licences, which this server does not hold, so they do not run. A graph being
+// configured is loaded into 026's SLGraphWrapper, which answers its requests, and the configuration
+// it ends with is kept.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -27,6 +29,8 @@ namespace SLGraphScheduler
         public XmlDocument Doc = new XmlDocument();
         public XmlDocument Saved, Transaction;
         public Guid Holder = Guid.Empty;
+        /// <summary>Whether 026's wrapper holds the graph for its configuration session (by Holder).</summary>
+        public bool Configuring;
         public List<Tuple<DateTime, int, string>> Log = new List<Tuple<DateTime, int, string>>();
         public XmlElement Root { get { return Doc.DocumentElement; } }
         public string Name { get { return X.Get(Root, "Name"); } }
@@ -70,6 +74,10 @@ namespace SLGraphScheduler
             return g.Root.SelectNodes("//TitleEngine|//Encoder").Count > 0 ? "Error" : "Running";
         }
 
+        static string GraphObj(Graph g) { return "<Graph Graph=\"" + System.Security.SecurityElement.Escape(g.Name) + "\" />"; }
+
+        static string CreateRequest(Graph g) { return "<Request Request=\"CreateGraph\" CreationPurpose=\"Configuration\">" + g.Doc.OuterXml + "</Request>"; }
+
         XmlElement GraphNode(XmlElement parent, Graph g)
         {
             XmlElement n = (XmlElement)parent.AppendChild(parent.OwnerDocument.ImportNode(g.Root, true));
@@ -83,6 +91,7 @@ namespace SLGraphScheduler
             {
                 g.Doc = Graph.Copy(g.Saved);
                 g.Holder = Guid.Empty;
+                g.Configuring = false;
             }
         }
 
@@ -143,6 +152,8 @@ namespace SLGraphScheduler
                             throw new RequestException(code, "No such graph: " + X.Get(r, "Name") + ".");
                         if (State(g) == "Running")
                             throw new RequestException(code, "Graph " + g.Name + " is running.");
+                        if (g.Configuring)
+                            _svc.Forward(g.Holder, GraphObj(g), "<Request Request=\"DeleteGraph\" />");
                         _graphs.Remove(g);
                         _svc.GraphDeleted(g.Name);
                         return true;
@@ -159,6 +170,12 @@ namespace SLGraphScheduler
                 throw new RequestException(9, "Graph " + g.Name + " is configured by another user.");
             if ((request.StartsWith("Add") || request.StartsWith("Remove") || request.StartsWith("Set")) && State(g) == "Running")
                 throw new RequestException(8, "Graph " + g.Name + " is running.");
+            if (g.Configuring && g.Holder == session && new[] { "Graph", "InputDevice", "InputProgram", "Encoder" }.Contains(obj.Name) &&
+                !(obj.Name == "Graph" && new[] { "EndConfiguration", "SetConfiguration", "Save", "GetLastLogTime", "GetLog", "ClearLog" }.Contains(request)))
+            {
+                _svc.Forward(session, obj.OuterXml, r.OuterXml, res);
+                return true;
+            }
             if (obj.Name == "Graph")
                 return GraphRequest(session, g, request, r, res);
             return ComponentRequest(g, Component(g, obj), request, r, res);
@@ -215,7 +232,10 @@ namespace SLGraphScheduler
                 case "BeginConfiguration":
                     if (State(g) == "Running")
                         throw new RequestException(8, "Graph " + g.Name + " is running.");
+                    if (!g.Configuring || g.Holder != session)
+                        _svc.Forward(session, GraphObj(g), CreateRequest(g));
                     g.Holder = session;
+                    g.Configuring = true;
                     g.AddLog(-1, null);
                     return true;
                 case "EndConfiguration":
@@ -223,12 +243,17 @@ namespace SLGraphScheduler
                         throw new RequestException(9, "Graph " + g.Name + " is not in configuration mode.");
                     if (X.Get(r, "Save") == "True")
                     {
+                        XmlElement config = X.Child(_svc.Forward(session, GraphObj(g), "<Request Request=\"GetConfiguration\" />"), "Graph");
+                        g.Doc.RemoveAll();
+                        g.Doc.AppendChild(g.Doc.ImportNode(config, true));
                         g.Saved = Graph.Copy(g.Doc);
                         g.AddLog(-3, null);
                     }
                     else
                         g.Doc = Graph.Copy(g.Saved);
+                    _svc.Forward(session, GraphObj(g), "<Request Request=\"DeleteGraph\" />");
                     g.Holder = Guid.Empty;
+                    g.Configuring = false;
                     g.AddLog(-2, null);
                     return true;
                 case "BeginTransaction":

@@ -1,7 +1,8 @@
 // Stand-in for the SLGraphScheduler service (not in the repository). Keeps sessions, the one server
 // ("localhost"), its device types, encoder types, presets and splicer settings (ServerData.xml),
 // graphs, tasks and schedules in memory, and answers the XML requests 016_SLGraphClient sends.
-// It holds no licences. Graph and component requests go to one place, GraphHandler.
+// It holds no licences. Graph and component requests go to one place, GraphHandler. Graphs being
+// configured live in 026's SLGraphWrapper (Wrapper), which also lists the licences.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -28,6 +29,7 @@ namespace SLGraphScheduler
         readonly List<Entry> _schedule = new List<Entry>();
         readonly XmlDocument _data = new XmlDocument();
         internal readonly GraphStore Graphs;
+        internal readonly SLGraphWrapper.GraphManager Wrapper = new SLGraphWrapper.GraphManager();
 
         /// <summary>
         /// Where Graph, InputDevice, InputProgram, Encoder, TitleEngine, Splicer, OutputDevice and
@@ -52,7 +54,7 @@ namespace SLGraphScheduler
             {
                 sessionId = Guid.NewGuid();
                 _sessions[sessionId] = DateTime.UtcNow.AddSeconds(secondsToDeath);
-                return true;
+                return Wrapper.OpenSession(sessionId.ToString(), secondsToDeath);
             }
         }
 
@@ -61,6 +63,7 @@ namespace SLGraphScheduler
             lock (_lock)
             {
                 Graphs.ReleaseSession(sessionId);
+                Wrapper.CloseSession(sessionId.ToString());
                 return _sessions.Remove(sessionId);
             }
         }
@@ -72,7 +75,7 @@ namespace SLGraphScheduler
                 if (!IsAlive(sessionId))
                     return false;
                 _sessions[sessionId] = DateTime.UtcNow.AddSeconds(secondsToDeath);
-                return true;
+                return Wrapper.UpdateSessionState(sessionId.ToString(), secondsToDeath);
             }
         }
 
@@ -102,7 +105,7 @@ namespace SLGraphScheduler
                     switch (o.Name)
                     {
                         case "GraphScheduler": ok = Scheduler(o, r, res); break;
-                        case "Server": ok = Server(sessionId, r, res); break;
+                        case "Server": ok = Server(sessionId, o, r, res); break;
                         case "Task": ok = TaskRequest(o, r, res); break;
                         case "Schedule": ok = Schedule(r, res); break;
                         default: ok = GraphHandler.ProcessRequest(sessionId, o, r, res); break;
@@ -113,6 +116,25 @@ namespace SLGraphScheduler
             }
             result = doc.OuterXml;
             return ok;
+        }
+
+        /// <summary>
+        /// Sends a request to the wrapper as it is; its reply's attributes and elements go to res.
+        /// A refusal throws with the wrapper's MessageCode and Details.
+        /// </summary>
+        internal XmlElement Forward(Guid session, string obj, string request, XmlElement res = null)
+        {
+            string text;
+            bool ok = Wrapper.ProcessRequest(session.ToString(), obj, request, out text);
+            XmlDocument d = new XmlDocument();
+            d.LoadXml(text);
+            if (!ok)
+                throw new RequestException(Convert.ToInt32(X.Get(d.DocumentElement, "MessageCode") ?? "1", CultureInfo.InvariantCulture), X.Get(d.DocumentElement, "Details"));
+            foreach (XmlAttribute a in d.DocumentElement.Attributes.Cast<XmlAttribute>().ToList())
+                X.Set(res ?? d.DocumentElement, a.Name, a.Value);
+            foreach (XmlNode n in d.DocumentElement.ChildNodes.Cast<XmlNode>().ToList())
+                res?.AppendChild(res.OwnerDocument.ImportNode(n, true));
+            return d.DocumentElement;
         }
 
         internal static bool Fail(XmlElement res, int code, string details)
@@ -180,12 +202,13 @@ namespace SLGraphScheduler
 
         #region Server requests
 
-        bool Server(Guid session, XmlElement r, XmlElement res)
+        bool Server(Guid session, XmlElement o, XmlElement r, XmlElement res)
         {
             switch (X.Get(r, "Request"))
             {
                 case "ListLicences":
-                    return true; // this server holds no licences
+                    Forward(session, o.OuterXml, r.OuterXml, res);
+                    return true;
                 case "ListInputDevices":
                 case "ListOutputDevices":
                     {
@@ -344,7 +367,7 @@ namespace SLGraphScheduler
                 return e.Times.Any(d => (d.Day == null || d.Day == now.DayOfWeek) && InDay(d.Start, d.Stop, now));
             if (e.Daily)
                 return InDay(e.Start, e.Stop, now);
-            return Local(e.Start) <= now && now < Local(e.Stop);
+            return Local(e.Start) <= now && (e.Stop == DateTime.MinValue || now < Local(e.Stop)); // no stop time: runs until removed
         }
 
         static DateTime Local(DateTime t) { return t.Kind == DateTimeKind.Utc ? t.ToLocalTime() : t; }

@@ -14,6 +14,9 @@ namespace TelvaVo.Tests
     public sealed class SchedulerHost : IDisposable
     {
         public const string Address = "127.0.0.24";
+        // No Windows Forms synchronization context on the test thread: Mono's WCF client may post a reply to it, and
+        // nothing pumps it here, so the call would wait out its timeout.
+        static SchedulerHost() { System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false; }
         readonly ServiceHost _host = SLGraphScheduler.Program.Start("http://" + Address + ":8732/SLGraphScheduler", new SLGraphScheduler.SchedulerService(Address));
         public void Dispose() { _host.Close(); }
     }

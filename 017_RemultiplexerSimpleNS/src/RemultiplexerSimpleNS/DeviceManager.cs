@@ -13,6 +13,7 @@ using SLGraphClient;
 using System.Reflection;
 using System.Xml;
 using RemultiplexerSimple;
+using PropertiesWindow = DradaTia.PropertiesWindow;
 
 namespace RemultiplexerSimpleNS
 {
@@ -420,7 +421,7 @@ namespace RemultiplexerSimpleNS
         /// <summary>
         /// Polls about once every s_stateThreadTimeout ms. Apart from the schedule check, a task
         /// counts as running only when its name appears in the scheduler's schedule. A missing
-        /// graph, task or schedule entry reports eReady. When the scheduler is not connected, no
+        /// graph, task or schedule entry reports Stopped. When the scheduler is not connected, no
         /// server is selected or the server is not found, IsRun and StateString are left unchanged.
         /// </summary>
         private void StateThread()
@@ -460,7 +461,7 @@ namespace RemultiplexerSimpleNS
                                             if (taskEnum.Current.Task.Name == task.Name)
                                             {
                                                 taskFound = true;
-                                                IsRun = (taskEnum.Current.Task.State == SLGTaskState.eRunning);
+                                                IsRun = (taskEnum.Current.Task.State == SLGTaskState.Running);
                                                 StateString = taskEnum.Current.Task.State.ToString();
                                                 break;
                                             }
@@ -468,20 +469,20 @@ namespace RemultiplexerSimpleNS
                                     if (!taskFound)
                                     {
                                         IsRun = false;
-                                        StateString = SLGTaskState.eReady.ToString();
+                                        StateString = SLGTaskState.Stopped.ToString();
                                     }
                                 }
                             }
                             else
                             {
                                 IsRun = false;
-                                StateString = SLGTaskState.eReady.ToString();
+                                StateString = SLGTaskState.Stopped.ToString();
                             }
                         }
                         else
                         {
                             IsRun = false;
-                            StateString = SLGTaskState.eReady.ToString();
+                            StateString = SLGTaskState.Stopped.ToString();
                         }
                     }
                 }
@@ -1114,7 +1115,7 @@ namespace RemultiplexerSimpleNS
                             }
                         }
                         XmlHelper.AppendAttribute(xmlDoc, outDeviceNode, "Number", pid.ToString());
-                        if (server.LoadGraph(XmlHelper.WriteToString(xmlDoc), ref graph) != HR.S_OK)
+                        if (server.LoadGraph(XmlHelper.WriteToString(xmlDoc), out graph) != HR.S_OK)
                         {
                             throw new InvalidOperationException(
                                 string.Format(StringResources.DeviceManager_Graph_UnableToCreateProcessing, graphName));
@@ -1334,7 +1335,7 @@ namespace RemultiplexerSimpleNS
                             }
                         }
                         XmlHelper.AppendAttribute(xmlDoc, outDeviceNode, "Number", pid.ToString());
-                        if (server.LoadGraph(XmlHelper.WriteToString(xmlDoc), ref graph) != HR.S_OK)
+                        if (server.LoadGraph(XmlHelper.WriteToString(xmlDoc), out graph) != HR.S_OK)
                         {
                             throw new InvalidOperationException(
                                 string.Format(StringResources.DeviceManager_Graph_UnableToCreateProcessing, graphName));
@@ -1431,7 +1432,7 @@ namespace RemultiplexerSimpleNS
                         }
                         #endregion
 
-                        if (server.LoadGraph(XmlHelper.WriteToString(xmlDoc), ref graph) != HR.S_OK)
+                        if (server.LoadGraph(XmlHelper.WriteToString(xmlDoc), out graph) != HR.S_OK)
                         {
                             throw new InvalidOperationException(
                                 string.Format(StringResources.DeviceManager_Graph_UnableToCreateProcessing, graphName));
@@ -1646,7 +1647,7 @@ namespace RemultiplexerSimpleNS
                 _schedulerDesc.Scheduler.GetTask(taskName, out task);
                 if (task == null)
                 {
-                    _schedulerDesc.Scheduler.CreateTask(taskName, ref task);
+                    _schedulerDesc.Scheduler.CreateTask(taskName, out task);
                     if (task != null && task.AddGraph(graph) != HR.S_OK)
                     {
                         _schedulerDesc.Scheduler.DeleteTask(taskName);
@@ -2010,7 +2011,7 @@ namespace RemultiplexerSimpleNS
                     try
                     {
                         string splicerDefaultConfig = string.Empty;
-                        splGraphObj.Server.GetSplicerConfiguration(ref splicerDefaultConfig);
+                        splGraphObj.Server.GetSplicerConfiguration(out splicerDefaultConfig);
                         
                         SLGInputDevice splGraphInputDevice;
                         SLGOutputDevice splGraphOutputDevice;
@@ -2789,7 +2790,7 @@ namespace RemultiplexerSimpleNS
                     _schedulerDesc.Scheduler.GetTask(WorkingGraphName, out workingTask);
                     if (workingTask == null)
                     {
-                        _schedulerDesc.Scheduler.CreateTask(WorkingGraphName, ref workingTask);
+                        _schedulerDesc.Scheduler.CreateTask(WorkingGraphName, out workingTask);
                         if (workingTask != null && workingTask.AddGraph(workingGraph) != HR.S_OK)
                         {
                             _schedulerDesc.Scheduler.DeleteTask(WorkingGraphName);
@@ -2961,7 +2962,7 @@ namespace RemultiplexerSimpleNS
                 {
                     return;
                 }
-                if (server.CreateGraph(_workingGraphName, ref workingGraph) != HR.S_OK)
+                if (server.CreateGraph(_workingGraphName, out workingGraph) != HR.S_OK)
                 {
                     throw new InvalidOperationException();
                 }
@@ -3582,7 +3583,7 @@ namespace RemultiplexerSimpleNS
                 throw new InvalidOperationException();
             }
             graphObj.Update();
-            if (graphObj.State == SLGGraphState.eRunning)
+            if (graphObj.State == SLGGraphState.Running)
             {
                 UpdateProgramsOnWorkingGraph();
             }
@@ -3609,7 +3610,7 @@ namespace RemultiplexerSimpleNS
                                     programEnum.Current.UpdateStreamsInfo();
                                     InputProgram prog = new InputProgram(programEnum.Current);
                                     SLGOutputProgram outputProg = null;
-                                    programEnum.Current.GetOutputProgram(muxDevice, programEnum.Current.Index, ref outputProg);
+                                    programEnum.Current.GetOutputProgram(muxDevice, programEnum.Current.Index, out outputProg);
                                     if (outputProg != null)
                                     {
                                         prog.DirectConnect = true;
@@ -3673,7 +3674,7 @@ namespace RemultiplexerSimpleNS
                     {
                         InputProgram prog = new InputProgram(programEnum.Current);
                         SLGOutputProgram outputProg = null;
-                        programEnum.Current.GetOutputProgram(outputDevice, programEnum.Current.Index, ref outputProg);
+                        programEnum.Current.GetOutputProgram(outputDevice, programEnum.Current.Index, out outputProg);
                         if (outputProg != null)
                         {
                             prog.DirectConnect = true;
@@ -3718,7 +3719,7 @@ namespace RemultiplexerSimpleNS
                         if (inputProg != null)
                         {
                             SLGOutputProgram outputProg = null;
-                            inputProg.GetOutputProgram(outputDevice, programEnum.Current.Index, ref outputProg);
+                            inputProg.GetOutputProgram(outputDevice, programEnum.Current.Index, out outputProg);
                             if (outputProg != null)
                             {
                                 prog.DirectConnect = true;

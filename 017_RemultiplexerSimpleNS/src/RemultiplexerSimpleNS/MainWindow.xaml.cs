@@ -2,8 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
-using VelocitaGraphSharp;
-using DShowNET;
 using System.Windows.Interop;
 using RemultiplexerSimpleNS;
 using BeltaDexDialogLib;
@@ -235,7 +233,7 @@ namespace RemultiplexerSimpleNS
                 // Without this interface the dialog shows without the program description.
                 if (pBeltaDex != null)
                 {
-                    pBeltaDex.SetString((int)AboutDlgAttr.ProgramDescr, StringResources.ProgramDescription);
+                    pBeltaDex.SetString((int)eBeltaDexInfoType.eSLAInfoProgramDescr, StringResources.ProgramDescription);
                 }
 
                 bool bShowUserLicense = true;
