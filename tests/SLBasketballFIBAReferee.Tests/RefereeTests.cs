@@ -88,8 +88,9 @@ namespace SLBasketballFIBAReferee.Tests
 
         private static void Stop(TimeMgr timeMgr, DatabaseMgr db)
         {
-            timeMgr.StopTimeUpdate();
+            // The database thread first: while it runs, a reconnect would start the clock thread again.
             db.StopDataBaseUpdateThread();
+            timeMgr.StopTimeUpdate();
         }
 
         [Fact]
