@@ -91,6 +91,25 @@ namespace TelvaVo.Tests
             }
         }
 
+        /// <summary>The base-graph device dialog lists the server's raw inputs and only the file-writer output.</summary>
+        [Fact]
+        public void DeviceDialogListsRawInputsAndTheFileWriter()
+        {
+            var scheduler = new SLGScheduler();
+            Assert.Equal(0, scheduler.Connect(SchedulerHost.Address));
+            try
+            {
+                using (var dialog = new GraphConfigForm { Scheduler = scheduler, Server = scheduler.EnumerateServers().Single().Name })
+                {
+                    typeof(GraphConfigForm).GetMethod("GraphConfigForm_Load", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { null, EventArgs.Empty });
+                    Func<string, string[]> items = name => ((System.Windows.Forms.ComboBox)typeof(GraphConfigForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).Items.Cast<string>().ToArray();
+                    Assert.Equal(new[] { "Capture input" }, items("cmbInputDevice"));
+                    Assert.Equal(new[] { "File writer" }, items("cmbOutputDevice"));
+                }
+            }
+            finally { scheduler.Disconnect(); }
+        }
+
         /// <summary>Weekly and daily time patterns as the task-time dialog and the list read them.</summary>
         [Fact]
         public void WeeklyPatternIsRecognised()
