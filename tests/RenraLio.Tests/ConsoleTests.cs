@@ -53,7 +53,8 @@ namespace RenraLio.Tests
             var timeMgr = new TimeMgr(new VhlInfoMgr(settings, desc), settings, desc, db);
             db.StatusChanged += connected =>
             {
-                if (!connected) return;
+                // Started once: a reconnect would leave a second clock thread running after Stop.
+                if (!connected || timeMgr.Started) return;
                 timeMgr.StartTimeUpdate();
                 if (!settings.UseBoard) timeMgr.PauseTimeUpdate();
             };

@@ -50,8 +50,10 @@ namespace SLBasketballFIBAReferee.Tests
 
         private static bool Read(TimeMgr timeMgr, Func<VhlInfoInternal, bool> condition)
         {
+            // Until the clock thread has set the period up, its per-period score lists are still empty.
             lock (timeMgr.VhlInfoInternal)
-                return condition(timeMgr.VhlInfoInternal);
+                try { return condition(timeMgr.VhlInfoInternal); }
+                catch (ArgumentOutOfRangeException) { return false; }
         }
 
         private static void WaitFor(Func<bool> condition)
@@ -77,7 +79,8 @@ namespace SLBasketballFIBAReferee.Tests
             var timeMgr = new TimeMgr(new VhlInfoMgr(settings, desc), settings, desc, databaseMgr);
             databaseMgr.StatusChanged += connected =>
             {
-                if (!connected) return;
+                // Started once: a reconnect would leave a second clock thread running after Stop.
+                if (!connected || timeMgr.Started) return;
                 timeMgr.StartTimeUpdate();
                 if (!settings.IsBoardRequired()) timeMgr.PauseTimeUpdate();
             };
