@@ -733,7 +733,7 @@ namespace SLGraphClient {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to InputProgram.
+        ///   Looks up a localized string similar to Program.
         /// </summary>
         internal static string InputProgram {
             get {

@@ -1,11 +1,13 @@
 // Stand-in for the SLGraphScheduler service's graphs (not in the repository): graph configurations
-// kept in memory as the XML 016_SLGraphClient reads (Graph > InputDevice > InputProgram > Stream,
+// kept in memory as the XML 016_SLGraphClient reads (Graph > InputDevice > Program > Stream,
 // TitleEngine, Encoder, Splicer, OutputDevice links; Graph > OutputDevice), with configuration
 // sessions, transactions, CPU settings and the graph log. No media flows: every input device
-// carries one plain program (number 1, video PID 256, audio PID 257). Graphs with title engines or
-// encoders need licences, which this server does not hold, so they do not run. A graph being
-// configured is loaded into 026's SLGraphWrapper, which answers its requests, and the configuration
-// it ends with is kept.
+// carries one plain program (number 1, video PID 256, audio PID 257). A graph being configured is
+// loaded into 026's SLGraphWrapper, which answers its requests, and the configuration it ends with
+// is kept. A graph whose task's schedule is active is created in the wrapper to run (026 builds and
+// starts it against the engine) and stopped and deleted there when the schedule ends; a graph the
+// wrapper refuses (code 4: no input device, no licence for a component, ...) stays in error, and
+// so does its task, until then.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,7 +18,7 @@ namespace SLGraphScheduler
 {
     /// <summary>
     /// Answers requests addressed to a graph or one of its components (obj root Graph, InputDevice,
-    /// InputProgram, Encoder, TitleEngine, Splicer, OutputDevice or OutputProgram). Fills result,
+    /// Program (an input program), Encoder, TitleEngine, Splicer, OutputDevice or OutputProgram). Fills result,
     /// the reply's Result element; returns false after setting MessageCode and Details on it.
     /// </summary>
     public interface IGraphRequestHandler
@@ -31,6 +33,8 @@ namespace SLGraphScheduler
         public Guid Holder = Guid.Empty;
         /// <summary>Whether 026's wrapper holds the graph for its configuration session (by Holder).</summary>
         public bool Configuring;
+        /// <summary>Null while not run by the schedule; "Running" while the wrapper runs it; "Error" when it refused to.</summary>
+        public string Run;
         public List<Tuple<DateTime, int, string>> Log = new List<Tuple<DateTime, int, string>>();
         public XmlElement Root { get { return Doc.DocumentElement; } }
         public string Name { get { return X.Get(Root, "Name"); } }
@@ -63,15 +67,52 @@ namespace SLGraphScheduler
             return g;
         }
 
+        bool InConfiguration(Graph g) { return g.Holder != Guid.Empty && _svc.IsAlive(g.Holder); }
+
         bool HeldByOther(Graph g, Guid session) { return g.Holder != Guid.Empty && g.Holder != session && _svc.IsAlive(g.Holder); }
 
         string State(Graph g)
         {
-            if (g.Holder != Guid.Empty && _svc.IsAlive(g.Holder))
+            if (InConfiguration(g))
                 return "Configuration";
-            if (!_svc.IsActive(_svc.TaskOf(g.Name)))
-                return "Stopped";
-            return g.Root.SelectNodes("//TitleEngine|//Encoder").Count > 0 ? "Error" : "Running";
+            if (g.Run == "Running")
+                return X.Get(_svc.Forward(_svc.Runner, GraphObj(g), "<Request Request=\"GetState\" />"), "State");
+            return g.Run ?? "Stopped";
+        }
+
+        /// <summary>
+        /// Runs the graphs whose task's schedule is active and not being configured, and stops the
+        /// others, through the wrapper: CreateGraph with CreationPurpose Running, then Stop and
+        /// DeleteGraph. The graph log tells of each start, stop and refusal.
+        /// </summary>
+        public void Sync()
+        {
+            foreach (Graph g in _graphs)
+            {
+                bool run = _svc.IsActive(_svc.TaskOf(g.Name)) && !InConfiguration(g);
+                try
+                {
+                    if (run && g.Run == null)
+                    {
+                        g.Run = "Error";
+                        _svc.Forward(_svc.Runner, GraphObj(g), "<Request Request=\"CreateGraph\" CreationPurpose=\"Running\">" + g.Doc.OuterXml + "</Request>");
+                        g.Run = "Running";
+                        g.AddLog(-5, null);
+                    }
+                    else if (!run && g.Run != null)
+                    {
+                        bool running = g.Run == "Running";
+                        g.Run = null;
+                        if (running)
+                        {
+                            _svc.Forward(_svc.Runner, GraphObj(g), "<Request Request=\"Stop\" />");
+                            _svc.Forward(_svc.Runner, GraphObj(g), "<Request Request=\"DeleteGraph\" />");
+                            g.AddLog(-4, null);
+                        }
+                    }
+                }
+                catch (RequestException e) { g.AddLog(e.Code, e.Message); }
+            }
         }
 
         static string GraphObj(Graph g) { return "<Graph Graph=\"" + System.Security.SecurityElement.Escape(g.Name) + "\" />"; }
@@ -170,7 +211,7 @@ namespace SLGraphScheduler
                 throw new RequestException(9, "Graph " + g.Name + " is configured by another user.");
             if ((request.StartsWith("Add") || request.StartsWith("Remove") || request.StartsWith("Set")) && State(g) == "Running")
                 throw new RequestException(8, "Graph " + g.Name + " is running.");
-            if (g.Configuring && g.Holder == session && new[] { "Graph", "InputDevice", "InputProgram", "Encoder" }.Contains(obj.Name) &&
+            if (g.Configuring && g.Holder == session && new[] { "Graph", "InputDevice", "Program", "Encoder" }.Contains(obj.Name) &&
                 !(obj.Name == "Graph" && new[] { "EndConfiguration", "SetConfiguration", "Save", "GetLastLogTime", "GetLog", "ClearLog" }.Contains(request)))
             {
                 _svc.Forward(session, obj.OuterXml, r.OuterXml, res);
@@ -393,7 +434,7 @@ namespace SLGraphScheduler
                     return true;
                 case "AddProgram":
                     {
-                        XmlElement p = AddChild(c, "InputProgram");
+                        XmlElement p = AddChild(c, "Program");
                         X.Set(p, "Name", X.Get(r, "Name"));
                         X.Set(p, "Number", X.Get(r, "Number"));
                         Import(p, r, "Stream");
@@ -401,7 +442,7 @@ namespace SLGraphScheduler
                         return true;
                     }
                 case "RemoveProgram":
-                    c.RemoveChild(ById(c, "InputProgram", X.Get(r, "Id")));
+                    c.RemoveChild(ById(c, "Program", X.Get(r, "Id")));
                     return true;
                 case "GetStreamsInfo":
                     foreach (XmlElement s in X.Children(c, "Stream"))

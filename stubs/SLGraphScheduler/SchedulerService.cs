@@ -1,8 +1,9 @@
 // Stand-in for the SLGraphScheduler service (not in the repository). Keeps sessions, the one server
-// ("localhost"), its device types, encoder types, presets and splicer settings (ServerData.xml),
-// graphs, tasks and schedules in memory, and answers the XML requests 016_SLGraphClient sends.
-// It holds no licences. Graph and component requests go to one place, GraphHandler. Graphs being
-// configured live in 026's SLGraphWrapper (Wrapper), which also lists the licences.
+// ("localhost"), its splicer settings (ServerData.xml), graphs, tasks and schedules in memory, and
+// answers the XML requests 016_SLGraphClient sends. Graph and component requests go to one place,
+// GraphHandler. 026's SLGraphWrapper (Wrapper) lists the licences, devices, encoder types and
+// presets, holds the graphs being configured, and runs the graphs whose task's schedule is active
+// (applied whenever a request or a session's keep-alive comes in).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -30,9 +31,11 @@ namespace SLGraphScheduler
         readonly XmlDocument _data = new XmlDocument();
         internal readonly GraphStore Graphs;
         internal readonly SLGraphWrapper.GraphManager Wrapper = new SLGraphWrapper.GraphManager();
+        /// <summary>The scheduler's own session with the wrapper: the graphs it runs belong to it.</summary>
+        internal readonly Guid Runner = Guid.NewGuid();
 
         /// <summary>
-        /// Where Graph, InputDevice, InputProgram, Encoder, TitleEngine, Splicer, OutputDevice and
+        /// Where Graph, InputDevice, Program (input program), Encoder, TitleEngine, Splicer, OutputDevice and
         /// OutputProgram requests are answered. The in-memory GraphStore by default.
         /// </summary>
         public IGraphRequestHandler GraphHandler { get; set; }
@@ -44,6 +47,7 @@ namespace SLGraphScheduler
                 _data.Load(s);
             Graphs = new GraphStore(this);
             GraphHandler = Graphs;
+            Wrapper.OpenSession(Runner.ToString(), int.MaxValue);
         }
 
         #region Sessions
@@ -75,6 +79,7 @@ namespace SLGraphScheduler
                 if (!IsAlive(sessionId))
                     return false;
                 _sessions[sessionId] = DateTime.UtcNow.AddSeconds(secondsToDeath);
+                Graphs.Sync();
                 return Wrapper.UpdateSessionState(sessionId.ToString(), secondsToDeath);
             }
         }
@@ -98,6 +103,7 @@ namespace SLGraphScheduler
                 {
                     if (!IsAlive(sessionId))
                         throw new RequestException(2, "Session is not open.");
+                    Graphs.Sync();
                     XmlDocument objDoc = new XmlDocument(), reqDoc = new XmlDocument();
                     objDoc.LoadXml(obj);
                     reqDoc.LoadXml(request);
@@ -183,7 +189,7 @@ namespace SLGraphScheduler
 
         void TaskNode(XmlElement res, Task t)
         {
-            XmlElement n = X.Add(res, "Task", "Name", t.Name, "State", IsActive(t) ? "Running" : "Stopped");
+            XmlElement n = X.Add(res, "Task", "Name", t.Name, "State", State(t, IsActive(t)));
             foreach (string g in t.Graphs)
                 X.Add(n, "Graph", "Name", g, "Server", ServerName);
         }
@@ -207,59 +213,19 @@ namespace SLGraphScheduler
             switch (X.Get(r, "Request"))
             {
                 case "ListLicences":
-                    Forward(session, o.OuterXml, r.OuterXml, res);
-                    return true;
                 case "ListInputDevices":
                 case "ListOutputDevices":
-                    {
-                        string kind = X.Get(r, "Request") == "ListInputDevices" ? "InputDevice" : "OutputDevice";
-                        foreach (XmlElement d in _data.DocumentElement[kind + "s"].ChildNodes.OfType<XmlElement>())
-                        {
-                            XmlElement n = X.Add(res, kind, "FilterName", X.Get(d, "FilterName"), "DisplayName", X.Get(d, "DisplayName"),
-                                "TypeDevice", X.Get(d, "TypeDevice"), "SubtypeDevice", X.Get(d, "SubtypeDevice"));
-                            X.Set(n, "Configuration", d.InnerXml);
-                        }
-                        return true;
-                    }
+                case "ListEncoders":
+                case "GetEncoderConfig":
+                case "GetEncoderPresetConfig":
+                    Forward(session, o.OuterXml, r.OuterXml, res);
+                    return true;
                 case "ListSplicers":
                     X.Add(res, "Splicer", "Configuration", _data.DocumentElement["Splicer"].InnerXml);
                     return true;
-                case "ListEncoders":
-                    foreach (XmlElement e in _data.DocumentElement["Encoders"].ChildNodes.OfType<XmlElement>())
-                    {
-                        XmlElement n = X.Add(res, "Encoder", "Id", X.Get(e, "Id"), "Type", X.Get(e, "Type"));
-                        foreach (XmlElement p in X.Children(e, "Preset"))
-                            X.Add(n, "Preset", "Id", X.Get(p, "Id"));
-                    }
-                    return true;
-                case "GetEncoderConfig":
-                    {
-                        XmlElement e = Encoder(X.Get(r, "Id"));
-                        X.Set(res, "Name", X.Get(e, "Name"));
-                        foreach (XmlElement s in X.Children(e, "Settings"))
-                            res.AppendChild(res.OwnerDocument.ImportNode(s, true));
-                        return true;
-                    }
-                case "GetEncoderPresetConfig":
-                    {
-                        XmlElement p = X.Children(Encoder(X.Get(r, "Encoder")), "Preset").FirstOrDefault(x => X.Get(x, "Id") == X.Get(r, "Preset"));
-                        if (p == null)
-                            throw new RequestException(2, "No preset " + X.Get(r, "Preset") + ".");
-                        X.Set(res, "Name", X.Get(p, "Name"));
-                        res.InnerXml = p.InnerXml;
-                        return true;
-                    }
                 default:
                     return Graphs.ServerRequest(session, r, res);
             }
-        }
-
-        XmlElement Encoder(string id)
-        {
-            XmlElement e = _data.DocumentElement["Encoders"].ChildNodes.OfType<XmlElement>().FirstOrDefault(x => X.Get(x, "Id") == id);
-            if (e == null)
-                throw new RequestException(2, "No encoder " + id + ".");
-            return e;
         }
 
         #endregion
@@ -360,6 +326,14 @@ namespace SLGraphScheduler
 
         bool IsActive(Task t) { return _schedule.Where(e => e.Task == t.Name).Any(IsActive); }
 
+        /// <summary>An active task is in error while one of its graphs failed to run.</summary>
+        string State(Task t, bool active)
+        {
+            if (!active)
+                return "Stopped";
+            return t.Graphs.Any(g => Graphs.Find(g)?.Run == "Error") ? "Error" : "Running";
+        }
+
         static bool IsActive(Entry e)
         {
             DateTime now = DateTime.Now;
@@ -390,7 +364,7 @@ namespace SLGraphScheduler
                 case "ListTasks":
                     foreach (Entry e in _schedule)
                     {
-                        XmlElement t = X.Add(res, "Task", "Id", e.Id, "Task", e.Task, "State", IsActive(e) ? "Running" : "Stopped",
+                        XmlElement t = X.Add(res, "Task", "Id", e.Id, "Task", e.Task, "State", State(FindTask(e.Task), IsActive(e)),
                             "StartTime", Bin(e.Start), "StopTime", Bin(e.Stop), "Daily", e.Daily ? "1" : "0");
                         foreach (TimeDesc d in e.Times)
                             X.Add(t, "TaskTimeDesc", "StartTime", Bin(d.Start), "StopTime", Bin(d.Stop), "DayOfWeek", d.Day == null ? null : d.Day.ToString());

@@ -1,14 +1,19 @@
 // Stand-in for the native media-graph engine (COM servers SLGraphServiceLib and SLGraphInstanceLib):
 // the graph, device and licence managers that SLGraphWrapper creates by their coclass names, and
 // the graphs, devices, programs, streams, title engines, encoders, splicers and output programs
-// behind them, kept in memory for this process. A plain device/renderer: every capture device
+// behind them, kept in memory for this process. The devices are those of Devices.xml, each with its
+// starting configuration. A plain device/renderer: every capture device
 // carries one program with an AVC video and an MPEG-1 layer II audio stream, nothing is captured,
 // encoded or rendered. Components exist only for licences added to a graph, and the licence
 // manager has no licences to give.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
+using System.Xml;
 using DirectShowLib;
 using SLGraphInstanceLib;
 using SLGraphWrapper;
@@ -66,34 +71,36 @@ namespace SLGraphServiceLib
     }
 
     /// <summary>
-    /// The machine's hardware: two capture and two render devices. Each call hands out a new device
-    /// object with its own class id.
+    /// The machine's hardware, as Devices.xml lists it. Each call hands out a new device object
+    /// with its own class id and the device's starting configuration.
     /// </summary>
     public class SLDeviceMgr : ISLDeviceMgr
     {
-        public int GetCountInputDevice() { return 2; }
+        private static readonly XmlDocument Data = Load();
 
-        public int GetCountOutputDevice() { return 2; }
-
-        public SLInputDevice GetInputDeviceByIndex(int lIndex)
+        private static XmlDocument Load()
         {
-            switch (lIndex)
-            {
-                case 0: return new EngineInputDevice("SL Network Capture", "Network input", SLTypeDevice.TD_CAPTURE_NET, SLSubtypeDevice.STD_CAPTURE_NET);
-                case 1: return new EngineInputDevice("SL ASI Capture", "ASI input", SLTypeDevice.TD_CAPTURE_ASI, SLSubtypeDevice.STD_CAPTURE_ASI);
-                default: throw new COMException("No such device.", unchecked((int)0x80070057));
-            }
+            XmlDocument doc = new XmlDocument();
+            using (Stream s = typeof(SLDeviceMgr).Assembly.GetManifestResourceStream("SLGraphServiceLib.Devices.xml"))
+                doc.Load(s);
+            return doc;
         }
 
-        public SLOutputDevice GetOutputDeviceByIndex(int lIndex)
+        private static XmlElement Device(string kind, int index)
         {
-            switch (lIndex)
-            {
-                case 0: return new EngineOutputDevice("SL Network Render", "Network output", SLTypeDevice.TD_RENDER_NET, SLSubtypeDevice.STD_RENDER_NET);
-                case 1: return new EngineOutputDevice("SL ASI Render", "ASI output", SLTypeDevice.TD_RENDER_ASI, SLSubtypeDevice.STD_RENDER_ASI);
-                default: throw new COMException("No such device.", unchecked((int)0x80070057));
-            }
+            XmlElement[] devices = Data.DocumentElement.ChildNodes.OfType<XmlElement>().Where(e => e.Name == kind).ToArray();
+            if (index < 0 || index >= devices.Length)
+                throw new COMException("No such device.", unchecked((int)0x80070057));
+            return devices[index];
         }
+
+        public int GetCountInputDevice() { return Data.DocumentElement.GetElementsByTagName("InputDevice").Count; }
+
+        public int GetCountOutputDevice() { return Data.DocumentElement.GetElementsByTagName("OutputDevice").Count; }
+
+        public SLInputDevice GetInputDeviceByIndex(int lIndex) { return new EngineInputDevice(Device("InputDevice", lIndex)); }
+
+        public SLOutputDevice GetOutputDeviceByIndex(int lIndex) { return new EngineOutputDevice(Device("OutputDevice", lIndex)); }
     }
 
     /// <summary>
@@ -131,12 +138,13 @@ namespace SLGraphServiceLib
         private readonly SLTypeDevice _type;
         private readonly SLSubtypeDevice _subtype;
 
-        public EngineDevice(string filterName, string displayName, SLTypeDevice type, SLSubtypeDevice subtype)
+        public EngineDevice(XmlElement device)
         {
-            _filterName = filterName;
-            _displayName = displayName;
-            _type = type;
-            _subtype = subtype;
+            _filterName = device.GetAttribute("FilterName");
+            _displayName = device.GetAttribute("DisplayName");
+            _type = (SLTypeDevice)int.Parse(device.GetAttribute("TypeDevice"), CultureInfo.InvariantCulture);
+            _subtype = (SLSubtypeDevice)int.Parse(device.GetAttribute("SubtypeDevice"), CultureInfo.InvariantCulture);
+            Set(device.InnerXml);
         }
 
         public void GetDeviceInfo(out string bstrFilterName, out string bstrDisplayName, out SLTypeDevice pslTypeDevice)
@@ -154,8 +162,7 @@ namespace SLGraphServiceLib
 
     class EngineInputDevice : EngineDevice, SLInputDevice, ISLInputDeviceEx
     {
-        public EngineInputDevice(string filterName, string displayName, SLTypeDevice type, SLSubtypeDevice subtype)
-            : base(filterName, displayName, type, subtype)
+        public EngineInputDevice(XmlElement device) : base(device)
         {
         }
 
@@ -173,8 +180,7 @@ namespace SLGraphServiceLib
 
     class EngineOutputDevice : EngineDevice, SLOutputDevice, ISLOutputDeviceEx
     {
-        public EngineOutputDevice(string filterName, string displayName, SLTypeDevice type, SLSubtypeDevice subtype)
-            : base(filterName, displayName, type, subtype)
+        public EngineOutputDevice(XmlElement device) : base(device)
         {
         }
     }

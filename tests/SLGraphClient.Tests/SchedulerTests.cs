@@ -87,7 +87,7 @@ namespace SLGraphClient.Tests
             SLGGraph loaded;
             Assert.Equal(0, server.LoadGraphFromFile(file, out loaded));
 
-            File.WriteAllText(file, "<Graph Name=\"T\"><InputDevice DisplayName=\"in\"><InputProgram Name=\"p\" Number=\"1\" /></InputDevice></Graph>");
+            File.WriteAllText(file, "<Graph Name=\"T\"><InputDevice DisplayName=\"in\"><Program Name=\"p\" Number=\"1\" /></InputDevice></Graph>");
             SLGGraphTemplate template = new SLGGraphTemplate();
             Assert.Equal(0, template.Load(file));
             Assert.Contains("Id=", template.Configuration);
@@ -171,13 +171,20 @@ namespace SLGraphClient.Tests
             s.Disconnect();
         }
 
+        /// <summary>
+        /// A scheduled task's graphs run in 026 (engine stand-in) while the schedule covers now, and
+        /// stop and leave the engine when it ends; a graph 026 refuses (no input device: code 4)
+        /// puts the task's schedule entry in error.
+        /// </summary>
         [Fact]
         public void TasksAndSchedulesRunGraphs()
         {
             SelreNix server;
             SLGScheduler s = Connect(out server);
             SLGGraph g1, g2;
-            Assert.Equal(0, server.CreateGraph(Unique("a"), out g1));
+            string runnable = Unique("a");
+            Assert.Equal(0, server.LoadGraph("<Graph Name=\"" + runnable + "\"><InputDevice Id=\"in\" FilterName=\"SLNetSource\" TypeDevice=\"4\" /></Graph>", out g1));
+            Assert.Equal(0, server.GetGraphByName(runnable, out g1));
             Assert.Equal(0, server.CreateGraph(Unique("b"), out g2));
             string name = Unique("task");
             SLGTask task;
@@ -185,10 +192,7 @@ namespace SLGraphClient.Tests
             Assert.Equal(0, task.AddGraph(g1));
             Assert.Equal(0, task.AddGraph(g2));
             Assert.Equal(0, task.SetGraphDependencies(g1, new[] { g2 }));
-            Assert.Equal(0, task.RemoveGraph(g2));
-            Assert.Equal(0, s.UpdateTaskList());
-            Assert.Equal(0, s.GetTask(name, out task));
-            Assert.Single(All(task.GetGraphsEnumerator()));
+            Assert.Equal(0, g2.UpdateLog());
 
             SLGScheduleTask entry, weekly;
             DateTime now = DateTime.Now;
@@ -196,29 +200,53 @@ namespace SLGraphClient.Tests
             Assert.Equal(0, s.Schedule.AddTask2(task, new List<DayOfWeek> { now.AddDays(1).DayOfWeek }, new List<DateTime> { now }, new List<DateTime> { now.AddHours(1) }, out weekly));
             Assert.Equal(0, server.UpdateGraphs());
             Assert.Equal(SLGGraphState.Running, g1.State);
+            Assert.NotNull(new SLGraphServiceLib.SLGraphMgr().GetGraphByName(runnable));
+            Assert.Equal(SLGGraphState.Stopped, g2.State);
+            Assert.Equal(0, g2.UpdateLog());
+            Assert.Contains("Failed to create graph.", g2.Log);
+            Assert.Equal(0, s.Schedule.RemoveTask(weekly));
+            Assert.Equal(0, s.Schedule.Update());
+            Assert.Contains(All(s.Schedule.GetTaskEnumerator()), e => e.Id == entry.Id && e.State == SLGTaskState.Error);
             Assert.NotEqual(0, g1.BeginConfigure()); // a running graph: code 8
             int code; string text, details;
             g1.GetLastErrorInfo(out code, out text, out details);
             Assert.Equal(8, code);
             Assert.Equal("Graph is not stopped.", text);
 
+            Assert.Equal(0, task.RemoveGraph(g2));
+            Assert.Equal(0, s.UpdateTaskList());
+            Assert.Equal(0, s.GetTask(name, out task));
+            Assert.Single(All(task.GetGraphsEnumerator()));
             Assert.Equal(0, s.Schedule.ModifyTask(entry, now.AddHours(1), now.AddHours(2), true));
-            Assert.Equal(0, s.Schedule.RemoveTask(weekly));
             Assert.Equal(0, server.UpdateGraphs());
             Assert.Equal(SLGGraphState.Stopped, g1.State);
+            Assert.Null(new SLGraphServiceLib.SLGraphMgr().GetGraphByName(runnable));
             Assert.Equal(0, task.SetConfiguration(name + "x"));
             Assert.Equal(0, s.DeleteTask(name + "x"));
             Assert.Null(g1.Task);
             s.Disconnect();
         }
 
+        /// <summary>
+        /// The server's device types and encoder types come from 026 (engine devices, Encoders
+        /// folder), with their configurations, and a preset converts encoder settings.
+        /// </summary>
         [Fact]
-        public void EncoderPresetConvertsSettings()
+        public void DeviceAndEncoderListsAndPresets()
         {
             SelreNix server;
             SLGScheduler s = Connect(out server);
+            Assert.Equal(0, server.UpdateInputDevices());
+            Assert.Equal(0, server.UpdateOutputDevices());
+            SLGDeviceType input = All(server.GetInputDevicesEnumenator()).Find(d => d.FilterName == "SLNetSource");
+            string cfg;
+            input.GetConfiguration(out cfg);
+            Assert.Contains("1234", cfg);
+            Assert.Contains(All(server.GetOutputDevicesEnumenator()), d => d.DisplayName == "File writer");
+
             Assert.Equal(0, server.UpdateEncodersTypes());
-            SLGEncoderType video = All(server.GetEncodersTypesEnumenator()).Find(t => t.DataType == "Video");
+            SLGEncoderType video = All(server.GetEncodersTypesEnumenator()).Find(t => t.Id == "MPEG2");
+            Assert.Equal("Video", video.DataType);
             SLGEncoderPreset preset = video.GetPresetsById("SD");
             string simple = preset.ConvertToSimple(video.Configuration);
             Assert.Contains("Value=\"4000\"", simple);

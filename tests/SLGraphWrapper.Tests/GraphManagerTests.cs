@@ -5,9 +5,9 @@ using Xunit;
 
 public class GraphManagerTests
 {
-    const string Input = "<InputDevice Id='in1' FilterName='SL Network Capture' TypeDevice='2' SubtypeDevice='2'><Settings Address='239.0.0.1' />" +
+    const string Input = "<InputDevice Id='in1' FilterName='SLNetSource' TypeDevice='4' SubtypeDevice='0'><Settings Address='239.0.0.1' />" +
                          "<Program Id='p1' Number='1'><Stream PID='256' Type='AVC Video' Use='1' />{0}</Program></InputDevice>";
-    const string Output = "<OutputDevice Id='out1' FilterName='SL Network Render' TypeDevice='5' />";
+    const string Output = "<OutputDevice Id='out1' FilterName='SLNetRender' TypeDevice='4' />";
 
     readonly GraphManager _manager = new GraphManager();
     readonly string _session = Guid.NewGuid().ToString();
@@ -104,8 +104,8 @@ public class GraphManagerTests
         Assert.Equal("128", Ok(graph, "<Request Request='GetCPUUsage' />").GetAttribute("ProcessPriority"));
 
         Ok(graph, "<Request Request='BeginTransaction' />");
-        Ok(graph, "<Request Request='AddOutputDevice'><OutputDevice Id='out2' FilterName='SL ASI Render' TypeDevice='4' /></Request>");
-        Ok(graph, "<Request Request='AddInputDevice'><InputDevice Id='in2' FilterName='SL ASI Capture' TypeDevice='1' /></Request>");
+        Ok(graph, "<Request Request='AddOutputDevice'><OutputDevice Id='out2' FilterName='SLWMEWriter' TypeDevice='0' /></Request>");
+        Ok(graph, "<Request Request='AddInputDevice'><InputDevice Id='in2' FilterName='SLCapture' TypeDevice='2' /></Request>");
         Assert.Equal(2, Ok(graph, "<Request Request='ListOutputDevices' />").SelectNodes("OutputDevice").Count);
         Assert.Equal("True", Ok(graph, "<Request Request='CheckChanges' />").GetAttribute("Changed"));
         Ok(graph, "<Request Request='CancelTransaction' />");
@@ -127,7 +127,7 @@ public class GraphManagerTests
         Ok(GraphObj(name), "<Request Request='ParseProgram' />");
         string programId = Ok(device, "<Request Request='AddProgram' Number='1' />").SelectSingleNode("Program/@Id").Value;
 
-        string program = "<InputProgram Id='" + programId + "' InputDevice='in1' Graph='" + name + "' />";
+        string program = "<Program Id='" + programId + "' InputDevice='in1' Graph='" + name + "' />";
         Assert.Equal(2, Ok(program, "<Request Request='GetStreamsInfo' />").SelectNodes("Stream").Count);
         string encoderId = Ok(program, "<Request Request='AddEncoder'><Video Type='AVC' Preset='HD' /><Audio Type='MPEG1_L2' /></Request>")
             .SelectSingleNode("Encoder/@Id").Value;
@@ -143,13 +143,13 @@ public class GraphManagerTests
     public void DeviceLicenceAndEncoderListsAndPresets()
     {
         string server = "<Server Server='local' />";
-        Assert.Equal("SL Network Capture", Ok(server, "<Request Request='ListInputDevices' />").SelectSingleNode("InputDevice/@FilterName").Value);
+        Assert.Equal("SLNetSource", Ok(server, "<Request Request='ListInputDevices' />").SelectSingleNode("InputDevice/@FilterName").Value);
         Assert.Equal(2, Ok(server, "<Request Request='ListOutputDevices' />").SelectNodes("OutputDevice").Count);
         Assert.Empty(Ok(server, "<Request Request='ListLicences' />").ChildNodes.Cast());
         Assert.NotNull(Ok(server, "<Request Request='ListEncoders' />").SelectSingleNode("Encoder[@Id='AVC' and @Type='Video']/Preset[@Id='HD']"));
         XmlElement preset = Ok(server, "<Request Request='GetEncoderPresetConfig' Encoder='AVC' Preset='HD' Language='de-DE' />");
         Assert.Equal("HD 1080i", preset.GetAttribute("Name"));
-        Assert.NotNull(preset.SelectSingleNode("Transformation/Settings[@Result='Video']"));
+        Assert.NotNull(preset.SelectSingleNode("Transformation/Settings[@Result='Simple']"));
     }
 }
 

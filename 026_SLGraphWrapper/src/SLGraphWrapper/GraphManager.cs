@@ -11,7 +11,7 @@ namespace SLGraphWrapper
     /// <summary>
     /// The ISLGraphWrapper service: keeps the client sessions, the graphs they create and the
     /// encoder types, and routes each request by its object XML. An object with a Graph attribute
-    /// goes to that graph (Graph) or to its InputDevice, InputProgram or Encoder; any other object
+    /// goes to that graph (Graph) or to its InputDevice, input Program or Encoder; any other object
     /// is served by the device manager, the licence manager or the encoder list here.
     /// </summary>
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
@@ -157,7 +157,7 @@ namespace SLGraphWrapper
                 if (inputDevice != null)
                     return inputDevice.ProcessRequest(xmlObj, xmlDocReq, xmlDocRes, xmlResult);
             }
-            else if ((xmlObj.Name == "InputProgram") && (attrId != null))
+            else if ((xmlObj.Name == "Program") && (attrId != null))
             {
                 XmlAttribute attrDevice = XmlHelper.GetAttributeByName(xmlObj, "InputDevice");
                 InputDevice inputDevice = (attrDevice != null) ? graph.GetInputDevice(attrDevice.Value) : null;
