@@ -32,6 +32,15 @@ namespace LordeVan
 			_objectsListForm = new Pages.TitleObjectsListForm(this, page);
 			_timelineForm = new Pages.TimelineForm(this);
 			_taskForm = new Pages.TitleObjectTaskForm(this);
+		}
+
+		/// <summary>
+		/// The panes are shown on Load, as TemplatePropertiesForm does: forms open before
+		/// ShowDialog are disabled with the dialog's owner under Mono.
+		/// </summary>
+		protected override void OnLoad(EventArgs e)
+		{
+			base.OnLoad(e);
 			_objectsListForm.Show(_dockPanel, DockState.Document);
 			_timelineForm.Show(_dockPanel, DockState.DockBottom);
 			_taskForm.Show(_dockPanel, DockState.DockRight);

@@ -105,6 +105,17 @@ namespace LordeVan
 			this._selectObjectsElementsFrom.SaveLayout();
 		}
 
+		/// <summary>
+		/// The panes are shown in the constructor, before ShowDialog. Mono's ShowDialog disables
+		/// every open form, these panes too, so they are enabled again here.
+		/// </summary>
+		protected override void OnLoad(EventArgs e)
+		{
+			base.OnLoad(e);
+			foreach (IDockContent content in this._dockPanel.Contents)
+				content.DockHandler.Form.Enabled = true;
+		}
+
 		public TitleObjectBase SelectedTitleObject
 		{
 			get

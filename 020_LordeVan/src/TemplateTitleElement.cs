@@ -56,6 +56,10 @@ namespace LordeVan
                 {
                     IsTimer = true;
                     TimerName = Name;
+                    // Registered as SetTask does, so a loaded project's timer regions follow
+                    // their timers.
+                    if (!MainForm.Project._TimerElements.ContainsKey(this.DataSource.Id))
+                        MainForm.Project._TimerElements.Add(this.DataSource.Id, this);
                 }
             }
         }

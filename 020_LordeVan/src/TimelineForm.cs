@@ -427,7 +427,9 @@ namespace LordeVan
         }
         private void _stopTypeComboBox_Validated(object sender, EventArgs e)
         {
-            IsStopTypeValid();
+            // Mono validates every child when the dialog closes, also with no object selected.
+            if (_titleObject != null)
+                IsStopTypeValid();
         }
         private bool IsStopTypeValid()
         {
@@ -658,7 +660,8 @@ namespace LordeVan
 
         private void _stopOffsetTextBox_Validated(object sender, EventArgs e)
         {
-            IsStopOffsetValid();
+            if (_titleObject != null)
+                IsStopOffsetValid();
         }
 
         private bool IsStopOffsetValid()

@@ -251,11 +251,12 @@ namespace LordeVan
 			// установить список источников данных в панели
 			if (sources.Count > 0)
 			{
-				// Under the guard, the selection set below raises SelectedValueChanged, which
-				// fills the column list without marking a change.
-				_sourceComboBox.DataSource = sources;
+				// Under the guard, binding the list raises SelectedValueChanged, which fills the
+				// column list without marking a change. The members are named first, so the value
+				// is already the source then (Mono raises no change when ValueMember is set later).
 				_sourceComboBox.DisplayMember = "Name";
 				_sourceComboBox.ValueMember = "Value";
+				_sourceComboBox.DataSource = sources;
 				if (sources.Count > 0 && activeDataSource != null)
 				{
 					// Selects the LocalData item whose Value equals the object's current source.

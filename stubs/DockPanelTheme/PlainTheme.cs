@@ -4,6 +4,7 @@
 // splitters, indicators) as they are.
 using System;
 using System.Reflection;
+using System.Windows.Forms;
 
 namespace WeifenLuo.WinFormsUI.Docking
 {
@@ -24,6 +25,38 @@ namespace WeifenLuo.WinFormsUI.Docking
             ColorPalette = builtIn.ColorPalette;
             ImageService = builtIn.ImageService;
             PaintingService = builtIn.PaintingService;
+            if (!s_activateOnClickAdded)
+            {
+                s_activateOnClickAdded = true;
+                Application.AddMessageFilter(new ActivateOnClick());
+            }
+        }
+
+        private static bool s_activateOnClickAdded;
+
+        // DockPanelSuite marks the active window from a Windows focus hook that it does not install
+        // under Mono, so no docked window would ever be activated: a mouse press in a docked window
+        // makes it the active one, as that hook does.
+        class ActivateOnClick : IMessageFilter
+        {
+            private static readonly MethodInfo s_setActivated =
+                typeof(DockContentHandler).GetProperty("IsActivated").GetSetMethod(true);
+
+            public bool PreFilterMessage(ref Message m)
+            {
+                if (m.Msg != 0x201 && m.Msg != 0x204) // WM_LBUTTONDOWN, WM_RBUTTONDOWN
+                    return false;
+                for (Control c = Control.FromChildHandle(m.HWnd); c != null; c = c.Parent)
+                {
+                    DockContent content = c as DockContent;
+                    if (content == null || content.DockPanel == null)
+                        continue;
+                    foreach (IDockContent other in content.DockPanel.Contents)
+                        s_setActivated.Invoke(other.DockHandler, new object[] { other == content });
+                    break;
+                }
+                return false;
+            }
         }
 
         class BackAutoHideStripFactory : DockPanelExtender.IAutoHideStripFactory

@@ -105,6 +105,32 @@ namespace LordeVan.Tests
 			}
 		}
 
+		[Fact]
+		public void LoadedTimerRegionTakesTheTaskOfItsTimer()
+		{
+			using (MainForm form = new MainForm(null))
+			{
+				TitlerProjectComponent project = MainForm.Project;
+				Assert.True(project.SetVideoDevice(VideoDeviceType.FD300, 0));
+				File.WriteAllText(Path.Combine(_dir, "clock.xml"), "<TitleProject><TitleObject Name='Clock' Looped='1'><Region Name='Time' Type='Timer'/></TitleObject></TitleProject>");
+				Guid id = Guid.NewGuid();
+				string file = Path.Combine(_dir, "clock.LordeVanProj");
+				File.WriteAllText(file, "<Project ProjectVersion='1.0'><Timers><Timer Active='False' Master='Master' Name='Clock' Parent='no parent' Start='00:00:30' Stop='00:01:00' AutoReset='False' HideOnStop='True'/></Timers>" +
+					"<DataSources><DataSource Id='" + id + "' Path='Clock' Name='Timers' Type='Timers'><Column Width='-1'/><Item Name='Clock'/></DataSource></DataSources>" +
+					"<Layers><Layer Name='Sport' Id='" + Guid.NewGuid() + "' Project='clock.xml'><Template Name='Score'><TitleObject Name='Clock'><TitleElement Name='Time' DataSource='" + id + "' Column='0'/></TitleObject><Event/></Template></Layer></Layers><Layout>x</Layout></Project>");
+				string layout;
+				Assert.True(project.Load(file, new SLTMTitleRunTime.TitleRenderTarget(720, 576), out layout), project.LastErrorString);
+
+				// Selecting the timer's row in the template data sources loads its task into the region.
+				DataSource source = project.DataSources.GetDataSourceById(id);
+				source.SelectedRow = source.Rows[0];
+				TitleElement region = project._TimerElements[id];
+				Assert.True(region.LoadTask(ViewMode.Preview));
+				Assert.Equal(project._Timers["Clock"].Task, region[ViewMode.Preview].Task);
+				project.Close();
+			}
+		}
+
 		class AnswerNoProject : TitlerProjectComponent
 		{
 			protected override bool ConfirmProjectInUse() { return false; }
