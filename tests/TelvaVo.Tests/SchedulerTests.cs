@@ -32,7 +32,11 @@ namespace TelvaVo.Tests
             "<Graph Name=\"" + BaseName + "\">" +
             "<OutputDevice Id=\"out1\" FilterName=\"SLWMEWriter\" DisplayName=\"Writer\" TypeDevice=\"0\" SubtypeDevice=\"0\">" +
             "<Settings Id=\"1\" Name=\"Writer\"><Param ParamID=\"FileName\" Name=\"File name\" Value=\"base.wmv\"/>" +
-            "<Param ParamID=\"Split\" Name=\"File splitting interval\" Value=\"60\"/></Settings></OutputDevice></Graph>";
+            "<Param ParamID=\"Split\" Name=\"File splitting interval\" Value=\"60\"/>" +
+            "<Param ParamID=\"Template\" Name=\"File name template\" Value=\"1\"><Enum Name=\"Date\" Value=\"1\"/></Param>" +
+            "<Param ParamID=\"Year\" Name=\"Create year folder\" Value=\"1\"><Enum Name=\"Yes\" Value=\"1\"/></Param>" +
+            "<Param ParamID=\"Month\" Name=\"Create month folder\" Value=\"0\"><Enum Name=\"No\" Value=\"0\"/></Param>" +
+            "<Param ParamID=\"Day\" Name=\"Create day folder\" Value=\"0\"><Enum Name=\"No\" Value=\"0\"/></Param></Settings></OutputDevice></Graph>";
 
         static SLGScheduler Connect(MainForm form)
         {
@@ -40,6 +44,152 @@ namespace TelvaVo.Tests
             Assert.Equal(0, scheduler.Connect(SchedulerHost.Address));
             typeof(MainForm).GetField("m_scheduler", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, scheduler);
             return scheduler;
+        }
+
+        static object Call(object target, string method, params object[] args)
+        {
+            return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
+        }
+
+        static T Field<T>(object target, string name)
+        {
+            return (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+        }
+
+        /// <summary>
+        /// Answers each message box the code shows meanwhile (the per-server licence warnings, the
+        /// licence refusal at load) with the given button; returns the timer to dispose.
+        /// </summary>
+        static IDisposable Answer(System.Windows.Forms.DialogResult answer)
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (var box in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.Modal && f.GetType().Name == "MessageBoxForm").ToArray())
+                    box.DialogResult = answer;
+            };
+            timer.Start();
+            return timer;
+        }
+
+        /// <summary>Puts a base graph with one scheduled recording on the stand-in, through the program's sub-graph code.</summary>
+        static void AddRecordedGraph(string baseName)
+        {
+            using (var form = new MainForm())
+            {
+                SLGScheduler scheduler = Connect(form);
+                SelreNix server = scheduler.EnumerateServers().Single();
+                SLGGraph baseGraph, subGraph;
+                SLGScheduleTask entry;
+                Assert.Equal(0, server.LoadGraph(BaseGraph.Replace(BaseName, baseName), out baseGraph));
+                Assert.Equal(0, form.createSubGraph(server, baseGraph, Path.Combine(Path.GetTempPath(), "night"), 0, string.Empty, out subGraph));
+                Assert.Equal(0, scheduler.Schedule.AddTask(subGraph.Task, DateTime.Now.AddHours(2), DateTime.Now.AddHours(3), false, out entry));
+                scheduler.Disconnect();
+            }
+        }
+
+        /// <summary>
+        /// Connect (as the button and auto-connect do) lists the base graph in a tab, the
+        /// parameter pane sums up its writer's settings, the polling thread rewrites the state
+        /// column, and disconnect stops it and keeps the tab's folder; on close the folders,
+        /// window size and warning choice go to the settings file and load
+        /// back at the next start (after its licence refusal, as the code runs on).
+        /// </summary>
+        [Fact]
+        public void ConnectPollsDisconnectsAndSettingsRoundTrip()
+        {
+            const string baseName = "TelvaVo.Base.night";
+            AddRecordedGraph(baseName);
+            string settings = Path.Combine(new SLRegServiceLib.SLDefaultDirectories().GetSettingsDirectory(), "TelvaVo", typeof(MainForm).Assembly.GetCustomAttribute<AssemblyProductAttribute>().Product + ".config");
+            string kept = File.Exists(settings) ? File.ReadAllText(settings) : null;
+            try
+            {
+                using (var form = new MainForm())
+                {
+                    MainForm.This = form;
+                    Assert.NotEqual(IntPtr.Zero, form.Handle);
+                    Assert.True((bool)Call(form, "initialize"));
+                    form.SchedulerAddress = SchedulerHost.Address;
+                    using (Answer(System.Windows.Forms.DialogResult.OK))
+                        Assert.True((bool)Call(form, "connect"));
+                    var tabs = Field<System.Windows.Forms.TabControl>(form, "schedulesTabCtrl");
+                    var tab = tabs.TabPages.Cast<System.Windows.Forms.TabPage>().Single(t => t.Text == "night");
+                    var ctrl = (ScheduleCtrl)tab.Controls[0];
+                    tabs.SelectedTab = tab;
+                    Call(form, "schedulesTabCtrl_SelectedIndexChanged", null, null);
+                    var pane = Field<System.Windows.Forms.ListBox>(form, "listBoxGraphParam");
+                    Assert.Equal("Split interval: 60; file name template: Date; year folder: Yes; month folder: No; day folder: No", pane.Items[0]);
+                    var state = ctrl.ScheduleView.Items[0].SubItems[3];
+                    state.Text = "";
+                    for (int i = 0; i < 50 && state.Text == ""; i++)
+                    {
+                        System.Windows.Forms.Application.DoEvents();
+                        System.Threading.Thread.Sleep(100);
+                    }
+                    Assert.Equal("Stopped", state.Text);
+                    Assert.False(Field<System.Windows.Forms.ToolStripButton>(form, "toolBtnConnect").Enabled);
+
+                    ctrl.PrevFolder = "/rec/night";
+                    form.Width = 777;
+                    typeof(MainForm).GetField("m_bShowWrnMessage", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, false);
+                    Call(form, "MainForm_FormClosing", form, new System.Windows.Forms.FormClosingEventArgs(System.Windows.Forms.CloseReason.UserClosing, false));
+                    Assert.Equal(0, tabs.TabPages.Count);
+                    Assert.Null(Field<System.Threading.Thread>(form, "m_graphStateUpdateThread"));
+                    Assert.False(Field<SLGScheduler>(form, "m_scheduler")?.IsConnected ?? false);
+                }
+                using (var form = new MainForm())
+                {
+                    using (Answer(System.Windows.Forms.DialogResult.OK))
+                        Call(form, "MainForm_Load", form, EventArgs.Empty);
+                    // Runs the close the refusal posts, as the program's message loop would; a
+                    // message left queued would end the next modal dialog at once.
+                    System.Windows.Forms.Application.DoEvents();
+                    Assert.Equal(777, form.Width);
+                    Assert.False(Field<bool>(form, "m_bShowWrnMessage"));
+                    Assert.Equal("/rec/night", Field<Dictionary<string, ScheduleDesc>>(form, "m_schedulesDescDict")[baseName].FolderPath);
+                }
+            }
+            finally
+            {
+                if (kept != null) File.WriteAllText(settings, kept);
+                else File.Delete(settings);
+            }
+        }
+
+        /// <summary>
+        /// Remove-all (the progress dialog the confirmation opens) deletes the base graph's
+        /// recordings with their tasks and keeps the base graph; remove graph (the work behind its
+        /// confirmation) deletes the base graph with what is left.
+        /// </summary>
+        [Fact]
+        public void RemoveAllRecordsThenTheBaseGraph()
+        {
+            const string baseName = "TelvaVo.Base.sport";
+            AddRecordedGraph(baseName);
+            using (var form = new MainForm())
+            {
+                SLGScheduler scheduler = Connect(form);
+                SelreNix server = scheduler.EnumerateServers().Single();
+                Func<string[]> graphs = () => { server.UpdateGraphs(); return server.EnumerateGraphs().Select(g => g.Name).Where(n => n.StartsWith(baseName)).ToArray(); };
+                Assert.Equal(2, graphs().Length);
+                scheduler.UpdateTaskList(); // as the tab's list and the polling thread keep it
+                scheduler.Schedule.Update();
+                using (var dialog = new RemoveGraphProgressForm(form, server, baseName))
+                    dialog.ShowDialog(form);
+                scheduler.Schedule.Update();
+                Assert.DoesNotContain(scheduler.Schedule.EnumerateTasks(), t => t.Task.Name.StartsWith(baseName));
+                Assert.Equal(new[] { baseName }, graphs());
+
+                SLGGraph baseGraph, subGraph;
+                server.GetGraphByName(baseName, out baseGraph);
+                Assert.Equal(0, form.createSubGraph(server, baseGraph, "left", 0, string.Empty, out subGraph));
+                Assert.Equal(0, (int)Call(form, "removeBaseGraph", server.Name, baseName));
+                Assert.Empty(graphs());
+                SLGTask task;
+                scheduler.UpdateTaskList();
+                Assert.NotEqual(0, scheduler.GetTask(subGraph.Name, out task));
+                scheduler.Disconnect();
+            }
         }
 
         /// <summary>
