@@ -5,9 +5,10 @@
 // carries one plain program (number 1, video PID 256, audio PID 257). A graph being configured is
 // loaded into 026's SLGraphWrapper, which answers its requests, and the configuration it ends with
 // is kept. A graph whose task's schedule is active is created in the wrapper to run (026 builds and
-// starts it against the engine) and stopped and deleted there when the schedule ends; a graph the
-// wrapper refuses (code 4: no input device, no licence for a component, ...) stays in error, and
-// so does its task, until then.
+// starts it against the engine) and stopped and deleted there when the schedule ends; while it runs,
+// its input device, input program and encoder requests and its CPU, program, device-list and
+// CheckChanges requests are answered by the wrapper. A graph the wrapper refuses (code 4: no input
+// device, no licence for a component, ...) stays in error, and so does its task, until then.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -215,6 +216,12 @@ namespace SLGraphScheduler
                 !(obj.Name == "Graph" && new[] { "EndConfiguration", "SetConfiguration", "Save", "GetLastLogTime", "GetLog", "ClearLog" }.Contains(request)))
             {
                 _svc.Forward(session, obj.OuterXml, r.OuterXml, res);
+                return true;
+            }
+            if (g.Run == "Running" && (new[] { "InputDevice", "Program", "Encoder" }.Contains(obj.Name) || obj.Name == "Graph" &&
+                new[] { "GetCPUUsage", "ListProgram", "ParseProgram", "ListInputDevices", "ListOutputDevices", "CheckChanges" }.Contains(request)))
+            {
+                _svc.Forward(_svc.Runner, obj.OuterXml, r.OuterXml, res);
                 return true;
             }
             if (obj.Name == "Graph")

@@ -228,6 +228,40 @@ namespace SLGraphClient.Tests
         }
 
         /// <summary>
+        /// While a graph runs in 026, its input device's statistics and its input program's streams
+        /// come from 026 and the engine, not from the stand-in's store.
+        /// </summary>
+        [Fact]
+        public void RunningGraphIsReadFromWrapper()
+        {
+            SelreNix server;
+            SLGScheduler s = Connect(out server);
+            string name = Unique("run"), taskName = Unique("rt");
+            SLGGraph graph;
+            Assert.Equal(0, server.LoadGraph("<Graph Name=\"" + name + "\"><OutputDevice Id=\"out\" FilterName=\"SLNetRender\" TypeDevice=\"4\" />" +
+                "<InputDevice Id=\"in\" FilterName=\"SLNetSource\" TypeDevice=\"4\"><Program Id=\"p\" Number=\"1\"><Stream PID=\"256\" Type=\"AVC Video\" Use=\"1\" />" +
+                "<OutputDevice Id=\"out\" OutputProgram=\"op\" Number=\"1\" PID=\"100\" PIDPCR=\"256\"><Stream Id=\"256\" PID=\"300\" /></OutputDevice></Program></InputDevice></Graph>", out graph));
+            Assert.Equal(0, server.GetGraphByName(name, out graph));
+            SLGTask task; SLGScheduleTask entry;
+            Assert.Equal(0, s.CreateTask(taskName, out task));
+            Assert.Equal(0, task.AddGraph(graph));
+            Assert.Equal(0, s.Schedule.AddTask(task, DateTime.Now.AddHours(-1), DateTime.Now.AddHours(1), false, out entry));
+            Assert.Equal(0, server.UpdateGraphs());
+            Assert.Equal(SLGGraphState.Running, graph.State);
+            Assert.Equal(0, graph.Update());
+
+            SLGInputDevice input = All(graph.GetInputDevicesEnumerator())[0];
+            string stats;
+            Assert.Equal(0, input.GetStatistics(out stats));
+            Assert.Contains("Component=\"InputDevice\" State=\"Running\" Programs=\"1\"", stats);
+            SLGInputProgram program = All(input.GetInputProgramsEnumerator())[0];
+            Assert.Equal(0, program.UpdateStreamsInfo());
+            Assert.Equal("Program 1", All(program.GetStreamsEnumerator())[0].Name);
+            Assert.Equal(0, s.DeleteTask(taskName));
+            s.Disconnect();
+        }
+
+        /// <summary>
         /// The server's device types and encoder types come from 026 (engine devices, Encoders
         /// folder), with their configurations, and a preset converts encoder settings.
         /// </summary>
