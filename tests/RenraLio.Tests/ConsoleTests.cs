@@ -18,10 +18,14 @@ namespace RenraLio.Tests
         public const string VhlInfoAddr = "net.tcp://127.0.0.1:24041/";
         private readonly string _file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");
         private readonly ServiceHost _database, _sportTime;
+        public static IDataBaseManager Database;
 
         public Servers()
         {
             _database = DataBaseService.Program.Start(24765, _file);
+            // The test's own queries go to the service object itself: under Mono a net.tcp connect made
+            // just after another session closed now and then goes unanswered.
+            Database = (IDataBaseManager)_database.SingletonInstance;
             _sportTime = SLSportTimeServer.Program.Open(VhlInfoAddr);
         }
 
@@ -65,9 +69,7 @@ namespace RenraLio.Tests
 
         private static string Select(string sql)
         {
-            var factory = new ChannelFactory<IDataBaseManager>(new NetTcpBinding(), Servers.DatabaseAddr);
-            try { return factory.CreateChannel().executeSelectCommand(sql); }
-            finally { factory.Abort(); }
+            return Servers.Database.executeSelectCommand(sql);
         }
 
         private double BoardTime(out bool running)

@@ -22,10 +22,14 @@ namespace SLBasketballFIBAReferee.Tests
         public const string VhlInfoAddr = "net.tcp://127.0.0.1:34041/";
         private readonly string _file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");
         private readonly ServiceHost _database, _sportTime;
+        public static IDataBaseManager Database;
 
         public Servers()
         {
             _database = DataBaseService.Program.Start(34765, _file);
+            // The test's own queries go to the service object itself: under Mono a net.tcp connect made
+            // just after another session closed now and then goes unanswered.
+            Database = (IDataBaseManager)_database.SingletonInstance;
             _sportTime = SLSportTimeServer.Program.Open(VhlInfoAddr);
         }
 
@@ -65,9 +69,7 @@ namespace SLBasketballFIBAReferee.Tests
 
         private static string Select(string sql, bool insert = false)
         {
-            var factory = new ChannelFactory<IDataBaseManager>(new NetTcpBinding(), Servers.DatabaseAddr);
-            try { return insert ? factory.CreateChannel().executeInsertCommand(sql).ToString() : factory.CreateChannel().executeSelectCommand(sql); }
-            finally { factory.Abort(); }
+            return insert ? Servers.Database.executeInsertCommand(sql).ToString() : Servers.Database.executeSelectCommand(sql);
         }
 
         /// <summary>Joins the managers as MainWindow does: the clock starts (paused without a board) once the database answers.</summary>
