@@ -1,5 +1,5 @@
 // Engine interop types that SLGraphWrapper.cs lacks: the base interfaces, the coclass and enumerator
-// interfaces, the licence type and the program info structure, with the members the wrapper calls.
+// interfaces and the licence type, with the members the wrapper calls.
 // The engine's type libraries are not here, so these are plain managed declarations (no IIDs or
 // vtable order); a Windows build against the real engine takes them from its type libraries.
 using System;
@@ -100,17 +100,5 @@ namespace SLGraphServiceLib
         TL_HEVC_NVIDIA_CUDA,
         TL_Splicer,
         TL_AVC_NVIDIA_CUDA
-    }
-
-    [StructLayout(LayoutKind.Sequential, Pack = 4)]
-    public struct SLProgramInfo
-    {
-        [MarshalAs(UnmanagedType.BStr)]
-        public string bstrName;
-        [MarshalAs(UnmanagedType.BStr)]
-        public string bstrProvider;
-        public uint ulNumber;
-        public uint dwProgramID;
-        public int nUserDefPCRPID;
     }
 }

@@ -44,8 +44,8 @@ namespace SLGraphWrapper
         /// The returned structure is marshalled as a pointer to the struct, not by value.
         /// </summary>
         [return: MarshalAs(UnmanagedType.LPStruct)]
-        SLProgramInfo GetProgramInfo();
-        void SetProgramInfo(ref SLProgramInfo pProgramInfo);
+        SLGraphInstanceLib.tagSLProgramInfo GetProgramInfo();
+        void SetProgramInfo(ref SLGraphInstanceLib.tagSLProgramInfo pProgramInfo);
         uint GetCountStream();
         /// <summary>
         /// Returns the stream type from SLGraphInstanceLib, not the ISLStream interface declared
