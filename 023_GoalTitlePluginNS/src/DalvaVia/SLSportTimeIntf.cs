@@ -11,10 +11,24 @@ namespace DalvaVia
     {
         void GetMaxNumPlayers([Out] out int pnMaxPlayers);
 
+        void GetPlayerScore
+            (
+                [In] int bGuest,
+                [In] int nPlayer,
+                [Out] out int pnScore
+            );
+
         void GetPlayerFoulsTotal
             (
                 [In] int bGuest, 
                 [In] int nPlayer, 
+                [Out] out int pnFouls
+            );
+
+        void GetPlayerFoulsPeriod
+            (
+                [In] int bGuest,
+                [In] int nPlayer,
                 [Out] out int pnFouls
             );
 
