@@ -1,17 +1,31 @@
+using System.Collections.Generic;
 using TitlePluginsInterfaces;
 using TitlePluginsInterfaces.DynamicInfoSources;
 
 namespace TalroVio
 {
     /// <summary>
-    /// Passes the scores (table manager source) and the serve (VHL source) on to the game-state
-    /// controller, both on a full load and on each live change.
+    /// Passes the scores (table manager source), the serve and the game state (VHL source) on to
+    /// the game-state controller, both on a full load and on each live change.
     /// </summary>
     internal class DynamiInfoUpdater : IDynamicInfoVisitor
     {
         static readonly string s_feeding = "Feeding";
         static readonly string s_scoreInPeriod = "ScoreInPeriod";
         static readonly string s_scoreInGame = "ScoreInGame";
+        static readonly string s_timeouts = "Timeouts";
+        static readonly string s_volleyballGameState = "VolleyballGameState";
+        // The referee's state one point before a period or the game ends, by the name the VHL
+        // source publishes; any other state (before the match, play) shows no overlay.
+        static readonly Dictionary<string, enumGameState> s_gameStates = new Dictionary<string, enumGameState>
+        {
+            { "PeriodFinishedTeam1", enumGameState.Team1SetPoint }, { "PeriodFinishedTeam2", enumGameState.Team2SetPoint },
+            { "GameFinishedTeam1", enumGameState.Team1MatchPoint }, { "GameFinishedTeam2", enumGameState.Team2MatchPoint },
+        };
+
+        enumGameState _gameState;
+        // Last timeout count of each team; the first one seen (the load) starts no overlay.
+        readonly int[] _timeouts = { int.MaxValue, int.MaxValue };
 
         readonly IGameStateController _controller;
 
@@ -25,6 +39,11 @@ namespace TalroVio
             bool bUseFeeding;
             if (info.Name == s_feeding && bool.TryParse(info.Value, out bUseFeeding))
                 _controller.SetUseFeeding(bUseFeeding);
+            else if (info.Name == s_volleyballGameState)
+            {
+                s_gameStates.TryGetValue(info.Value, out _gameState);
+                _controller.SetState(_gameState);
+            }
         }
 
         public void Visit(TeamDynamicInfo info)
@@ -39,6 +58,8 @@ namespace TalroVio
                     _controller.SetTeam1ScoreInPeriod(info.Value);
                 else
                     _controller.SetTeam2ScoreInPeriod(info.Value);
+                // A point played ends a timeout.
+                _controller.SetState(_gameState);
             }
             else if (info.Name == s_scoreInGame)
             {
@@ -58,6 +79,14 @@ namespace TalroVio
                     _controller.SetTeam1Feeding();
                 else
                     _controller.SetTeam2Feeding();
+            }
+            else if (info.Name == s_timeouts)
+            {
+                // A team's count going up is a timeout taken.
+                int count, team = bTeam1 ? 0 : 1;
+                if (int.TryParse(info.Value, out count) && count > _timeouts[team])
+                    _controller.SetState(bTeam1 ? enumGameState.Team1Timeout : enumGameState.Team2Timeout);
+                _timeouts[team] = count;
             }
         }
 

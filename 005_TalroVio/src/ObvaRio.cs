@@ -90,6 +90,7 @@ namespace TalroVio
 
 		private readonly object _stateLock = new object();
 		private readonly GameState _gameState = new GameState(); 
+		private bool _bCanChangeState = false;
 
 		public ObvaRio()
 		{
@@ -185,7 +186,7 @@ namespace TalroVio
 			_storyboardsQueues[s_lastSbIndex].Clear();
 
 			_gameState.Reset();
-			_gameState.CanChangeState = true;
+			_bCanChangeState = true;
 
 			_tableManager.CreateDatabaseMgr();
 			LoadDataBase();
@@ -684,8 +685,180 @@ namespace TalroVio
 		{
 			lock (_stateLock)
 			{
-				_gameState.SetState(state, bCanChangeStateAfter, _storyboardsQueues[s_lastSbIndex], _nextLock);
+				// Once a call passes bCanChangeStateAfter = false, as StopInternal does, later
+				// calls are ignored until StartDataUpdating sets the flag again.
+				if (!_bCanChangeState)
+					return;
+
+				// Asking for the current state again queues nothing, so an overlay is not
+				// replayed.
+				if (state == _gameState.State)
+					return;
+
+				// The order matters. First stale queue entries are cleared, then the old overlay's
+				// disappearance is queued, then the new overlay's appearance.
+				ResetTransition();
+				TransiteFromPrevState();
+				TransitTo(state);
+				_bCanChangeState = bCanChangeStateAfter;
 			}
+		}
+
+		private void ResetTransition()
+		{
+			// Removing the waiting end storyboard for last transition
+			if (_storyboardsQueues[s_lastSbIndex].Count > 0)
+			{
+				lock (_nextLock)
+				{
+					QueuedStoryboard<SOLVOVEXWindow.TitleWindowStoryboardTypes> storyboard = _storyboardsQueues[s_lastSbIndex].Dequeue();
+					_storyboardsQueues[s_lastSbIndex].Clear();
+
+					// Only a pending disappearance storyboard is kept in the queue
+					if (storyboard != null)
+					{
+						switch (storyboard.SbType)
+						{
+							case TitleWindowStoryboardTypes.Team1SetPointDisappearance:
+							case TitleWindowStoryboardTypes.Team2SetPointDisappearance:
+							case TitleWindowStoryboardTypes.Team1MatchPointDisappearance:
+							case TitleWindowStoryboardTypes.Team2MatchPointDisappearance:
+							case TitleWindowStoryboardTypes.Team1TimeoutDisappearance:
+							case TitleWindowStoryboardTypes.Team2TimeoutDisappearance:
+							case TitleWindowStoryboardTypes.TechnicalTimeoutDisappearance:
+							case TitleWindowStoryboardTypes.ChallengeSystemDisappearance:
+								_storyboardsQueues[s_lastSbIndex].Enqueue(storyboard);
+								break;
+							default:
+								return;
+						}
+					}
+				}
+			}
+		}
+
+		private void TransitTo(enumGameState newState)
+		{
+			QueuedStoryboard<TitleWindowStoryboardTypes> st = null;
+
+			switch (newState)
+			{
+				case enumGameState.Team1SetPoint:
+					st = new QueuedStoryboard
+					   <TitleWindowStoryboardTypes>(
+							TitleWindowStoryboardTypes.Team1SetPoint,
+							null);
+					break;
+				case enumGameState.Team2SetPoint:
+					st = new QueuedStoryboard
+					   <TitleWindowStoryboardTypes>(
+							TitleWindowStoryboardTypes.Team2SetPoint,
+							null);
+					break;
+				case enumGameState.Team1MatchPoint:
+					st = new QueuedStoryboard
+					   <TitleWindowStoryboardTypes>(
+							TitleWindowStoryboardTypes.Team1MatchPoint,
+							null);
+					break;
+				case enumGameState.Team2MatchPoint:
+					st = new QueuedStoryboard
+					   <TitleWindowStoryboardTypes>(
+							TitleWindowStoryboardTypes.Team2MatchPoint,
+							null);
+					break;
+				case enumGameState.Team1Timeout:
+					st = new QueuedStoryboard
+					   <TitleWindowStoryboardTypes>(
+							TitleWindowStoryboardTypes.Team1Timeout,
+							null);
+					break;
+				case enumGameState.Team2Timeout:
+					st = new QueuedStoryboard
+					   <TitleWindowStoryboardTypes>(
+							TitleWindowStoryboardTypes.Team2Timeout,
+							null);
+					break;
+				case enumGameState.TechnicalTimeout:
+					st = new QueuedStoryboard
+					   <TitleWindowStoryboardTypes>(
+							TitleWindowStoryboardTypes.TechnicalTimeout,
+							null);
+					break;
+				case enumGameState.ChallengeSystem:
+					st = new QueuedStoryboard
+					   <TitleWindowStoryboardTypes>(
+							TitleWindowStoryboardTypes.ChallengeSystem,
+							null);
+					break;
+			}
+
+			if (st != null)
+				_storyboardsQueues[s_lastSbIndex].Enqueue(st);
+
+			_gameState.State = newState;
+		}
+
+		private void TransiteFromPrevState()
+		{
+			QueuedStoryboard<TitleWindowStoryboardTypes> st = null;
+
+			switch (_gameState.State)
+			{
+				case enumGameState.Team1SetPoint:
+					st = new QueuedStoryboard
+					   <TitleWindowStoryboardTypes>(
+							TitleWindowStoryboardTypes.Team1SetPointDisappearance,
+							null);
+					break;
+				case enumGameState.Team2SetPoint:
+					st = new QueuedStoryboard
+					   <TitleWindowStoryboardTypes>(
+							TitleWindowStoryboardTypes.Team2SetPointDisappearance,
+							null);
+					break;
+				case enumGameState.Team1MatchPoint:
+					st = new QueuedStoryboard
+					   <TitleWindowStoryboardTypes>(
+							TitleWindowStoryboardTypes.Team1MatchPointDisappearance,
+							null);
+					break;
+				case enumGameState.Team2MatchPoint:
+					st = new QueuedStoryboard
+					   <TitleWindowStoryboardTypes>(
+							TitleWindowStoryboardTypes.Team2MatchPointDisappearance,
+							null);
+					break;
+				case enumGameState.Team1Timeout:
+					st = new QueuedStoryboard
+					   <TitleWindowStoryboardTypes>(
+							TitleWindowStoryboardTypes.Team1TimeoutDisappearance,
+							null);
+					break;
+				case enumGameState.Team2Timeout:
+					st = new QueuedStoryboard
+					   <TitleWindowStoryboardTypes>(
+							TitleWindowStoryboardTypes.Team2TimeoutDisappearance,
+							null);
+					break;
+				case enumGameState.TechnicalTimeout:
+					st = new QueuedStoryboard
+					   <TitleWindowStoryboardTypes>(
+							TitleWindowStoryboardTypes.TechnicalTimeoutDisappearance,
+							null);
+					break;
+				case enumGameState.ChallengeSystem:
+					st = new QueuedStoryboard
+					   <TitleWindowStoryboardTypes>(
+							TitleWindowStoryboardTypes.ChallengeSystemDisappearance,
+							null);
+					break;
+				default:
+					return;
+			}
+
+			if (st != null)
+				_storyboardsQueues[s_lastSbIndex].Enqueue(st);
 		}
 
 		public void GetState(out enumGameState state)

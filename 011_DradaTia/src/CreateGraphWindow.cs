@@ -64,7 +64,7 @@ namespace DradaTia {
 		}
 
 		void _okButton_Click(object sender, RoutedEventArgs e) {
-			// Only an empty name is rejected. Whitespace-only names are accepted.
+			// An empty or whitespace-only name is rejected.
 			if(string.IsNullOrWhiteSpace(_nameTextBox.Text)) {
 				MessageBox.Show(this, StringResources.EmptyNameError, StringResources.ErrorCap, MessageBoxButton.OK, MessageBoxImage.Warning);
 				_nameTextBox.Focus();

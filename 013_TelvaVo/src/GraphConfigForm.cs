@@ -131,8 +131,8 @@ namespace TelvaVo
                 eDataType type;
                 if (deviceType.GetDataType(deviceType.DeviceType, out type) == HR.S_OK)
                 {
-                    // Input devices are accepted when the Video flag is set among other flags.
-                    // Output devices, further down, must be exactly Video.
+                    // Input devices are accepted when the Raw flag is set among other flags.
+                    // Output devices, further down, must be exactly Raw.
                     if ((type & eDataType.Raw) == eDataType.Raw)
                     {
                         cmbInputDevice.Items.Add(deviceType.DisplayName);

@@ -30,7 +30,7 @@ namespace TelvaVo
             bool bWd, bWe;
             TimeSpan wdStart, wdStop, weStart, weStop;
             if (dayOfWeeks.Count == 0)
-                description = task.Daily ? Resources.EveryDay : "Once";
+                description = task.Daily ? Resources.EveryDay : Resources.Once;
             else if (IsWeekly(dayOfWeeks, task.TaskTimeDescs.Select(x => x.StartTime).ToList(), task.TaskTimeDescs.Select(x => x.StopTime).ToList(),
                 out bWd, out bWe, out wdStart, out wdStop, out weStart, out weStop))
                 description = String.Join("/", new[] { bWd ? Resources.Weekdays : null, bWe ? Resources.Weekends : null }.Where(x => x != null));

@@ -47,7 +47,6 @@ namespace LordeVan
             // _okButton
             // 
             resources.ApplyResources(this._okButton, "_okButton");
-            this._okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             this._okButton.Name = "_okButton";
             this._okButton.UseVisualStyleBackColor = true;
             this._okButton.Click += new System.EventHandler(this._okButton_Click);

@@ -107,9 +107,8 @@ namespace LordeVan
         }
 
         /// <summary>
-        /// OK carries DialogResult.OK. Resetting it to None keeps the dialog open when every field
-        /// is empty. Row stays null unless OK succeeds, and values keep header order, including
-        /// empty strings.
+        /// OK closes the dialog unless every field is empty; then it stays open. Row stays null
+        /// unless OK succeeds, and values keep header order, including empty strings.
         /// </summary>
         private void _okButton_Click(object sender, EventArgs e)
         {
@@ -130,6 +129,7 @@ namespace LordeVan
             foreach (TextBox tb in _textBoxes)
                 res.Add(tb.Text);
             _row = res.ToArray();
+            DialogResult = DialogResult.OK;
        }
     }
 }

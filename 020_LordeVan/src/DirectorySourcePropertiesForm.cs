@@ -108,8 +108,8 @@ namespace LordeVan
 		}
 
 		/// <summary>
-		/// The OK button carries DialogResult.OK. Each failed check sets None, which keeps the
-		/// dialog open with the failing field focused.
+		/// OK closes the dialog only when every check passes. A failed check keeps the dialog open
+		/// with the failing field focused.
 		/// </summary>
 		private void onOK(object sender, EventArgs e)
 		{
@@ -153,6 +153,7 @@ namespace LordeVan
 				DialogResult = DialogResult.None;
 				return;
 			}
+			DialogResult = DialogResult.OK;
 		}
 
 		/// <summary>
@@ -280,7 +281,6 @@ namespace LordeVan
 			// _okButton
 			// 
 			resources.ApplyResources(this._okButton, "_okButton");
-			this._okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this._okButton.Name = "_okButton";
 			this._okButton.UseVisualStyleBackColor = true;
 			this._okButton.Click += new System.EventHandler(this.onOK);

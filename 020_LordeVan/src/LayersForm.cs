@@ -98,11 +98,11 @@ namespace LordeVan
          if (!MainForm.Project.Init(layers.ToArray()))
          {
             errorProvider1.SetError(this._layersListView, MainForm.Project.LastErrorString);
-            // The OK button closes the dialog by its DialogResult, so resetting it keeps the
-            // dialog open to show the error.
+            // The dialog stays open to show the error.
             DialogResult = DialogResult.None;
             return;
          }
+         DialogResult = DialogResult.OK;
       }
 
       private void _addButton_Click(object sender, EventArgs e)
@@ -373,7 +373,6 @@ namespace LordeVan
          // _okButton
          // 
          resources.ApplyResources(this._okButton, "_okButton");
-         this._okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
          this._okButton.Name = "_okButton";
          this._okButton.UseVisualStyleBackColor = true;
          this._okButton.Click += new System.EventHandler(this.onOK);

@@ -496,7 +496,7 @@ namespace LordeVan
 			if (_bRestart)
 			{
 				System.Diagnostics.Process restartProcess = new System.Diagnostics.Process();
-				restartProcess.StartInfo.FileName = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
+				restartProcess.StartInfo.FileName = Application.ExecutablePath;
 
 				if (!string.IsNullOrEmpty(_newsProject))
 					restartProcess.StartInfo.Arguments = "#" + Program.Instance.ToString() + @" """ + _newsProject + @"""";

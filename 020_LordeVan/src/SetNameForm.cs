@@ -51,8 +51,8 @@ namespace LordeVan
 		internal ListView ObjectList { get; set; }
 
 		/// <summary>
-		/// The OK button closes the dialog by itself. Setting DialogResult to None keeps it open
-		/// while the error is shown.
+		/// OK closes the dialog only when the name is accepted; on an error it stays open and shows
+		/// it.
 		/// </summary>
 		private void onOK(object sender, EventArgs e)
 		{
@@ -71,7 +71,10 @@ namespace LordeVan
 			{
 				// A name the list view finds counts as a duplicate.
 				if (this.ObjectList.FindItemWithText(this._nameTextBox.Text) == null)
+				{
+					this.DialogResult = DialogResult.OK;
 					return;
+				}
 				this.errorProvider1.SetError((Control)this._nameTextBox, string.Format(Messages.DuplicateName, (object)this._nameTextBox.Text));
 				this.DialogResult = DialogResult.None;
 			}
@@ -104,7 +107,6 @@ namespace LordeVan
 			((ISupportInitialize)this.errorProvider1).BeginInit();
 			this.SuspendLayout();
 			resources.ApplyResources((object)this._okButton, "_okButton");
-			this._okButton.DialogResult = DialogResult.OK;
 			this._okButton.Name = "_okButton";
 			this._okButton.UseVisualStyleBackColor = true;
 			this._okButton.Click += new EventHandler(this.onOK);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
 
 using Microsoft.Win32;
@@ -7,14 +8,18 @@ namespace LordeVan
 {
     /// <summary>
     /// Edits the keyboard shortcuts of the action groups, one group at a time, on copies of the
-    /// groups. A key that another action already uses is refused. OK stores the groups under the
+    /// groups. A key that another action of the same group already uses is refused (keys are unique
+    /// within a group only, as PerformClick searches one group). OK stores the groups under the
     /// Shortcuts key, loads them back into the project's groups and tells the windows that use them.
     /// </summary>
     class ShortcutsForm : Form
     {
-        private readonly ComboBox _groupComboBox = new ComboBox { Dock = DockStyle.Top, DropDownStyle = ComboBoxStyle.DropDownList };
+        private readonly ComboBox _groupComboBox = new ComboBox { Dock = DockStyle.Top, DropDownStyle = ComboBoxStyle.DropDownList, FormattingEnabled = true };
         private readonly PropertyGrid _propertyGrid = new PropertyGrid { Dock = DockStyle.Fill, ToolbarVisible = false, HelpVisible = true };
         private readonly ActionsGroup[] _groups;
+        // The keys each action had when last accepted: a refused key goes back to them (Mono's
+        // grid hands the new value as PropertyValueChangedEventArgs.OldValue).
+        private readonly Dictionary<Action, Keys> _acceptedKeys = new Dictionary<Action, Keys>();
 
         public ShortcutsForm()
         {
@@ -25,7 +30,11 @@ namespace LordeVan
             ActionsGroupCollection groups = MainForm.Project.ActionsGroups;
             _groups = new ActionsGroup[groups.Count];
             for (int i = 0; i < groups.Count; i++)
+            {
                 _groups[i] = (ActionsGroup)((ActionsGroup)((System.Collections.IList)groups)[i]).Clone();
+                foreach (Action action in _groups[i])
+                    _acceptedKeys[action] = action.Keys;
+            }
             _groupComboBox.Items.AddRange(_groups);
             _groupComboBox.Format += delegate (object s, ListControlConvertEventArgs e) { e.Value = ((ActionsGroup)e.ListItem).Name; };
             _groupComboBox.SelectedIndexChanged += delegate { _propertyGrid.SelectedObject = _groupComboBox.SelectedItem; _propertyGrid.ExpandAllGridItems(); };
@@ -47,17 +56,18 @@ namespace LordeVan
         }
 
         /// <summary>
-        /// The action of any group (the edited one left aside) that is bound to these keys; null
-        /// when the keys are free or none.
+        /// The action of the edited one's group (the edited one left aside) that is bound to these
+        /// keys; null when the keys are free there or none.
         /// </summary>
         internal Action FindShortcut(Action edited, Keys keys)
         {
             if (keys == Keys.None)
                 return null;
             foreach (ActionsGroup group in _groups)
-                foreach (Action action in group)
-                    if (action != edited && action.Keys == keys)
-                        return action;
+                if (((System.Collections.IList)group).Contains(edited))
+                    foreach (Action action in group)
+                        if (action != edited && action.Keys == keys)
+                            return action;
             return null;
         }
 
@@ -69,12 +79,17 @@ namespace LordeVan
         private void onPropertyValueChanged(object s, PropertyValueChangedEventArgs e)
         {
             Action action = e.ChangedItem.Parent == null ? null : e.ChangedItem.Parent.Value as Action;
-            if (action != null && FindShortcut(action, action.Keys) != null)
+            if (action == null)
+                return;
+            if (FindShortcut(action, action.Keys) != null)
             {
                 MessageBox.Show(this, Resources.Messages.ShortcutChanged, Resources.Captions.ShortcutChanged, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                action.Keys = (Keys)e.OldValue;
+                action.Keys = _acceptedKeys[action];
                 _propertyGrid.Refresh();
+                _propertyGrid.ExpandAllGridItems();
             }
+            else
+                _acceptedKeys[action] = action.Keys;
         }
 
         internal void onOK(object sender, EventArgs e)

@@ -140,7 +140,9 @@ namespace LordeVan
         private void UpdateVisibleDataSources()
         {
             // Tabs are rebuilt on every update. Only sources that the selected template uses and
-            // that are in the map get a tab, in the template's order.
+            // that are in the map get a tab, in the template's order. No tab is selected while
+            // they are removed: the focus may be on one of them.
+            _sourcesTabControl.SelectedIndex = -1;
             _sourcesTabControl.TabPages.Clear();
             if (MainForm.Project.SelectedTemplate == null)
                 return;

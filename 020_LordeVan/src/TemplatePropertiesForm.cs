@@ -113,11 +113,12 @@ namespace LordeVan
         /// </summary>
         private void _okButton_Click(object sender, EventArgs e)
         {
-            // The OK button already carries DialogResult.OK. Resetting it to None keeps the dialog
-            // open when changes were cancelled or could not be applied. If the user answers No,
-            // the dialog closes and the edits are not applied.
+            // The dialog stays open when changes were cancelled or could not be applied. If the
+            // user answers No, the dialog closes and the edits are not applied.
             if (CheckChanges())
                 DialogResult = DialogResult.None;
+            else
+                DialogResult = DialogResult.OK;
         }
 
         #endregion
@@ -242,7 +243,6 @@ namespace LordeVan
             // _okButton
             // 
             resources.ApplyResources(_okButton, "_okButton");
-            _okButton.DialogResult = DialogResult.OK;
             _okButton.Name = "_okButton";
             _okButton.UseVisualStyleBackColor = true;
             _okButton.Click += new EventHandler(_okButton_Click);

@@ -321,8 +321,11 @@ namespace LordeVan
                 foreach (XmlNode xmlLive in Elements(xmlProject, null, XmlTags.Live))
                 {
                     int line = Convert.ToInt32(XmlHelper.GetAttributeByName(xmlLive, XmlTags.LiveLine).Value);
+                    XmlAttribute audioLine = XmlHelper.GetAttributeByName(xmlLive, XmlTags.AudioLine);
                     if (line >= 0 && line < LiveLinesCount)
                         _liveSet[line] = XmlHelper.GetAttributeByName(xmlLive, XmlTags.Active).Value == "1" ? 1 : 0;
+                    if (line >= 0 && line < LiveLinesCount && audioLine != null)
+                        _audioLines[line] = Convert.ToInt32(audioLine.Value);
                 }
                 XmlAttribute playback = XmlHelper.GetAttributeByName(xmlProject, XmlTags.EnableVideoPlayback);
                 if (playback != null && playback.Value == "1" && !InitPlayback())
@@ -392,6 +395,7 @@ namespace LordeVan
                     XmlNode xmlLive = xmlProject.AppendChild(document.CreateElement(XmlTags.Live));
                     XmlHelper.AppendAttribute(xmlLive, XmlTags.LiveLine, line.ToString());
                     XmlHelper.AppendAttribute(xmlLive, XmlTags.Active, _liveSet[line] != 0 ? "1" : "0");
+                    XmlHelper.AppendAttribute(xmlLive, XmlTags.AudioLine, _audioLines[line].ToString());
                 }
 
                 // The layout comes from a whole memory buffer: the unused zero tail and the byte

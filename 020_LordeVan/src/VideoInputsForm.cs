@@ -30,8 +30,8 @@ namespace LordeVan
 		
 		private void _okButtonClicked(object sender, EventArgs e)
 		{
-			// Inputs apply in order. If one throws, the earlier ones stay applied and DialogResult
-			// resets so the dialog stays open.
+			// Inputs apply in order. If one throws, the earlier ones stay applied and the dialog
+			// stays open.
 			try {
 				inputControl1.Apply();
 				inputControl2.Apply();
@@ -39,6 +39,7 @@ namespace LordeVan
 				inputControl4.Apply();
 				inputControl5.Apply();
 				inputControl6.Apply();
+				DialogResult = DialogResult.OK;
 			} catch ( Exception ) {
 				DialogResult = DialogResult.None;
 			}
@@ -70,7 +71,6 @@ namespace LordeVan
 			// 
 			// _okButton
 			// 
-			this._okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
 			resources.ApplyResources(this._okButton, "_okButton");
 			this._okButton.Name = "_okButton";
 			this._okButton.UseVisualStyleBackColor = true;

@@ -7,6 +7,7 @@ namespace LordeVan
 	public class XmlTags
 	{
 		public const string Active = "Active";
+		public const string AudioLine = "AudioLine";
 		public const string AutoReset = "AutoReset";
 		public const string CodePage = "CodePage";
 		public const string Column = "Column";

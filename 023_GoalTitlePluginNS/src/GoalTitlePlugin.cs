@@ -11,6 +11,7 @@ using System.Xml;
 using System.Xml.Linq;
 using TablesManagerNS;
 using TitlePluginsInterfaces;
+using TitlePluginsInterfaces.DynamicInfoSources;
 using TitlePluginsInterfaces.Interfaces;
 
 [assembly: InternalsVisibleTo("ShootoutGoalPlugins.Tests")]
@@ -21,9 +22,11 @@ namespace GoalTitlePluginNS
     /// Goal title: score, clock and period, penalties with the penalised players, empty-net,
     /// delayed-penalty and non-stop notices, and the last scoring or fouling player. Scores come
     /// from the database service, everything else from the timer object the host hands in.
+    /// Groups put the players they pick, from this title's player selection when it has one,
+    /// into the XAML, and the SQL source's values go in as game params.
     /// </summary>
     [IsTitlePlugin]
-    public class GoalTitlePlugin : TitlePluginBase, ICloneable, IXamlChecker, ITimerUser, ITitlePluginWithShortCut
+    public class GoalTitlePlugin : TitlePluginBase, ICloneable, IXamlChecker, ITimerUser, ITitlePluginWithShortCut, ITitleDataObjectUser
     {
         static readonly int s_minFifoSize = 4;
         static readonly int s_maxFifoSize = 10;
@@ -40,6 +43,9 @@ namespace GoalTitlePluginNS
         GoalTitleWindow2[] _titleWnds = new GoalTitleWindow2[2];
         object _timerObj;
         GoalTitleTimerReader _reader;
+        ITitleDataObject _titleDataObject;
+        readonly Guid _selectionTypeId = Guid.NewGuid();
+        ExtSQLDynamicInfoSource.ExtSQLDynamicInfoSource _sqlSource;
         Dictionary<string, List<TablesManager.PlayerDesc>> _players = new Dictionary<string, List<TablesManager.PlayerDesc>>();
         bool _bStarted;
 
@@ -84,15 +90,30 @@ namespace GoalTitlePluginNS
             _tableManager.LoadPlayersInfo();
             _tableManager.GetPlayersWithTeamIds(_players);
 
+            // As in 012: the first selected player's team is the "N" team; this title's own
+            // selection narrows the groups' players.
+            List<PlayerDesc> selected = new List<PlayerDesc>(), selected4Title = new List<PlayerDesc>();
+            _titleDataObject?.GetSelectedPlayers(selected);
+            if (_useGroups && _usePlayerSelection)
+                _titleDataObject?.GetSelectedPlayers(selected4Title, typeof(GoalTitlePlugin), _selectionTypeId);
+            string selectedTeamId = selected.Count > 0 ? selected[0].TeamId.ToString() : null;
+
             Dictionary<string, string> xamlParams = new Dictionary<string, string>();
-            _paramsSource.LoadAndPrepareParams(_titleWnds[0], null, xamlParams);
+            _paramsSource.LoadAndPrepareParams(_titleWnds[0], selectedTeamId, xamlParams);
             if (_useGroups)
             {
-                _paramsSource.LoadAndPrepareSelectedPlayerParams(LoadGroups(GetFullPath(_groupsFile)), _titleWnds[0], null, xamlParams);
+                _paramsSource.LoadAndPrepareSelectedPlayerParams(LoadGroups(GetFullPath(_groupsFile)), _titleWnds[0], selectedTeamId, xamlParams,
+                    _usePlayerSelection ? selected4Title : null);
             }
-            foreach (GoalTitleWindow2 wnd in _titleWnds)
+            SetXamlParams(xamlParams);
+
+            if (_useSQL)
             {
-                wnd?.SetSeveralParams(xamlParams);
+                _sqlSource = new ExtSQLDynamicInfoSource.ExtSQLDynamicInfoSource();
+                _sqlSource.InfoLoaded += (sender, e) => SetSqlParams(((ExtSQLDynamicInfoSource.ExtSQLDynamicInfoSource)sender).Infos);
+                _sqlSource.InfoChanged += (sender, e) => SetSqlParams(new[] { e.Info });
+                _sqlSource.Init4SQL(GetFullPath(_sqlConfigFile));
+                _sqlSource.Start();
             }
 
             _reader = new GoalTitleTimerReader(_timerObj);
@@ -106,11 +127,27 @@ namespace GoalTitlePluginNS
             return XDocument.Load(fileName).Root.Elements().Select(e => { GroupDesc g = new GroupDesc(); g.Load(e); return g; }).ToList();
         }
 
+        void SetXamlParams(Dictionary<string, string> xamlParams)
+        {
+            foreach (GoalTitleWindow2 wnd in _titleWnds)
+            {
+                wnd?.SetSeveralParams(xamlParams);
+            }
+        }
+
+        /// <summary>The SQL source's values are game params, "Game_{name}" (as 012 shows them).</summary>
+        void SetSqlParams(IEnumerable<DynamicInfo> infos)
+        {
+            SetXamlParams(infos.ToDictionary(info => string.Format(StandartXamlParamsSource.s_gameParamTemplate, info.Name), info => info.Value));
+        }
+
         protected override void StopDataUpdating()
         {
             try
             {
                 StopUpdate();
+                _sqlSource?.Stop();
+                _sqlSource = null;
                 _tableManager.FreeDatabaseMgr();
             }
             catch
@@ -558,7 +595,7 @@ namespace GoalTitlePluginNS
 
         #endregion
 
-        #region XAML check, timer object and shortcuts
+        #region XAML check, timer and data objects, shortcuts
 
         public void CheckXAML(string fileName, List<AbsentElementDesc> elements, out PluginState state)
         {
@@ -577,6 +614,25 @@ namespace GoalTitlePluginNS
             if (_updateThread != null)
                 throw new InvalidOperationException();
             _timerObj = timerObj;
+        }
+
+        /// <summary>
+        /// With groups and player selection on, the data object offers this title's own player
+        /// selection, named SelectionTitle, of at most MaxPlayersCount players.
+        /// </summary>
+        public void SetDataObject(ITitleDataObject obj)
+        {
+            _titleDataObject = obj;
+            if (_useGroups && _usePlayerSelection)
+            {
+                _titleDataObject?.RegisterType(new TypeDesc
+                {
+                    FriendlyName = _selectionTitle,
+                    Type = typeof(GoalTitlePlugin),
+                    MaxSelectedPlayers = _maxPlayersCount,
+                    TypeId = _selectionTypeId
+                });
+            }
         }
 
         public void GetSupportedShortCuts(List<Tuple<string, ShortCutKey>> keys)

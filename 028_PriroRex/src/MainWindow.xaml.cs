@@ -254,7 +254,6 @@ namespace PriroRex
             dlg.StartGPIDesc = this.Settings.StartGPIDesc;
             dlg.StopGPIDesc = this.Settings.StopGPIDesc;
             dlg.UseBoardsGoals = this.Settings.UseBoardsGoals;
-            dlg.UseBoardsFouls = this.Settings.UseBoardsFouls;
             dlg.UseBoardsPenalties = this.Settings.UseBoardPenalties;
             dlg.UsePenaltyID = this.Settings.UsePenaltyID;
 
@@ -268,7 +267,6 @@ namespace PriroRex
                 this.Settings.VhlInfoAddr = dlg.VhlInfoAddr;
                 this.Settings.UseBoard = dlg.UseBoard;
                 this.Settings.UseBoardsGoals = dlg.UseBoardsGoals;
-                this.Settings.UseBoardsFouls = dlg.UseBoardsFouls;
                 this.Settings.UseBoardPenalties = dlg.UseBoardsPenalties;
                 this.Settings.UsePenaltyID = dlg.UsePenaltyID;
                 this.Settings.StartGPIDesc = dlg.StartGPIDesc;

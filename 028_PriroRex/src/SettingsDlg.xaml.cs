@@ -60,22 +60,6 @@ namespace PriroRex
 			}
 		}
 
-		public static readonly DependencyProperty UseBoardsFoulsProperty =
-			DependencyProperty.Register(
-				"UseBoardsFouls", typeof( bool ), typeof( SettingsDlg ),
-				new PropertyMetadata( false ) );
-		public bool UseBoardsFouls
-		{
-			get
-			{
-				return (bool)this.GetValue( UseBoardsFoulsProperty );
-			}
-			set
-			{
-				this.SetValue( UseBoardsFoulsProperty, value );
-			}
-		}
-
 		/// <summary>
 		/// Registered as UseBoardsPenalties, which differs from Settings.UseBoardPenalties.
 		/// Bindings must use this name.

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
 using TablesManagerNS;
 
 namespace TitlePluginsInterfaces
@@ -12,6 +14,7 @@ namespace TitlePluginsInterfaces
     {
         public static readonly string s_teamParamTemplate = "Team_{0}_{1}";
         public static readonly string s_gameParamTemplate = "Game_{0}";
+        public static readonly string s_playerParamTemplate = "Team_{0}_Player_{1}_{2}";
 
         IUIElementsContainer _uiElementsContainer = null;
 
@@ -55,8 +58,124 @@ namespace TitlePluginsInterfaces
             }
         }
         
-        public void LoadAndPrepareSelectedPlayerParams(List<GroupDesc> groups, IUIElementsContainer uiElementsContainer, string selectedTeamId, Dictionary<string, string> xamlParams)
+        /// <summary>
+        /// Projects the players each group selects into "Team_{xamlId}_Player_{slot}_{field}" params,
+        /// for both teams and, under "N", for the selected team. A group takes the team's players
+        /// whose ColumnName value is wholly matched by the ColumnValue pattern (all players without
+        /// one); a sorted group orders them (ascending above 0, descending below; by SortByInt,
+        /// SortByStr or its column as a number) and starts at SortedStartPos. They fill slots Min to
+        /// Max, and a slot an earlier group filled stays. With selectedPlayers (the plugin's player
+        /// selection), only the players in it are taken.
+        /// </summary>
+        public void LoadAndPrepareSelectedPlayerParams(List<GroupDesc> groups, IUIElementsContainer uiElementsContainer, string selectedTeamId, Dictionary<string, string> xamlParams,
+            List<PlayerDesc> selectedPlayers = null)
         {
+            if (groups == null)
+            {
+                throw new ArgumentNullException("groups");
+            }
+
+            if (xamlParams == null)
+            {
+                throw new ArgumentNullException("xamlParams");
+            }
+
+            Dictionary<string, List<TablesManager.PlayerDesc>> allPlayers = new Dictionary<string, List<TablesManager.PlayerDesc>>();
+            TableManager.LoadPlayersInfo();
+            TableManager.GetPlayersWithTeamIds(allPlayers);
+            AddGroupsParams4Xaml(Constants.s_team1BaseId, Constants.s_team1XamlId, groups, allPlayers, selectedPlayers, uiElementsContainer, xamlParams);
+            AddGroupsParams4Xaml(Constants.s_team2BaseId, Constants.s_team2XamlId, groups, allPlayers, selectedPlayers, uiElementsContainer, xamlParams);
+            if (!string.IsNullOrEmpty(selectedTeamId))
+            {
+                AddGroupsParams4Xaml(selectedTeamId, Constants.s_teamNXamlId, groups, allPlayers, selectedPlayers, uiElementsContainer, xamlParams);
+            }
+        }
+
+        private void AddGroupsParams4Xaml(string teamBaseId, string teamXamlId, List<GroupDesc> groups, Dictionary<string, List<TablesManager.PlayerDesc>> allPlayers,
+            List<PlayerDesc> selectedPlayers, IUIElementsContainer uiElementsContainer, Dictionary<string, string> xamlParams)
+        {
+            List<TablesManager.PlayerDesc> teamPlayers;
+            if (!allPlayers.TryGetValue(teamBaseId, out teamPlayers))
+            {
+                return;
+            }
+
+            Dictionary<int, TablesManager.PlayerDesc> slots = new Dictionary<int, TablesManager.PlayerDesc>();
+            foreach (GroupDesc group in groups)
+            {
+                int slot = group.Min;
+                foreach (TablesManager.PlayerDesc player in GetGroupPlayers(teamBaseId, teamPlayers, selectedPlayers, group))
+                {
+                    if (!slots.ContainsKey(slot))
+                    {
+                        slots.Add(slot, player);
+                    }
+                    if (slot++ >= group.Max)
+                    {
+                        break;
+                    }
+                }
+            }
+
+            foreach (var slot in slots)
+            {
+                foreach (var field in slot.Value.KeyValueDict)
+                {
+                    TitleWindowHelper.AddXamlParam(PathMgr, uiElementsContainer, xamlParams, string.Format(s_playerParamTemplate, teamXamlId, slot.Key, field.Key), field.Value);
+                }
+            }
+        }
+
+        private static IEnumerable<TablesManager.PlayerDesc> GetGroupPlayers(string teamBaseId, List<TablesManager.PlayerDesc> teamPlayers, List<PlayerDesc> selectedPlayers, GroupDesc group)
+        {
+            IEnumerable<TablesManager.PlayerDesc> players = teamPlayers;
+            if (!string.IsNullOrEmpty(group.ColumnValue))
+            {
+                Regex columnValue = new Regex(group.ColumnValue);
+                players = players.Where(p =>
+                {
+                    string value;
+                    if (!p.KeyValueDict.TryGetValue(group.ColumnName, out value))
+                    {
+                        return false;
+                    }
+                    Match match = columnValue.Match(value);
+                    return match.Success && match.Value == value;
+                });
+            }
+
+            if (group.Sorted != 0)
+            {
+                string sortName = group.SortByInt != "" ? group.SortByInt : (group.SortByStr != "" ? group.SortByStr : group.ColumnName);
+                Func<TablesManager.PlayerDesc, string> text = p =>
+                {
+                    string value;
+                    p.KeyValueDict.TryGetValue(sortName, out value);
+                    return value;
+                };
+                if (group.SortByInt == "" && group.SortByStr != "")
+                {
+                    players = group.Sorted > 0 ? players.OrderBy(text) : players.OrderByDescending(text);
+                }
+                else
+                {
+                    // A missing or non-numeric value sorts as 0.
+                    Func<TablesManager.PlayerDesc, int> number = p =>
+                    {
+                        int value;
+                        int.TryParse(text(p), out value);
+                        return value;
+                    };
+                    players = group.Sorted > 0 ? players.OrderBy(number) : players.OrderByDescending(number);
+                }
+            }
+
+            if (selectedPlayers != null)
+            {
+                players = players.Where(p => selectedPlayers.Exists(sp => sp.TeamId.ToString() == teamBaseId && sp.PlayerNumber.ToString() == p.Number));
+            }
+
+            return group.Sorted != 0 ? players.Skip(group.SortedStartPos) : players;
         }
         
         private void LoadAndPrepareTeamParams(string selectedTeamId, Dictionary<string, string> xamlParams)

@@ -73,24 +73,64 @@ namespace XAMLChecker
 
     private void btnCopy_Click(object sender, RoutedEventArgs e)
     {
-      CopyXAML(InputFileName, OutputFileName);
-      TryLoadXAML();
+      if (CopyXAML(InputFileName, OutputFileName))
+        TryLoadXAML();
     }
 
     /// <summary>
     /// Errors are shown in a message box rather than thrown, and nothing is written if loading or
-    /// parsing fails.
+    /// parsing fails; returns whether the copy was written.
     /// </summary>
-    public static void CopyXAML(string inputFileName, string outputFileName)
+    public static bool CopyXAML(string inputFileName, string outputFileName)
     {
       try
       {
-        XamlCopier.Copy(inputFileName, outputFileName);
+        XmlDocument doc = new XmlDocument();
+        // With no resolver, loading does not fetch external DTDs or entities.
+        doc.XmlResolver = null;
+        doc.Load(inputFileName);
+        XmlAttribute classAttribute = null;
+        // The match is on the literal qualified name, so the attribute is found only when its
+        // prefix is "x".
+        foreach (XmlAttribute attr in doc.DocumentElement.Attributes)
+        {
+          if (attr.Name == "x:Class")
+          {
+            classAttribute = attr;
+            break;
+          }
+        }
+
+        XmlNode triggersNode = null;
+        // Only direct children of the root are searched, case-insensitively, and only the first
+        // match is removed.
+        foreach (XmlNode node in doc.DocumentElement.ChildNodes)
+        {
+          if (string.Compare(node.Name, "UserControl.Triggers", true) == 0)
+          {
+            triggersNode = node;
+            break;
+          }
+        }
+
+        // Removal is done after both loops so the collections are not changed while being
+        // enumerated.
+        if (triggersNode != null)
+          doc.DocumentElement.RemoveChild(triggersNode);
+        
+        if (classAttribute != null)
+          doc.DocumentElement.Attributes.Remove(classAttribute);
+
+        // Save replaces any existing file, so if both paths are the same the source is
+        // overwritten.
+        doc.Save(outputFileName);
         MessageBox.Show("Source file is copied!", "XAML checker", MessageBoxButton.OK, MessageBoxImage.Information);
+        return true;
       }
       catch (Exception ex)
       {
         MessageBox.Show(ex.Message, "XAML checker", MessageBoxButton.OK, MessageBoxImage.Error);
+        return false;
       }
     }
 

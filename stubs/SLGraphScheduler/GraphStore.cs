@@ -1,14 +1,15 @@
 // Stand-in for the SLGraphScheduler service's graphs (not in the repository): graph configurations
 // kept in memory as the XML 016_SLGraphClient reads (Graph > InputDevice > Program > Stream,
 // TitleEngine, Encoder, Splicer, OutputDevice links; Graph > OutputDevice), with configuration
-// sessions, transactions, CPU settings and the graph log. No media flows: every input device
-// carries one plain program (number 1, video PID 256, audio PID 257). A graph being configured is
-// loaded into 026's SLGraphWrapper, which answers its requests, and the configuration it ends with
-// is kept. A graph whose task's schedule is active is created in the wrapper to run (026 builds and
-// starts it against the engine) and stopped and deleted there when the schedule ends; while it runs,
-// its input device, input program and encoder requests and its CPU, program, device-list and
-// CheckChanges requests are answered by the wrapper. A graph the wrapper refuses (code 4: no input
-// device, no licence for a component, ...) stays in error, and so does its task, until then.
+// sessions, transactions, CPU settings and the graph log. A graph being configured is loaded into
+// 026's SLGraphWrapper, which answers its requests and those of its components, and the
+// configuration it ends with is kept. A graph whose task's schedule is active is created in the
+// wrapper to run (026 builds and starts it against the engine) and stopped and deleted there when
+// the schedule ends; while it runs, its components' requests and CheckChanges are answered by the
+// wrapper, its CPU settings and device lists from the graph as stored. A graph the wrapper refuses
+// (code 4: no input device, no licence for a component, ...) stays in error, and so does its task,
+// until then. Program lists, and component statistics of a graph neither configured nor running,
+// are answered by the wrapper from the graph as stored, loaded there for the request (FromStored).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -212,21 +213,47 @@ namespace SLGraphScheduler
                 throw new RequestException(9, "Graph " + g.Name + " is configured by another user.");
             if ((request.StartsWith("Add") || request.StartsWith("Remove") || request.StartsWith("Set")) && State(g) == "Running")
                 throw new RequestException(8, "Graph " + g.Name + " is running.");
-            if (g.Configuring && g.Holder == session && new[] { "Graph", "InputDevice", "Program", "Encoder" }.Contains(obj.Name) &&
+            if (g.Configuring && g.Holder == session &&
                 !(obj.Name == "Graph" && new[] { "EndConfiguration", "SetConfiguration", "Save", "GetLastLogTime", "GetLog", "ClearLog" }.Contains(request)))
             {
                 _svc.Forward(session, obj.OuterXml, r.OuterXml, res);
                 return true;
             }
-            if (g.Run == "Running" && (new[] { "InputDevice", "Program", "Encoder" }.Contains(obj.Name) || obj.Name == "Graph" &&
-                new[] { "GetCPUUsage", "ListProgram", "ParseProgram", "ListInputDevices", "ListOutputDevices", "CheckChanges" }.Contains(request)))
+            if (g.Run == "Running" && (obj.Name != "Graph" || request == "CheckChanges"))
             {
                 _svc.Forward(_svc.Runner, obj.OuterXml, r.OuterXml, res);
+                return true;
+            }
+            if ((obj.Name == "Graph" && (request == "ListProgram" || request == "ParseProgram")) || (obj.Name != "Graph" && request == "GetStatistics"))
+            {
+                FromStored(g, obj, r, res);
                 return true;
             }
             if (obj.Name == "Graph")
                 return GraphRequest(session, g, request, r, res);
             return ComponentRequest(g, Component(g, obj), request, r, res);
+        }
+
+        /// <summary>
+        /// Has the wrapper answer a request from the graph as stored: it is loaded there as a
+        /// configuration graph under a name of its own (the graph may run under its name), asked
+        /// and deleted. Nothing is parsed in a graph just loaded, so its program list is parsed.
+        /// </summary>
+        void FromStored(Graph g, XmlElement obj, XmlElement r, XmlElement res)
+        {
+            string name = g.Name + " " + Guid.NewGuid().ToString("N");
+            string graphObj = "<Graph Graph=\"" + System.Security.SecurityElement.Escape(name) + "\" />";
+            XmlElement o = (XmlElement)obj.CloneNode(true);
+            X.Set(o, "Graph", name);
+            _svc.Forward(_svc.Runner, graphObj, CreateRequest(g));
+            try
+            {
+                _svc.Forward(_svc.Runner, o.OuterXml, X.Get(r, "Request") == "ListProgram" ? "<Request Request=\"ParseProgram\" />" : r.OuterXml, res);
+            }
+            finally
+            {
+                _svc.Forward(_svc.Runner, graphObj, "<Request Request=\"DeleteGraph\" />");
+            }
         }
 
         static XmlElement Component(Graph g, XmlElement obj)
@@ -317,15 +344,6 @@ namespace SLGraphScheduler
                     return true;
                 case "CheckChanges":
                     X.Set(res, "Changed", g.Doc.OuterXml == g.Saved.OuterXml ? "False" : "True");
-                    return true;
-                case "ParseProgram":
-                case "ListProgram":
-                    foreach (XmlElement d in X.Children(g.Root, "InputDevice"))
-                    {
-                        XmlElement p = X.Add(res, "Program", "InputDevice", X.Get(d, "Id"), "Number", "1");
-                        X.Add(X.Add(p, "Stream", "PID", "256", "Type", "Video", "Name", "Video"), "Param", "Name", "Type", "Value", "Video");
-                        X.Add(X.Add(p, "Stream", "PID", "257", "Type", "Audio", "Language", "eng", "Name", "Audio"), "Param", "Name", "Type", "Value", "Audio");
-                    }
                     return true;
                 case "GetCPUUsage":
                     foreach (string a in new[] { "ProcessPriority", "ProcessAffinityMask", "SystemAffinityMask" })
@@ -431,9 +449,6 @@ namespace SLGraphScheduler
                     foreach (XmlElement e in c.ChildNodes.OfType<XmlElement>().Where(e => replaced.Contains(e.Name)).ToList())
                         c.RemoveChild(e);
                     Import(c, r, replaced);
-                    return true;
-                case "GetStatistics":
-                    X.Set(res, "Statistics", "State: " + State(g));
                     return true;
                 case "SetClocks":
                     foreach (XmlElement d in X.Children(g.Root, "InputDevice").Concat(X.Children(g.Root, "OutputDevice")))

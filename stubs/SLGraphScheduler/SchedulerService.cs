@@ -1,9 +1,10 @@
 // Stand-in for the SLGraphScheduler service (not in the repository). Keeps sessions, the one server
 // ("localhost"), its splicer settings (ServerData.xml), graphs, tasks and schedules in memory, and
 // answers the XML requests 016_SLGraphClient sends. Graph and component requests go to one place,
-// GraphHandler. 026's SLGraphWrapper (Wrapper) lists the licences, devices, encoder types and
-// presets, holds the graphs being configured, and runs the graphs whose task's schedule is active
-// (applied whenever a request or a session's keep-alive comes in).
+// GraphHandler. 026's SLGraphWrapper service (ISLGraphWrapper, reached over net.tcp at the address
+// given, 026's own start) lists the licences, devices, encoder types and presets, holds the graphs
+// being configured, and runs the graphs whose task's schedule is active (applied whenever a request
+// or a session's keep-alive comes in).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -11,6 +12,7 @@ using System.IO;
 using System.Linq;
 using System.ServiceModel;
 using System.Xml;
+using SLGraphWrapper;
 
 namespace SLGraphScheduler
 {
@@ -25,12 +27,13 @@ namespace SLGraphScheduler
 
         readonly object _lock = new object();
         readonly string _address;
+        readonly string _wrapperAddress;
+        ISLGraphWrapper _wrapper;
         readonly Dictionary<Guid, DateTime> _sessions = new Dictionary<Guid, DateTime>();
         readonly List<Task> _tasks = new List<Task>();
         readonly List<Entry> _schedule = new List<Entry>();
         readonly XmlDocument _data = new XmlDocument();
         internal readonly GraphStore Graphs;
-        internal readonly SLGraphWrapper.GraphManager Wrapper = new SLGraphWrapper.GraphManager();
         /// <summary>The scheduler's own session with the wrapper: the graphs it runs belong to it.</summary>
         internal readonly Guid Runner = Guid.NewGuid();
 
@@ -40,14 +43,50 @@ namespace SLGraphScheduler
         /// </summary>
         public IGraphRequestHandler GraphHandler { get; set; }
 
-        public SchedulerService(string address)
+        /// <summary>address: the name the server is listed with; wrapperAddress: 026's service.</summary>
+        public SchedulerService(string address, string wrapperAddress = Program.DefaultWrapperAddress)
         {
             _address = address;
+            _wrapperAddress = wrapperAddress;
             using (Stream s = typeof(SchedulerService).Assembly.GetManifestResourceStream("SLGraphScheduler.ServerData.xml"))
                 _data.Load(s);
             Graphs = new GraphStore(this);
             GraphHandler = Graphs;
-            Wrapper.OpenSession(Runner.ToString(), int.MaxValue);
+        }
+
+        /// <summary>
+        /// Calls 026 over the one channel kept to it (Mono's net.tcp listener can lose connections
+        /// made one after another). A channel that fails is made again once; each new channel first
+        /// opens the scheduler's own session.
+        /// </summary>
+        internal T Wrapper<T>(Func<ISLGraphWrapper, T> call)
+        {
+            for (int attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    if (_wrapper == null)
+                    {
+                        _wrapper = ChannelFactory<ISLGraphWrapper>.CreateChannel(new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = 16 * 1024 * 1024 }, new EndpointAddress(_wrapperAddress));
+                        _wrapper.OpenSession(Runner.ToString(), int.MaxValue);
+                    }
+                    return call(_wrapper);
+                }
+                catch (Exception e) when (e is CommunicationException || e is TimeoutException)
+                {
+                    Disconnect();
+                    if (attempt > 0)
+                        throw;
+                }
+            }
+        }
+
+        /// <summary>Closes the channel to 026 (with the service's host).</summary>
+        internal void Disconnect()
+        {
+            if (_wrapper != null)
+                ((ICommunicationObject)_wrapper).Abort();
+            _wrapper = null;
         }
 
         #region Sessions
@@ -56,9 +95,9 @@ namespace SLGraphScheduler
         {
             lock (_lock)
             {
-                sessionId = Guid.NewGuid();
-                _sessions[sessionId] = DateTime.UtcNow.AddSeconds(secondsToDeath);
-                return Wrapper.OpenSession(sessionId.ToString(), secondsToDeath);
+                Guid id = sessionId = Guid.NewGuid();
+                _sessions[id] = DateTime.UtcNow.AddSeconds(secondsToDeath);
+                return Wrapper(w => w.OpenSession(id.ToString(), secondsToDeath));
             }
         }
 
@@ -67,7 +106,7 @@ namespace SLGraphScheduler
             lock (_lock)
             {
                 Graphs.ReleaseSession(sessionId);
-                Wrapper.CloseSession(sessionId.ToString());
+                Wrapper(w => w.CloseSession(sessionId.ToString()));
                 return _sessions.Remove(sessionId);
             }
         }
@@ -80,7 +119,7 @@ namespace SLGraphScheduler
                     return false;
                 _sessions[sessionId] = DateTime.UtcNow.AddSeconds(secondsToDeath);
                 Graphs.Sync();
-                return Wrapper.UpdateSessionState(sessionId.ToString(), secondsToDeath);
+                return Wrapper(w => w.UpdateSessionState(sessionId.ToString(), secondsToDeath));
             }
         }
 
@@ -126,16 +165,19 @@ namespace SLGraphScheduler
 
         /// <summary>
         /// Sends a request to the wrapper as it is; its reply's attributes and elements go to res.
-        /// A refusal throws with the wrapper's MessageCode and Details.
+        /// A refusal throws with the wrapper's MessageCode and Details (or, where it gives none, the
+        /// request it refused).
         /// </summary>
         internal XmlElement Forward(Guid session, string obj, string request, XmlElement res = null)
         {
-            string text;
-            bool ok = Wrapper.ProcessRequest(session.ToString(), obj, request, out text);
-            XmlDocument d = new XmlDocument();
+            string text = null;
+            bool ok = Wrapper(w => w.ProcessRequest(session.ToString(), obj, request, out text));
+            XmlDocument d = new XmlDocument(), q = new XmlDocument();
             d.LoadXml(text);
+            q.LoadXml(request);
             if (!ok)
-                throw new RequestException(Convert.ToInt32(X.Get(d.DocumentElement, "MessageCode") ?? "1", CultureInfo.InvariantCulture), X.Get(d.DocumentElement, "Details"));
+                throw new RequestException(Convert.ToInt32(X.Get(d.DocumentElement, "MessageCode") ?? "1", CultureInfo.InvariantCulture),
+                    X.Get(d.DocumentElement, "Details") ?? "The graph server refused " + X.Get(q.DocumentElement, "Request") + ".");
             foreach (XmlAttribute a in d.DocumentElement.Attributes.Cast<XmlAttribute>().ToList())
                 X.Set(res ?? d.DocumentElement, a.Name, a.Value);
             foreach (XmlNode n in d.DocumentElement.ChildNodes.Cast<XmlNode>().ToList())

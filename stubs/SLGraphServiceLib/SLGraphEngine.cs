@@ -593,7 +593,8 @@ namespace SLGraphServiceLib
         public string GetStatistics(object pPersist)
         {
             string kind = _inputDevices.Contains(pPersist) ? "InputDevice" : _outputDevices.Contains(pPersist) ? "OutputDevice" :
-                _encoders.Contains(pPersist as EngineComponent) ? "Encoder" : null;
+                _encoders.Contains(pPersist as EngineComponent) ? "Encoder" : _titleEngines.Contains(pPersist as EngineComponent) ? "TitleEngine" :
+                _splicers.Contains(pPersist as EngineComponent) ? "Splicer" : null;
             if (kind == null)
                 throw new COMException("The object is not in the graph.", unchecked((int)0x80070057));
             int programs = _programs.FindAll(p => p.GetInputDevice() == pPersist).Count;

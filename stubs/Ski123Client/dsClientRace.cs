@@ -2,22 +2,40 @@
 // its rankings and each ranking's result list.
 using System;
 using System.Data;
+using System.Xml.Linq;
 
 namespace Ski123Client
 {
     public class dsClientRace : DataSet
     {
-        public string RaceId { get; }
-
         public ParticipantsDataTable Participants { get; } = new ParticipantsDataTable();
 
         public RankingsDataTable Rankings { get; } = new RankingsDataTable();
 
-        public dsClientRace(string raceId)
+        public dsClientRace()
         {
-            RaceId = raceId;
             Tables.Add(Participants);
             Tables.Add(Rankings);
+        }
+
+        /// <summary>
+        /// A race file: &lt;Race&gt; with &lt;Participant Id="" Bib=""/&gt; elements and &lt;Ranking Nr=""&gt;
+        /// elements, each holding its results: &lt;Result Participant="" Score="" Diff="" Rank="" Order=""/&gt;.
+        /// </summary>
+        public static dsClientRace Load(string fileName)
+        {
+            dsClientRace race = new dsClientRace();
+            XElement root = XDocument.Load(fileName).Root;
+            foreach (XElement participant in root.Elements("Participant"))
+                race.Participants.AddParticipantsRow((string)participant.Attribute("Id"), (int)participant.Attribute("Bib"));
+            foreach (XElement ranking in root.Elements("Ranking"))
+            {
+                ResultListDataTable results = race.AddRanking((int)ranking.Attribute("Nr")).ResultTable;
+                foreach (XElement result in ranking.Elements("Result"))
+                    results.AddResultListRow((string)result.Attribute("Participant"), (string)result.Attribute("Score"), (string)result.Attribute("Diff"),
+                        (string)result.Attribute("Rank"), (int)result.Attribute("Order"));
+            }
+            return race;
         }
 
         /// <summary>A ranking with an empty result list of its own.</summary>

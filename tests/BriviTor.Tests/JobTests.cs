@@ -28,20 +28,23 @@ public class JobTests
         (System.Configuration.ApplicationSettingsBase)typeof(Form1).Assembly.GetType("BriviTor.Properties.Settings").GetProperty("Default").GetValue(null);
     static DataGridView Grid(Form1 f, string name) => Get<DataGridView>(f, name);
 
-    /// <summary>Runs act while each modal dialog it opens is handed to answer (until answer returns true); returns their titles.</summary>
+    /// <summary>Runs act while each modal dialog it opens is handed to answer (until it is gone); returns their titles.</summary>
     static List<string> Answering(Action act, Func<Form, bool> answer)
     {
         var seen = new List<string>();
-        var done = new HashSet<Form>(Application.OpenForms.Cast<Form>());
+        var before = new HashSet<Form>(Application.OpenForms.Cast<Form>());
+        var answered = new HashSet<Form>();
+        var busy = new HashSet<Form>();
         using (var t = new System.Windows.Forms.Timer { Interval = 150 })
         {
             // Each answer runs from the message queue, not inside the tick, so a dialog it opens in turn is answered too.
+            // A dialog still open at a later tick is answered again: a Close that lands before its modal loop starts is lost.
             t.Tick += (s, e) =>
             {
-                foreach (Form d in Application.OpenForms.Cast<Form>().Where(d => d.Modal && d.Visible && done.Add(d)).ToList())
+                foreach (Form d in Application.OpenForms.Cast<Form>().Where(d => d.Modal && d.Visible && !before.Contains(d) && busy.Add(d)).ToList())
                 {
                     string text = d.Text + (d.GetType().GetField("msgbox_text", All)?.GetValue(d) is string m ? ": " + m : "");
-                    d.BeginInvoke(new Action(() => { if (answer(d)) seen.Add(text); else done.Remove(d); }));
+                    d.BeginInvoke(new Action(() => { try { if (answer(d) && answered.Add(d)) seen.Add(text); } finally { busy.Remove(d); } }));
                 }
             };
             t.Start();
@@ -64,6 +67,11 @@ public class JobTests
         foreach (string t in Directory.GetFiles(Templates, "*.csv"))
             File.Copy(t, Path.Combine(dir, "CSV", Path.GetFileName(t)));
         db = Path.Combine(dir, "game.TitleDB");
+        // A stored database path, as after the first start: with none, loading the form asks for one in a file dialog.
+        var key = new SLRegServiceLib.SLLocalMachineKeyClass();
+        key.Create("HockeyDataBase");
+        key.SetStringValue("DataBaseFileName", db, 1);
+        key.Close();
         var f = new Form1("DataBaseFileName", false, false);
         f.Show();
         foreach (var g in new[] { "dgvGameInfo:GameInfo", "dgvTrans:TranslateEng", "dgvFTeamInfo:TeamInfo", "dgvSTeamInfo:TeamInfo", "dgvFTeamPlayers:TeamPlayers", "dgvSTeamPlayers:TeamPlayers" })
@@ -294,6 +302,8 @@ public class JobTests
                 Assert.Equal(2, pl.RowCount);
                 Assert.Equal("LIEPA", pl["dgvFTeamPlayersSurname", 0].Value);   // players come by name
                 Assert.Equal("JANIS", pl["dgvFTeamPlayersFirstName", 0].Value);
+                Call(f, "addToolStripButton3_Click", Get<ToolStripButton>(f, "addToolStripButton3"), EventArgs.Empty);   // the imported team's id is an int
+                Assert.Equal(3, pl.RowCount);
                 Assert.True(Get<bool>(f, "_ch"));
                 Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(db), "Lauvas.csv")));
             }

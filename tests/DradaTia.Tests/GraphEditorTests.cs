@@ -45,14 +45,18 @@ namespace DradaTia.Tests
 
         /// <summary>
         /// "Create graph from template": the template shipped beside the programs loads and the
-        /// scheduler stand-in creates a graph from it.
+        /// scheduler stand-in (with 026's service behind it) creates a graph from it.
         /// </summary>
         [Fact]
         public void TemplateCreatesGraph()
         {
             const string address = "127.0.0.21";
-            using (var host = SLGraphScheduler.Program.Start("http://" + address + ":8732/SLGraphScheduler", new SLGraphScheduler.SchedulerService(address)))
+            using (var wrapper = new System.ServiceModel.ServiceHost(new SLGraphWrapper.GraphManager()))
+            using (var host = SLGraphScheduler.Program.Start("http://" + address + ":8732/SLGraphScheduler",
+                new SLGraphScheduler.SchedulerService(address, "net.tcp://" + address + ":8740/SLGraphWrapper")))
             {
+                wrapper.AddServiceEndpoint(typeof(SLGraphWrapper.ISLGraphWrapper), new System.ServiceModel.NetTcpBinding(System.ServiceModel.SecurityMode.None), "net.tcp://" + address + ":8740/SLGraphWrapper");
+                wrapper.Open();
                 SLGGraphTemplate template = new SLGGraphTemplate();
                 Assert.Equal(HR.S_OK, template.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Templates", "Empty.xml")));
                 Assert.Equal("Empty", template.Name);

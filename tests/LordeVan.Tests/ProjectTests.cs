@@ -57,10 +57,12 @@ namespace LordeVan.Tests
 				Playlist playlist = new Playlist("Clips");
 				playlist.AddLive(SLTMPlaybackLib.SLTMVPVideoLineType.SLTMVPVideo_Live2);
 				project.SetPlaylists(new[] { playlist });
+				project.SetAudioLine(1, 0);
 
 				string file = Path.Combine(_dir, "show.LordeVanProj");
 				Assert.True(project.Save(file, "<DockPanel Layout='1' />\0\0"));
 				Assert.False(project.IsModified);
+				project.SetAudioLine(1, 3);
 
 				string layout;
 				Assert.True(project.Load(file, engine, out layout), project.LastErrorString);
@@ -79,6 +81,7 @@ namespace LordeVan.Tests
 				Assert.Equal("Clock", loadedSource.Rows.Single()[0]);
 				Playlist loadedPlaylist = project.Playlists.Cast<Playlist>().Single();
 				Assert.Equal(SLTMPlaybackLib.SLTMVPVideoLineType.SLTMVPVideo_Live2, loadedPlaylist.Items.First.Value.LiveLine);
+				Assert.Equal(0, project.GetAudioLine(1));
 				// The layer plays the title project on the preview engine it was loaded with.
 				SLTMTitleCommon.TitleObjectsCollection.ITitleObjectsCollectionEnumerator objects = loaded.PreviewTitleProjectMgr.GetEnumerator();
 				Assert.True(objects.MoveNext());

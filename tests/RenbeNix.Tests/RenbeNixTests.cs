@@ -49,6 +49,19 @@ namespace RenbeNix.Tests
             Assert.Equal("Отмена", Helper.ResolveString("RenbeNix:Strings:Btn_Cancel"));
             Assert.Equal("Всего: 3", string.Format(Helper.ResolveString("RenbeNix:Strings:Cmb_Period_Total"), 3));
             Assert.Equal("", Helper.ResolveString("RenbeNix:Strings:NoSuchKey"));
+            foreach (string key in new[] { "Msg_Err_Init", "Msg_Err_DeInit", "Msg_Err_CorrectedTime_Small", "Msg_Err_CorrectedTime_Large" })
+                Assert.Contains("45", string.Format(Helper.ResolveString("RenbeNix:Strings:" + key), 45));   // the detail the message is given
+        }
+
+        [Fact]
+        public void ReverseCountShowsTheTimeLeftInThePeriod()
+        {
+            var gameDesc = new GameDesc();
+            gameDesc.Load();
+            var timeMgr = new TimeMgr(null, new Settings { ReverseTime = true }, gameDesc, null);
+            timeMgr.VhlInfoInternal.Period = 2;
+            timeMgr.VhlInfoInternal.Time = 3300;   // 55:00 of 45 + 45 minutes
+            Assert.Equal(2100, timeMgr.VhlInfoInternal.TimeForGUI);
         }
 
         [Fact]
@@ -189,7 +202,7 @@ namespace RenbeNix.Tests
         {
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             Directory.CreateDirectory(folder);
-            string xml = Path.Combine(folder, "Localization_Lngs.xml");
+            string xml = Path.Combine(folder, "Localization_Lngs.xml"), cwd = Environment.CurrentDirectory;
             File.WriteAllText(xml, "<Languages><Language Number='1' Culture='ru' Name='Russian'><String Key='Btn_Ok'>Да</String></Language>" +
                                    "<Language Number='2' Culture='en' Name='English'><String Key='Btn_Ok'>Yes</String></Language></Languages>");
             try
@@ -199,9 +212,19 @@ namespace RenbeNix.Tests
                 Func<string, string> read = name => { using (var r = new ResXResourceReader(Path.Combine(folder, name))) return (string)r.Cast<DictionaryEntry>().Single(e => (string)e.Key == "Btn_Ok").Value; };
                 Assert.Equal(("Да", "Yes"), (read("Strings.resx"), read("Strings.en.resx")));
                 Assert.Throws<ArgumentException>(() => generator.GenerateLanguagesAndStrings(xml, 3, Path.Combine(folder, "Strings.resx")));
+
+                // "exit" at the XML or at the output prompt ends the tool; nothing more is written.
+                Environment.CurrentDirectory = folder;
+                foreach (string answers in new[] { "exit\n1\nOut.resx\n", xml + "\n1\nexit\n" })
+                {
+                    Console.SetIn(new StringReader(answers));
+                    typeof(LanguagesAndStringsGenerator).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] });
+                }
+                Assert.Equal(3, Directory.GetFiles(folder).Length);
             }
             finally
             {
+                Environment.CurrentDirectory = cwd;
                 Directory.Delete(folder, true);
             }
         }

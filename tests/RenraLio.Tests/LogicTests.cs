@@ -82,10 +82,10 @@ namespace RenraLio.Tests
             bool existed = Registry.CurrentUser.OpenSubKey(key) != null;
             try
             {
-                new Settings { UseBoard = true, UseBoardsFouls = true, UseBoardPenalties = false, VhlInfoAddr = "net.tcp://127.0.0.1:1/" }.Save();
+                new Settings { UseBoard = true, UseBoardsGoals = true, UseBoardPenalties = false, VhlInfoAddr = "net.tcp://127.0.0.1:1/" }.Save();
                 var loaded = new Settings();
                 loaded.Load();
-                Assert.True(loaded.UseBoard && loaded.UseBoardsFouls && !loaded.UseBoardPenalties);
+                Assert.True(loaded.UseBoard && loaded.UseBoardsGoals && !loaded.UseBoardPenalties);
                 Assert.Equal("net.tcp://127.0.0.1:1/", loaded.VhlInfoAddr);
             }
             finally

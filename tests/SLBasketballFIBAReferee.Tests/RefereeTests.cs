@@ -106,8 +106,12 @@ namespace SLBasketballFIBAReferee.Tests
             Assert.Equal(600, desc.GetPeriodDuration(0));
             Assert.Equal(300, desc.GetPeriodDuration(9));
             Assert.Contains("Описание игры", desc.ToString());
+            Assert.Contains("Basketball.xml", string.Format(Helper.ResolveString("SLBasketballFIBAReferee:Strings:Msg_Info_GameDesc_Loaded"), "Basketball.xml", desc));
             Assert.ThrowsAny<Exception>(() => desc.Load(Path.Combine(s_dir, "missing.xml")));
             Assert.False(desc.Exist);
+            string other = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            File.WriteAllText(other, "<Game/>");
+            Assert.StartsWith("GameDesc ", Assert.Throws<NotSupportedException>(() => desc.Load(other)).Message);   // names the element it lacks
         }
 
         [Fact]

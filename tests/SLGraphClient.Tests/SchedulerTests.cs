@@ -8,14 +8,26 @@ using Xunit;
 namespace SLGraphClient.Tests
 {
     /// <summary>
-    /// Starts the SLGraphScheduler stand-in on a loopback address of this test assembly's own:
-    /// SLGraphClient always uses port 8732, so test assemblies differ by address instead.
+    /// Starts 026's service and the SLGraphScheduler stand-in, which reaches it over net.tcp, on a
+    /// loopback address of this test assembly's own: SLGraphClient always uses port 8732, so test
+    /// assemblies differ by address instead.
     /// </summary>
     public class StandIn : IDisposable
     {
         public const string Address = "127.0.0.16";
-        public readonly ServiceHost Host = SLGraphScheduler.Program.Start("http://" + Address + ":8732/SLGraphScheduler", new SLGraphScheduler.SchedulerService(Address));
-        public void Dispose() { Host.Close(); }
+        public readonly ServiceHost Wrapper = StartWrapper("net.tcp://" + Address + ":8740/SLGraphWrapper");
+        public readonly ServiceHost Host = SLGraphScheduler.Program.Start("http://" + Address + ":8732/SLGraphScheduler",
+            new SLGraphScheduler.SchedulerService(Address, "net.tcp://" + Address + ":8740/SLGraphWrapper"));
+        public void Dispose() { Host.Close(); Wrapper.Close(); }
+
+        /// <summary>026's GraphManager service, hosted as its start does.</summary>
+        public static ServiceHost StartWrapper(string address)
+        {
+            ServiceHost host = new ServiceHost(new SLGraphWrapper.GraphManager());
+            host.AddServiceEndpoint(typeof(SLGraphWrapper.ISLGraphWrapper), new NetTcpBinding(SecurityMode.None), address);
+            host.Open();
+            return host;
+        }
     }
 
     public class SchedulerTests : IClassFixture<StandIn>
@@ -155,7 +167,10 @@ namespace SLGraphClient.Tests
             server.GetSplicerConfiguration(out splicerCfg);
             Assert.Equal(0, program.AddSplicer(splicerCfg, out splicer));
             Assert.Equal(0, program.AddOutputProgram(output, 1, 100, "out", "me", new uint[] { 256 }, new uint[] { 300 }, out outProgram));
-            Assert.Equal(0, encoder.GetStatistics(out stats));
+            Assert.NotEqual(0, encoder.GetStatistics(out stats)); // a stopped graph's encoder is not in the engine
+            int code; string text, details;
+            encoder.GetLastErrorInfo(out code, out text, out details);
+            Assert.Equal("The graph server refused GetStatistics.", details);
 
             Assert.Equal(0, program.RemoveOutputProgram(outProgram));
             Assert.Equal(0, program.RemoveEncoder(encoder));
@@ -229,7 +244,8 @@ namespace SLGraphClient.Tests
 
         /// <summary>
         /// While a graph runs in 026, its input device's statistics and its input program's streams
-        /// come from 026 and the engine, not from the stand-in's store.
+        /// come from 026 and the engine, not from the stand-in's store; its programs (parsed by 026
+        /// from the graph as stored), devices and CPU usage are read as when it is stopped.
         /// </summary>
         [Fact]
         public void RunningGraphIsReadFromWrapper()
@@ -257,7 +273,129 @@ namespace SLGraphClient.Tests
             SLGInputProgram program = All(input.GetInputProgramsEnumerator())[0];
             Assert.Equal(0, program.UpdateStreamsInfo());
             Assert.Equal("Program 1", All(program.GetStreamsEnumerator())[0].Name);
+
+            Assert.Equal(0, graph.ParseProgram());
+            Assert.Equal(new uint[] { 256, 257 }, All(All(graph.GetProgramsEnumerator())[0].GetStreamsEnumerator()).ConvertAll(x => x.PID));
+            Assert.Equal(0, graph.UpdateInputDevices());
+            Assert.Equal(0, graph.UpdateOutputDevices());
+            SLGOutputDevice output = All(graph.GetOutputDevicesEnumerator())[0];
+            Assert.Equal(0, output.GetStatistics(out stats));
+            Assert.Contains("Component=\"OutputDevice\" State=\"Running\"", stats);
+            uint priority; ulong mask, system;
+            Assert.Equal(0, graph.UpdateCPUUsage(out priority, out mask, out system));
+            Assert.Equal(32u, priority);
             Assert.Equal(0, s.DeleteTask(taskName));
+            s.Disconnect();
+        }
+
+        /// <summary>
+        /// 010/011's component windows: an output device, title engine and splicer added while the
+        /// graph is configured in 026 take their changed properties and the clocks, and keep them
+        /// when the configuration is saved.
+        /// </summary>
+        [Fact]
+        public void ComponentsAddedWhileConfiguringKeepTheirChanges()
+        {
+            SelreNix server;
+            SLGScheduler s = Connect(out server);
+            SLGGraph graph;
+            Assert.Equal(0, server.LoadGraph("<Graph Name=\"c\"><InputDevice Id=\"in\" FilterName=\"SLNetSource\" TypeDevice=\"4\" /></Graph>", out graph));
+            Assert.Equal(0, server.GetGraphByName("c", out graph));
+            Assert.Equal(0, graph.Update());
+            Assert.Equal(0, graph.BeginConfigure());
+            Assert.Equal(0, server.UpdateOutputDevices());
+            SLGDeviceType type = All(server.GetOutputDevicesEnumenator()).Find(d => d.FilterName == "SLNetRender");
+            string cfg, splicerCfg;
+            type.GetConfiguration(out cfg);
+            SLGOutputDevice output;
+            Assert.Equal(0, graph.AddOutputDevice(type, "out", cfg, out output));
+            Assert.Equal(0, output.SetConfiguration("renamed", type, cfg.Replace("5678", "5679")));
+            Assert.Equal(0, output.SetClocks());
+            Assert.Equal(0, graph.ParseProgram());
+            SLGInputProgram program;
+            Assert.Equal(0, All(graph.GetInputDevicesEnumerator())[0].AddInputProgram("p", 1, new uint[] { 256 }, new[] { true }, out program));
+            SLGTitleEngine titleEngine; SLGSplicer splicer;
+            Assert.Equal(0, program.AddTitleEngine(SLGTitleEngineType.SD, "", out titleEngine));
+            Assert.Equal(0, titleEngine.SetConfiguration(SLGTitleEngineType.HD, ""));
+            Assert.Equal(0, server.UpdateSplicers());
+            server.GetSplicerConfiguration(out splicerCfg);
+            Assert.Equal(0, program.AddSplicer(splicerCfg, out splicer));
+            Assert.Equal(0, splicer.SetConfiguration(splicerCfg.Replace("Value=\"0\"", "Value=\"40\"")));
+            Assert.Equal(0, graph.EndConfigure(true));
+
+            Assert.Equal(0, graph.Update());
+            output = All(graph.GetOutputDevicesEnumerator())[0];
+            output.GetConfiguration(out cfg);
+            Assert.Equal("renamed", output.Name);
+            Assert.Contains("5679", cfg);
+            Assert.Same(output, graph.DeviceWithClocks);
+            program = All(All(graph.GetInputDevicesEnumerator())[0].GetInputProgramsEnumerator())[0];
+            Assert.Equal(SLGTitleEngineType.HD, All(program.GetTitleEnginesEnumerator())[0].TitleEngineType);
+            Assert.Contains("Value=\"40\"", All(program.GetSplicersEnumerator())[0].Configuration);
+            Assert.Equal(0, server.DeleteGraph("c"));
+            s.Disconnect();
+        }
+
+        /// <summary>
+        /// 017's jobs as its DeviceManager makes the requests: the demultiplexer (types 7/11) and
+        /// multiplexer (8/13) device types are listed, the working graph is built from them with its
+        /// programs sent straight through, and each processing template configures; scheduled, the
+        /// working and NR graphs run, while VP's encoder and the splicer find no licence.
+        /// </summary>
+        [Fact]
+        public void RemultiplexerGraphsAreMade()
+        {
+            SelreNix server;
+            SLGScheduler s = Connect(out server);
+            Assert.Equal(0, server.UpdateInputDevices());
+            Assert.Equal(0, server.UpdateOutputDevices());
+            SLGDeviceType demuxType = All(server.GetInputDevicesEnumenator()).Find(d => d.DeviceType == "7" && d.DeviceSubtype == "11" && d.DisplayName == "SL UDP/RTP (MPTS to SPTS)");
+            SLGDeviceType muxType = All(server.GetOutputDevicesEnumenator()).Find(d => d.DeviceType == "8" && d.DeviceSubtype == "13" && d.DisplayName == "SL RTP/UDP (SPTS to MPTS)");
+            SLGGraph graph;
+            SLGTask task; SLGScheduleTask entry;
+            Assert.Equal(0, server.CreateGraph("SLMultiplexer1_Graph", out graph));
+            Assert.Equal(0, graph.BeginConfigure());
+            string cfg;
+            demuxType.GetConfiguration(out cfg);
+            SLGInputDevice demux; SLGOutputDevice mux;
+            Assert.Equal(0, graph.AddInputDevice(demuxType, demuxType.DisplayName, cfg, out demux));
+            muxType.GetConfiguration(out cfg);
+            Assert.Equal(0, graph.AddOutputDevice(muxType, muxType.DisplayName, cfg, out mux));
+            Assert.Equal(0, graph.ParseProgram());
+            Assert.Equal(0, graph.ListProgram());
+            SLGProgram parsed = All(graph.GetProgramsEnumerator())[0];
+            uint[] pids = All(parsed.GetStreamsEnumerator()).ConvertAll(x => x.PID).ToArray();
+            SLGInputProgram program; SLGOutputProgram outProgram;
+            Assert.Equal(0, demux.AddInputProgram("Program1", parsed.Index, pids, new[] { true, true }, out program));
+            Assert.Equal(0, program.AddOutputProgram(mux, parsed.Index, pids[0], "OutProgram1", "", pids, pids, out outProgram));
+            Assert.Equal(0, mux.GetConfiguration(out cfg));
+            Assert.Equal(0, mux.SetConfiguration(null, null, cfg));
+            Assert.Equal(0, graph.EndConfigure(true));
+
+            var states = new Dictionary<string, SLGTaskState>();
+            foreach (string name in new[] { "SLMultiplexer1_Graph", "NR", "VP", "Splicer" })
+            {
+                SLGGraph processing = graph;
+                if (name != "SLMultiplexer1_Graph")
+                {
+                    Assert.Equal(0, server.LoadGraph(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Remultiplexer", name + "GraphTemplate.xml")), out processing));
+                    Assert.Equal(0, server.GetGraphByName(name, out processing));
+                    Assert.Equal(0, processing.BeginConfigure());
+                    Assert.Equal(0, processing.EndConfigure(true));
+                }
+                Assert.Equal(0, s.CreateTask(name, out task));
+                Assert.Equal(0, task.AddGraph(processing));
+                Assert.Equal(0, s.Schedule.AddTask(task, DateTime.MinValue, DateTime.MinValue, false, out entry));
+            }
+            Assert.Equal(0, s.Schedule.Update());
+            foreach (SLGScheduleTask e in All(s.Schedule.GetTaskEnumerator()))
+                states[e.Task.Name] = e.State;
+            Assert.Equal(SLGTaskState.Running, states["SLMultiplexer1_Graph"]);
+            Assert.Equal(SLGTaskState.Running, states["NR"]);
+            Assert.Equal(SLGTaskState.Error, states["VP"]);
+            Assert.Equal(SLGTaskState.Error, states["Splicer"]);
+            foreach (string name in states.Keys)
+                Assert.Equal(0, s.DeleteTask(name));
             s.Disconnect();
         }
 

@@ -144,7 +144,7 @@ public class GraphManagerTests
     {
         string server = "<Server Server='local' />";
         Assert.Equal("SLNetSource", Ok(server, "<Request Request='ListInputDevices' />").SelectSingleNode("InputDevice/@FilterName").Value);
-        Assert.Equal(2, Ok(server, "<Request Request='ListOutputDevices' />").SelectNodes("OutputDevice").Count);
+        Assert.Equal(7, Ok(server, "<Request Request='ListOutputDevices' />").SelectNodes("OutputDevice").Count);
         Assert.Empty(Ok(server, "<Request Request='ListLicences' />").ChildNodes.Cast());
         Assert.NotNull(Ok(server, "<Request Request='ListEncoders' />").SelectSingleNode("Encoder[@Id='AVC' and @Type='Video']/Preset[@Id='HD']"));
         XmlElement preset = Ok(server, "<Request Request='GetEncoderPresetConfig' Encoder='AVC' Preset='HD' Language='de-DE' />");

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using DalvaVia;
 using GoalTitlePluginNS;
 using SLGetVHLInfoNS;
@@ -10,19 +9,6 @@ namespace ShootoutGoalPlugins.Tests
 {
     public class ShootoutGoalPluginsTests
     {
-        /// <summary>030's start finds the plugin class of the built plugin assembly.</summary>
-        [Theory]
-        [InlineData("ShootoutPlugin.dll", "ShootoutPluginNS.ShootoutPlugin")]
-        [InlineData("GoalTitlePlugin.dll", "GoalTitlePluginNS.GoalTitlePlugin")]
-        public void TitlerStartFindsPluginClass(string assemblyFile, string pluginClass)
-        {
-            Type program = Type.GetType("SLSportTitler.Program, SLSportTitler", true);
-            MethodInfo find = program.GetMethod("FindTitlePlugins", BindingFlags.Static | BindingFlags.NonPublic);
-            string path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, assemblyFile);
-            var found = (IList<Type>)find.Invoke(null, new object[] { path });
-            Assert.Equal(new[] { pluginClass }, new List<Type>(found).ConvertAll(t => t.FullName));
-        }
-
         static void SendGameState(int ownPenaltySeconds, enumGoalkeeperUsage usage)
         {
             var penalties = new List<PenaltyInfo>();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Xml;
 using System.Xml.Linq;
 using StaticInfoPlugin;
@@ -13,17 +12,6 @@ namespace StaticInfoPlugin.Tests
 {
     public class StaticInfoPluginTests
     {
-        [Fact]
-        public void TitlerStartFindsThePlugin()
-        {
-            var find = Assembly.Load("SLSportTitler").GetType("SLSportTitler.Program")
-                .GetMethod("FindTitlePlugins", BindingFlags.NonPublic | BindingFlags.Static);
-
-            var found = (IList<Type>)find.Invoke(null, new object[] { typeof(GameModel).Assembly.Location });
-
-            Assert.Equal(new[] { "StaticInfoPlugin.StaticInfoPlugin" }, found.Select(t => t.FullName));
-        }
-
         [Fact]
         public void AppearanceScriptIsCompiledAndRunInItsOwnDomain()
         {

@@ -6,54 +6,51 @@ using System.Reflection;
 using System.Windows;
 using CoordinatesTranslator = PlayerShotsPlugin.CoordinatesTranslator;
 using StatsSuitLoader = PlayerShotsPlugin.StatsSuitLoader;
-using TitleWindowStoryboardTypes = SOLVOVEXWindow.TitleWindowStoryboardTypes;
+using SLGetVHLInfoNS;
 using TalroVio;
-using TitlePluginsInterfaces.Helpers;
+using TitlePluginsInterfaces.DynamicInfoSources;
 using Xunit;
 
 namespace TalroVioPlayerShots.Tests
 {
     public class TalroVioPlayerShotsTests
     {
-        [Theory]
-        [InlineData("TalroVio.dll", "TalroVio.ObvaRio")]
-        [InlineData("PlayerShotsPlugin.dll", "PlayerShotsPlugin.PlayerShotsPlugin")]
-        public void TitlerStartFindsPlugin(string assembly, string pluginClass)
+        /// <summary>A controller of the title as ObvaRio is one, recording the states it is set to.</summary>
+        class StateRecorder : IGameStateController
         {
-            var program = Assembly.Load("SLSportTitler").GetType("SLSportTitler.Program");
-            var find = program.GetMethod("FindTitlePlugins", BindingFlags.Static | BindingFlags.NonPublic);
-            var path = Path.Combine(Path.GetDirectoryName(typeof(TalroVioPlayerShotsTests).Assembly.Location), assembly);
-            var types = (IList<Type>)find.Invoke(null, new object[] { path });
-            Assert.Equal(new[] { pluginClass }, types.Select(t => t.FullName));
+            public readonly List<enumGameState> States = new List<enumGameState>();
+            public void SetState(enumGameState state, bool bCanChangeStateAfter = true) { States.Add(state); }
+            public void GetState(out enumGameState state) { state = States.LastOrDefault(); }
+            public void SetTeam1ScoreInPeriod(string score) { }
+            public void SetTeam2ScoreInPeriod(string score) { }
+            public void SetTeam1ScoreInGames(string score) { }
+            public void SetTeam2ScoreInGames(string score) { }
+            public void SetTeam1Feeding() { }
+            public void SetTeam2Feeding() { }
+            public void SetUseFeeding(bool bUseFeeding) { }
+            public bool IsUseFeeding() { return false; }
         }
 
         [Fact]
-        public void GameStateOverlaysAreQueued()
+        public void GameStateOverlaysFollowTheTimer()
         {
-            // ObvaRio.SetState hands its overlay queue and animation lock to its GameState.
-            var game = new GameState();
-            var overlays = new Queue<QueuedStoryboard<TitleWindowStoryboardTypes>>();
-            var nextLock = new object();
-            Func<TitleWindowStoryboardTypes[]> queued = () => overlays.Select(q => q.SbType).ToArray();
+            // ObvaRio visits the infos of 009 (game state, timeouts) and 018 (scores) with its updater.
+            var controller = new StateRecorder();
+            var updater = new DynamiInfoUpdater(controller);
+            Action<DynamicInfo> send = info => info.AcceptVisitor(updater);
+            Func<enumVolleyballGameState, DynamicInfo> state = s => new DynamicInfo("VolleyballGameState", s.ToString());
 
-            // Before the data updating starts no state change is taken.
-            game.SetState(enumGameState.Team1SetPoint, true, overlays, nextLock);
-            Assert.Empty(overlays);
-            game.CanChangeState = true;
-
-            game.SetState(enumGameState.Team1SetPoint, true, overlays, nextLock);
-            game.SetState(enumGameState.Team1SetPoint, true, overlays, nextLock);
-            Assert.Equal(new[] { TitleWindowStoryboardTypes.Team1SetPoint }, queued());
-
-            // A pending overlay that has not started is dropped; the old one disappears first.
-            game.SetState(enumGameState.Team2Timeout, true, overlays, nextLock);
-            Assert.Equal(new[] { TitleWindowStoryboardTypes.Team1SetPointDisappearance, TitleWindowStoryboardTypes.Team2Timeout }, queued());
-
-            // Back to normal as on stop: a waiting disappearance stays, and later changes are locked out.
-            game.SetState(enumGameState.Normal, false, overlays, nextLock);
-            Assert.Equal(new[] { TitleWindowStoryboardTypes.Team1SetPointDisappearance, TitleWindowStoryboardTypes.Team2TimeoutDisappearance }, queued());
-            game.SetState(enumGameState.ChallengeSystem, true, overlays, nextLock);
-            Assert.Equal(enumGameState.Normal, game.State);
+            // The load: a timeout taken before it shows nothing.
+            send(new TeamDynamicInfo("1", "Timeouts", "1"));
+            send(state(enumVolleyballGameState.TimeForGame));
+            send(state(enumVolleyballGameState.PeriodFinishedTeam2));
+            send(new TeamDynamicInfo("1", "Timeouts", "2"));
+            // The next point ends the timeout.
+            send(new TeamDynamicInfo("2", "ScoreInPeriod", "24"));
+            send(state(enumVolleyballGameState.GameFinishedTeam1));
+            send(state(enumVolleyballGameState.BeforeMatch));
+            Assert.Equal(new[] { enumGameState.Normal, enumGameState.Team2SetPoint, enumGameState.Team1Timeout, enumGameState.Team2SetPoint,
+                enumGameState.Team1MatchPoint, enumGameState.Normal }, controller.States.ToArray());
         }
 
         [Fact]

@@ -10,15 +10,26 @@ using Xunit;
 
 namespace TelvaVo.Tests
 {
-    /// <summary>Hosts the scheduler stand-in once for the tests (one host at a time on port 8732).</summary>
+    /// <summary>Hosts 026's service and the scheduler stand-in once for the tests (one host at a time on port 8732).</summary>
     public sealed class SchedulerHost : IDisposable
     {
         public const string Address = "127.0.0.24";
         // No Windows Forms synchronization context on the test thread: Mono's WCF client may post a reply to it, and
         // nothing pumps it here, so the call would wait out its timeout.
         static SchedulerHost() { System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false; }
-        readonly ServiceHost _host = SLGraphScheduler.Program.Start("http://" + Address + ":8732/SLGraphScheduler", new SLGraphScheduler.SchedulerService(Address));
-        public void Dispose() { _host.Close(); }
+        const string WrapperAddress = "net.tcp://" + Address + ":8740/SLGraphWrapper";
+        readonly ServiceHost _wrapper = StartWrapper();
+        readonly ServiceHost _host = SLGraphScheduler.Program.Start("http://" + Address + ":8732/SLGraphScheduler", new SLGraphScheduler.SchedulerService(Address, WrapperAddress));
+        public void Dispose() { _host.Close(); _wrapper.Close(); }
+
+        /// <summary>026's GraphManager service, which the stand-in reaches over net.tcp, hosted as its start does.</summary>
+        static ServiceHost StartWrapper()
+        {
+            ServiceHost host = new ServiceHost(new SLGraphWrapper.GraphManager());
+            host.AddServiceEndpoint(typeof(SLGraphWrapper.ISLGraphWrapper), new NetTcpBinding(SecurityMode.None), WrapperAddress);
+            host.Open();
+            return host;
+        }
     }
 
     /// <summary>
@@ -253,7 +264,7 @@ namespace TelvaVo.Tests
                 {
                     typeof(GraphConfigForm).GetMethod("GraphConfigForm_Load", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { null, EventArgs.Empty });
                     Func<string, string[]> items = name => ((System.Windows.Forms.ComboBox)typeof(GraphConfigForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).Items.Cast<string>().ToArray();
-                    Assert.Equal(new[] { "Capture input" }, items("cmbInputDevice"));
+                    Assert.Equal(new[] { "Capture input", "SL UDP/RTP", "Videoprocessor" }, items("cmbInputDevice"));
                     Assert.Equal(new[] { "File writer" }, items("cmbOutputDevice"));
                 }
             }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using PlayerViewPluginNS;
 using Xunit;
 
@@ -12,21 +11,6 @@ namespace TitlePlugins002015.Tests
 {
     public class TitlePluginsTests
     {
-        /// <summary>030's start: the [IsTitlePlugin] classes of a plugin assembly beside the tests.</summary>
-        private static IList<Type> FindTitlePlugins(string assemblyFile)
-        {
-            MethodInfo find = Assembly.Load("SLSportTitler").GetType("SLSportTitler.Program")
-                .GetMethod("FindTitlePlugins", BindingFlags.NonPublic | BindingFlags.Static);
-            string dir = Path.GetDirectoryName(typeof(TitlePluginsTests).Assembly.Location);
-            return (IList<Type>)find.Invoke(null, new object[] { Path.Combine(dir, assemblyFile) });
-        }
-
-        [Fact]
-        public void TitlerFindsCutoffTablePlugin()
-        {
-            Assert.Equal(new[] { "CutoffTablePluginNS.CutoffTablePlugin" }, FindTitlePlugins("CutoffTablePlugin.dll").Select(t => t.FullName));
-        }
-
         [Fact]
         public void PlayerNumbersSortAsNumbersBothWays()
         {

@@ -32,8 +32,8 @@ namespace TitlePluginsInterfaces.Tests
 
     public class ParamsSourceTests
     {
-        [Fact]
-        public void StandartSourceMakesTeamAndGameParamsFromTheDatabase()
+        /// <summary>The standard source over the database stand-in's sample tables.</summary>
+        private static void WithDatabase(Action<StandartXamlParamsSource, Elements> test)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -46,12 +46,7 @@ namespace TitlePluginsInterfaces.Tests
                 var manager = new TablesManager { DataBaseAddress = $"net.tcp://127.0.0.1:{port}/CallaLin/" };
                 manager.CreateDatabaseMgr();
                 var elements = new Elements("Team_1_Logo");
-                var xamlParams = new Dictionary<string, string> { ["Team_2_Name"] = "Given" };
-                new StandartXamlParamsSource(manager, elements).LoadAndPrepareParams(elements, "1", xamlParams);
-                Assert.Equal("/project/home.png", xamlParams["Team_1_Logo"]);
-                Assert.Equal("Given", xamlParams["Team_2_Name"]);
-                Assert.Equal("Southtown", xamlParams["Team_N_City"]);
-                Assert.Equal("Central Arena", xamlParams["Game_Arena"]);
+                test(new StandartXamlParamsSource(manager, elements), elements);
                 manager.FreeDatabaseMgr();
             }
             finally
@@ -59,6 +54,44 @@ namespace TitlePluginsInterfaces.Tests
                 host.Close();
                 File.Delete(file);
             }
+        }
+
+        [Fact]
+        public void StandartSourceMakesTeamAndGameParamsFromTheDatabase()
+        {
+            WithDatabase((source, elements) =>
+            {
+                var xamlParams = new Dictionary<string, string> { ["Team_2_Name"] = "Given" };
+                source.LoadAndPrepareParams(elements, "1", xamlParams);
+                Assert.Equal("/project/home.png", xamlParams["Team_1_Logo"]);
+                Assert.Equal("Given", xamlParams["Team_2_Name"]);
+                Assert.Equal("Southtown", xamlParams["Team_N_City"]);
+                Assert.Equal("Central Arena", xamlParams["Game_Arena"]);
+            });
+        }
+
+        /// <summary>
+        /// Groups put the players they pick into numbered slots per team: sorted, wholly matched
+        /// ("1" doesn't take number 10), and narrowed to a player selection when one is given.
+        /// </summary>
+        [Fact]
+        public void StandartSourceProjectsGroupPlayersIntoSlots()
+        {
+            List<GroupDesc> groups = new[] { "<Group Min='1' Max='2' ColumnName='Pos' Sorted='-1' SortedStartPos='0' />", "<Group Min='3' Max='3' ColumnName='Number' ColumnValue='1' />" }
+                .Select(x => { var group = new GroupDesc(); group.Load(XElement.Parse(x)); return group; }).ToList();
+            WithDatabase((source, elements) =>
+            {
+                var xamlParams = new Dictionary<string, string>();
+                source.LoadAndPrepareSelectedPlayerParams(groups, elements, "1", xamlParams);
+                Assert.Equal(("Second Home", "First Home", "First Away", "First Away"),
+                    (xamlParams["Team_1_Player_1_Name"], xamlParams["Team_1_Player_2_Name"], xamlParams["Team_2_Player_1_Name"], xamlParams["Team_N_Player_1_Name"]));
+                Assert.DoesNotContain("Team_1_Player_3_Name", xamlParams.Keys);
+
+                xamlParams.Clear();
+                source.LoadAndPrepareSelectedPlayerParams(groups, elements, null, xamlParams, new List<PlayerDesc> { new PlayerDesc { TeamId = 0, PlayerNumber = 7 } });
+                Assert.Equal("First Home", xamlParams["Team_1_Player_1_Name"]);
+                Assert.DoesNotContain(xamlParams.Keys, key => key.StartsWith("Team_1_Player_2_") || key.StartsWith("Team_2_"));
+            });
         }
 
         [Fact]

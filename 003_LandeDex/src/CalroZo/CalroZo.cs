@@ -7,7 +7,6 @@ namespace CalroZo
   /// <summary>
   /// Member order gives the numeric values the COM library expects; reordering changes them.
   /// </summary>
-  [TypeIdentifier("d78ed9de-3165-4b2b-b91c-cbbffdcd8f2e", "CalroZo.CGPITypes")]
   public enum CGPITypes
   {
     GPIT_OutputBool, // Boolean dout
@@ -31,7 +30,6 @@ namespace CalroZo
   /// </summary>
   [ComImport()]
   [Guid("B6449BA0-617B-4249-873B-978B5678DEFE")]
-  [TypeIdentifier]
   [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
   public interface ISLInputGPI
   {

@@ -39,12 +39,16 @@ namespace LandeDex
             {
                 TimeSpan ts;
 
-                // try to parse the input string
-                if (!TimeSpan.TryParse("00:" + txtBoxCorrectedTime.Text, out ts))
+                // try to parse the input string: minutes (any number of them) and seconds
+                string[] parts = txtBoxCorrectedTime.Text.Split(':');
+                int minutes = 0, seconds = 0;
+                if (parts.Length != 2 || !int.TryParse(parts[0], out minutes) || !int.TryParse(parts[1], out seconds)
+                    || minutes < 0 || seconds < 0 || seconds > 59)
                 {
                     MessageBox.Show(Helper.ResolveString("RenbeNix:Strings:Msg_Err_InvalidTimeFormat"), Title, MessageBoxButton.OK, MessageBoxImage.Hand);
                     return;
                 }
+                ts = new TimeSpan(0, minutes, seconds);
 
                 // check the time is not too small for the current period
                 if (ts.TotalSeconds < Helper.GetPeriodMinTime(_timeMgr.VhlInfoInternal.Period, _timeMgr.LocalGameDesc))

@@ -75,11 +75,12 @@ namespace LandeDex
             set
             {
                 _time = value;
-                // With reverse count the GUI shows remaining time, e.g. duration 2700 and Time 600
-                // show 2100. Without a TimeMgr the raw time is shown.
+                // With reverse count the GUI shows what is sent to the sport-time server: the time left
+                // to the period's end, e.g. period 2 of 45 + 45 minutes ends at 5400, so Time 3300
+                // shows 2100. Without a TimeMgr the raw time is shown.
                 if (_timeMgr != null && IsReverseTime)
                 {
-                    TimeForGUI = _timeMgr.GetCurrentPeriodDuration() - _time;
+                    TimeForGUI = (_timeMgr.LocalGameDesc.Exist ? Helper.GetPeriodMaxTime(Period, _timeMgr.LocalGameDesc) : _timeMgr.GetCurrentPeriodDuration()) - _time;
                 }
                 else
                 {

@@ -15,15 +15,8 @@ namespace LngsGenerator
     /// </summary>
     public class LanguagesAndStringsGenerator
     {
-        /// <summary>
-        /// Nothing is done when a path is missing or the number is below 1, which is what the prompts leave
-        /// after "exit".
-        /// </summary>
         public void GenerateLanguagesAndStrings(string localizationXmlPath, int localizationNumber, string localizationStringsPath)
         {
-            if (String.IsNullOrEmpty(localizationXmlPath) || String.IsNullOrEmpty(localizationStringsPath) || localizationNumber < 1)
-                return;
-
             XElement[] languages = XDocument.Load(localizationXmlPath).Root.Elements("Language").ToArray();
             if (!languages.Any(l => (int?)l.Attribute("Number") == localizationNumber))
                 throw new ArgumentException(String.Format("{0} has no language number {1}.", localizationXmlPath, localizationNumber));

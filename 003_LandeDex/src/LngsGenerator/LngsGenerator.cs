@@ -16,15 +16,18 @@ namespace LngsGenerator
         {
             string localizationXmlPath = null;
 
-            GetLocalizationXmlPath(
+            if (!GetLocalizationXmlPath(
                 out localizationXmlPath
-                );
+                ))
+                return;
 
             int localizationNumber;
-            GetLocalizationNumber(out localizationNumber);
+            if (!GetLocalizationNumber(out localizationNumber))
+                return;
 
             string localizationStringsPath;
-            GetLocalizationStringsPath(out localizationStringsPath);
+            if (!GetLocalizationStringsPath(out localizationStringsPath))
+                return;
 
             LanguagesAndStringsGenerator languagesAndStringsGenerator = new LanguagesAndStringsGenerator();
             languagesAndStringsGenerator.GenerateLanguagesAndStrings(localizationXmlPath, localizationNumber, localizationStringsPath);

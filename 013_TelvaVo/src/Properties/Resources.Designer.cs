@@ -577,6 +577,12 @@ namespace TelvaVo.Properties {
             }
         }
         
+        internal static string Once {
+            get {
+                return ResourceManager.GetString("Once", resourceCulture);
+            }
+        }
+        
         internal static string OutputProgramName {
             get {
                 return ResourceManager.GetString("OutputProgramName", resourceCulture);

@@ -207,8 +207,7 @@ namespace LordeVan.DataSources
 
         private void _okButton_Click(object sender, EventArgs e)
         {
-            // Setting DialogResult to None cancels the close that the OK button's DialogResult
-            // would start.
+            // OK closes the dialog only when every check passes.
             if (String.IsNullOrEmpty(_nameTextBox.Text))
             {
                 _nameTextBox.Focus();
@@ -238,6 +237,7 @@ namespace LordeVan.DataSources
                 DialogResult = DialogResult.None;
                 return;
             }
+            DialogResult = DialogResult.OK;
         }
 
         private void _nameTextBox_TextChanged(object sender, EventArgs e)
@@ -447,7 +447,6 @@ namespace LordeVan.DataSources
             // _okButton
             // 
             resources.ApplyResources(this._okButton, "_okButton");
-            this._okButton.DialogResult = DialogResult.OK;
             this._okButton.Name = "_okButton";
             this._okButton.UseVisualStyleBackColor = true;
             this._okButton.Click += new EventHandler(this._okButton_Click);

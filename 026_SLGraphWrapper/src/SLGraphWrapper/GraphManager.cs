@@ -11,7 +11,8 @@ namespace SLGraphWrapper
     /// <summary>
     /// The ISLGraphWrapper service: keeps the client sessions, the graphs they create and the
     /// encoder types, and routes each request by its object XML. An object with a Graph attribute
-    /// goes to that graph (Graph) or to its InputDevice, input Program or Encoder; any other object
+    /// goes to that graph (Graph) or to its InputDevice, input Program, Encoder, TitleEngine,
+    /// Splicer, OutputDevice or OutputProgram; any other object
     /// is served by the device manager, the licence manager or the encoder list here.
     /// </summary>
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
@@ -170,6 +171,31 @@ namespace SLGraphWrapper
                 Encoder encoder = graph.GetEncoder(attrId.Value);
                 if (encoder != null)
                     return encoder.ProcessRequest(xmlObj, xmlDocReq, xmlDocRes, xmlResult);
+            }
+            else if ((xmlObj.Name == "TitleEngine") && (attrId != null))
+            {
+                TitleEngine titleEngine = graph.GetTitleEngine(attrId.Value);
+                if (titleEngine != null)
+                    return titleEngine.ProcessRequest(xmlObj, xmlDocReq, xmlDocRes, xmlResult);
+            }
+            else if ((xmlObj.Name == "Splicer") && (attrId != null))
+            {
+                Splicer splicer = graph.GetSplicer(attrId.Value);
+                if (splicer != null)
+                    return splicer.ProcessRequest(xmlObj, xmlDocReq, xmlDocRes, xmlResult);
+            }
+            else if ((xmlObj.Name == "OutputDevice") && (attrId != null))
+            {
+                OutputDevice outputDevice = graph.GetOutputDevice(attrId.Value);
+                if (outputDevice != null)
+                    return outputDevice.ProcessRequest(xmlObj, xmlDocReq, xmlDocRes, xmlResult);
+            }
+            else if ((xmlObj.Name == "OutputProgram") && (attrId != null))
+            {
+                XmlAttribute attrDevice = XmlHelper.GetAttributeByName(xmlObj, "OutputDevice");
+                OutputProgram outputProgram = (attrDevice != null) ? graph.GetOutputProgramById(attrDevice.Value, attrId.Value) : null;
+                if (outputProgram != null)
+                    return outputProgram.ProcessRequest(xmlObj, xmlDocReq, xmlDocRes, xmlResult);
             }
             XmlHelper.AddErrorDescription(xmlResult, 7, "Object " + xmlObj.Name + " was not found.");
             return false;

@@ -17,11 +17,11 @@ namespace SLGraphWrapper
     {
         private readonly Graph _graph;
         private readonly string _id;
-        private readonly string _displayName;
-        private readonly string _filterName;
-        private readonly string _type;
-        private readonly string _subtype;
-        private readonly string _configuration;
+        private string _displayName;
+        private string _filterName;
+        private string _type;
+        private string _subtype;
+        private string _configuration;
         private Guid _componentId = Guid.Empty;
 
         public OutputDevice(Graph graph, XmlNode xmlOutputDevice)
@@ -131,6 +131,49 @@ namespace SLGraphWrapper
                 if (Marshal.IsComObject(enumOutput))
                     Marshal.ReleaseComObject(enumOutput);
             }
+        }
+
+        /// <summary>
+        /// GetConfiguration, SetConfiguration (display name, device type, Settings), GetStatistics
+        /// (of the engine's device, while the graph runs) and SetClocks.
+        /// </summary>
+        public bool ProcessRequest(XmlNode xmlObj, XmlDocument xmlDocReq, XmlDocument xmlDocRes, XmlNode xmlResult)
+        {
+            XmlNode xmlRequest = XmlHelper.GetFirtsElementByName("Request", xmlDocReq.ChildNodes);
+            XmlAttribute attrRequest = (xmlRequest != null) ? XmlHelper.GetAttributeByName(xmlRequest, "Request") : null;
+            if (attrRequest == null)
+                return false;
+            if (attrRequest.Value == "GetConfiguration")
+            {
+                XmlHelper.AppendAttribute(xmlResult, "Configuration", _configuration ?? string.Empty);
+                return true;
+            }
+            if (attrRequest.Value == "SetConfiguration")
+            {
+                XmlAttribute attr = XmlHelper.GetAttributeByName(xmlRequest, "DisplayName");
+                if (attr != null)
+                    _displayName = attr.Value;
+                XmlAttribute attrFilterName = XmlHelper.GetAttributeByName(xmlRequest, "FilterName");
+                XmlAttribute attrType = XmlHelper.GetAttributeByName(xmlRequest, "TypeDevice");
+                if ((attrFilterName != null) && (attrType != null))
+                {
+                    _filterName = attrFilterName.Value;
+                    _type = attrType.Value;
+                    _subtype = XmlHelper.GetAttributeByName(xmlRequest, "SubtypeDevice")?.Value;
+                }
+                attr = XmlHelper.GetAttributeByName(xmlRequest, "Configuration");
+                if (attr != null)
+                    _configuration = attr.Value;
+                return true;
+            }
+            if (attrRequest.Value == "GetStatistics")
+                return Utils.GetStatistics(_graph.GraphName, slGraph => GetOutputDevice(slGraph, _componentId), true, "Output device " + _id, xmlResult);
+            if (attrRequest.Value == "SetClocks")
+            {
+                _graph.DeviceWithClocks = this;
+                return true;
+            }
+            return false;
         }
 
         public OutputProgram GetOutputProgramByIndex(uint index)

@@ -15,11 +15,11 @@ namespace SLGraphWrapper
     class OutputProgram
     {
         private readonly string _id;
-        private readonly uint _index;
-        private readonly string _name;
-        private readonly string _provider;
-        private readonly uint _pid;
-        private readonly int _pcrPid = -1;
+        private uint _index;
+        private string _name;
+        private string _provider;
+        private uint _pid;
+        private int _pcrPid = -1;
         private readonly List<KeyValuePair<uint, uint>> _streams = new List<KeyValuePair<uint, uint>>();
 
         public OutputProgram(OutputDevice outputDevice, XmlNode xmlOutputProgram)
@@ -27,6 +27,16 @@ namespace SLGraphWrapper
             OutputDevice = outputDevice;
             XmlAttribute attr = XmlHelper.GetAttributeByName(xmlOutputProgram, "OutputProgram");
             _id = (attr != null) ? attr.Value : Guid.NewGuid().ToString();
+            SetConfiguration(xmlOutputProgram);
+        }
+
+        /// <summary>
+        /// Number, PID, PIDPCR, Name, Provider and the Stream PID pairs, from a saved program or a
+        /// request.
+        /// </summary>
+        private void SetConfiguration(XmlNode xmlOutputProgram)
+        {
+            XmlAttribute attr;
             XmlHelper.GetUintAttribute(xmlOutputProgram, "Number", out _index);
             XmlHelper.GetUintAttribute(xmlOutputProgram, "PID", out _pid);
             attr = XmlHelper.GetAttributeByName(xmlOutputProgram, "PIDPCR");
@@ -37,6 +47,7 @@ namespace SLGraphWrapper
             attr = XmlHelper.GetAttributeByName(xmlOutputProgram, "Provider");
             _provider = (attr != null) ? attr.Value : string.Empty;
 
+            _streams.Clear();
             foreach (XmlNode xmlStream in xmlOutputProgram.ChildNodes)
             {
                 uint inputPid, outputPid;
@@ -47,6 +58,51 @@ namespace SLGraphWrapper
         }
 
         public string Id { get { return _id; } }
+
+        /// <summary>
+        /// SetConfiguration is the one request of an output program.
+        /// </summary>
+        public bool ProcessRequest(XmlNode xmlObj, XmlDocument xmlDocReq, XmlDocument xmlDocRes, XmlNode xmlResult)
+        {
+            XmlNode xmlRequest = XmlHelper.GetFirtsElementByName("Request", xmlDocReq.ChildNodes);
+            XmlAttribute attrRequest = (xmlRequest != null) ? XmlHelper.GetAttributeByName(xmlRequest, "Request") : null;
+            if ((attrRequest == null) || (attrRequest.Value != "SetConfiguration"))
+                return false;
+            SetConfiguration(xmlRequest);
+            return true;
+        }
+
+        /// <summary>
+        /// AddOutputProgram of a title engine or splicer: a program on the named output device, which
+        /// both keep.
+        /// </summary>
+        public static bool Add(Graph graph, List<OutputProgram> outputPrograms, XmlNode xmlRequest, XmlNode xmlResult)
+        {
+            XmlAttribute attr = XmlHelper.GetAttributeByName(xmlRequest, "OutputDevice");
+            OutputDevice outputDevice = (attr != null) ? graph.GetOutputDevice(attr.Value) : null;
+            if (outputDevice == null)
+                return false;
+            OutputProgram outputProgram = new OutputProgram(outputDevice, xmlRequest);
+            outputDevice.OutputPrograms.Add(outputProgram);
+            outputPrograms.Add(outputProgram);
+            XmlHelper.AppendAttribute(xmlResult, "Id", outputProgram.Id);
+            return true;
+        }
+
+        /// <summary>
+        /// RemoveOutputProgram: the program with the Number on the named output device.
+        /// </summary>
+        public static bool Remove(Graph graph, List<OutputProgram> outputPrograms, XmlNode xmlRequest)
+        {
+            XmlAttribute attr = XmlHelper.GetAttributeByName(xmlRequest, "OutputDevice");
+            OutputDevice outputDevice = (attr != null) ? graph.GetOutputDevice(attr.Value) : null;
+            uint number;
+            OutputProgram outputProgram = ((outputDevice != null) && XmlHelper.GetUintAttribute(xmlRequest, "Number", out number)) ? outputDevice.GetOutputProgramByIndex(number) : null;
+            if ((outputProgram == null) || !outputPrograms.Remove(outputProgram))
+                return false;
+            outputDevice.OutputPrograms.Remove(outputProgram);
+            return true;
+        }
         public uint Index { get { return _index; } }
         public OutputDevice OutputDevice { get; }
 

@@ -8,14 +8,17 @@ using SLGraphServiceLib;
 namespace SLGraphWrapper
 {
     /// <summary>
-    /// A splicer on an input program and the output programs fed from it. Saved as Splicer (Id,
-    /// Configuration) with OutputDevice children.
+    /// A splicer on an input program and the output programs fed from it. Saved as Splicer (Id)
+    /// with its Settings and OutputDevice children; a request gives the Settings as its
+    /// Configuration attribute.
     /// </summary>
     class Splicer
     {
         private readonly Graph _graph;
         private readonly string _id;
-        private readonly string _configuration;
+        private string _configuration;
+        /// <summary>The engine's splicer, once a running graph has taken one.</summary>
+        private SLSplicer _slSplicer;
         private readonly List<OutputProgram> _outputPrograms = new List<OutputProgram>();
 
         /// <summary>
@@ -26,12 +29,43 @@ namespace SLGraphWrapper
             _graph = graph;
             _id = createNew ? Guid.NewGuid().ToString() : XmlHelper.GetAttributeByName(xmlSplicer, "Id").Value;
             XmlAttribute attr = XmlHelper.GetAttributeByName(xmlSplicer, "Configuration");
-            if (attr != null)
-                _configuration = attr.Value;
+            _configuration = (attr != null) ? attr.Value : XmlHelper.GetChildsXml(xmlSplicer, "Settings");
             graph.AddSplicer();
         }
 
         public string Id { get { return _id; } }
+
+        /// <summary>
+        /// GetConfiguration (the Settings), SetConfiguration (Configuration), GetStatistics (of the
+        /// engine's splicer, while the graph runs) and Add/RemoveOutputProgram.
+        /// </summary>
+        public bool ProcessRequest(XmlNode xmlObj, XmlDocument xmlDocReq, XmlDocument xmlDocRes, XmlNode xmlResult)
+        {
+            XmlNode xmlRequest = XmlHelper.GetFirtsElementByName("Request", xmlDocReq.ChildNodes);
+            XmlAttribute attrRequest = (xmlRequest != null) ? XmlHelper.GetAttributeByName(xmlRequest, "Request") : null;
+            if (attrRequest == null)
+                return false;
+            switch (attrRequest.Value)
+            {
+                case "GetConfiguration":
+                    XmlDocument xmlSettings = new XmlDocument();
+                    xmlSettings.LoadXml("<Root>" + _configuration + "</Root>");
+                    XmlHelper.CopyNode(xmlDocRes, xmlResult, xmlSettings.DocumentElement);
+                    return true;
+                case "SetConfiguration":
+                    XmlAttribute attr = XmlHelper.GetAttributeByName(xmlRequest, "Configuration");
+                    if (attr != null)
+                        _configuration = attr.Value;
+                    return true;
+                case "GetStatistics":
+                    return Utils.GetStatistics(_graph.GraphName, slGraph => _slSplicer, false, "Splicer " + _id, xmlResult);
+                case "AddOutputProgram":
+                    return OutputProgram.Add(_graph, _outputPrograms, xmlRequest, xmlResult);
+                case "RemoveOutputProgram":
+                    return OutputProgram.Remove(_graph, _outputPrograms, xmlRequest);
+            }
+            return false;
+        }
 
         public bool ContainsOutputPrograms(OutputProgram outputProgram)
         {
@@ -71,19 +105,12 @@ namespace SLGraphWrapper
             slSplicerEnum.Next(1, out slSplicer, out fetched);
             if (slSplicer == null)
                 throw new Exception("There is no required splicer");
-            try
-            {
-                if (_configuration != null)
-                    (slSplicer as ISLConfig).Set(_configuration);
-                slProgram.AddSplicer(slSplicer);
-                foreach (OutputProgram outputProgram in _outputPrograms)
-                    outputProgram.LoadComponents(slGraph, slSplicer);
-            }
-            finally
-            {
-                if (Marshal.IsComObject(slSplicer))
-                    Marshal.ReleaseComObject(slSplicer);
-            }
+            if (_configuration != null)
+                (slSplicer as ISLConfig).Set(_configuration);
+            slProgram.AddSplicer(slSplicer);
+            _slSplicer = slSplicer;
+            foreach (OutputProgram outputProgram in _outputPrograms)
+                outputProgram.LoadComponents(slGraph, slSplicer);
         }
 
         public void RemoveOutputProgramsLocal(OutputDevice outputDevice)
@@ -101,8 +128,9 @@ namespace SLGraphWrapper
         {
             XmlNode xmlSplicer = xmlInputProgram.AppendChild(xmlDoc.CreateElement("Splicer"));
             XmlHelper.AppendAttribute(xmlSplicer, "Id", _id);
-            if (_configuration != null)
-                XmlHelper.AppendAttribute(xmlSplicer, "Configuration", _configuration);
+            XmlDocument xmlSettings = new XmlDocument();
+            xmlSettings.LoadXml("<Root>" + _configuration + "</Root>");
+            XmlHelper.CopyNode(xmlDoc, xmlSplicer, xmlSettings.DocumentElement);
             foreach (OutputProgram outputProgram in _outputPrograms)
                 outputProgram.SaveConfiguration(xmlDoc, xmlSplicer);
             return true;

@@ -9,15 +9,17 @@ namespace SLGraphWrapper
 {
     /// <summary>
     /// A title engine (graphics) on an input program, with the encoders and output programs fed
-    /// from it. Saved as TitleEngine (Id, Type = SD or HD, Configuration) with Encoder and
-    /// OutputDevice children.
+    /// from it. Saved as TitleEngine (Id, Type = SD or HD) with its Settings, Encoder and
+    /// OutputDevice children; a request gives the Settings as its Configuration attribute.
     /// </summary>
     class TitleEngine
     {
         private readonly Graph _graph;
         private readonly string _id;
-        private readonly SLTitleEngineType _type;
-        private readonly string _configuration;
+        private SLTitleEngineType _type;
+        private string _configuration;
+        /// <summary>The engine's title engine, once a running graph has taken one.</summary>
+        private SLTitleEngine _slTitleEngine;
         private readonly List<Encoder> _encoders = new List<Encoder>();
         private readonly List<OutputProgram> _outputPrograms = new List<OutputProgram>();
 
@@ -29,7 +31,7 @@ namespace SLGraphWrapper
         public TitleEngine(Graph graph, XmlNode xmlTitleEngine)
             : this(graph, XmlHelper.GetAttributeByName(xmlTitleEngine, "Id").Value,
                   (XmlHelper.GetAttributeByName(xmlTitleEngine, "Type") != null) && (XmlHelper.GetAttributeByName(xmlTitleEngine, "Type").Value == "HD") ? SLTitleEngineType.SL_TitleEngine_HD : SLTitleEngineType.SL_TitleEngine_SD,
-                  XmlHelper.GetAttributeByName(xmlTitleEngine, "Configuration")?.Value)
+                  XmlHelper.GetAttributeByName(xmlTitleEngine, "Configuration")?.Value ?? XmlHelper.GetChildsXml(xmlTitleEngine, "Settings"))
         {
         }
 
@@ -46,6 +48,58 @@ namespace SLGraphWrapper
         }
 
         public string Id { get { return _id; } }
+
+        /// <summary>
+        /// GetConfiguration, SetConfiguration (Type, Configuration), GetStatistics (of the engine's
+        /// title engine, while the graph runs), Add/RemoveEncoder and Add/RemoveOutputProgram.
+        /// </summary>
+        public bool ProcessRequest(XmlNode xmlObj, XmlDocument xmlDocReq, XmlDocument xmlDocRes, XmlNode xmlResult)
+        {
+            XmlNode xmlRequest = XmlHelper.GetFirtsElementByName("Request", xmlDocReq.ChildNodes);
+            XmlAttribute attrRequest = (xmlRequest != null) ? XmlHelper.GetAttributeByName(xmlRequest, "Request") : null;
+            if (attrRequest == null)
+                return false;
+            XmlAttribute attr;
+            switch (attrRequest.Value)
+            {
+                case "GetConfiguration":
+                    XmlHelper.AppendAttribute(xmlResult, "Type", _type == SLTitleEngineType.SL_TitleEngine_HD ? "HD" : "SD");
+                    XmlHelper.AppendAttribute(xmlResult, "Configuration", _configuration ?? string.Empty);
+                    return true;
+                case "SetConfiguration":
+                    attr = XmlHelper.GetAttributeByName(xmlRequest, "Type");
+                    if (attr != null)
+                        _type = (attr.Value == "HD") ? SLTitleEngineType.SL_TitleEngine_HD : SLTitleEngineType.SL_TitleEngine_SD;
+                    attr = XmlHelper.GetAttributeByName(xmlRequest, "Configuration");
+                    if (attr != null)
+                        _configuration = attr.Value;
+                    return true;
+                case "GetStatistics":
+                    return Utils.GetStatistics(_graph.GraphName, slGraph => _slTitleEngine, false, "Title engine " + _id, xmlResult);
+                case "AddEncoder":
+                    {
+                        Encoder encoder = new Encoder(_graph, xmlRequest, true);
+                        _encoders.Add(encoder);
+                        XmlHelper.AppendAttribute(xmlResult.AppendChild(xmlDocRes.CreateElement("Encoder")), "Id", encoder.Id);
+                        return true;
+                    }
+                case "RemoveEncoder":
+                    {
+                        attr = XmlHelper.GetAttributeByName(xmlRequest, "Encoder");
+                        Encoder encoder = (attr != null) ? GetEncoder(attr.Value) : null;
+                        if (encoder == null)
+                            return false;
+                        encoder.RemoveOutputProgramsLocal();
+                        _encoders.Remove(encoder);
+                        return true;
+                    }
+                case "AddOutputProgram":
+                    return OutputProgram.Add(_graph, _outputPrograms, xmlRequest, xmlResult);
+                case "RemoveOutputProgram":
+                    return OutputProgram.Remove(_graph, _outputPrograms, xmlRequest);
+            }
+            return false;
+        }
 
         public bool ContainsEncoder(Encoder encoder)
         {
@@ -114,21 +168,14 @@ namespace SLGraphWrapper
             (_type == SLTitleEngineType.SL_TitleEngine_HD ? slHDTEEnum : slSDTEEnum).Next(1, out slTitleEngine, out fetched);
             if (slTitleEngine == null)
                 throw new Exception("There is no required title engine");
-            try
-            {
-                if (_configuration != null)
-                    (slTitleEngine as ISLConfig).Set(_configuration);
-                slProgram.AddTitleEngine(slTitleEngine);
-                foreach (Encoder encoder in _encoders)
-                    encoder.LoadComponents(slGraph, slMPEG2Enum, slAVCEnum, slTitleEngine);
-                foreach (OutputProgram outputProgram in _outputPrograms)
-                    outputProgram.LoadComponents(slGraph, slTitleEngine);
-            }
-            finally
-            {
-                if (Marshal.IsComObject(slTitleEngine))
-                    Marshal.ReleaseComObject(slTitleEngine);
-            }
+            if (_configuration != null)
+                (slTitleEngine as ISLConfig).Set(_configuration);
+            slProgram.AddTitleEngine(slTitleEngine);
+            _slTitleEngine = slTitleEngine;
+            foreach (Encoder encoder in _encoders)
+                encoder.LoadComponents(slGraph, slMPEG2Enum, slAVCEnum, slTitleEngine);
+            foreach (OutputProgram outputProgram in _outputPrograms)
+                outputProgram.LoadComponents(slGraph, slTitleEngine);
         }
 
         public void RemoveOutputProgramsLocal(OutputDevice outputDevice)
@@ -151,8 +198,9 @@ namespace SLGraphWrapper
             XmlNode xmlTitleEngine = xmlInputProgram.AppendChild(xmlDoc.CreateElement("TitleEngine"));
             XmlHelper.AppendAttribute(xmlTitleEngine, "Id", _id);
             XmlHelper.AppendAttribute(xmlTitleEngine, "Type", _type == SLTitleEngineType.SL_TitleEngine_HD ? "HD" : "SD");
-            if (_configuration != null)
-                XmlHelper.AppendAttribute(xmlTitleEngine, "Configuration", _configuration);
+            XmlDocument xmlSettings = new XmlDocument();
+            xmlSettings.LoadXml("<Root>" + _configuration + "</Root>");
+            XmlHelper.CopyNode(xmlDoc, xmlTitleEngine, xmlSettings.DocumentElement);
             foreach (Encoder encoder in _encoders)
                 encoder.Save(xmlDoc, xmlTitleEngine);
             foreach (OutputProgram outputProgram in _outputPrograms)

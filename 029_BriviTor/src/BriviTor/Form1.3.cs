@@ -722,7 +722,7 @@ namespace BriviTor
             // MaxNum is post-incremented, so each new player takes the current value as its ID and
             // the next one gets a higher ID.
             dgv[0, index].Value = this.MaxNum++;
-            dgv[1, index].Value = dgv.Equals(this.dgvFTeamPlayers) ? (long)this.dgvFTeamInfo[0, 0].Value : (long)this.dgvSTeamInfo[0, 0].Value;
+            dgv[1, index].Value = dgv.Equals(this.dgvFTeamPlayers) ? GetLong(this.dgvFTeamInfo[0, 0].Value) : GetLong(this.dgvSTeamInfo[0, 0].Value);
             // The order number is the new row count, so an inserted row sorts last when saved,
             // wherever it sits in the grid. E.g. inserting after row 1 of 5 gives order 6.
             dgv[2, index].Value = dgv.RowCount;
