@@ -594,40 +594,12 @@ namespace StaticInfoPlugin
             {
                 _team1ProjectedPlayer.Clear();
                 _team2ProjectedPlayer.Clear();
+                List<PlayerDesc> selectedPlayers = _configModel.UsePlayerSelection ? selectedPlayers4CurrentPlugin : null;
 
                 foreach (var group in _groups)
                 {
-                    CreateTeamPlayersProjection4Group(Constants.s_team1BaseId, group, allPlayers, selectedPlayers4CurrentPlugin, _team1ProjectedPlayer);
-                    CreateTeamPlayersProjection4Group(Constants.s_team2BaseId, group, allPlayers, selectedPlayers4CurrentPlugin, _team2ProjectedPlayer);
-                }
-            }
-        }
-
-        private void CreateTeamPlayersProjection4Group(string teamBaseId, GroupDesc group, Dictionary<string, List<TablesManager.PlayerDesc>> allPlayers, 
-            List<PlayerDesc> selectedPlayers4CurrentPlugin, Dictionary<int, TablesManager.PlayerDesc> projectedPlayers)
-        {
-            if (allPlayers.TryGetValue(teamBaseId, out var teamPlayers))
-            {
-                var players = GetGroupPlayers(teamBaseId, teamPlayers, selectedPlayers4CurrentPlugin, group);
-
-                // Projected slots are numbered from group.Min to group.Max inclusive, because the
-                // check follows the post-increment. With Min 1 and Max 3, at most three players go
-                // to slots 1, 2 and 3.
-                int projectedPlayersCount = group.Min;
-                // SortedStartPos is skipped only for sorted groups. Unsorted groups always start
-                // from the first matching player.
-                foreach (var player in (group.Sorted == 0) ? players : players.Skip(group.SortedStartPos))
-                {
-                    // A slot already filled by an earlier group is kept. The earlier group in
-                    // _groups wins, but the slot number is still consumed.
-                    if (projectedPlayers.ContainsKey(projectedPlayersCount) == false)
-                    {
-                        projectedPlayers.Add(projectedPlayersCount, player);
-                    }
-                    if (projectedPlayersCount++ >= group.Max)
-                    {
-                        break;
-                    }
+                    StandartXamlParamsSource.CreateTeamPlayersProjection4Group(Constants.s_team1BaseId, group, allPlayers, selectedPlayers, _team1ProjectedPlayer);
+                    StandartXamlParamsSource.CreateTeamPlayersProjection4Group(Constants.s_team2BaseId, group, allPlayers, selectedPlayers, _team2ProjectedPlayer);
                 }
             }
         }
@@ -640,95 +612,6 @@ namespace StaticInfoPlugin
             }
 
             return null;
-        }
-
-        IEnumerable<TablesManager.PlayerDesc> GetGroupPlayers(string teamBaseId, List<TablesManager.PlayerDesc> teamPlayers,
-            List<PlayerDesc> selectedPlayers, GroupDesc group)
-        {
-            IEnumerable<TablesManager.PlayerDesc> players = null;
-
-            if (!string.IsNullOrEmpty(group.ColumnValue))
-            {
-                players = teamPlayers.Where(p =>
-                {
-                    // A player without the group's column is never in the group.
-                    if (p.KeyValueDict.TryGetValue(group.ColumnName, out string value))
-                    {
-                        var reg = new Regex(group.ColumnValue);
-
-                        var m = reg.Match(value);
-                        // The regex must match the whole column value, not just part of it. The
-                        // pattern "1" accepts "1" but rejects "10".
-                        if (m.Success && m.Value == value)
-                        {
-                            return true;
-                        }
-                    }
-
-                    return false;
-                });
-            }
-            else
-            {
-                players = teamPlayers;
-            }
-
-            // Sorted above 0 sorts ascending and below 0 sorts descending. SortByInt takes
-            // precedence over SortByStr. If neither is set, the group column is sorted as an
-            // integer.
-            if (group.Sorted != 0)
-            {
-                string sortName;
-                bool bIntType;
-                if (group.SortByInt != "")
-                {
-                    bIntType = true;
-                    sortName = group.SortByInt;
-                }
-                else if (group.SortByStr != "")
-                {
-                    bIntType = false;
-                    sortName = group.SortByStr;
-                }
-                else
-                {
-                    bIntType = true;
-                    sortName = group.ColumnName;
-                }
-
-                if (bIntType)
-                {
-                    Func<TablesManager.PlayerDesc, int> keySelector =
-                        pd =>
-                        {
-                            pd.KeyValueDict.TryGetValue(sortName, out string sortValue);
-                            // A missing or non-numeric value sorts as 0.
-                            int.TryParse(sortValue, out int sorI);
-                            return sorI;
-                        };
-
-                    players = (group.Sorted > 0) ? players.OrderBy(keySelector) : players.OrderByDescending(keySelector);
-                }
-                else
-                {
-                    Func<TablesManager.PlayerDesc, string> keySelector = pd =>
-                    {
-                        pd.KeyValueDict.TryGetValue(sortName, out string sorI);
-                        return sorI;
-                    };
-
-                    players = (group.Sorted > 0) ? players.OrderBy(keySelector) : players.OrderByDescending(keySelector);
-                }
-            }
-
-            // The selection filter is applied after sorting, so selected players keep the group's
-            // sort order. A player matches on team id and number compared as strings.
-            if (_configModel.UsePlayerSelection)
-            {
-                players = players.Where(p => selectedPlayers.Find(sp => sp.TeamId.ToString() == teamBaseId && sp.PlayerNumber.ToString() == p.Number) != null);
-            }
-
-            return players;
         }
 
         /// <summary>

@@ -70,11 +70,6 @@ namespace TitlePluginsInterfaces
         public void LoadAndPrepareSelectedPlayerParams(List<GroupDesc> groups, IUIElementsContainer uiElementsContainer, string selectedTeamId, Dictionary<string, string> xamlParams,
             List<PlayerDesc> selectedPlayers = null)
         {
-            if (groups == null)
-            {
-                throw new ArgumentNullException("groups");
-            }
-
             if (xamlParams == null)
             {
                 throw new ArgumentNullException("xamlParams");
@@ -94,27 +89,10 @@ namespace TitlePluginsInterfaces
         private void AddGroupsParams4Xaml(string teamBaseId, string teamXamlId, List<GroupDesc> groups, Dictionary<string, List<TablesManager.PlayerDesc>> allPlayers,
             List<PlayerDesc> selectedPlayers, IUIElementsContainer uiElementsContainer, Dictionary<string, string> xamlParams)
         {
-            List<TablesManager.PlayerDesc> teamPlayers;
-            if (!allPlayers.TryGetValue(teamBaseId, out teamPlayers))
-            {
-                return;
-            }
-
             Dictionary<int, TablesManager.PlayerDesc> slots = new Dictionary<int, TablesManager.PlayerDesc>();
             foreach (GroupDesc group in groups)
             {
-                int slot = group.Min;
-                foreach (TablesManager.PlayerDesc player in GetGroupPlayers(teamBaseId, teamPlayers, selectedPlayers, group))
-                {
-                    if (!slots.ContainsKey(slot))
-                    {
-                        slots.Add(slot, player);
-                    }
-                    if (slot++ >= group.Max)
-                    {
-                        break;
-                    }
-                }
+                CreateTeamPlayersProjection4Group(teamBaseId, group, allPlayers, selectedPlayers, slots);
             }
 
             foreach (var slot in slots)
@@ -126,58 +104,125 @@ namespace TitlePluginsInterfaces
             }
         }
 
-        private static IEnumerable<TablesManager.PlayerDesc> GetGroupPlayers(string teamBaseId, List<TablesManager.PlayerDesc> teamPlayers, List<PlayerDesc> selectedPlayers, GroupDesc group)
+        public static void CreateTeamPlayersProjection4Group(string teamBaseId, GroupDesc group, Dictionary<string, List<TablesManager.PlayerDesc>> allPlayers, 
+            List<PlayerDesc> selectedPlayers4CurrentPlugin, Dictionary<int, TablesManager.PlayerDesc> projectedPlayers)
         {
-            IEnumerable<TablesManager.PlayerDesc> players = teamPlayers;
+            if (allPlayers.TryGetValue(teamBaseId, out var teamPlayers))
+            {
+                var players = GetGroupPlayers(teamBaseId, teamPlayers, selectedPlayers4CurrentPlugin, group);
+
+                // Projected slots are numbered from group.Min to group.Max inclusive, because the
+                // check follows the post-increment. With Min 1 and Max 3, at most three players go
+                // to slots 1, 2 and 3.
+                int projectedPlayersCount = group.Min;
+                // SortedStartPos is skipped only for sorted groups. Unsorted groups always start
+                // from the first matching player.
+                foreach (var player in (group.Sorted == 0) ? players : players.Skip(group.SortedStartPos))
+                {
+                    // A slot already filled by an earlier group is kept. The earlier group in
+                    // _groups wins, but the slot number is still consumed.
+                    if (projectedPlayers.ContainsKey(projectedPlayersCount) == false)
+                    {
+                        projectedPlayers.Add(projectedPlayersCount, player);
+                    }
+                    if (projectedPlayersCount++ >= group.Max)
+                    {
+                        break;
+                    }
+                }
+            }
+        }
+
+        static IEnumerable<TablesManager.PlayerDesc> GetGroupPlayers(string teamBaseId, List<TablesManager.PlayerDesc> teamPlayers,
+            List<PlayerDesc> selectedPlayers, GroupDesc group)
+        {
+            IEnumerable<TablesManager.PlayerDesc> players = null;
+
             if (!string.IsNullOrEmpty(group.ColumnValue))
             {
-                Regex columnValue = new Regex(group.ColumnValue);
-                players = players.Where(p =>
+                players = teamPlayers.Where(p =>
                 {
-                    string value;
-                    if (!p.KeyValueDict.TryGetValue(group.ColumnName, out value))
+                    // A player without the group's column is never in the group.
+                    if (p.KeyValueDict.TryGetValue(group.ColumnName, out string value))
                     {
-                        return false;
+                        var reg = new Regex(group.ColumnValue);
+
+                        var m = reg.Match(value);
+                        // The regex must match the whole column value, not just part of it. The
+                        // pattern "1" accepts "1" but rejects "10".
+                        if (m.Success && m.Value == value)
+                        {
+                            return true;
+                        }
                     }
-                    Match match = columnValue.Match(value);
-                    return match.Success && match.Value == value;
+
+                    return false;
                 });
             }
+            else
+            {
+                players = teamPlayers;
+            }
 
+            // Sorted above 0 sorts ascending and below 0 sorts descending. SortByInt takes
+            // precedence over SortByStr. If neither is set, the group column is sorted as an
+            // integer.
             if (group.Sorted != 0)
             {
-                string sortName = group.SortByInt != "" ? group.SortByInt : (group.SortByStr != "" ? group.SortByStr : group.ColumnName);
-                Func<TablesManager.PlayerDesc, string> text = p =>
+                string sortName;
+                bool bIntType;
+                if (group.SortByInt != "")
                 {
-                    string value;
-                    p.KeyValueDict.TryGetValue(sortName, out value);
-                    return value;
-                };
-                if (group.SortByInt == "" && group.SortByStr != "")
+                    bIntType = true;
+                    sortName = group.SortByInt;
+                }
+                else if (group.SortByStr != "")
                 {
-                    players = group.Sorted > 0 ? players.OrderBy(text) : players.OrderByDescending(text);
+                    bIntType = false;
+                    sortName = group.SortByStr;
                 }
                 else
                 {
-                    // A missing or non-numeric value sorts as 0.
-                    Func<TablesManager.PlayerDesc, int> number = p =>
+                    bIntType = true;
+                    sortName = group.ColumnName;
+                }
+
+                if (bIntType)
+                {
+                    Func<TablesManager.PlayerDesc, int> keySelector =
+                        pd =>
+                        {
+                            pd.KeyValueDict.TryGetValue(sortName, out string sortValue);
+                            // A missing or non-numeric value sorts as 0.
+                            int.TryParse(sortValue, out int sorI);
+                            return sorI;
+                        };
+
+                    players = (group.Sorted > 0) ? players.OrderBy(keySelector) : players.OrderByDescending(keySelector);
+                }
+                else
+                {
+                    Func<TablesManager.PlayerDesc, string> keySelector = pd =>
                     {
-                        int value;
-                        int.TryParse(text(p), out value);
-                        return value;
+                        pd.KeyValueDict.TryGetValue(sortName, out string sorI);
+                        return sorI;
                     };
-                    players = group.Sorted > 0 ? players.OrderBy(number) : players.OrderByDescending(number);
+
+                    players = (group.Sorted > 0) ? players.OrderBy(keySelector) : players.OrderByDescending(keySelector);
                 }
             }
 
+            // The selection filter is applied after sorting, so selected players keep the group's
+            // sort order. A player matches on team id and number compared as strings.
+            // selectedPlayers is null when the plugin does not use its player selection.
             if (selectedPlayers != null)
             {
-                players = players.Where(p => selectedPlayers.Exists(sp => sp.TeamId.ToString() == teamBaseId && sp.PlayerNumber.ToString() == p.Number));
+                players = players.Where(p => selectedPlayers.Find(sp => sp.TeamId.ToString() == teamBaseId && sp.PlayerNumber.ToString() == p.Number) != null);
             }
 
-            return group.Sorted != 0 ? players.Skip(group.SortedStartPos) : players;
+            return players;
         }
-        
+
         private void LoadAndPrepareTeamParams(string selectedTeamId, Dictionary<string, string> xamlParams)
         {
             Dictionary<string, Dictionary<string, string>> teams = new Dictionary<string, Dictionary<string, string>>();
