@@ -222,6 +222,10 @@ namespace LordeVan
             }
             catch (Exception e)
             {
+                // The layers that the project does not hold are stopped again.
+                foreach (TitlesLayer layer in layers)
+                    if (!TitlesLayers.Contains(layer))
+                        layer.Uninit();
                 LastErrorString = e.Message;
                 return false;
             }

@@ -9,9 +9,9 @@ using TitlePluginsInterfaces.Interfaces;
 namespace SLSportTitler
 {
     /// <summary>
-    /// The titler's WPF windows: the plugin's dialogs before start and, while on air, its GUI
-    /// control, its preview and the view plugins' views. Kept apart from Program, whose other paths
-    /// load where WPF does not.
+    /// The titler's WPF windows: the plugin's dialogs and the views before start and, while on air,
+    /// its GUI control, its preview and the view plugins' views. Kept apart from Program, whose
+    /// other paths load where WPF does not.
     /// </summary>
     static class PluginWindows
     {
@@ -54,6 +54,22 @@ namespace SLSportTitler
             {
                 owner.Close();
             }
+        }
+
+        /// <summary>
+        /// Shows the views, where the players the title starts with are picked, until the window is
+        /// closed; they are then free for the on-air window.
+        /// </summary>
+        public static void PickPlayers(string title, IEnumerable<ITitleViewPlugin> views)
+        {
+            StackPanel panel = new StackPanel { Orientation = Orientation.Horizontal };
+            foreach (ITitleViewPlugin view in views)
+            {
+                view.GetView(out UserControl viewControl);
+                panel.Children.Add(viewControl);
+            }
+            new Window { Title = title, Content = panel, SizeToContent = SizeToContent.WidthAndHeight }.ShowDialog();
+            panel.Children.Clear();
         }
 
         /// <summary>

@@ -45,7 +45,16 @@ namespace SLSportTitler
                 return 1;
             }
 
-            Type pluginType = FindTitlePlugins(args[0]).FirstOrDefault();
+            Type pluginType;
+            try
+            {
+                pluginType = FindTitlePlugins(args[0]).FirstOrDefault();
+            }
+            catch (BadImageFormatException)
+            {
+                Console.Error.WriteLine("{0} is not an assembly", args[0]);
+                return 1;
+            }
             if (pluginType == null)
             {
                 Console.Error.WriteLine("No title plugin in {0}", args[0]);
@@ -85,7 +94,7 @@ namespace SLSportTitler
                 }
 
                 // View plugins (the player selection), each with its settings in its own element of the
-                // project, are handed to the title plugin as its data object.
+                // project.
                 List<ITitleViewPlugin> views = new List<ITitleViewPlugin>();
                 foreach (Type viewType in args.Skip(2).SelectMany(path => FindPlugins(path, typeof(IsTitleViewPluginAttribute))))
                 {
@@ -97,7 +106,6 @@ namespace SLSportTitler
                         view.Load(viewSettings);
                     }
                     view.FillView();
-                    (plugin as ITitleDataObjectUser)?.SetDataObject(view as ITitleDataObject);
                     views.Add(view);
                 }
 
@@ -105,6 +113,19 @@ namespace SLSportTitler
                 {
                     Console.WriteLine("Not started.");
                     return 1;
+                }
+
+                // The views are the title plugin's data object, handed over after the configuration dialog
+                // (which may turn on the plugin's own player selection); the plugin reads the players
+                // picked there when it starts.
+                foreach (ITitleViewPlugin view in views)
+                {
+                    (plugin as ITitleDataObjectUser)?.SetDataObject(view as ITitleDataObject);
+                }
+                if (views.Count > 0)
+                {
+                    Console.WriteLine("Pick the players in the views; closing their window starts the title.");
+                    PluginWindows.PickPlayers(plugin.Name, views);
                 }
 
                 OptionsModel options = new OptionsModel();

@@ -10,7 +10,7 @@ namespace SLGraphScheduler
 {
     public static class Program
     {
-        public const string DefaultAddress = "http://127.0.0.1:8732/SLGraphScheduler";
+        public const string DefaultAddress = "http://localhost:8732/SLGraphScheduler";
         public const string DefaultWrapperAddress = "net.tcp://localhost:8740/SLGraphWrapper";
 
         /// <summary>Opens a host on the address; callers (the console start or a test) close it.</summary>

@@ -512,6 +512,7 @@ namespace SLGraphServiceLib
             if (!(pInputDevice is EngineInputDevice))
                 throw new COMException("Not an input device.", unchecked((int)0x80070057));
             _inputDevices.Add(pInputDevice);
+            _programs.Add(((EngineInputDevice)pInputDevice).Parse());
         }
 
         public void RemoveInputDevice(object pInputDevice)

@@ -68,7 +68,8 @@ namespace DalvaVia
 
         #endregion
 
-        /// <summary>The clock at a moment: a running clock moves on from its last update, within its range.</summary>
+        /// <summary>The clock at a moment: a running clock moves on from its last update, within its range; a
+        /// reverse clock counts the time left, so it stays within 0 to the range's length.</summary>
         private static double ClockAt(TimeInfo clock, DateTime at)
         {
             if (clock == null)
@@ -78,8 +79,9 @@ namespace DalvaVia
             {
                 double elapsed = (at - clock.LastUpdateTime).TotalSeconds;
                 time += clock.IsReverse ? -elapsed : elapsed;
+                double min = clock.IsReverse ? 0 : clock.MinTime;
                 if (clock.RangedTime && clock.MaxTime > clock.MinTime)
-                    time = Math.Max(clock.MinTime, Math.Min(clock.MaxTime, time));
+                    time = Math.Max(min, Math.Min(min + clock.MaxTime - clock.MinTime, time));
             }
             return time;
         }

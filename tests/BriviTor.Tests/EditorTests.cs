@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using BriviTor;
 using Xunit;
 
-public class EditorTests
+public class EditorTests : Watched
 {
     static readonly string Templates = AppDomain.CurrentDomain.BaseDirectory;
 

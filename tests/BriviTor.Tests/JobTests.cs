@@ -9,14 +9,54 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using BriviTor;
+using Microsoft.Win32;
 using Xunit;
 
 // Windows Forms under Mono is not safe on two UI threads at once: the test classes run one after the other.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
+/// <summary>
+/// Each test of the editor: a dialog left open 10 s (one a broken job shows, or one whose answer never comes) is
+/// closed and fails the test with what it said, so the run can't hang; the database path the machine had stored
+/// before the test is put back after it.
+/// </summary>
+public abstract class Watched : IDisposable
+{
+    static Dictionary<Form, DateTime> open = new Dictionary<Form, DateTime>();
+    static readonly List<string> left = new List<string>();
+    static readonly System.Threading.Timer watch = new System.Threading.Timer(_ =>
+    {
+        try
+        {
+            DateTime now = DateTime.Now;
+            open = Application.OpenForms.Cast<Form>().Where(d => d.Modal && d.Visible).ToDictionary(d => d, d => open.TryGetValue(d, out DateTime t) ? t : now);
+            foreach (Form d in open.Keys.Where(d => now - open[d] > TimeSpan.FromSeconds(10)))
+            {
+                lock (left) left.Add(Said(d));
+                d.BeginInvoke(new Action(d.Close));
+            }
+        }
+        catch { }   // the forms changed while they were read, or one went: the next tick sees them again
+    }, null, 1000, 1000);
+
+    internal static string Said(Form d) => d.Text + (d.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(d) is string m ? ": " + m : "");
+
+    static RegistryKey Stored() => Registry.LocalMachine.CreateSubKey(@"Software\PrivaDor-NSK\HockeyDataBase");
+    readonly object storedDb = Stored().GetValue("DataBaseFileName");
+
+    public void Dispose()
+    {
+        using (var k = Stored())
+            if (storedDb == null) k.DeleteValue("DataBaseFileName", false); else k.SetValue("DataBaseFileName", storedDb);
+        string[] l;
+        lock (left) { l = left.ToArray(); left.Clear(); }
+        Assert.True(l.Length == 0, "Left open: " + string.Join(" | ", l));
+    }
+}
+
 // The jobs behind the editor's buttons, run through Form1's handlers; the dialogs they open (settings, import,
 // message boxes) are answered by a timer on the UI thread, as a user would answer them.
-public class JobTests
+public class JobTests : Watched
 {
     static readonly string Templates = AppDomain.CurrentDomain.BaseDirectory;
     const BindingFlags All = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
@@ -43,7 +83,7 @@ public class JobTests
             {
                 foreach (Form d in Application.OpenForms.Cast<Form>().Where(d => d.Modal && d.Visible && !before.Contains(d) && busy.Add(d)).ToList())
                 {
-                    string text = d.Text + (d.GetType().GetField("msgbox_text", All)?.GetValue(d) is string m ? ": " + m : "");
+                    string text = Said(d);
                     d.BeginInvoke(new Action(() => { try { if (answer(d) && answered.Add(d)) seen.Add(text); } finally { busy.Remove(d); } }));
                 }
             };
@@ -64,7 +104,7 @@ public class JobTests
     {
         string dir = Path.Combine(Path.GetTempPath(), "brivitor-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Path.Combine(dir, "CSV"));
-        foreach (string t in Directory.GetFiles(Templates, "*.csv"))
+        foreach (string t in Directory.GetFiles(Templates, "*.csv").Concat(Directory.GetFiles(Templates, "*Append.sql")))   // as the first save seeds it
             File.Copy(t, Path.Combine(dir, "CSV", Path.GetFileName(t)));
         db = Path.Combine(dir, "game.TitleDB");
         // A stored database path, as after the first start: with none, loading the form asks for one in a file dialog.
@@ -129,7 +169,7 @@ public class JobTests
     [Fact]
     public void RosterInsertAndDeleteKeepOrder()
     {
-        using (var f = Opened(out _))
+        using (var f = Opened(out string db))
         {
             var pl = Grid(f, "dgvFTeamPlayers");
             var add = Get<ToolStripButton>(f, "addToolStripButton3");
@@ -138,11 +178,39 @@ public class JobTests
             pl.EndEdit();
             Assert.Equal(2, pl.RowCount);
             Assert.Equal(7L, Convert.ToInt64(pl[0, 1].Value));   // next free ID after both rosters (5, 6)
+            pl["dgvFTeamPlayersNumber", 1].Value = 3L;   // below Ivan's 7: the roster keeps its own order over save and reopen
+            pl["dgvFTeamPlayersFirstName", 1].Value = "Anna";
+            Assert.True((bool)Call(f, "SaveDB", db));
+            Call(f, "OpenDB", db);
+            Assert.Equal("Anna", pl["dgvFTeamPlayersFirstName", 1].Value);
             pl.ClearSelection();
             pl[3, 0].Selected = true;
             Call(f, "removeToolStripButton3_Click", Get<ToolStripButton>(f, "removeToolStripButton3"), EventArgs.Empty);
             Assert.Equal(1, pl.RowCount);
             Assert.Equal(1L, Convert.ToInt64(pl["dgvFTeamPlayersROrd", 0].Value));
+        }
+    }
+
+    [Fact]
+    public void SaveAfterLanguageSwitch()
+    {
+        int lang = (int)Settings["Language"];
+        string db;
+        try
+        {
+            using (var f = Opened(out db))   // the grids are kept and the form closes, for the program to start it again
+                Call(f, "englishToolStripMenuItem_Click", Get<ToolStripMenuItem>(f, lang == 1033 ? "русскийToolStripMenuItem" : "englishToolStripMenuItem"), EventArgs.Empty);
+            using (var f = new Form1("DataBaseFileName", false, true))
+            {
+                f.Show();
+                Assert.Equal("Ivan", Grid(f, "dgvFTeamPlayers")["dgvFTeamPlayersFirstName", 0].Value);
+                Assert.True((bool)Call(f, "SaveDB", db));   // the players' columns with a source (_Points<PTS) read back
+            }
+        }
+        finally
+        {
+            Settings["Language"] = lang;
+            Settings.Save();
         }
     }
 
@@ -232,7 +300,7 @@ public class JobTests
             ["/arch/12/json_en/bad.json"] = "{\"game\": [" };
         string saved = (string)Settings["PathToLog"];
         using (var http = Serve(out string root, pages))
-        using (var f = Opened(out _))
+        using (var f = Opened(out string db))
         {
             try
             {
@@ -256,6 +324,8 @@ public class JobTests
                 Assert.Equal("30", Grid(f, "dgvFTeamPlayers")["dgvFTeamPlayers_Points", 0].Value);
                 var st = Grid(f, "dgvSTeamPlayers");
                 Assert.Equal("23", Convert.ToString(st["dgvSTeamPlayersNumber", st.RowCount - 1].Value));   // a new player joins the roster
+                Call(f, "addToolStripButton3_Click", Get<ToolStripButton>(f, "addToolStripButton4"), EventArgs.Empty);
+                Assert.True((bool)Call(f, "SaveDB", db));   // Add player took a free ID
             }
             finally
             {

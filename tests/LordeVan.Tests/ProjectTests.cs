@@ -109,6 +109,18 @@ namespace LordeVan.Tests
 		}
 
 		[Fact]
+		public void RefusedLayersLeaveNoAddedLayerRunning()
+		{
+			using (MainForm form = new MainForm(null))
+			{
+				Assert.True(MainForm.Project.SetVideoDevice(VideoDeviceType.FD300, 0));
+				TitlesLayer good = new TitlesLayer("News", TitleProject());
+				Assert.False(MainForm.Project.Init(new[] { good, new TitlesLayer("Bad", Path.Combine(_dir, "bad.xml")) }));
+				Assert.False(good.IsRunning);
+			}
+		}
+
+		[Fact]
 		public void LoadedTimerRegionTakesTheTaskOfItsTimer()
 		{
 			using (MainForm form = new MainForm(null))

@@ -62,6 +62,39 @@ namespace RenbeNix.Tests
             timeMgr.VhlInfoInternal.Period = 2;
             timeMgr.VhlInfoInternal.Time = 3300;   // 55:00 of 45 + 45 minutes
             Assert.Equal(2100, timeMgr.VhlInfoInternal.TimeForGUI);
+            timeMgr.VhlInfoInternal.IsReverseTime = false;   // the settings' switch, clock stopped
+            Assert.Equal(3300, timeMgr.VhlInfoInternal.TimeForGUI);
+            timeMgr.VhlInfoInternal.IsReverseTime = true;
+            timeMgr.StartNextPeriod(1, true);   // Restart
+            Assert.Equal(2700, timeMgr.VhlInfoInternal.TimeForGUI);
+            timeMgr.StartNextPeriod(2, true);   // Next period
+            Assert.Equal(2700, timeMgr.VhlInfoInternal.TimeForGUI);
+        }
+
+        [Fact]
+        public void ScoreboardCountsTheReverseClockDownInPeriodTwo()
+        {
+            string address = $"net.tcp://127.0.0.1:{FreePort()}/";
+            ServiceHost host = SLSportTimeServer.Program.Open(address);
+            var gameDesc = new GameDesc();
+            gameDesc.Load();
+            var settings = new Settings { VhlInfoAddr = address, ReverseTime = true };
+            var timeMgr = new TimeMgr(new VhlInfoMgr(settings, gameDesc), settings, gameDesc, new DatabaseMgr(settings));
+            var board = new DalvaVia.SLSportTime();
+            uint period; double time = 0; int running;
+            try
+            {
+                timeMgr.StartTimeUpdate();
+                WaitFor(() => { board.GetPlayTime(out period, out time, out running); return running == 1; });
+                timeMgr.StartNextPeriod(2, true);
+                WaitFor(() => { board.GetPlayTime(out period, out time, out running); return period == 2 && time < 2699; });
+                Assert.InRange(time - timeMgr.VhlInfoInternal.TimeForGUI, -1, 1);   // the window's time left
+            }
+            finally
+            {
+                timeMgr.StopTimeUpdate();
+                host.Close();
+            }
         }
 
         [Fact]

@@ -105,13 +105,16 @@ namespace SLBasketballFIBAReferee.Tests
             Assert.True(desc.IsReverseTime);
             Assert.Equal(600, desc.GetPeriodDuration(0));
             Assert.Equal(300, desc.GetPeriodDuration(9));
-            Assert.Contains("Описание игры", desc.ToString());
+            Assert.Contains("Описание игры. Отсчёт времени: По убыванию; тайм-аутов: 5; фолов: 5", desc.ToString());
+            Assert.Contains("период 5: 5 мин.; очков для победы: 25", desc.ToString());
             Assert.Contains("Basketball.xml", string.Format(Helper.ResolveString("SLBasketballFIBAReferee:Strings:Msg_Info_GameDesc_Loaded"), "Basketball.xml", desc));
             Assert.ThrowsAny<Exception>(() => desc.Load(Path.Combine(s_dir, "missing.xml")));
             Assert.False(desc.Exist);
             string other = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
             File.WriteAllText(other, "<Game/>");
-            Assert.StartsWith("GameDesc ", Assert.Throws<NotSupportedException>(() => desc.Load(other)).Message);   // names the element it lacks
+            string error = Assert.Throws<NotSupportedException>(() => desc.Load(other)).Message;
+            Assert.StartsWith("GameDesc ", error);   // names the element it lacks, and the loading box shows it
+            Assert.Contains(error, string.Format(Helper.ResolveString("SLBasketballFIBAReferee:Strings:Msg_Err_LocalGameDesc_Loading"), error));
         }
 
         [Fact]

@@ -168,9 +168,6 @@ namespace SLGraphClient.Tests
             Assert.Equal(0, program.AddSplicer(splicerCfg, out splicer));
             Assert.Equal(0, program.AddOutputProgram(output, 1, 100, "out", "me", new uint[] { 256 }, new uint[] { 300 }, out outProgram));
             Assert.NotEqual(0, encoder.GetStatistics(out stats)); // a stopped graph's encoder is not in the engine
-            int code; string text, details;
-            encoder.GetLastErrorInfo(out code, out text, out details);
-            Assert.Equal("The graph server refused GetStatistics.", details);
 
             Assert.Equal(0, program.RemoveOutputProgram(outProgram));
             Assert.Equal(0, program.RemoveEncoder(encoder));

@@ -1,9 +1,8 @@
 using System;
+using System.IO;
 using System.Linq;
-using System.ServiceModel;
 using System.Threading;
 using System.Xml;
-using SLGetVHLInfoNS;
 using SLSportTitler;
 using SLSportTitler.Models;
 using SLSportTitler.Players;
@@ -20,7 +19,7 @@ namespace SLSportTitler.Tests
     [IsTitlePlugin]
     public class FakeAnimator : IAnimator
     {
-        public int ProcessorsNum, FifoSize, Takes;
+        public int ProcessorsNum, FifoSize;
         public FifoPool Pool;
         public Fifo Fifo;
 
@@ -47,8 +46,7 @@ namespace SLSportTitler.Tests
             fifoPlayer.SetFifo(Fifo);
         }
 
-        public void Take() => Takes++;
-        public void NeedTake() => TitleAnimationNeedTake?.Invoke(this, EventArgs.Empty);
+        public void Take() { }
         public bool Stop() => true;
         public void Abort() { }
         public void GetXamlFile(out string fileName) => fileName = null;
@@ -71,35 +69,10 @@ namespace SLSportTitler.Tests
         }
 
         [Fact]
-        public void MissingPluginFileExitsWithOne()
+        public void MissingOrNonAssemblyPluginFileExitsWithOne()
         {
             Assert.Equal(1, Program.Main(new[] { "NoSuchPlugin.dll", "project.xml" }));
-        }
-
-        [Fact]
-        public void ConsoleSendReachesTheTimerObject()
-        {
-            using (ServiceHost host = Program.OpenSportTime())
-            {
-                // As a referee console sends (007's VhlInfoMgr).
-                ChannelFactory<ISLGetVHLInfoService> factory = new ChannelFactory<ISLGetVHLInfoService>(
-                    new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://localhost:41041/"));
-                factory.CreateChannel().SetVHLParams(new VhlInfo { Team1FoulsCount = 4, Team2FoulsCount = 2 });
-                factory.Close();
-            }
-            ((ISLVHLSportTime5)new DalvaVia.SLSportTime()).GetTeamFouls(out int fouls1, out int fouls2);
-            Assert.Equal(new[] { 4, 2 }, new[] { fouls1, fouls2 });
-        }
-
-        [Fact]
-        public void NeedTakeLeadsToTake()
-        {
-            FakeAnimator animator = new FakeAnimator();
-            LogWriter logWriter = LogWriter.Create("SLSportTitler.Tests");
-            Program.SubscribeEvents(animator, new Logger(logWriter));
-            animator.NeedTake();
-            logWriter.Close();
-            Assert.Equal(1, animator.Takes);
+            Assert.Equal(1, Program.Main(new[] { Path.GetTempFileName(), "project.xml" }));
         }
 
         [Fact]

@@ -20,11 +20,9 @@ namespace LandeDex
         {
             if (_timeMgr != null)
             {
-                // In reverse mode the shown value is period duration minus Time, cut to whole
-                // seconds. Example: duration 2700, Time 600 shows 2100 s.
-                TimeSpan ts = new TimeSpan(0, 0, (int)(_timeMgr.VhlInfoInternal.IsReverseTime ?
-                    (_timeMgr.GetCurrentPeriodDuration() - _timeMgr.VhlInfoInternal.Time) :
-                    _timeMgr.VhlInfoInternal.Time));
+                // The time the window shows, cut to whole seconds: in reverse mode the time left to
+                // the period's end. Example: period 2 of 45 + 45 minutes, Time 3300 shows 2100 s.
+                TimeSpan ts = new TimeSpan(0, 0, (int)_timeMgr.VhlInfoInternal.TimeForGUI);
                 // Hours are folded into minutes so long times do not wrap. Example: 1 h 35 m 30 s
                 // shows "95:30".
                 int minutes = ts.Minutes + 60 * ts.Hours;
@@ -49,6 +47,10 @@ namespace LandeDex
                     return;
                 }
                 ts = new TimeSpan(0, minutes, seconds);
+                // In reverse mode the typed value is the time left: the clock's time is the period's
+                // end (time left shown plus Time) less it, e.g. 35:00 left in period 2 gives 3300 s.
+                if (_timeMgr.VhlInfoInternal.IsReverseTime)
+                    ts = TimeSpan.FromSeconds(_timeMgr.VhlInfoInternal.TimeForGUI + _timeMgr.VhlInfoInternal.Time - ts.TotalSeconds);
 
                 // check the time is not too small for the current period
                 if (ts.TotalSeconds < Helper.GetPeriodMinTime(_timeMgr.VhlInfoInternal.Period, _timeMgr.LocalGameDesc))
@@ -70,6 +72,7 @@ namespace LandeDex
                 // match time unchanged.
                 _timeMgr.VhlInfoInternal.StartTime = ts.TotalSeconds;
                 _timeMgr.VhlInfoInternal.Time = ts.TotalSeconds;
+                _timeMgr.VhlInfoInternal.TimeStartTime = DateTime.Now;
                 _timeMgr.VhlInfoInternal.ResetAddTime();
                 DialogResult = true;
                 Close();

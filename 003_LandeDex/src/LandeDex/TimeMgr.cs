@@ -181,10 +181,11 @@ namespace LandeDex
             if (_localGameDesc.Exist && period > _localGameDesc.PeriodsDuration.Length)
                 return;
 
+            // Period is set before Time, whose setter works the reverse display out for the period.
+            _vhlInfoInternal.Period = period;
             _vhlInfoInternal.TimeStartTime = System.DateTime.Now;
             _vhlInfoInternal.StartTime = Helper.GetPeriodMinTime(period, _localGameDesc);
             _vhlInfoInternal.Time = Helper.GetPeriodMinTime(period, _localGameDesc);
-            _vhlInfoInternal.Period = period;
             _vhlInfoInternal.IsTimeRunning = true;
             _vhlInfoInternal.ResetAddTime();
             if (!bContinue)

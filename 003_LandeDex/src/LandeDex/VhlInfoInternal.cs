@@ -48,7 +48,8 @@ namespace LandeDex
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public bool IsReverseTime { get { return _bIsReverseTime; } set { _bIsReverseTime = value; } }
+        // Setting Time again works TimeForGUI out for the new mode, also while the clock is stopped.
+        public bool IsReverseTime { get { return _bIsReverseTime; } set { _bIsReverseTime = value; Time = _time; } }
         public bool IsTimeRunning { get { return _bIsTimeRunning; } set { _bIsTimeRunning = value; } }
         public int Period
         {

@@ -327,7 +327,7 @@ namespace LordeVan.Resources {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на No groups selected for removing..
+        ///   Ищет локализованную строку, похожую на Remove selected groups?.
         /// </summary>
         internal static string RemoveGroups {
             get {
@@ -345,7 +345,7 @@ namespace LordeVan.Resources {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на No layers selected for removing..
+        ///   Ищет локализованную строку, похожую на Remove selected layers?.
         /// </summary>
         internal static string RemoveLayers {
             get {
@@ -399,7 +399,7 @@ namespace LordeVan.Resources {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на No data sources selected for removing..
+        ///   Ищет локализованную строку, похожую на Remove selected data sources?.
         /// </summary>
         internal static string RemoveSources {
             get {
@@ -408,7 +408,7 @@ namespace LordeVan.Resources {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на No templates selected for removing..
+        ///   Ищет локализованную строку, похожую на Remove selected templates?.
         /// </summary>
         internal static string RemoveTemplates {
             get {

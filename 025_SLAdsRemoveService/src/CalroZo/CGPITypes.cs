@@ -4,6 +4,7 @@ namespace CalroZo
     using System.Runtime.InteropServices;
 
     /// <summary>Типи на GPI</summary>
+    [TypeIdentifier("d78ed9de-3165-4b2b-b91c-cbbffdcd8f2e", "CalroZo.CGPITypes")]
     public enum CGPITypes
     {
         /// <summary>Логичен изходен сигнал с режим на работа:

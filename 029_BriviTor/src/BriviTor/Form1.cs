@@ -597,7 +597,7 @@ namespace BriviTor
         /// <summary>
         /// Next ID for new player rows, shared by both player grids.
         /// </summary>
-        long MaxNum;
+        internal long MaxNum;
         Thread thrd;
         private string giFile = "";
         private string ftiFile = "";

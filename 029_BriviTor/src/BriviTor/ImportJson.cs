@@ -83,16 +83,15 @@ namespace BriviTor
             foreach (JProperty p in players.Children<JProperty>())
             {
                 int row = -1;
-                long maxId = 0;
                 foreach (DataGridViewRow r in dgv.Rows)
                 {
-                    maxId = Math.Max(maxId, Convert.ToInt64(r.Cells[0].Value ?? 0L));
                     if (Convert.ToString(r.Cells[dgv.Name + "Number"].Value) == p.Name) row = r.Index;
                 }
                 if (row < 0)
                 {
                     row = dgv.Rows.Add();
-                    dgv[0, row].Value = maxId + 1;
+                    // The form's next free ID of both rosters, as Add player takes it.
+                    dgv[0, row].Value = ((Form1)dgv.FindForm()).MaxNum++;
                     dgv[1, row].Value = team[0, 0].Value;
                     dgv[2, row].Value = (long)dgv.RowCount;
                     dgv[dgv.Name + "Number", row].Value = p.Name;

@@ -81,7 +81,8 @@ namespace BriviTor
                     // For example, "p:Total<!CLC!=A+B" gives type "p", Name "Total", Sourcer
                     // "!CLC!" and Formula "A+B".
                     Formula = CsvSplit0.Length == 2 ? CsvSplit0[1] : string.Empty;
-                    String[] CsvSplit = CsvNameSource.Split(new char[] { '<' }, 2, StringSplitOptions.RemoveEmptyEntries);
+                    // CsvName writes the source as " <Source ", so the parts are trimmed to read back the same column.
+                    String[] CsvSplit = Array.ConvertAll(CsvNameSource.Split(new char[] { '<' }, 2, StringSplitOptions.RemoveEmptyEntries), s => s.Trim());
                     String CsvType_Name = CsvSplit[0];
                     if (CsvSplit.Length < 2)
                     {

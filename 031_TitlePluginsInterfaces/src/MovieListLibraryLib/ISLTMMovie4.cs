@@ -11,6 +11,7 @@ namespace MovieListLibraryLib
     [ComImport()]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     [Guid("E71725A0-BFE5-484C-B27A-A25A08DC6DEB")]
+    [TypeIdentifier]
     public interface ISLTMMovie4 : ISLTMMovie3
     {
         [DispId(0x6001000B)]

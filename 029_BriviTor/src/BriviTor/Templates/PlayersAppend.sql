@@ -1,1 +1,0 @@
-CREATE INDEX IF NOT EXISTS pl_number ON Players(TeamID, Number);

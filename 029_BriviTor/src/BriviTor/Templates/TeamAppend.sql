@@ -1,1 +1,0 @@
-CREATE INDEX IF NOT EXISTS tm_name ON Teams(Name);
