@@ -63,11 +63,7 @@ namespace SLSportTitler
         public static void PickPlayers(string title, IEnumerable<ITitleViewPlugin> views)
         {
             StackPanel panel = new StackPanel { Orientation = Orientation.Horizontal };
-            foreach (ITitleViewPlugin view in views)
-            {
-                view.GetView(out UserControl viewControl);
-                panel.Children.Add(viewControl);
-            }
+            AddViews(panel, views);
             new Window { Title = title, Content = panel, SizeToContent = SizeToContent.WidthAndHeight }.ShowDialog();
             panel.Children.Clear();
         }
@@ -96,11 +92,7 @@ namespace SLSportTitler
                 panel.Children.Add(previewParent);
                 preview.ShowPreview(previewParent);
             }
-            foreach (ITitleViewPlugin view in views)
-            {
-                view.GetView(out UserControl viewControl);
-                panel.Children.Add(viewControl);
-            }
+            AddViews(panel, views);
 
             new Thread(() =>
             {
@@ -109,6 +101,15 @@ namespace SLSportTitler
             }) { IsBackground = true }.Start();
             window.ShowDialog();
             preview?.HidePreview();
+        }
+
+        private static void AddViews(Panel panel, IEnumerable<ITitleViewPlugin> views)
+        {
+            foreach (ITitleViewPlugin view in views)
+            {
+                view.GetView(out UserControl viewControl);
+                panel.Children.Add(viewControl);
+            }
         }
     }
 }
