@@ -103,7 +103,10 @@ namespace SLSportTitler
             preview?.HidePreview();
         }
 
-        private static void AddViews(Panel panel, IEnumerable<ITitleViewPlugin> views)
+        /// <summary>
+        /// Puts each view plugin's view into the panel, in the order of the views.
+        /// </summary>
+        static void AddViews(Panel panel, IEnumerable<ITitleViewPlugin> views)
         {
             foreach (ITitleViewPlugin view in views)
             {

@@ -96,4 +96,17 @@ public class EditorTests : Watched
             Assert.False(DataSaver.CanDeserialize(gi.Name));
         }
     }
+
+    [Fact]
+    public void CsvHeaderWithBlankNameOpens()
+    {
+        string file = Path.Combine(TempDir(), "GameInfo.csv");
+        File.WriteAllText(file, "Key,Value\r\n <PTS,12\r\n");   // a blank name before the source loads as it is
+        using (var f = new Form1("DataBaseFileName", false, false))
+        {
+            var gi = Grid(f, "dgvGameInfo");
+            Assert.True((bool)Call(f, "ReadCSV", file, gi));
+            Assert.Equal("PTS", ((TypeOfColumn)gi.Columns["dgvGameInfo "].Tag).Sourcer);
+        }
+    }
 }

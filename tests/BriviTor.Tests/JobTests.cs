@@ -104,7 +104,7 @@ public class JobTests : Watched
     {
         string dir = Path.Combine(Path.GetTempPath(), "brivitor-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Path.Combine(dir, "CSV"));
-        foreach (string t in Directory.GetFiles(Templates, "*.csv").Concat(Directory.GetFiles(Templates, "*Append.sql")))   // as the first save seeds it
+        foreach (string t in Directory.GetFiles(Templates, "*.csv"))
             File.Copy(t, Path.Combine(dir, "CSV", Path.GetFileName(t)));
         db = Path.Combine(dir, "game.TitleDB");
         // A stored database path, as after the first start: with none, loading the form asks for one in a file dialog.
@@ -204,6 +204,8 @@ public class JobTests : Watched
             {
                 f.Show();
                 Assert.Equal("Ivan", Grid(f, "dgvFTeamPlayers")["dgvFTeamPlayersFirstName", 0].Value);
+                Call(f, "addToolStripButton3_Click", Get<ToolStripButton>(f, "addToolStripButton3"), EventArgs.Empty);
+                Assert.Equal(7L, Convert.ToInt64(Grid(f, "dgvFTeamPlayers")[0, 1].Value));   // the next free ID after both rosters
                 Assert.True((bool)Call(f, "SaveDB", db));   // the players' columns with a source (_Points<PTS) read back
             }
         }

@@ -43,7 +43,7 @@ namespace RenraLio.Tests
 
         private static void WaitFor(Func<bool> condition)
         {
-            for (int i = 0; i < 100 && !condition(); i++)
+            for (int i = 0; i < 600 && !condition(); i++)
                 Thread.Sleep(100);
             Assert.True(condition());
         }

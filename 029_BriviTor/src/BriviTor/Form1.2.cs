@@ -168,6 +168,8 @@ namespace BriviTor
 
             // Runs after all six grids have had their chance to deserialize.
             DataSaver.Clear();
+            // Restored rosters keep their IDs, so new players take the next free one.
+            SetMaxNum();
             // LCID 1049 is the Russian culture; every other culture shows EN.
             toolStripSplitButton1.Text = Application.CurrentCulture.LCID == 1049 ? "RU" : "EN";
             if (!string.IsNullOrEmpty(Key))

@@ -465,34 +465,7 @@ namespace BriviTor
                     // convert shows a message and is skipped.
                     if (dgv.Name.EndsWith("TeamPlayers", StringComparison.CurrentCultureIgnoreCase))
                     {
-                        MaxNum = 0;
-                        foreach (DataGridViewRow row in dgvFTeamPlayers.Rows)
-                        {
-                            try
-                            {
-                                int n = Convert.ToInt32(row.Cells[0].Value);
-                                if (n >= MaxNum)
-                                    MaxNum = n + 1;
-                            }
-                            catch (Exception ex)
-                            {
-                                MessageBox.Show(ex.Message);
-                            }
-                        }
-
-                        foreach (DataGridViewRow row in dgvSTeamPlayers.Rows)
-                        {
-                            try
-                            {
-                                int n = Convert.ToInt32(row.Cells[0].Value);
-                                if (n >= MaxNum)
-                                    MaxNum = n + 1;
-                            }
-                            catch (Exception ex)
-                            {
-                                MessageBox.Show(ex.Message);
-                            }
-                        }
+                        SetMaxNum();
                     }
                     while (reader.ReadNextRecord())
                     {
@@ -598,6 +571,40 @@ namespace BriviTor
         /// Next ID for new player rows, shared by both player grids.
         /// </summary>
         internal long MaxNum;
+        /// <summary>
+        /// Makes MaxNum one more than the largest ID in column 0 of either player grid.
+        /// </summary>
+        void SetMaxNum()
+        {
+            MaxNum = 0;
+            foreach (DataGridViewRow row in dgvFTeamPlayers.Rows)
+            {
+                try
+                {
+                    int n = Convert.ToInt32(row.Cells[0].Value);
+                    if (n >= MaxNum)
+                        MaxNum = n + 1;
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
+                }
+            }
+
+            foreach (DataGridViewRow row in dgvSTeamPlayers.Rows)
+            {
+                try
+                {
+                    int n = Convert.ToInt32(row.Cells[0].Value);
+                    if (n >= MaxNum)
+                        MaxNum = n + 1;
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
+                }
+            }
+        }
         Thread thrd;
         private string giFile = "";
         private string ftiFile = "";

@@ -81,8 +81,7 @@ namespace BriviTor
                     // For example, "p:Total<!CLC!=A+B" gives type "p", Name "Total", Sourcer
                     // "!CLC!" and Formula "A+B".
                     Formula = CsvSplit0.Length == 2 ? CsvSplit0[1] : string.Empty;
-                    // CsvName writes the source as " <Source ", so the parts are trimmed to read back the same column.
-                    String[] CsvSplit = Array.ConvertAll(CsvNameSource.Split(new char[] { '<' }, 2, StringSplitOptions.RemoveEmptyEntries), s => s.Trim());
+                    String[] CsvSplit = CsvNameSource.Split(new char[] { '<' }, 2, StringSplitOptions.RemoveEmptyEntries);
                     String CsvType_Name = CsvSplit[0];
                     if (CsvSplit.Length < 2)
                     {
@@ -91,10 +90,11 @@ namespace BriviTor
                     }
                     else
                     {
-                        Sourcer = CsvSplit[1];
+                        // CsvName writes the source as " <Source ", so it is trimmed to read back the same column.
+                        Sourcer = CsvSplit[1].Trim();
                         // The formula survives only when the source is "!CLC!". For
                         // "i:Score<Pts=X", Formula ends up empty.
-                        if (!CsvSplit[1].Equals("!CLC!", StringComparison.CurrentCultureIgnoreCase))
+                        if (!Sourcer.Equals("!CLC!", StringComparison.CurrentCultureIgnoreCase))
                         {
                             Formula = string.Empty;
                         }
@@ -109,6 +109,11 @@ namespace BriviTor
                     {
                         Name = CsvSplit[1];
                         CsvType = CsvSplit[0];
+                    }
+                    // Likewise the name, unless it is blank (a cell such as " <PTS" keeps it as it is).
+                    if (Name.Trim().Length > 0)
+                    {
+                        Name = Name.Trim();
                     }
                     // Without an explicit source, the column reads from a field of its own name.
                     if (string.IsNullOrEmpty(Sourcer))
