@@ -288,9 +288,8 @@ namespace CutoffTablePluginNS
                         var property = props.GetProperty(name);
                         if (property != null)
                         {
-                            // A property that is null makes ToString throw. The outer catch then
-                            // abandons the rest of the list.
-                            string paramValue =  property.GetValue(compItem, null).ToString();
+                            // A property that is null gives an empty string and is skipped.
+                            string paramValue =  Convert.ToString(property.GetValue(compItem, null));
                             if (!String.IsNullOrEmpty(paramValue) && !newParticipant.PartPorperties.ContainsKey(name))
                                 newParticipant.PartPorperties.Add(name, paramValue);
 
@@ -828,15 +827,17 @@ namespace CutoffTablePluginNS
                 newParticipant.PartPorperties.Add(s_xamlParamOrder, result.Order.ToString());
                 newParticipant.PartPorperties.Add(s_xamlParamRank, result.Rank);
 
-                foreach (var name in _cellTitleWindowTextBlocksNames)
+                // Participant parameters are loaded only when the result has a participant.
+                if (participant != null)
                 {
-                    // participant.Id is read without the null check used for the bib, so a result
-                    // with no participant throws here. PrepareSkiParams swallows that.
-                    LoadParticipantParamFromTableManager(name, newParticipant,participant.Id);
-                }
-                foreach (var name in _cellTitleWindowImagesNames)
-                {
-                    LoadParticipantParamFromTableManager(name, newParticipant, participant.Id);
+                    foreach (var name in _cellTitleWindowTextBlocksNames)
+                    {
+                        LoadParticipantParamFromTableManager(name, newParticipant,participant.Id);
+                    }
+                    foreach (var name in _cellTitleWindowImagesNames)
+                    {
+                        LoadParticipantParamFromTableManager(name, newParticipant, participant.Id);
+                    }
                 }
 
 
@@ -1200,13 +1201,16 @@ namespace CutoffTablePluginNS
 
                 if (_rankingParticipants.Count > nextStartIndex)
                 {
-                    _bStepForward = bStepForward;
-                    // The step storyboard is only queued here. The cells are filled later, when
-                    // NextFrameParams dequeues it and OnStoryboardTypeChanging calls BeginStep.
-                    _storyboardQueue.Enqueue(new StepStoryboardDesc(_stepNumber++, CutoffTableWindow.TitleWindowStoryboardTypes.StepSb));
-                    // The index is advanced at once, before the queued step storyboard plays, so
-                    // BeginStep reads the new page.
-                    MakeStep();
+                    lock (_nextLock)
+                    {
+                        _bStepForward = bStepForward;
+                        // The step storyboard is only queued here. The cells are filled later, when
+                        // NextFrameParams dequeues it and OnStoryboardTypeChanging calls BeginStep.
+                        _storyboardQueue.Enqueue(new StepStoryboardDesc(_stepNumber++, CutoffTableWindow.TitleWindowStoryboardTypes.StepSb));
+                        // The index is advanced at once, before the queued step storyboard plays, so
+                        // BeginStep reads the new page.
+                        MakeStep();
+                    }
                 }
             }
         }
@@ -1558,7 +1562,10 @@ namespace CutoffTablePluginNS
         {
             if (_fifoPlayer != null)
                 _fifoPlayer.UnpausedAtFrame(0);
-            _storyboardQueue.Enqueue(s_disappearanceSb);
+            lock (_nextLock)
+            {
+                _storyboardQueue.Enqueue(s_disappearanceSb);
+            }
             return true;
         }
 
@@ -1669,8 +1676,8 @@ namespace CutoffTablePluginNS
             }
             else
             {
-                FillTitleWindows();
                 LoadSkiDataBase();
+                FillTitleWindows();
             }
 
         }
