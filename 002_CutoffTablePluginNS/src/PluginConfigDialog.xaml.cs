@@ -152,7 +152,7 @@ namespace CutoffTablePluginNS
                 fileDlg.FileName = XamlFile.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
                 // GetFullPath resolves a relative stored path against the current working
                 // directory.
-                fileDlg.InitialDirectory = Path.GetFullPath(Path.GetDirectoryName(XamlFile));
+                fileDlg.InitialDirectory = Path.GetDirectoryName(Path.GetFullPath(XamlFile));
             }
 
             // ShowDialog returns bool?, and a null result is treated as cancel.
@@ -190,7 +190,7 @@ namespace CutoffTablePluginNS
             if (!string.IsNullOrEmpty(CellXamlFile))
             {
                 fileDlg.FileName = CellXamlFile.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
-                fileDlg.InitialDirectory = Path.GetFullPath(Path.GetDirectoryName(CellXamlFile));
+                fileDlg.InitialDirectory = Path.GetDirectoryName(Path.GetFullPath(CellXamlFile));
             }
 
             if (fileDlg.ShowDialog() ?? false)
@@ -206,7 +206,7 @@ namespace CutoffTablePluginNS
             if (!string.IsNullOrEmpty(CSVFile))
             {
                 fileDlg.FileName = CSVFile.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
-                fileDlg.InitialDirectory = Path.GetFullPath(Path.GetDirectoryName(CSVFile));
+                fileDlg.InitialDirectory = Path.GetDirectoryName(Path.GetFullPath(CSVFile));
             }
 
             if (fileDlg.ShowDialog() ?? false)

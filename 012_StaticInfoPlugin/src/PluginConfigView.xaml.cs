@@ -77,7 +77,7 @@ namespace StaticInfoPlugin
             if (!string.IsNullOrEmpty(current))
             {
                 dlg.FileName = current.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
-                dlg.InitialDirectory = Path.GetFullPath(Path.GetDirectoryName(dlg.FileName));
+                dlg.InitialDirectory = Path.GetDirectoryName(Path.GetFullPath(dlg.FileName));
             }
 
             if (dlg.ShowDialog(this) == true)

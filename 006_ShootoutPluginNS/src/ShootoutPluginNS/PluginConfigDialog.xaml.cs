@@ -79,7 +79,7 @@ namespace ShootoutPluginNS
                     // goes to the file dialog. A relative XamlFile is resolved against the current
                     // working directory.
                     dlg.FileName = XamlFile.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
-                    dlg.InitialDirectory = Path.GetFullPath(Path.GetDirectoryName(XamlFile));
+                    dlg.InitialDirectory = Path.GetDirectoryName(Path.GetFullPath(XamlFile));
                 }
 
                 // A null result, when the dialog closes without a choice, counts as cancel.

@@ -89,7 +89,7 @@ namespace PlayerShotsPlugin.Views
                 {
                     dlg.FileName        = ViewModel.XamlFile4Dialog.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
                     // GetFullPath gives InitialDirectory an absolute directory.
-                    dlg.InitialDirectory = Path.GetFullPath(Path.GetDirectoryName(ViewModel.XamlFile4Dialog));
+                    dlg.InitialDirectory = Path.GetDirectoryName(Path.GetFullPath(ViewModel.XamlFile4Dialog));
                 }
 
                 if (dlg.ShowDialog() == true)
@@ -143,7 +143,7 @@ namespace PlayerShotsPlugin.Views
                 if (!string.IsNullOrEmpty(ViewModel.StatFile4Dialog))
                 {
                     dlg.FileName        = ViewModel.StatFile4Dialog.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
-                    dlg.InitialDirectory = Path.GetFullPath(Path.GetDirectoryName(ViewModel.StatFile4Dialog));
+                    dlg.InitialDirectory = Path.GetDirectoryName(Path.GetFullPath(ViewModel.StatFile4Dialog));
                 }
 
                 if (dlg.ShowDialog() == true)
@@ -173,7 +173,7 @@ namespace PlayerShotsPlugin.Views
                 if (!string.IsNullOrEmpty(ViewModel.MadeFile4Dialog))
                 {
                     dlg.FileName = ViewModel.MadeFile4Dialog.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
-                    dlg.InitialDirectory = Path.GetFullPath(Path.GetDirectoryName(ViewModel.MadeFile4Dialog));
+                    dlg.InitialDirectory = Path.GetDirectoryName(Path.GetFullPath(ViewModel.MadeFile4Dialog));
                 }
 
                 if (dlg.ShowDialog() == true)
@@ -200,7 +200,7 @@ namespace PlayerShotsPlugin.Views
                 if (!string.IsNullOrEmpty(ViewModel.MissFile4Dialog))
                 {
                     dlg.FileName = ViewModel.MissFile4Dialog.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
-                    dlg.InitialDirectory = Path.GetFullPath(Path.GetDirectoryName(ViewModel.MissFile4Dialog));
+                    dlg.InitialDirectory = Path.GetDirectoryName(Path.GetFullPath(ViewModel.MissFile4Dialog));
                 }
 
                 if (dlg.ShowDialog() == true)
