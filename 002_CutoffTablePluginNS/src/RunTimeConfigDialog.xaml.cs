@@ -66,13 +66,17 @@ namespace CutoffTablePluginNS
                 // through the dispatcher.
                 this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new System.Threading.SendOrPostCallback(delegate(object s)
                 {
-                    cmbRaceId.Items.Clear();
-                    foreach (var row in _raceClient.GeneralData().Races)
-                        cmbRaceId.Items.Add(row.RaceId);
-                    // Setting the selection raises SelectionChanged, which fills the ranking list
-                    // for that race.
-                    if (string.IsNullOrEmpty(_raceId)) cmbRaceId.SelectedIndex = 0;
-                    else cmbRaceId.SelectedItem = _raceId;
+                    try
+                    {
+                        cmbRaceId.Items.Clear();
+                        foreach (var row in _raceClient.GeneralData().Races)
+                            cmbRaceId.Items.Add(row.RaceId);
+                        // Setting the selection raises SelectionChanged, which fills the ranking list
+                        // for that race.
+                        if (string.IsNullOrEmpty(_raceId)) cmbRaceId.SelectedIndex = 0;
+                        else cmbRaceId.SelectedItem = _raceId;
+                    }
+                    catch { }
                 }), null);
             }
             catch { }
