@@ -239,8 +239,8 @@ namespace PriroRex
 
         /// <summary>
         /// Polls the Teams and Players tables about once a second until the stop event is set. A
-        /// failed poll is swallowed and retried on the next pass, so a dropped connection never
-        /// ends the loop by itself.
+        /// failed poll is swallowed and retried on the next pass over a new channel, so a dropped
+        /// connection never ends the loop by itself.
         /// </summary>
         private void DataBaseUpdateThread()
         {
@@ -248,6 +248,19 @@ namespace PriroRex
 
             do
             {
+                if (_dataBaseMgr == null)
+                {
+                    // A channel dropped after a failed poll is opened again; while the service is
+                    // unreachable this fails and is retried on the next pass.
+                    try
+                    {
+                        Initialize();
+                    }
+                    catch
+                    {
+                    }
+                }
+
                 if (_dataBaseMgr != null)
                 {
                     try
@@ -300,7 +313,9 @@ namespace PriroRex
                     }
                     catch
                     {
-                        // do nothing...
+                        // A channel that failed cannot be trusted (under Mono a broken one still
+                        // reads as opened), so it is dropped and opened again on the next pass.
+                        Deinitialize();
                     }
                 }
             }

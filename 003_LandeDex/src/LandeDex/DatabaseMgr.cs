@@ -339,13 +339,25 @@ namespace LandeDex
         /// <summary>
         /// Each pass clears and refills the cache under the _dataBaseSet lock, so LoadScores never
         /// sees a half-loaded set. Query errors are swallowed, and the loop retries on the next
-        /// one-second tick.
+        /// one-second tick over a new channel.
         /// </summary>
         private void DataBaseUpdateThread()
         {
             bool bFirstTick = true;
             do
             {
+                if (_dataBaseMgr == null)
+                {
+                    // A channel dropped after a failed pass is opened again; while the service is
+                    // unreachable this fails and is retried on the next tick.
+                    try
+                    {
+                        this.Initialize();
+                    }
+                    catch
+                    {
+                    }
+                }
                 if (_dataBaseMgr != null)
                 {
                     try
@@ -378,7 +390,8 @@ namespace LandeDex
                         this.UpdateTeamsRows();
 
                         // The first-update event and the connected status are raised only after
-                        // the first successful pass, not merely after the thread starts.
+                        // the first successful pass, and again after a reconnect, not merely
+                        // after the thread starts.
                         if (bFirstTick)
                         {
                             _dataBaseFirstUpdateEvent.Set();
@@ -388,6 +401,15 @@ namespace LandeDex
                     }
                     catch
                     {
+                        // A channel that failed cannot be trusted (under Mono a broken one still
+                        // reads as opened): the disconnect is reported and the channel dropped.
+                        if (!bFirstTick)
+                        {
+                            this.OnStatusChanged(false);
+                            bFirstTick = true;
+                        }
+                        _databaseChannelFactory.Abort();
+                        this.Deinitialize();
                     }
                 }
             }
