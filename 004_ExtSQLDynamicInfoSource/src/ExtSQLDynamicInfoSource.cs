@@ -157,9 +157,8 @@ namespace ExtSQLDynamicInfoSource
         {
             get
             {
-                // The lock is on _gameRTInfo, while updates hold _sqlLock, so this read is not
-                // serialized with value writes.
-                lock ( _gameRTInfo )
+                // Updates hold _sqlLock too, so this read never overlaps a value write.
+                lock ( _sqlLock )
                 {
                     return _gameRTInfo.CreateDynamicInfo();
                 }
