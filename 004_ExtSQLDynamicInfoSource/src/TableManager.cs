@@ -121,46 +121,48 @@ namespace ExtSQLDynamicInfoSource
             // first call at or after 12:00:05.
             if ( curTime - _lastUpdate >= TimeSpan.FromSeconds(Period) )
             {
-                SqlCommand cmd = new SqlCommand(Command, link);
-                SqlDataReader reader = cmd.ExecuteReader();
-                if ( reader == null )
+                using ( SqlCommand cmd = new SqlCommand(Command, link) )
+                using ( SqlDataReader reader = cmd.ExecuteReader() )
                 {
-                    string err_msg = string.Format("ExtSQL::SQL command '{0}' ERROR", Command);
-                    Trace.WriteLine(err_msg);
-                    MessageBox.Show(err_msg, "SQL Request ERROR", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-                    return false;
-                }
+                    if ( reader == null )
+                    {
+                        string err_msg = string.Format("ExtSQL::SQL command '{0}' ERROR", Command);
+                        Trace.WriteLine(err_msg);
+                        MessageBox.Show(err_msg, "SQL Request ERROR", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                        return false;
+                    }
 
-                // An empty result still counts as a successful run, so the period timer restarts
-                // and nothing is published or cleared.
-                if ( !reader.HasRows || reader.FieldCount == 0 )
-                {
-                    Trace.WriteLine(string.Format("ExtSQL::SQL command '{0}' NO DATA", Command));
+                    // An empty result still counts as a successful run, so the period timer restarts
+                    // and nothing is published or cleared.
+                    if ( !reader.HasRows || reader.FieldCount == 0 )
+                    {
+                        Trace.WriteLine(string.Format("ExtSQL::SQL command '{0}' NO DATA", Command));
+                        reader.Close();
+                        _lastUpdate = curTime;
+                        return true;
+                    }
+
+                    var nCnt = reader.FieldCount;
+                    // Column names are read once per query and shared by every request and row.
+                    string[] names = new string[nCnt];
+                    for ( int j = 0; j < nCnt; j++ )
+                        names[j] = reader.GetName(j);
+
+                    int nRow = 0;
+                    while ( reader.Read() )
+                    {
+                        nRow++;
+                        // Each row is offered to every request while the reader is positioned on it,
+                        // because requests read the current row and cannot go back.
+                        foreach ( DataRequest req in DataRequests )
+                            req.UpdateRow(reader, nRow, nCnt, names, info, update);
+                    }
                     reader.Close();
+
+                    // The timer is updated only after all rows are processed; if an exception is
+                    // thrown, _lastUpdate stays old and the query runs again on the next call.
                     _lastUpdate = curTime;
-                    return true;
                 }
-
-                var nCnt = reader.FieldCount;
-                // Column names are read once per query and shared by every request and row.
-                string[] names = new string[nCnt];
-                for ( int j = 0; j < nCnt; j++ )
-                    names[j] = reader.GetName(j);
-
-                int nRow = 0;
-                while ( reader.Read() )
-                {
-                    nRow++;
-                    // Each row is offered to every request while the reader is positioned on it,
-                    // because requests read the current row and cannot go back.
-                    foreach ( DataRequest req in DataRequests )
-                        req.UpdateRow(reader, nRow, nCnt, names, info, update);
-                }
-                reader.Close();
-
-                // The timer is updated only after all rows are processed; if an exception is
-                // thrown, _lastUpdate stays old and the query runs again on the next call.
-                _lastUpdate = curTime;
             }
             return true;
         }
@@ -175,39 +177,41 @@ namespace ExtSQLDynamicInfoSource
             DateTime curTime = DateTime.Now;
             if ( curTime - _lastUpdate >= TimeSpan.FromSeconds(Period) )
             {
-                OdbcCommand cmd = new OdbcCommand(Command, link);
-                OdbcDataReader reader = cmd.ExecuteReader();
-                if ( reader == null )
+                using ( OdbcCommand cmd = new OdbcCommand(Command, link) )
+                using ( OdbcDataReader reader = cmd.ExecuteReader() )
                 {
-                    string err_msg = string.Format("ExtSQL::ODBC command '{0}' ERROR", Command);
-                    Trace.WriteLine(err_msg);
-                    MessageBox.Show(err_msg, "SQL Request ERROR", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-                    return false;
-                }
+                    if ( reader == null )
+                    {
+                        string err_msg = string.Format("ExtSQL::ODBC command '{0}' ERROR", Command);
+                        Trace.WriteLine(err_msg);
+                        MessageBox.Show(err_msg, "SQL Request ERROR", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                        return false;
+                    }
 
-                if ( !reader.HasRows || reader.FieldCount == 0 )
-                {
-                    Trace.WriteLine(string.Format("ExtSQL::ODBC command '{0}' NO DATA", Command));
+                    if ( !reader.HasRows || reader.FieldCount == 0 )
+                    {
+                        Trace.WriteLine(string.Format("ExtSQL::ODBC command '{0}' NO DATA", Command));
+                        reader.Close();
+                        _lastUpdate = curTime;
+                        return true;
+                    }
+
+                    var nCnt = reader.FieldCount;
+                    string[] names = new string[nCnt];
+                    for ( int j = 0; j < nCnt; j++ )
+                        names[j] = reader.GetName(j);
+
+                    int nRow = 0;
+                    while ( reader.Read() )
+                    {
+                        nRow++;
+                        foreach ( DataRequest req in DataRequests )
+                            req.UpdateRow(reader, nRow, nCnt, names, info, update);
+                    }
                     reader.Close();
+
                     _lastUpdate = curTime;
-                    return true;
                 }
-
-                var nCnt = reader.FieldCount;
-                string[] names = new string[nCnt];
-                for ( int j = 0; j < nCnt; j++ )
-                    names[j] = reader.GetName(j);
-
-                int nRow = 0;
-                while ( reader.Read() )
-                {
-                    nRow++;
-                    foreach ( DataRequest req in DataRequests )
-                        req.UpdateRow(reader, nRow, nCnt, names, info, update);
-                }
-                reader.Close();
-
-                _lastUpdate = curTime;
             }
             return true;
         }
