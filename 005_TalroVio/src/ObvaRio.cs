@@ -278,10 +278,13 @@ namespace TalroVio
 
 			// The disappearance is queued on the simple slot. When it finishes,
 			// NextFrameParamsSimple moves to Stopped and the animation threads end.
-			_storyboardsQueues[s_simpleSbIndex].Enqueue(new QueuedStoryboard
-				<TitleWindowStoryboardTypes>(
-					TitleWindowStoryboardTypes.DisappearanceSb,
-					null));
+			lock (_nextLock)
+			{
+				_storyboardsQueues[s_simpleSbIndex].Enqueue(new QueuedStoryboard
+					<TitleWindowStoryboardTypes>(
+						TitleWindowStoryboardTypes.DisappearanceSb,
+						null));
+			}
 
 			return true;
 		}
@@ -794,7 +797,12 @@ namespace TalroVio
 			}
 
 			if (st != null)
-				_storyboardsQueues[s_lastSbIndex].Enqueue(st);
+			{
+				lock (_nextLock)
+				{
+					_storyboardsQueues[s_lastSbIndex].Enqueue(st);
+				}
+			}
 
 			_gameState.State = newState;
 		}
@@ -858,7 +866,12 @@ namespace TalroVio
 			}
 
 			if (st != null)
-				_storyboardsQueues[s_lastSbIndex].Enqueue(st);
+			{
+				lock (_nextLock)
+				{
+					_storyboardsQueues[s_lastSbIndex].Enqueue(st);
+				}
+			}
 		}
 
 		public void GetState(out enumGameState state)

@@ -246,20 +246,23 @@ namespace ShootoutPluginNS
                     { 
                         // A return to Init queues a reset animation. Hit and Miss are queued only
                         // on a transition into that state, and the new state is recorded either
-                        // way.
-                        if (state == ShootoutState.Initial)
+                        // way. The queue is filled under the FIFO lock that Next dequeues under.
+                        lock (m_regionFifo)
                         {
-                            _storyboardQueue.Enqueue(new StoryboardDesc(ShootoutWindow.StoryboardType.Init, nTeam, nShoot));
-                        }
+                            if (state == ShootoutState.Initial)
+                            {
+                                _storyboardQueue.Enqueue(new StoryboardDesc(ShootoutWindow.StoryboardType.Init, nTeam, nShoot));
+                            }
 
-                        if (_currShootoutState[nTeam * 5 + nShoot] != ShootoutState.Hit && state == ShootoutState.Hit)
-                        {
-                            _storyboardQueue.Enqueue(new StoryboardDesc(ShootoutWindow.StoryboardType.Hit, nTeam, nShoot));
-                        }
+                            if (_currShootoutState[nTeam * 5 + nShoot] != ShootoutState.Hit && state == ShootoutState.Hit)
+                            {
+                                _storyboardQueue.Enqueue(new StoryboardDesc(ShootoutWindow.StoryboardType.Hit, nTeam, nShoot));
+                            }
 
-                        if (_currShootoutState[nTeam * 5 + nShoot] != ShootoutState.Miss && state == ShootoutState.Miss)
-                        {
-                            _storyboardQueue.Enqueue(new StoryboardDesc(ShootoutWindow.StoryboardType.Miss, nTeam, nShoot));
+                            if (_currShootoutState[nTeam * 5 + nShoot] != ShootoutState.Miss && state == ShootoutState.Miss)
+                            {
+                                _storyboardQueue.Enqueue(new StoryboardDesc(ShootoutWindow.StoryboardType.Miss, nTeam, nShoot));
+                            }
                         }
 
                         _currShootoutState[nTeam * 5 + nShoot] = state;
@@ -534,7 +537,10 @@ namespace ShootoutPluginNS
         {
             // Disappearance goes to the back of the queue, after any pending hit or miss
             // animations.
-            _storyboardQueue.Enqueue(_disappearnaceSbDesc);
+            lock (m_regionFifo)
+            {
+                _storyboardQueue.Enqueue(_disappearnaceSbDesc);
+            }
 
             _bStarted = false;
             return true;
