@@ -40,7 +40,7 @@ namespace TalroVio.Views
                 {
                     // Normalises forward slashes so the dialog accepts the stored path.
                     ofd.FileName = ViewModel.XamlFile4Dialog.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar);
-                    ofd.InitialDirectory = Path.GetFullPath(Path.GetDirectoryName(ViewModel.XamlFile4Dialog));
+                    ofd.InitialDirectory = Path.GetDirectoryName(Path.GetFullPath(ViewModel.XamlFile4Dialog));
                 }
                 var res = ofd.ShowDialog();
                 // ShowDialog returns null or false on cancel; only an explicit true proceeds.
