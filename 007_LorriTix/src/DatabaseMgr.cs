@@ -45,8 +45,8 @@ namespace LorriTix
 
     #region Game Teams
     /// <summary>
-    /// A key of -1 means no team is known yet; every score method skips that team until the Teams
-    /// table yields two rows.
+    /// A key of -1 means no team is known, before the Teams table yields two rows or after the
+    /// channel is closed; every score method skips that team.
     /// </summary>
     private int Team1Pk { get; set; }
     private string Team1Name { get; set; }
@@ -307,6 +307,8 @@ namespace LorriTix
 
     private void Deinitialize()
     {
+      Team1Pk = s_defaultPk;
+      Team2Pk = s_defaultPk;
       lock (_wcfLock)
       {
         try
