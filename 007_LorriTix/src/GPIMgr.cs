@@ -220,7 +220,9 @@ namespace LorriTix
             CalroZo.ISLInputGPI startGPI = null;
             CalroZo.ISLInputGPI stopGPI = null;
             int nPrevStartUpCounter = 0;    // The counter which is used to determine the GPI button press event
+            bool bStartBaselineSet = false;    // Whether the start counter baseline has been read
             int nPrevStopUpCounter = 0;    // The counter which is used to determine the GPI button press event
+            bool bStopBaselineSet = false;    // Whether the stop counter baseline has been read
 
             // Inputs are resolved once per thread start, so changed input names take effect only
             // after Stop and Start.
@@ -245,12 +247,13 @@ namespace LorriTix
                         // selected.
                         if (_settings.StartGPIDesc.OnUp == (int)GPIOnTrig.UpTrig)
                         {
-                            // Zero means there is no reading yet. The first reading becomes the
-                            // baseline, so presses counted before polling began raise no event.
-                            if (nPrevStartUpCounter == 0)
+                            // The first reading becomes the baseline, so presses counted before
+                            // polling began raise no event.
+                            if (!bStartBaselineSet)
                             {
                                 // First execution
                                 nPrevStartUpCounter = nUpCounter;
+                                bStartBaselineSet = true;
                             }
 
                             // Any change raises one event: if the counter goes from 7 to 9 between
@@ -263,10 +266,11 @@ namespace LorriTix
                         }
                         else
                         {
-                            if (nPrevStartUpCounter == 0)
+                            if (!bStartBaselineSet)
                             {
                                 // First execution
                                 nPrevStartUpCounter = nDownCounter;
+                                bStartBaselineSet = true;
                             }
 
                             if (nDownCounter != nPrevStartUpCounter)
@@ -289,10 +293,11 @@ namespace LorriTix
                         // Same edge detection as the start input, with its own baseline.
                         if (_settings.StopGPIDesc.OnUp == (int)GPIOnTrig.UpTrig)
                         {
-                            if (nPrevStopUpCounter == 0)
+                            if (!bStopBaselineSet)
                             {
                                 // First execution
                                 nPrevStopUpCounter = nUpCounter;
+                                bStopBaselineSet = true;
                             }
 
                             if (nUpCounter != nPrevStopUpCounter)
@@ -303,10 +308,11 @@ namespace LorriTix
                         }
                         else
                         {
-                            if (nPrevStopUpCounter == 0)
+                            if (!bStopBaselineSet)
                             {
                                 // First execution
                                 nPrevStopUpCounter = nDownCounter;
+                                bStopBaselineSet = true;
                             }
 
                             if (nDownCounter != nPrevStopUpCounter)

@@ -149,13 +149,13 @@ namespace PriroRex
 		{
 			ISLInputGPI startGPI = null;
 			ISLInputGPI stopGPI = null;
-			int nStartUp = 0, nStopUp = 0;
+			int nStartUp = -1, nStopUp = -1;
 			// Runs on the polling thread. An input that has no name or fails to be created stays
 			// null and is skipped.
 			InitGPIEvents(out startGPI, out stopGPI);
 
 			// Polls every 500 ms. OnUp 1 watches the up counter; any other value watches the down
-			// counter. The first nonzero reading becomes the baseline. Each change then raises one
+			// counter. The first reading becomes the baseline. Each change then raises one
 			// event, however far the count moved: baseline 4 and a reading of 6 raise one
 			// StartClicked, and the baseline becomes 6. Events fire on this thread, not the UI
 			// thread.
@@ -168,7 +168,7 @@ namespace PriroRex
 					startGPI.GetStats(out up, out down, out nCounters);
 					if(_settings.StartGPIDesc.OnUp == 1)
 					{
-						if(nStartUp == 0)
+						if(nStartUp == -1)
 							nStartUp = up;
 						if(up != nStartUp)
 						{
@@ -178,7 +178,7 @@ namespace PriroRex
 					}
 					else
 					{
-						if(nStartUp == 0)
+						if(nStartUp == -1)
 							nStartUp = down;
 						if(down != nStartUp)
 						{
@@ -193,7 +193,7 @@ namespace PriroRex
 					stopGPI.GetStats(out up, out down, out nCounters);
 					if(_settings.StopGPIDesc.OnUp == 1)
 					{
-						if(nStopUp == 0)
+						if(nStopUp == -1)
 							nStopUp = up;
 						if(up != nStopUp)
 						{
@@ -203,7 +203,7 @@ namespace PriroRex
 					}
 					else
 					{
-						if(nStopUp == 0)
+						if(nStopUp == -1)
 							nStopUp = down;
 						if(down != nStopUp)
 						{

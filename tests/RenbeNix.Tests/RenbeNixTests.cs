@@ -181,6 +181,33 @@ namespace RenbeNix.Tests
         }
 
         [Fact]
+        public void ReconnectsWhenTheDatabaseServiceComesBack()
+        {
+            int port = FreePort();
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sqlite");
+            ServiceHost host = DataBaseService.Program.Start(port, file);
+            var databaseMgr = new DatabaseMgr(new Settings { DatabaseAddr = $"net.tcp://127.0.0.1:{port}/CallaLin/" });
+            var statuses = new List<bool>();
+            databaseMgr.StatusChanged += c => { lock (statuses) statuses.Add(c); };
+            try
+            {
+                databaseMgr.StartDataBaseUpdateThread();
+                WaitFor(() => { lock (statuses) return statuses.Count == 1; });
+                host.Close();
+                WaitFor(() => { lock (statuses) return statuses.Count == 2; });
+                host = DataBaseService.Program.Start(port, file);
+                WaitFor(() => { lock (statuses) return statuses.Count == 3; });
+                Assert.Equal(new[] { true, false, true }, statuses);
+            }
+            finally
+            {
+                databaseMgr.StopDataBaseUpdateThread();
+                host.Close();
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void GpiEdgesStartAndStopTheClock()
         {
             var settings = new Settings();
@@ -193,14 +220,15 @@ namespace RenbeNix.Tests
             gpiMgr.Start();
             try
             {
-                // The first edge after a zero count only sets the baseline; the next one fires.
+                // The first poll reads the zero counts as the baseline; every edge after it fires.
+                Thread.Sleep(700);
                 foreach (bool up in new[] { true, false, true, false })
                 {
                     CalroZo.SLGPIMgr.SetInput("GPI In 1", up);
                     CalroZo.SLGPIMgr.SetInput("GPI In 2", up);
                     Thread.Sleep(700);
                 }
-                Assert.Equal((1, 1), (starts, stops));
+                Assert.Equal((2, 2), (starts, stops));
             }
             finally
             {

@@ -222,8 +222,8 @@ namespace LandeDex
             CalroZo.ISLInputGPI startGPI;
             CalroZo.ISLInputGPI stopGPI;
 
-            int startCounter = 0;
-            int stopCounter = 0;
+            int startCounter = -1;
+            int stopCounter = -1;
 
             InitGPIEvents(out startGPI, out stopGPI);
 
@@ -237,10 +237,9 @@ namespace LandeDex
                     startGPI.GetStats(out startOnUp, out startOnDown, out dummy);
                     if (_settings.StartGPIDesc.OnUp == 1)
                     {
-                        // A counter of 0 means no baseline yet, so the first reading is taken as
-                        // the baseline without firing. Because of this, a real count of 0 keeps
-                        // re-baselining and cannot trigger an event.
-                        if (startCounter == 0) startCounter = startOnUp;
+                        // A counter of -1 means no baseline yet, so the first reading is taken as
+                        // the baseline without firing.
+                        if (startCounter == -1) startCounter = startOnUp;
                         // Any change fires only one event, even if several edges happened between
                         // polls.
                         if (startOnUp != startCounter)
@@ -251,7 +250,7 @@ namespace LandeDex
                     }
                     else
                     {
-                        if (startCounter == 0) startCounter = startOnDown;
+                        if (startCounter == -1) startCounter = startOnDown;
                         if (startOnDown != startCounter)
                         {
                             OnStartClicked();
@@ -266,7 +265,7 @@ namespace LandeDex
                     stopGPI.GetStats(out stopOnUp, out stopOnDown, out dummy);
                     if (_settings.StopGPIDesc.OnUp == 1)
                     {
-                        if (stopCounter == 0) stopCounter = stopOnUp;
+                        if (stopCounter == -1) stopCounter = stopOnUp;
                         if (stopOnUp != stopCounter)
                         {
                             OnStopClicked();
@@ -275,7 +274,7 @@ namespace LandeDex
                     }
                     else
                     {
-                        if (stopCounter == 0) stopCounter = stopOnDown;
+                        if (stopCounter == -1) stopCounter = stopOnDown;
                         if (stopOnDown != stopCounter)
                         {
                             OnStopClicked();
