@@ -191,6 +191,7 @@ namespace LorriTix
         PeriodsShortNames = null;
         ScoresToWin = null;
         _additionPeriodsNames.Clear();
+        _periodCount = 0;
         throw;
       }
     }
