@@ -92,7 +92,10 @@ namespace LorriTix
         OnPropertyChanged("Team2ScoreByPeriod");
         SetAutoState();
         if ((_bUseAutoFeeding == true) && (value > oldScore))
+        {
           Team1Feeding = true;
+          Team2Feeding = false;
+        }
       }
     }
 
@@ -107,7 +110,10 @@ namespace LorriTix
         OnPropertyChanged("Team2ScoreByPeriod");
         SetAutoState();
         if ((_bUseAutoFeeding == true) && (value > oldScore))
+        {
           Team2Feeding = true;
+          Team1Feeding = false;
+        }
       }
     }
 

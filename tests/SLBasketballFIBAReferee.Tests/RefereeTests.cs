@@ -169,7 +169,7 @@ namespace SLBasketballFIBAReferee.Tests
             info.VolleyballGameState = enumVolleyballGameState.TimeForGame;
             info.Team1CurrPeriodScore = 24;
             info.Team2CurrPeriodScore = 22;
-            Assert.True(info.Team1Feeding);
+            Assert.Equal((false, true), (info.Team1Feeding, info.Team2Feeding));   // the last point scorer serves
             Assert.Equal(enumVolleyballGameState.PeriodFinishedTeam1, info.VolleyballGameState);
             info.Team1CurrPeriodScore = 25;
             Assert.Equal(1, info.Team1ScoreByPeriod);
