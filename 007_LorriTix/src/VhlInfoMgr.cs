@@ -144,7 +144,7 @@ namespace LorriTix
             else
               _vhlInfo.Times[0].Time = vhlInfoInternal.Time;
           }
-          _vhlInfo.NonStopPlayStartTime = _vhlInfo.IsRunning ? vhlInfoInternal.LastStartTime : DateTime.MinValue;
+          _vhlInfo.NonStopPlayStartTime = vhlInfoInternal.IsTimeRunning ? vhlInfoInternal.LastStartTime : DateTime.MinValue;
           _vhlInfo.Period = vhlInfoInternal.Period;
           _vhlInfo.Times[0].LastUpdateTime = vhlInfoInternal.TimeLastUpdateTime;
           _vhlInfo.Times[0].MaxTime = periodDuration;

@@ -232,9 +232,8 @@ namespace LandeDex
                         _vhlInfo.Times[0].Time = vhlInfoInternal.Time;
                     }
 
-                    // This tests _vhlInfo.IsRunning, not Times[0].IsRunning, so the start time is
-                    // sent only when that message flag is true.
-                    _vhlInfo.NonStopPlayStartTime = _vhlInfo.IsRunning ? vhlInfoInternal.LastStartTime : DateTime.MinValue;
+                    // The start time is sent only while the game clock runs.
+                    _vhlInfo.NonStopPlayStartTime = vhlInfoInternal.IsTimeRunning ? vhlInfoInternal.LastStartTime : DateTime.MinValue;
                     _vhlInfo.Period = vhlInfoInternal.Period;
                     _vhlInfo.Times[0].LastUpdateTime = vhlInfoInternal.TimeLastUpdateTime;
                     _vhlInfo.Times[0].MaxTime = Helper.GetPeriodMaxTime(vhlInfoInternal.Period, _localGameDesc);
