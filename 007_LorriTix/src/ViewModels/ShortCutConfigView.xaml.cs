@@ -34,6 +34,7 @@ namespace LorriTix.ViewModels {
 		private void OnKeyDownExecute(KeyEventArgs e) {
 			if (e.Key == Key.Back && Keyboard.Modifiers == ModifierKeys.None) {
 				ShortCut = new ShortCutKey();
+				ExistingModelName = string.Empty;
 				return;
 			}
 
