@@ -13,7 +13,7 @@ namespace LorriTix.ViewModels {
 		public SpecialButtonModel SelectedButton {
 			get => _selectedButton;
 			set { _selectedButton = value;
-				ShortCutConfigViewModel4SelectedButton = new ShortCutConfigViewModel(SelectedButton, _shortCutsCombiner);
+				ShortCutConfigViewModel4SelectedButton = SelectedButton == null ? null : new ShortCutConfigViewModel(SelectedButton, _shortCutsCombiner);
 				OnPropertyChanged();
 			}
 		}
