@@ -35,6 +35,7 @@ namespace LorriTix
         private readonly GameDesc           _localGameDesc  = new GameDesc();
         private readonly SpecialButtonsProcessor _specBtnsProcessor = new SpecialButtonsProcessor();
         private readonly SpecialButtonsRepository _specBtnsRepo = new SpecialButtonsRepository();
+        private bool _gameDescLoaded;
         private static readonly string     s_appName       = "SLBasketballReferee";
         private static readonly string     s_basketballTitle = "SLBasketballReferee";
         private static readonly string     s_volleyballTitle = "SLVolleyballReferee";
@@ -295,12 +296,14 @@ namespace LorriTix
 
         /// <summary>
         /// Shortcuts are released and special buttons saved here, before Closed. Closed then tears
-        /// down the layout and saves the settings.
+        /// down the layout and saves the settings. Nothing is saved when startup stopped at the
+        /// game description, because the stored buttons and settings were never read.
         /// </summary>
         private void this_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             DeinitializeShortCuts();
-            _specBtnsRepo.Save(GetConfigurationFileName());
+            if (_gameDescLoaded)
+                _specBtnsRepo.Save(GetConfigurationFileName());
         }
 
         private void this_Closed(object sender, EventArgs e)
@@ -308,7 +311,8 @@ namespace LorriTix
             try
             {
                 RemoveLayout();
-                _settings.Save();
+                if (_gameDescLoaded)
+                    _settings.Save();
             }
             catch( Exception ex )
             {
@@ -335,6 +339,7 @@ namespace LorriTix
                 System.Windows.Application.Current.Shutdown();
                 return;
             }
+            _gameDescLoaded = true;
 
             try
             {
