@@ -122,7 +122,7 @@ namespace ZalviRa.Models
         public override void OnLanguageChanged()
         {
             Title = Helper.ResolveString("Title_MultiVotingModel");
-            for (Int32 i = 0; i < VariantsCount; i++)
+            for (Int32 i = 0; i < Variants.Count; i++)
             {
                 Variants[i].Name = String.Format(Helper.ResolveString("Template_VariantName"), i + 1);
             }
