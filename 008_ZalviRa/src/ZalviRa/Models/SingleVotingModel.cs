@@ -192,6 +192,8 @@ namespace ZalviRa.Models
       {
         AddError(_pcea_comPortBaudRate.PropertyName, Strings.ResolveString("Validation_Err_ComPortBaudRate_WrongNumber"));
       }
+
+      Valid = !HasErrors;
     }
 
     public override void ValidateProperties()
@@ -326,9 +328,8 @@ namespace ZalviRa.Models
     public override void OnLanguageChanged()
     {
       Title = Strings.ResolveString("Title_SingleVotingModel");
-      // Variants is indexed directly, so it must hold at least VariantsCount entries. Only names
-      // are re-resolved.
-      for (Int32 ix = 0; ix < VariantsCount; ++ix)
+      // Only the names of the variants present are re-resolved.
+      for (Int32 ix = 0; ix < Variants.Count; ++ix)
       {
         Variants[ix].Name = String.Format(Strings.ResolveString("Template_VariantName"), ix + 1);
       }
