@@ -63,6 +63,7 @@ namespace SLStreamerLite
         {
             if (graph.Task != null)
             {
+                scheduleTask = null;
                 var stEnum = scheduler.Schedule.GetTaskEnumerator();
 
                 stEnum.Reset();
