@@ -55,6 +55,7 @@ namespace SLStreamerLite
                     checkBox.Content = string.Format(StringResources.CPU, i + 1);
                     checkBox.IsChecked = (threadsAffinityMask & systemAffinityMaskBit) != 0;
                     checkBox.IsEnabled = !isReadOnly;
+                    checkBox.Tag = systemAffinityMaskBit;
                     checkBoxes.Add(checkBox);
                 }
                 systemAffinityMaskBit <<= 1;
@@ -73,14 +74,13 @@ namespace SLStreamerLite
                     priorityInd = priorityCombo.SelectedIndex;
                 }
                 ulong threadsAffinityMask = 0;
-                ulong systemAffinityMaskBit = 0x1;
+                // Each checked box sets the CPU bit it was created for.
                 for (int i = 0; i < checkBoxes.Count; i++)
                 {
                     if (checkBoxes[i].IsChecked == true)
                     {
-                        threadsAffinityMask |= systemAffinityMaskBit;
+                        threadsAffinityMask |= (ulong)checkBoxes[i].Tag;
                     }
-                    systemAffinityMaskBit <<= 1;
                 }
                 // A non-zero result means the settings were not applied, so the dialog stays open.
                 if (graph.SetCPUUsage(PriorityClass[priorityInd], threadsAffinityMask) != 0)

@@ -64,6 +64,7 @@ namespace DradaTia {
 					p.IsChecked = (cpuAffinity & cpuMask) != 0;
 					p.IsEnabled = !isReadOnly;
 					p.Margin = new Thickness(2);
+					p.Tag = cpuMask;
 					_checkBoxes.Add(p);
 				}
 				cpuMask <<= 1;
@@ -101,13 +102,11 @@ namespace DradaTia {
 				}
 
 				UInt64 cpuMask = 0;
-				UInt64 mask = 1;
-				// Bit i of the new mask is set for the i-th check box in creation order.
+				// Each checked box sets the CPU bit it was created for.
 				for(int i = 0; i < _checkBoxes.Count; i++) {
 					if(_checkBoxes[i].IsChecked == true) {
-						cpuMask += mask;
+						cpuMask |= (UInt64)_checkBoxes[i].Tag;
 					}
-					mask <<= 1;
 				}
 
 				int error = _graph.SetCPUUsage(PriorityClass[idx], cpuMask);
