@@ -203,10 +203,11 @@ namespace DradaTia
 			_bRestoring = true;
 			try
 			{
-				// Loads the type's default settings; the "None" selection below goes through the
-				// guarded handler.
+				// Loads the type's default settings; the guarded handler skips the "None" selection
+				// below, so the preset is cleared here.
 				string configuration = _encoderType.Configuration;
 			    _presetComboBox.SelectedIndex = 0;
+				_preset = null;
 				RefreshProperties(configuration);
 			}
 			finally
