@@ -57,6 +57,7 @@ namespace DradaTia
         {
             if (graph.Task != null)
             {
+		        scheduleTask = null;
 		        IEnumerator<SLGScheduleTask> scheduleTasksEnumenator = scheduler.Schedule.GetTaskEnumerator();
 		        scheduleTasksEnumenator.Reset();
 		        while (scheduleTasksEnumenator.MoveNext())
