@@ -36,7 +36,7 @@ namespace DradaTia
 		public static readonly DependencyProperty ComponentInfoProperty = DependencyProperty.Register(
 			"ComponentInfo",
 			typeof(string),
-			typeof(InputDeviceWindow),
+			typeof(InputDevice),
 			new FrameworkPropertyMetadata(""));
 		/// <summary>
 		/// <see cref="IsComponentInitialized"/> dependency property.
