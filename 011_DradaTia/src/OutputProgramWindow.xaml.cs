@@ -271,7 +271,7 @@ namespace DradaTia
 
         private void _providerTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            this._okButton.IsEnabled = !String.IsNullOrEmpty(this._providerTextBox.Text);
+            this._okButton.IsEnabled = !String.IsNullOrEmpty(this._nameTextBox.Text) && !String.IsNullOrEmpty(this._providerTextBox.Text);
         }
     }
 
