@@ -16,10 +16,12 @@ namespace DradaTia.PropertyGrid
         XmlDocument xmlDoc;
         ObjectProperty defaultProperty;
         string _sectionTag;
+        string _unparsedXml;
 
         /// <summary>
         /// xmlString may hold several sibling sections, so it is wrapped in one Root element. A
-        /// parse error is swallowed and leaves whatever categories were built before it.
+        /// parse error is swallowed and leaves whatever categories were built before it, and
+        /// GetXml then returns xmlString unchanged.
         /// </summary>
         public ObjectClass(string xmlString, string sectionTag, bool isReadOnly)
         {
@@ -107,6 +109,7 @@ namespace DradaTia.PropertyGrid
             }
             catch
             {
+                _unparsedXml = xmlString;
             }
         }
 
@@ -123,10 +126,13 @@ namespace DradaTia.PropertyGrid
 
         /// <summary>
         /// Writes current values back into the held document and returns the sections concatenated
-        /// with no separator. Returns null when Root is absent or anything throws.
+        /// with no separator. Returns the given text unchanged when parsing failed, and null when
+        /// Root is absent or anything throws.
         /// </summary>
         public string GetXml()
         {
+            if (_unparsedXml != null)
+                return _unparsedXml;
             try
             {
                 XmlNode xmlRoot = XmlHelper.GetFirtsElementByName(xmlDoc.ChildNodes, "Root");

@@ -83,10 +83,12 @@ namespace RemultiplexerSimpleNS.PropertyGrid
         private ObjectProperty defaultProperty;
         private XmlDocument xmlDoc;
         private string _sectionTag;
+        private string _unparsedXml;
 
         /// <summary>
         /// The wrapping Root element allows xmlString to hold several top-level sections. Any parse
-        /// or attribute error is swallowed, leaving whatever categories were built so far.
+        /// or attribute error is swallowed, leaving whatever categories were built so far, and
+        /// GetXml then returns xmlString unchanged.
         /// </summary>
         public ObjectClass(string xmlString, string sectionTag, bool isReadOnly)
         {
@@ -172,6 +174,7 @@ namespace RemultiplexerSimpleNS.PropertyGrid
             }
             catch
             {
+                _unparsedXml = xmlString;
             }
         }
         public void Add(ObjectCategory Value)
@@ -193,10 +196,13 @@ namespace RemultiplexerSimpleNS.PropertyGrid
         /// <summary>
         /// Writes each property's current value into its Param element, then serialises only the
         /// sections that produced a category. Sections skipped during loading, for example those
-        /// with no Id, are left out. Returns null if the document never loaded or on any error.
+        /// with no Id, are left out. Returns the given text unchanged if loading failed, and null
+        /// on any other error.
         /// </summary>
         public string GetXml()
         {
+            if (_unparsedXml != null)
+                return _unparsedXml;
             try
             {
                 XmlNode xmlRoot = XmlHelper.GetFirtsElementByName(xmlDoc.ChildNodes, XmlTags.Root);
