@@ -1370,7 +1370,7 @@ namespace StaticInfoPlugin
 
         /// <summary>
         /// Only the first projected slot whose ButtonId equals the player id is filled. An existing
-        /// value is kept here, whereas the selected-player param is overwritten.
+        /// value is overwritten here, as is the selected-player param.
         /// </summary>
         private void AddDynInfoParam4Team(PlayerDynamicInfo info, string teamXamlId, Dictionary<int, TablesManager.PlayerDesc> teamProjectedPlayers)
         {
@@ -1385,7 +1385,7 @@ namespace StaticInfoPlugin
                     }
                     else
                     {
-                        break;
+                        _dynInfoParams[xamlParamName] = info.Value;
                     }
                         
                     break;
