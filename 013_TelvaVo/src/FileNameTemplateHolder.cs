@@ -99,7 +99,7 @@ namespace TelvaVo
         /// <summary>
         /// Builds a .NET DateTime format string in which each enabled part adds its own leading
         /// underscore. For example, UseDate with DateMask "yyyy_MM_dd" plus UseHours gives
-        /// "_yyyy_MM_dd_hh". In .NET format strings, hh is the hour on the 12-hour clock (01-12).
+        /// "_yyyy_MM_dd_HH". In .NET format strings, HH is the hour on the 24-hour clock (00-23).
         /// </summary>
         private string generateDateNumFileName()
         {
@@ -110,7 +110,7 @@ namespace TelvaVo
             }
             if (UseHours)
             {
-                dateNumFileName += "_hh";
+                dateNumFileName += "_HH";
             }
             if (UseMinutes)
             {
@@ -164,7 +164,7 @@ namespace TelvaVo
 
         public string NameMask { get; set; } = "rec1#";
 
-        public string DateMask { get; set; } = "YYYY_MM_DD";
+        public string DateMask { get; set; } = "yyyy_MM_dd";
 
         public int NumberOfDays { get; set; } = 90;
     } 
