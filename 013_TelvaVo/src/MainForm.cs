@@ -994,11 +994,14 @@ namespace TelvaVo
 			// The poll thread is stopped before the tabs it reads are cleared.
 			stopGraphStateUpdate();
 
-			// Folders are taken from the tabs still open. Graph names in tabs are unique, so Add
-			// does not meet a duplicate.
-			m_schedulesDescDict.Clear();
+			// Folders are taken from the tabs still open; with no tabs the saved folders are kept.
+			// Graph names in tabs are unique, so Add does not meet a duplicate.
 			lock (schedulesTabCtrl)
 			{
+				if (schedulesTabCtrl.TabPages.Count > 0)
+				{
+					m_schedulesDescDict.Clear();
+				}
 				foreach (TabPage tab in schedulesTabCtrl.TabPages)
 				{
 					if (tab.Controls.Count > 0)
@@ -1371,7 +1374,7 @@ namespace TelvaVo
 		/// <summary>
 		/// Builds a new base graph from the device and program dialogs. Every exit before the final
 		/// commit ends configuration with false and deletes the graph. A cancelled dialog returns
-		/// 0.
+		/// 0 with graph null.
 		/// </summary>
 		private int createGraph(string serverName, string graphName, out SLGGraph graph)
 		{
@@ -1418,6 +1421,7 @@ namespace TelvaVo
 				{
 					graph.EndConfigure(false);
 					server.DeleteGraph(graphName);
+					graph = null;
 					return 0;
 				}
 
@@ -1450,6 +1454,7 @@ namespace TelvaVo
 					{
 						graph.EndConfigure(false);
 						server.DeleteGraph(graphName);
+						graph = null;
 						return 0;
 					}
 
@@ -1631,7 +1636,12 @@ namespace TelvaVo
 					return;
 				}
 
-				if (0 != createGraph(dlgAdd.Server, dlgAdd.ScheduleName, out SLGGraph graph) || null == graph)
+				int createResult = createGraph(dlgAdd.Server, dlgAdd.ScheduleName, out SLGGraph graph);
+				if (0 == createResult && null == graph)
+				{
+					return; // user cancelled
+				}
+				if (0 != createResult || null == graph)
 				{
 					MessageBox.Show(this, Properties.Resources.ResourceManager.GetString("Err_CantCreateGraph"),
 						Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
