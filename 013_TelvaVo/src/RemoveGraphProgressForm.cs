@@ -136,6 +136,7 @@ namespace TelvaVo
             // The first deletion happens 1.5 s after the dialog loads, and each later one 1.5 s
             // after the previous tick.
             m_timer.Interval = 1500;
+            this.FormClosed += (s, args) => m_timer.Stop();
             m_timer.Start();   
         }
 
@@ -148,6 +149,10 @@ namespace TelvaVo
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                m_timer.Dispose();
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();
