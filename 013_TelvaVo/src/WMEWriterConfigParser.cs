@@ -20,7 +20,7 @@ namespace TelvaVo
 
                 XmlElement e = m_document.CreateElement("Settings");
 
-                Guid settingsID = new Guid();
+                Guid settingsID = Guid.NewGuid();
 
                 e.SetAttribute("Name", Properties.Resources.FilterName);
                 e.SetAttribute("ID", settingsID.ToString());
@@ -60,7 +60,7 @@ namespace TelvaVo
             {
                 XmlElement e = m_document.CreateElement("Param");
 
-                Guid ID = new Guid();
+                Guid ID = Guid.NewGuid();
 
                 e.SetAttribute("Name", paramName);
                 e.SetAttribute("Type", "int");
@@ -88,7 +88,7 @@ namespace TelvaVo
             {
                 XmlElement e = m_document.CreateElement("Param");
 
-                Guid ID = new Guid();
+                Guid ID = Guid.NewGuid();
 
                 e.SetAttribute("Name", paramName);
                 e.SetAttribute("Type", "string");
