@@ -363,8 +363,9 @@ namespace SLAdsRemover
             Sets.General.CompactView.Val = !Sets.General.CompactView.Val;
             menuCompact.IsChecked = Sets.General.CompactView.Val;
 
-            // Only the existing views are switched. The grid is not rebuilt, so previews are not
-            // requested again here.
+            // Only the existing views are switched. The grid is not rebuilt, so the preview
+            // request is updated here.
+            ServersManager.Instance.SetNeedPreview(!Sets.General.CompactView.Val);
             SetCompacted();
 
             AppWork.Save();
