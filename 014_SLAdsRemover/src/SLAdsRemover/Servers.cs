@@ -507,8 +507,9 @@ namespace SLAdsRemover
             try
             {
                 System.IO.MemoryStream stream = new System.IO.MemoryStream(image, false);
-                JpegBitmapDecoder decoder = new JpegBitmapDecoder(stream, BitmapCreateOptions.None, BitmapCacheOption.Default);
+                JpegBitmapDecoder decoder = new JpegBitmapDecoder(stream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
                 src = decoder.Frames[0];
+                src.Freeze();
                 return true;
             }
             catch (Exception e)
