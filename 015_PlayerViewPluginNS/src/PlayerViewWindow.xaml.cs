@@ -222,6 +222,7 @@ namespace PlayerViewPluginNS {
         private void SetPlayerViewParameters(List<TypeDesc> registeredTypes, PlayerListView listView) {
             listView.FreePlayers.Clear();
             listView.SelectedPlayersCount.Clear();
+            listView.BlockColumn.Clear();
             foreach (var t in registeredTypes) {
                 listView.SelectedPlayersCount[t.TypeId.ToString()] = 0;
                 // Every type starts free, with no players counted.
@@ -247,7 +248,7 @@ namespace PlayerViewPluginNS {
                 if ((playerInfo != null) && (playerInfo.UsedForPlugins != null) && (playerInfo.UsedForPlugins[typeIndex] == false)) {
                     playerInfo.UsedForPlugins[typeIndex] = true;
                     ++countSelected;
-                    lstView.SelectedPlayersCount[type.TypeId.ToString()] = countSelected;
+                    ++lstView.SelectedPlayersCount[type.TypeId.ToString()];
                 }
             }
         }
