@@ -412,6 +412,7 @@ namespace SLGraphClient
                     SLGInputProgram inputProgram = _graph.GetInputProgram(this);
                     SLGOutputProgram outputProgram = new SLGOutputProgram(_scheduler, device, programId, index, pid, pidPCR, name, provider, inputProgram, inputPIDs, outputPIDs);
                     _outputPrograms.Add(outputProgram);
+                    program = outputProgram;
                     return HR.S_OK;
                 }
             }
@@ -473,6 +474,7 @@ namespace SLGraphClient
                     SLGInputProgram inputProgram = _graph.GetInputProgram(this);
                     SLGOutputProgram outputProgram = new SLGOutputProgram(_scheduler, device, programId, index, pid, name, provider, inputProgram, inputPIDs, outputPIDs);
                     _outputPrograms.Add(outputProgram);
+                    program = outputProgram;
                     return HR.S_OK;
                 }
             }

@@ -377,6 +377,7 @@ namespace SLGraphClient
 					SLGOutputProgram newProgram = new SLGOutputProgram(
 						_scheduler, device, newProgramId, index, pid, pidPCR, name, provider, inputProgram, inputPIDs, outputPIDs);
 					_outputPrograms.Add(newProgram);
+					program = newProgram;
 					return HR.S_OK;
 				}
 			}
@@ -466,6 +467,7 @@ namespace SLGraphClient
 					SLGOutputProgram newProgram = new SLGOutputProgram(
 						_scheduler, device, newProgramId, index, pid, name, provider, inputProgram, inputPIDs, outputPIDs);
 					_outputPrograms.Add(newProgram);
+					program = newProgram;
 					return HR.S_OK;
 				}
 			}
