@@ -724,9 +724,8 @@ namespace SLGraphClient.Configurators
         {
             foreach (XmlNode node in xmlSettingsSrc.ChildNodes) {
                 if (node.NodeType == XmlNodeType.Element && string.Compare(node.Name, XmlTags.Param, true) == 0) {
-                    // Params are looked up here by their name attribute, while Translate looks
-                    // them up by param id.
-                    string id = XmlHelper.GetAttributeByName(node, XmlTags.Name).Value;
+                    // Params are looked up by param id, as in Translate.
+                    string id = XmlHelper.GetAttributeByName(node, XmlTags.ParamID).Value;
                     ParamConfigurator param = FindParam(id);
                     if (param != null) {
                         param.GetBriefInfo(node, ref info);
