@@ -12,7 +12,7 @@ namespace SLGraphClient {
   /// Graph template loaded from an XML file; missing ids are filled in with new GUIDs before the
   /// configuration string is stored.
   /// </summary>
-  [Guid("DF71616D-47E6-4597-8537-7596C99FB47E"), ClassInterface(ClassInterfaceType.None), ProgIdAttribute("SLGraphClient.SLGInputDevice")]
+  [Guid("DF71616D-47E6-4597-8537-7596C99FB47E"), ClassInterface(ClassInterfaceType.None), ProgIdAttribute("SLGraphClient.SLGGraphTemplate")]
   public class SLGGraphTemplate : ISLGGraphTemplate
   {
     private string _name = null;
