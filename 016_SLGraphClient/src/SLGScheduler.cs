@@ -306,13 +306,13 @@ namespace SLGraphClient
                     // session exists per instance.
                     DisconnectInternal();
                     _servers.Clear();
-                    var serverHostName = Dns.GetHostEntry(address).HostName;
+                    var serverHostName = Dns.GetHostEntry(GetHostPart(address)).HostName;
                     var thisHostName = Dns.GetHostEntry("").HostName;
                     // A host that resolves to this machine is reached over a named pipe. Any other
                     // host is reached over HTTP.
                     if (String.Compare(serverHostName, thisHostName, true) == 0)
                     {
-                        address = @"net.pipe://" + address + @"/SLGraphScheduler";
+                        address = @"net.pipe://" + GetHostPart(address) + @"/SLGraphScheduler";
                         _graphScheduler = new SLGraphSchedulerClient("NetNamedPipeBinding_ISLGraphScheduler", address);
                     }
                     else
@@ -344,7 +344,7 @@ namespace SLGraphClient
                     _graphScheduler.OpenSession(out _sessionId, SecondsToDeath);
 
                     _bChecking = true;
-                    _checkingThread = new Thread(CheckingFunc);
+                    _checkingThread = new Thread(CheckingFunc) { IsBackground = true };
                     _checkingThread.Start(this);
 
                     XmlDocument doc = new XmlDocument();
@@ -402,11 +402,11 @@ namespace SLGraphClient
                 {
                     DisconnectInternal();
                     _servers.Clear();
-                    var serverHostName = Dns.GetHostEntry(address).HostName;
+                    var serverHostName = Dns.GetHostEntry(GetHostPart(address)).HostName;
                     var thisHostName = Dns.GetHostEntry("").HostName;
                     if (String.Compare(serverHostName, thisHostName, true) == 0)
                     {
-                        address = @"net.pipe://" + address + @"/SLGraphScheduler";
+                        address = @"net.pipe://" + GetHostPart(address) + @"/SLGraphScheduler";
                         _graphScheduler = new SLGraphSchedulerClient("NetNamedPipeBinding_ISLGraphScheduler", address);
                     }
                     else
@@ -436,7 +436,7 @@ namespace SLGraphClient
                     _graphScheduler.OpenSession(out _sessionId, SecondsToDeath);
 
                     _bChecking = true;
-                    _checkingThread = new Thread(CheckingFunc);
+                    _checkingThread = new Thread(CheckingFunc) { IsBackground = true };
                     _checkingThread.Start(this);
 
                     XmlDocument doc = new XmlDocument();
@@ -704,6 +704,19 @@ namespace SLGraphClient
                 _graphScheduler = null;
             }
             _servers.Clear();
+        }
+
+        /// <summary>
+        /// The host name of an address that may carry the http scheme, a port or a path.
+        /// </summary>
+        private static string GetHostPart(string address)
+        {
+            string host = address;
+            string prefix = Uri.UriSchemeHttp + Uri.SchemeDelimiter;
+            if (host.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
+                host = host.Substring(prefix.Length);
+            int end = host.IndexOfAny(new char[] { ':', '/' });
+            return end >= 0 ? host.Substring(0, end) : host;
         }
 
         internal string GetErrorString(int errorCode)
