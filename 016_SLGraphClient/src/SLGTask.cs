@@ -53,8 +53,7 @@ namespace SLGraphClient
 	            }    
 			}
             // This is the identifying XML, a Task element with a Task attribute holding the name,
-            // that goes with every request. It is built once and not rebuilt when SetConfiguration
-            // changes _name.
+            // that goes with every request. It is rebuilt when SetConfiguration changes _name.
             XmlDocument xmlDoc = new XmlDocument();
             XmlHelper.AppendAttribute(xmlDoc.AppendChild(xmlDoc.CreateElement(XmlTags.Task)), XmlTags.Task, _name);
             
@@ -110,6 +109,9 @@ namespace SLGraphClient
                 }
 
                 _name = taskName;
+                XmlDocument xmlDoc = new XmlDocument();
+                XmlHelper.AppendAttribute(xmlDoc.AppendChild(xmlDoc.CreateElement(XmlTags.Task)), XmlTags.Task, _name);
+                _xmlObjString = XmlHelper.WriteToString(xmlDoc);
 
                 return 0;
             }
@@ -134,8 +136,13 @@ namespace SLGraphClient
             try
             {
                 _errorInfo.Clear();
-                // The list is emptied before the request is sent, so a failed request or an
-                // exception leaves the task with no graphs.
+                // The graphs are detached and the list is emptied before the request is sent, so a
+                // failed request or an exception leaves the task with no graphs.
+                foreach (SLGGraph g in _graphs)
+                {
+                    g.SetTask(null);
+                    g.GraphDependencies.Clear();
+                }
                 _graphs.Clear();
                 String respond = "";
                 XmlDocument xmlDoc1 = new XmlDocument();

@@ -58,6 +58,15 @@ namespace SLGraphClient.Tests
         }
 
         [Fact]
+        public void AddressWithSchemeAndPortConnects()
+        {
+            SLGScheduler s = new SLGScheduler();
+            Assert.Equal(0, s.ConnectWithException("http://" + StandIn.Address + ":8732"));
+            Assert.True(s.IsConnected);
+            s.Disconnect();
+        }
+
+        [Fact]
         public void ServerThatIsNotThereFails()
         {
             SLGScheduler s = new SLGScheduler();
@@ -236,6 +245,24 @@ namespace SLGraphClient.Tests
             Assert.Equal(0, task.SetConfiguration(name + "x"));
             Assert.Equal(0, s.DeleteTask(name + "x"));
             Assert.Null(g1.Task);
+            s.Disconnect();
+        }
+
+        /// <summary>
+        /// Requests made after a task is renamed reach it under its new name.
+        /// </summary>
+        [Fact]
+        public void RenamedTaskTakesGraphs()
+        {
+            SelreNix server;
+            SLGScheduler s = Connect(out server);
+            string name = Unique("task");
+            SLGTask task; SLGGraph graph;
+            Assert.Equal(0, s.CreateTask(name, out task));
+            Assert.Equal(0, task.SetConfiguration(name + "x"));
+            Assert.Equal(0, server.CreateGraph(Unique("g"), out graph));
+            Assert.Equal(0, task.AddGraph(graph));
+            Assert.Equal(0, s.DeleteTask(name + "x"));
             s.Disconnect();
         }
 
