@@ -136,8 +136,8 @@ namespace RemultiplexerSimpleNS
 
         /// <summary>
         /// Processing graph and task names are _cGraphPrefix + App.s_remuxerInd + this infix +
-        /// program index, e.g. "SLMultiplexer0_NR_3". The "delete all" and "start all" methods find
-        /// them by the infix alone.
+        /// program index, e.g. "SLMultiplexer0_NR_3". The "delete all", "start all" and "stop all"
+        /// methods find them by prefix, index and infix.
         /// </summary>
         private const string _cNRPrefix = "_NR_";
         private const string _cVPPrefix = "_VP_";
@@ -1153,10 +1153,8 @@ namespace RemultiplexerSimpleNS
                                                 if (splicerPIDNode != null)
                                                 {
                                                     // The splicer's first Param receives the program
-                                                    // index. The attribute is created through the
-                                                    // template document, xmlDoc, but is attached to a
-                                                    // node of splicerConfigXmlDoc.
-                                                    XmlHelper.AppendAttribute(xmlDoc, splicerPIDNode, "Value", pid.ToString());
+                                                    // index.
+                                                    XmlHelper.AppendAttribute(splicerConfigXmlDoc, splicerPIDNode, "Value", pid.ToString());
                                                     splicerEnum.Current.SetConfiguration(GetFormattedConfig(splicerConfigXmlDoc));
                                                 }
                                             }
@@ -1277,7 +1275,8 @@ namespace RemultiplexerSimpleNS
                                             pids.Add(substreamEnum.Current.PID);
                                             streamInfos.Add(substreamEnum.Current.StreamInfo);
                                             streamLangs.Add(substreamEnum.Current.Language);
-                                            if (!string.IsNullOrEmpty(substreamEnum.Current.EncodeConfig))
+                                            // An empty Settings element ("<Settings />") counts as no encode config.
+                                            if (!string.IsNullOrEmpty(substreamEnum.Current.EncodeConfig) && substreamEnum.Current.EncodeConfig.Contains("<Settings>"))
                                             {
                                                 string encodeSettingsString = substreamEnum.Current.EncodeConfig;
                                                 // Keeps only the text inside the outer <Settings>
@@ -1285,6 +1284,10 @@ namespace RemultiplexerSimpleNS
                                                 encodeSettingsString = encodeSettingsString.Substring(encodeSettingsString.IndexOf("<Settings>") + 10);
                                                 encodeSettingsString = encodeSettingsString.Substring(0, encodeSettingsString.LastIndexOf("</Settings>"));
                                                 streamEncoderConfigs.Add(encodeSettingsString);
+                                            }
+                                            else
+                                            {
+                                                streamEncoderConfigs.Add(string.Empty);
                                             }
                                         }
                                     }
@@ -1356,9 +1359,9 @@ namespace RemultiplexerSimpleNS
         }
 
         /// <summary>
-        /// streamEncoderConfigs gets an entry only for substreams with a non-empty encode config.
-        /// Its indexes can therefore fall out of step with streamInfos, and the try/catch around
-        /// the lookup falls back to the encoder type defaults when the index is past the end.
+        /// streamEncoderConfigs has one entry per kept substream, empty when it has no encode
+        /// config, so its indexes match streamInfos. An empty entry, or a failed lookup, falls back
+        /// to the encoder type defaults.
         /// </summary>
         private void CreateVPGraphInternal(uint pid, List<uint> outputPids, List<int> streamInfos, List<string> streamLangs,
             int subtitleStreamsCount, int audioStreamsCount, uint outputProgramPid,
@@ -1417,7 +1420,7 @@ namespace RemultiplexerSimpleNS
                                     string.Format("{0}", c_AudioPIDBase + j));
                                 XmlHelper.AppendAttribute(xmlDoc, streamNode, "Use", "1");
                                 XmlHelper.AppendAttribute(xmlDoc, streamNode, "Type", "Audio");
-                                XmlHelper.AppendAttribute(xmlDoc, streamNode, "Language", streamLangs[index + j]);
+                                XmlHelper.AppendAttribute(xmlDoc, streamNode, "Language", streamLangs[index]);
                                 index++;
                             }
                             for (int j = 0; j < subtitleStreamsCount; j++)
@@ -1739,11 +1742,10 @@ namespace RemultiplexerSimpleNS
                 List<string> deletedGraphNames = new List<string>();
                 while (graphsEnum.MoveNext())
                 {
-                    // Matches graphs of every remuxer instance, because the remuxer index comes
-                    // before the infix.
-                    if (graphsEnum.Current.Name.Contains(_cNRPrefix) ||
-                        graphsEnum.Current.Name.Contains(_cVPPrefix) ||
-                        graphsEnum.Current.Name.Contains(_cSplicerPrefix))
+                    // Matches only graphs of this remuxer instance.
+                    if (graphsEnum.Current.Name.StartsWith(string.Format("{0}{1}{2}", _cGraphPrefix, App.s_remuxerInd, _cNRPrefix)) ||
+                        graphsEnum.Current.Name.StartsWith(string.Format("{0}{1}{2}", _cGraphPrefix, App.s_remuxerInd, _cVPPrefix)) ||
+                        graphsEnum.Current.Name.StartsWith(string.Format("{0}{1}{2}", _cGraphPrefix, App.s_remuxerInd, _cSplicerPrefix)))
                     {
                         deletedGraphNames.Add(graphsEnum.Current.Name);
                     }
@@ -1772,9 +1774,9 @@ namespace RemultiplexerSimpleNS
             IEnumerator<SLGTask> taskEnum = _schedulerDesc.Scheduler.GetTasksEnumerator();
             while (taskEnum.MoveNext())
             {
-                if (taskEnum.Current.Name.Contains(_cNRPrefix) || 
-                    taskEnum.Current.Name.Contains(_cVPPrefix) ||
-                    taskEnum.Current.Name.Contains(_cSplicerPrefix))
+                if (taskEnum.Current.Name.StartsWith(string.Format("{0}{1}{2}", _cGraphPrefix, App.s_remuxerInd, _cNRPrefix)) ||
+                    taskEnum.Current.Name.StartsWith(string.Format("{0}{1}{2}", _cGraphPrefix, App.s_remuxerInd, _cVPPrefix)) ||
+                    taskEnum.Current.Name.StartsWith(string.Format("{0}{1}{2}", _cGraphPrefix, App.s_remuxerInd, _cSplicerPrefix)))
                 {
                     deletedNames.Add(taskEnum.Current.Name);
                 }
@@ -1803,9 +1805,9 @@ namespace RemultiplexerSimpleNS
             IEnumerator<SLGTask> taskEnum = _schedulerDesc.Scheduler.GetTasksEnumerator();
             while (taskEnum.MoveNext())
             {
-                if (taskEnum.Current.Name.Contains(_cNRPrefix) ||
-                    taskEnum.Current.Name.Contains(_cVPPrefix) ||
-                    taskEnum.Current.Name.Contains(_cSplicerPrefix))
+                if (taskEnum.Current.Name.StartsWith(string.Format("{0}{1}{2}", _cGraphPrefix, App.s_remuxerInd, _cNRPrefix)) ||
+                    taskEnum.Current.Name.StartsWith(string.Format("{0}{1}{2}", _cGraphPrefix, App.s_remuxerInd, _cVPPrefix)) ||
+                    taskEnum.Current.Name.StartsWith(string.Format("{0}{1}{2}", _cGraphPrefix, App.s_remuxerInd, _cSplicerPrefix)))
                 {
                     deletedNames.Add(taskEnum.Current.Name);
                 }
@@ -1832,9 +1834,9 @@ namespace RemultiplexerSimpleNS
             IEnumerator<SLGTask> taskEnum = _schedulerDesc.Scheduler.GetTasksEnumerator();
             while (taskEnum.MoveNext())
             {
-                if (taskEnum.Current.Name.Contains(_cNRPrefix) ||
-                    taskEnum.Current.Name.Contains(_cVPPrefix) ||
-                    taskEnum.Current.Name.Contains(_cSplicerPrefix))
+                if (taskEnum.Current.Name.StartsWith(string.Format("{0}{1}{2}", _cGraphPrefix, App.s_remuxerInd, _cNRPrefix)) ||
+                    taskEnum.Current.Name.StartsWith(string.Format("{0}{1}{2}", _cGraphPrefix, App.s_remuxerInd, _cVPPrefix)) ||
+                    taskEnum.Current.Name.StartsWith(string.Format("{0}{1}{2}", _cGraphPrefix, App.s_remuxerInd, _cSplicerPrefix)))
                 {
                     deletedNames.Add(taskEnum.Current.Name);
                 }
@@ -2952,8 +2954,8 @@ namespace RemultiplexerSimpleNS
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
-                // Gives "SLMultiplexer{index}_Graph". GetWorkingGraph finds it again by the
-                // "SLMultiplexer{index}" prefix alone.
+                // Gives "SLMultiplexer{index}_Graph". GetWorkingGraph finds it again by this
+                // name.
                 _workingGraphName = string.Format("{0}{1}_{2}", _cGraphPrefix, App.s_remuxerInd, "Graph");
                 server.UpdateGraphs();
                 SLGGraph workingGraph;
@@ -3102,9 +3104,8 @@ namespace RemultiplexerSimpleNS
                 while (graphEnum.MoveNext())
                 {
                     SLGGraph graph = graphEnum.Current as SLGGraph;
-                    // The first graph whose name contains the prefix wins, and this includes
-                    // processing graphs such as "SLMultiplexer0_NR_3".
-                    if (graph != null && graph.Name.Contains(string.Format("{0}{1}", _cGraphPrefix, App.s_remuxerInd)))
+                    // Only the graph named as CreateWorkingGraph names it is taken.
+                    if (graph != null && graph.Name == string.Format("{0}{1}_{2}", _cGraphPrefix, App.s_remuxerInd, "Graph"))
                     {
                         _workingGraphName = graph.Name;
                         _workingGraph = graph;
@@ -3345,7 +3346,7 @@ namespace RemultiplexerSimpleNS
         public void SetOutputDeviceConfiguration(string graphName, string deviceName, string configuration)
         {
             SLGOutputDevice outputDevice;
-            GetOutputDeviceByName(_workingGraphName, deviceName, out outputDevice);
+            GetOutputDeviceByName(graphName, deviceName, out outputDevice);
             if (outputDevice != null)
             {
                 if (outputDevice.SetConfiguration(outputDevice.Name, outputDevice.DeviceType, configuration) != HR.S_OK)
