@@ -70,12 +70,12 @@ namespace TableManagerDynamicInfoSource
 
                 try
                 {
-                    // If this throws, the scores stay empty and are parsed as one period scoring
-                    // 0, resetting the shown scores.
+                    // If this throws, the poll is skipped and the shown scores are kept.
                     _tableMgr.GetTeamsGoals(out team1Score, out team2Score);
                 }
                 catch
                 {
+                    return;
                 }
             }
             
