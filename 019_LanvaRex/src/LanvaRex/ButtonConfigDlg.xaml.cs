@@ -276,7 +276,7 @@ namespace LanvaRex
                     // relative image path into an absolute one, based on the current directory.
                     dlg.FileName = ButtonImageFileName.Replace(System.IO.Path.AltDirectorySeparatorChar,
                         System.IO.Path.DirectorySeparatorChar);
-                    dlg.InitialDirectory = System.IO.Path.GetFullPath(System.IO.Path.GetDirectoryName(ButtonImageFileName));
+                    dlg.InitialDirectory = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(ButtonImageFileName));
                 }
                 bool? res = dlg.ShowDialog();
                 if (res.HasValue && res.Value==true)
