@@ -19,6 +19,7 @@ namespace LanvaRex
     [MarshalAs(UnmanagedType.FunctionPtr)]
     public BrowseCallBackProc callback;
     public IntPtr lparam;
+    public Int32 image;
   }
 
   /// <summary>
