@@ -289,10 +289,11 @@ namespace LanvaRex
 
             if (oldColumnCount < columnCount)
             {
-                // New columns get a button for every row of the new row count.
+                // New columns get a button for every row kept from the old row count. New rows are
+                // filled below.
                 for (int column = oldColumnCount; column < columnCount; column++)
                 {
-                    for (int row = 0; row < rowCount; row++)
+                    for (int row = 0; row < Math.Min(rowCount, oldRowCount); row++)
                     {
                         OnAirButtonCtrl btn = new OnAirButtonCtrl(_settingsMgr, _generalOptions, _gpiMgr);
                         btn.ButtonName = String.Format(DefaultBtnName, column + 1, row + 1);
