@@ -25,10 +25,9 @@ namespace LanvaRex
                 // Only assignments through this wrapper repaint btnViewStates. A binding or a
                 // direct SetValue on HaveErrorsProperty changes the value without changing the
                 // brush.
-                SetValue(HaveErrorsProperty, value); 
-
                 if (this.Dispatcher.CheckAccess())
                 {
+                    SetValue(HaveErrorsProperty, value);
                     if (_generalOptions != null)
                     {
                         if (value)
@@ -39,11 +38,11 @@ namespace LanvaRex
                 }
                 else
                 {
-                    // Only the brush change is marshalled to the UI thread; SetValue above has
-                    // already run on the calling thread.
+                    // Both the value and the brush change are marshalled to the UI thread.
                     Dispatcher.BeginInvoke(
                         new Action(() => 
                         {
+                            SetValue(HaveErrorsProperty, value);
                             if (value)
                                 btnViewStates.Background = _generalOptions.BtnErrorBrush;
                             else
@@ -397,6 +396,9 @@ namespace LanvaRex
             }
             catch
             {
+                // Disconnect acts only while Connected is set; it stops and releases the
+                // communicators already made, and clears Connected again.
+                Connected = true;
                 Disconnect();
                 throw;
             }
@@ -678,13 +680,13 @@ namespace LanvaRex
         /// </summary>
         private void btn_Click(object sender, RoutedEventArgs e)
         {
-            if (BtnOptions.UseDblClick == false)
+            if (BtnOptions == null || BtnOptions.UseDblClick == false)
                 Start();
         }
 
         private void btnStart_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            if (BtnOptions.UseDblClick)
+            if (BtnOptions != null && BtnOptions.UseDblClick)
                 Start();
         }
 
@@ -766,7 +768,7 @@ namespace LanvaRex
         /// </summary>
         public void Save(XmlElement element)
         {
-            if (element == null)
+            if (element == null || BtnOptions == null)
                 return;
 
             BtnOptions.Save(element);
@@ -778,7 +780,7 @@ namespace LanvaRex
         /// </summary>
         public void Load(XmlElement element)
         {
-            if (element == null)
+            if (element == null || BtnOptions == null)
                 return;
 
             BtnOptions.Load(element);
