@@ -186,8 +186,8 @@ namespace LanvaRex
         }
 
         /// <summary>
-        /// Splits on newline. When a separator is present, text after the last one is dropped, so
-        /// "a\nb" yields only "a". Text with no separator is kept whole. cmd must not be null.
+        /// Splits on newline. Text after the last separator is kept as a final entry, so
+        /// "a\nb" yields "a" and "b". Text with no separator is kept whole. cmd must not be null.
         /// </summary>
         private void ParseCmd(string cmd)
         {
@@ -200,6 +200,8 @@ namespace LanvaRex
                     _parsedCmdLst.Add(cmd.Substring(start, end - start));
                     start = end + _sSeparatorStr.Length;
                 }
+                if (start < cmd.Length)
+                    _parsedCmdLst.Add(cmd.Substring(start));
             }
             else
                 _parsedCmdLst.Add(cmd);
@@ -218,8 +220,8 @@ namespace LanvaRex
             foreach (string currCmd in _parsedCmdLst)
             {
                 // The text "Setting.MirrorListenDisable" also contains "Setting.MirrorListen", so
-                // the first such line of either kind counts as the MirrorListen entry.
-                if (!hasMirrorListing && currCmd.Contains("Setting.MirrorListen"))
+                // Disable lines are excluded from the MirrorListen entry.
+                if (!hasMirrorListing && currCmd.Contains("Setting.MirrorListen") && !currCmd.Contains("Setting.MirrorListenDisable"))
                 {
                     string[] subs = currCmd.Split(' ');
                     if (subs.Length == 2)
@@ -229,8 +231,11 @@ namespace LanvaRex
                     }
                     hasMirrorListing = true;
                 }
-                // MirrorListenDisable is used only after mirror-listen was turned on by an earlier
-                // line. There, "1" makes the client read-only.
+            }
+            foreach (string currCmd in _parsedCmdLst)
+            {
+                // MirrorListenDisable is used only when mirror-listen is on, wherever its line
+                // stands. There, "1" makes the client read-only.
                 if (isMirrorListing && !hasMirrorListingDisable && currCmd.Contains("Setting.MirrorListenDisable"))
                 {
                     string[] subs = currCmd.Split(' ');
@@ -285,13 +290,15 @@ namespace LanvaRex
         }
 
         /// <summary>
-        /// Clears without taking the lock, so it can race with the update thread's loop over the
-        /// list.
+        /// Clears under the same lock as the update thread's loop over the list.
         /// </summary>
         public void clearRequestedStates()
         {
             if (_requestsLst != null)
-                _requestsLst.Clear();
+                lock (_requestsLst)
+                {
+                    _requestsLst.Clear();
+                }
         }
 
         /// <summary>
@@ -416,9 +423,9 @@ namespace LanvaRex
         private void stopFromOnAirThread()
         {
             _fromThreadStopEvent.Set();
-            // Join(-1) waits with no timeout and returns only true, so Abort is never reached.
-            // Calling this from the UI thread blocks until the worker ends.
-            if (_fromOnAirThread != null && !_fromOnAirThread.Join(-1))
+            // Join waits up to _sThreadWaitTime, then the worker is aborted, so a worker blocked
+            // on the UI thread cannot hang a caller on that thread.
+            if (_fromOnAirThread != null && !_fromOnAirThread.Join(_sThreadWaitTime))
             {
                 _fromOnAirThread.Abort();
             }
@@ -429,7 +436,7 @@ namespace LanvaRex
         private void stopUpdateOnAirThread()
         {
             _updateThreadStopEvent.Set();
-            if (_onAirUpdateThread != null && !_onAirUpdateThread.Join(-1))
+            if (_onAirUpdateThread != null && !_onAirUpdateThread.Join(_sThreadWaitTime))
             {
                 _onAirUpdateThread.Abort();
             }
@@ -593,11 +600,12 @@ namespace LanvaRex
         {
             string hostname = _onAirSettings.HostName;
             int msgCount;
-            SLMSErrorCode errorCode;
-            int resultCode;
+            SLMSErrorCode errorCode = SLMSErrorCode.mcSuccess;
+            int resultCode = 0;
             do
             {
                 msgCount = 0;
+                bool failed = false;
                 // Sending while holding the lock blocks addRequest and removeRequest until the
                 // whole pass is sent.
                 if (_msQueue != null && _requestsLst != null)
@@ -613,11 +621,13 @@ namespace LanvaRex
                             _lastResultCode = resultCode;
                             if (errorCode != SLMSErrorCode.mcSuccess || resultCode != 0)
                             {
-                                communicationErrorHandler(errorCode, resultCode);
+                                failed = true;
                                 break;
                             }
                         }
                     }
+                    if (failed)
+                        communicationErrorHandler(errorCode, resultCode);
                 }
             } while (!_updateThreadStopEvent.WaitOne(_sOnAirUpdateTimeout, false));
         }
