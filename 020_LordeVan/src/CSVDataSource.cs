@@ -139,16 +139,17 @@ namespace LordeVan
       {
          try
          {
-            // The file is overwritten in the chosen code page. Fields are written as they are
-            // held, without adding quotes.
+            // The file is overwritten in the chosen code page. A field that holds a separator or
+            // a text separator is quoted with the text separator, doubling those inside, as
+            // ParseRow reads it back.
             using( StreamWriter file = new StreamWriter( path, false, Encoding.GetEncoding( CodePage ) ) )
             {
                if( Columns.Length > 0 )
                {
-                     string headersRow = Columns[0].Header;
+                     string headersRow = QuoteField( Columns[0].Header );
                      for( int i = 1; i < Columns.Length; i++ )
                      {
-                        headersRow = headersRow + Separator.ToString() + Columns[i].Header;
+                        headersRow = headersRow + Separator.ToString() + QuoteField( Columns[i].Header );
                      }
                      file.WriteLine( headersRow );
                }
@@ -157,12 +158,12 @@ namespace LordeVan
                {
                   if( fields.Length > 0 )
                   {
-                     string row = fields[0];
+                     string row = QuoteField( fields[0] );
                      // Each row writes Columns.Length fields, which UpdateData's padding provides.
                      // Any exception makes Export return false.
                      for( int i = 1; i < Columns.Length; i++ )
                      {
-                        row = row + Separator.ToString() + fields[i];
+                        row = row + Separator.ToString() + QuoteField( fields[i] );
                      }
                      file.WriteLine( row );
                   }
@@ -344,6 +345,16 @@ namespace LordeVan
          }
 
          return fields;
+      }
+
+      private string QuoteField( string field )
+      {
+         if( ( field == null ) || ( ( field.IndexOf( Separator ) < 0 ) && ( field.IndexOf( TextSeparator ) < 0 ) ) )
+         {
+            return field;
+         }
+
+         return TextSeparator.ToString() + field.Replace( TextSeparator.ToString(), new string( TextSeparator, 2 ) ) + TextSeparator.ToString();
       }
 
       private string TrimQuotes( string str )
