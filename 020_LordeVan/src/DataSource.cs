@@ -51,7 +51,10 @@ namespace LordeVan
 				_selectedRow = (string[])dataSource.SelectedRow.Clone();
 			else
 				_selectedRow = null;
-			Columns = (ColumnDescription[])dataSource.Columns.Clone();
+			if (dataSource.Columns != null)
+				Columns = (ColumnDescription[])dataSource.Columns.Clone();
+			else
+				Columns = null;
 			if (dataSource.Rows != null)
 				Rows = new List<string[]>(dataSource.Rows);
 		}

@@ -58,6 +58,28 @@ namespace LordeVan.Tests
 		}
 
 		[Fact]
+		public void ExportedCsvReadsBackWithTheSameFields()
+		{
+			string csv = Path.Combine(_dir, "people.csv");
+			File.WriteAllText(csv, "Name;Title\n\"Anna; A.\";\"The \"\"Host\"\"\"\n", Encoding.UTF8);
+			CSVDataSource source = new CSVDataSource("People", csv, Encoding.UTF8.CodePage, ';', '"');
+			string copy = Path.Combine(_dir, "copy.csv");
+			Assert.True(source.Export(copy));
+			CSVDataSource exported = new CSVDataSource("Copy", copy, Encoding.UTF8.CodePage, ';', '"');
+			Assert.Equal(new[] { "Anna; A.", "The \"Host\"" }, exported.Rows.Single());
+		}
+
+		[Fact]
+		public void EmptyCsvSourceIsTakenIntoTheProject()
+		{
+			string csv = Path.Combine(_dir, "empty.csv");
+			File.WriteAllText(csv, "");
+			DataSourcesCollection sources = new DataSourcesCollection();
+			sources.SetDataSources(new DataSource[] { new CSVDataSource("Empty", csv, Encoding.UTF8.CodePage, ';', '"') });
+			Assert.Equal(1, sources.Count);
+		}
+
+		[Fact]
 		public void TimerCountsDownToItsStopAndRewindsWhenAutoReset()
 		{
 			using (new MainForm(null))
