@@ -70,9 +70,8 @@ namespace LordeVan
 		}
 
 		/// <summary>
-		/// Each row's first cell holds a timer name, and list item i mirrors Rows[i]. That holds
-		/// only while the list has not been re-sorted, because the index is reused for the list
-		/// item.
+		/// Each row's first cell holds a timer name, and the list item showing a row holds that
+		/// row in its Tag, so the item is found by reference whatever the list order.
 		/// </summary>
 		private void Source_RenameTimer(object sender, RenameTimerArgs e)
 		{
@@ -80,12 +79,15 @@ namespace LordeVan
 			if (DataSource.GetHeadersCount() < 1)
 				return;
 			DataSource.Path = e.NewName;
-			int i = 0;
 			foreach (string[] row in DataSource.Rows)
 			{
 				if (row[0] == e.OldName)
-					row[0] = _dataListView.Items[i].Text = e.NewName;
-				i++;
+				{
+					row[0] = e.NewName;
+					foreach (ListViewItem item in _dataListView.Items)
+						if (item.Tag == row)
+							item.Text = e.NewName;
+				}
 			}
 		}
 
@@ -136,23 +138,28 @@ namespace LordeVan
 			}
 			if (DataSource is TimerDataSource)
 				_addRowButton.Enabled = (_dataListView.Items.Count != MainForm.Project._Timers.Count);
+			int nCol = 0;
 			for (int i = 0; i < nColumns; i++)
 			{
 				// A width of -1 means automatic: the first column fits its header, the others fit
 				// their content.
-				int nWidth = DataSource.GetColumnDescription(i).Width;
+				ColumnDescription widthDescription = DataSource.GetColumnDescription(i);
+				if (widthDescription == null)
+					continue;
+				int nWidth = widthDescription.Width;
 				if (nWidth == -1)
 				{
-					if (i == 0)
-						_dataListView.AutoResizeColumn(i, ColumnHeaderAutoResizeStyle.HeaderSize);
+					if (nCol == 0)
+						_dataListView.AutoResizeColumn(nCol, ColumnHeaderAutoResizeStyle.HeaderSize);
 					else
-						_dataListView.AutoResizeColumn(i, ColumnHeaderAutoResizeStyle.ColumnContent);
+						_dataListView.AutoResizeColumn(nCol, ColumnHeaderAutoResizeStyle.ColumnContent);
 				}
 				else
 				{
-					_dataListView.AutoResizeColumn(i, ColumnHeaderAutoResizeStyle.None);
-					_dataListView.Columns[i].Width = nWidth;
+					_dataListView.AutoResizeColumn(nCol, ColumnHeaderAutoResizeStyle.None);
+					_dataListView.Columns[nCol].Width = nWidth;
 				}
+				nCol++;
 			}
 		}
 
