@@ -49,9 +49,9 @@ namespace LordeVan.DataSources
                 _valuesPanel.RowCount = count + 1;
                 AddValueRow(0, null);
 
-                // Assumes at least one timer is not yet used; otherwise the list is empty and
-                // index 0 is out of range.
-                _comboBox.SelectedIndex = 0;
+                // The list is empty when every timer is already used, so nothing is selected then.
+                if (_comboBox.Items.Count > 0)
+                    _comboBox.SelectedIndex = 0;
 
                 _valuesPanel.RowStyles.Add(new RowStyle(SizeType.Percent));
             }
