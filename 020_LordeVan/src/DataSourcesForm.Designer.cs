@@ -31,6 +31,10 @@ namespace LordeVan
         private Button _addTimerButton;
         private ToolStripMenuItem addTimerToolStripMenuItem;
 
+        // Modify writes into the project's own sources; Cancel runs these, newest first, to put
+        // the old settings back.
+        private List<MethodInvoker> _undoModify = new List<MethodInvoker>();
+
         public DataSourcesForm()
         {
             this.InitializeComponent();
@@ -71,6 +75,9 @@ namespace LordeVan
 
         void DataSourcesForm_FormClosing(object sender, FormClosingEventArgs e)
         {
+            if (DialogResult != DialogResult.OK)
+                foreach (MethodInvoker undo in _undoModify)
+                    undo();
             FormSerializer.SaveForm(Program.SLRegistryKey + @"\DataSourcesForm", this);
             FormSerializer.SaveListView(Program.SLRegistryKey + @"\DataSourcesForm\DataSourcesListView", _sourcesListView);
         }
@@ -218,6 +225,8 @@ namespace LordeVan
 
                         if (!alreadyExists)
                         {
+                            string name = directoryDataSource.Name, path = directoryDataSource.Path, filter = directoryDataSource.Filter;
+                            _undoModify.Insert(0, delegate { directoryDataSource.Name = name; directoryDataSource.Path = path; directoryDataSource.Filter = filter; });
                             directoryDataSource.Name = directoryDataSourceForm.DataSourceName;
                             directoryDataSource.Path = directoryDataSourceForm.Path;
                             directoryDataSource.Filter = directoryDataSourceForm.Filter;
@@ -256,6 +265,10 @@ namespace LordeVan
 
                         if (!alreadyExists)
                         {
+                            string name = csvDataSource.Name, path = csvDataSource.Path;
+                            int codePage = csvDataSource.CodePage;
+                            char separator = csvDataSource.Separator, textSeparator = csvDataSource.TextSeparator;
+                            _undoModify.Insert(0, delegate { csvDataSource.Name = name; csvDataSource.Path = path; csvDataSource.CodePage = codePage; csvDataSource.Separator = separator; csvDataSource.TextSeparator = textSeparator; });
                             csvDataSource.Name = csvDataSourceForm.DataSourceName;
                             csvDataSource.Path = csvDataSourceForm.Path;
                             csvDataSource.CodePage = csvDataSourceForm.CodePage;
@@ -294,6 +307,8 @@ namespace LordeVan
 
                         if (!alreadyExists)
                         {
+                            string name = csvDataSource.Name, path = csvDataSource.Path;
+                            _undoModify.Insert(0, delegate { csvDataSource.Name = name; csvDataSource.Path = path; });
                             csvDataSource.Name = csvDataSourceForm.DataSourceName;
                             csvDataSource.Path = csvDataSourceForm.Path;
 
