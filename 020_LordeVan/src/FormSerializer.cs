@@ -72,7 +72,7 @@ namespace LordeVan
                 using (MemoryStream me = new MemoryStream())
                 {
                     dockPanel.SaveAsXml(me, UnicodeEncoding.Unicode);
-                    subKey.SetValue("Configuration", UnicodeEncoding.Unicode.GetString(me.GetBuffer()));
+                    subKey.SetValue("Configuration", UnicodeEncoding.Unicode.GetString(me.ToArray()));
                 }
             }
             return true;
