@@ -48,7 +48,7 @@ namespace LordeVan
                         FileInfo taskFile = new FileInfo(taskName);
                         if (taskFile.Exists)
                         {
-                            _Task = taskName;
+                            _Task = taskFile.FullName;
                             IsTaskFile = true;
                         }
                         else
