@@ -169,13 +169,20 @@ using System.Xml;
             }
             List.Clear();
             // The list is rebuilt in _pageNames order, each name looked up in the snapshot; pages
-            // whose names are not in _pageNames are not put back.
+            // whose names are not in _pageNames follow in their previous order.
             foreach (string name in _pageNames)
             {
-                List.Add(Array.Find(pages, delegate(TitlesPage s)
+                TitlesPage found = Array.Find(pages, delegate(TitlesPage s)
                 {
                     return s.Name == name;
-                }));
+                });
+                if ((found != null) && !List.Contains(found))
+                    List.Add(found);
+            }
+            foreach (TitlesPage page in pages)
+            {
+                if (!List.Contains(page))
+                    List.Add(page);
             }
         }
 
