@@ -247,9 +247,16 @@ namespace LordeVan
 		private void _page_RunningStateChanged(object sender, EventArgs e)
 		{
 			TitlesPage page = sender as TitlesPage;
-			// The row is found by its display text rather than by Tag, so this relies on page
-			// names being distinct within the list.
-			ListViewItem item = _pagesListView.FindItemWithText(page.Name);
+			// The row is found by its Tag, so rows whose names share a prefix are not confused.
+			ListViewItem item = null;
+			foreach (ListViewItem candidate in _pagesListView.Items)
+			{
+				if (candidate.Tag == page)
+				{
+					item = candidate;
+					break;
+				}
+			}
 			// Bit 1 marks broadcast and bit 2 marks preview, giving an _icons index from 0 to 3.
 			// Slot 0 is never filled.
 			int iconIndex = 0;
@@ -435,7 +442,7 @@ namespace LordeVan
 		{
 			// Every open pages window subscribes to the same actions, so a shortcut reaches all of
 			// them and only the active one acts.
-			if (!IsActivated)
+			if (!IsActivated || MainForm.Project.SelectedTemplate == null)
 			{
 				return;
 			}
@@ -508,7 +515,7 @@ namespace LordeVan
 
 		private void _broadcastButton_Click(object sender, EventArgs e)
 		{
-			if (!IsActivated && _pagesListView.SelectedItems.Count == 0)
+			if (!IsActivated || _pagesListView.SelectedItems.Count == 0)
 			{
 				return;
 			}
@@ -522,7 +529,7 @@ namespace LordeVan
 
 		private void _stopBrocastButton_Click(object sender, EventArgs e)
 		{
-			if (!IsActivated && _pagesListView.SelectedItems.Count == 0)
+			if (!IsActivated || _pagesListView.SelectedItems.Count == 0)
 			{
 				return;
 			}
@@ -541,7 +548,7 @@ namespace LordeVan
 
 		private void _previewButton_Click(object sender, EventArgs e)
 		{
-			if (!IsActivated && _pagesListView.SelectedItems.Count == 0)
+			if (!IsActivated || _pagesListView.SelectedItems.Count == 0)
 			{
 				return;
 			}
@@ -557,7 +564,7 @@ namespace LordeVan
 
 		private void _stopPreviewButton_Click(object sender, EventArgs e)
 		{
-			if (!IsActivated && _pagesListView.SelectedItems.Count == 0)
+			if (!IsActivated || _pagesListView.SelectedItems.Count == 0)
 			{
 				return;
 			}
