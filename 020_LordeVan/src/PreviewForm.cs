@@ -388,8 +388,13 @@ namespace LordeVan
         private void _startBroadcastButton_Click(object sender, EventArgs e)
         {
             // Only one template is on air at a time: any current one is stopped before the
-            // selected one starts. If nothing is selected, no event fires and the buttons keep
-            // their state.
+            // selected one starts. If nothing is selected, the template on air keeps playing and
+            // the buttons keep their state.
+            if (MainForm.Project.SelectedTemplate == null)
+            {
+                return;
+            }
+
             if (_broadcastingTemplate != null)
             {
                 _broadcastingTemplate.Stop(ViewMode.Broadcast);
