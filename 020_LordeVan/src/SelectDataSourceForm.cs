@@ -85,10 +85,10 @@ namespace LordeVan
 					if (0 <= this._titleElement.SourceColumn && this._titleElement.SourceColumn < this._columnComboBox.Items.Count)
 						this._columnComboBox.SelectedIndex = this._titleElement.SourceColumn;
 					else
-						this._columnComboBox.SelectedIndex = 0;
+						this._columnComboBox.SelectedIndex = this._columnComboBox.Items.Count > 0 ? 0 : -1;
 				}
 				else
-					this._columnComboBox.SelectedIndex = 0;
+					this._columnComboBox.SelectedIndex = this._columnComboBox.Items.Count > 0 ? 0 : -1;
 			}
 			else
 			{
