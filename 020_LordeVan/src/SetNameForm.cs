@@ -69,8 +69,8 @@ namespace LordeVan
 			}
 			else
 			{
-				// A name the list view finds counts as a duplicate.
-				if (this.ObjectList.FindItemWithText(this._nameTextBox.Text) == null)
+				// A name equal to an item's name in the list view counts as a duplicate.
+				if (!this.ObjectList.Items.Cast<ListViewItem>().Any(item => item.Text == this._nameTextBox.Text))
 				{
 					this.DialogResult = DialogResult.OK;
 					return;
