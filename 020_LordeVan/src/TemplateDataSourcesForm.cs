@@ -110,6 +110,7 @@ namespace LordeVan
             if (MainForm.Project.DataSources.Count == 0)
             {
                 _dataSources.Clear();
+                UpdateVisibleDataSources();
                 return;
             }
 
