@@ -191,9 +191,10 @@ namespace LordeVan
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            if (disposing && components != null)
+            if (disposing)
             {
-                components.Dispose();
+                if (components != null)
+                    components.Dispose();
                 _template.Dispose();
             }
             base.Dispose(disposing);
