@@ -142,10 +142,15 @@ namespace LordeVan
 
                 this.DataSource = dataSource;
                 this.SourceColumn = column;
-                // The timer map is keyed by source id, so only the first timer element bound to a
-                // source is registered.
-                if (IsTimer && !MainForm.Project._TimerElements.ContainsKey(dataSource.Id))
-                    MainForm.Project._TimerElements.Add(dataSource.Id, this);
+                // As on load, an element bound to a timer source is a timer. The timer map is keyed
+                // by source id, so only the first timer element bound to a source is registered.
+                if (dataSource is DataSources.TimerDataSource)
+                {
+                    IsTimer = true;
+                    TimerName = Name;
+                    if (!MainForm.Project._TimerElements.ContainsKey(dataSource.Id))
+                        MainForm.Project._TimerElements.Add(dataSource.Id, this);
+                }
             }
             return true;
         }
