@@ -125,7 +125,7 @@ namespace LordeVan.Timers
 
         /// <summary>
         /// Runs once the loop has ended, after Pause or close. Every active timer is stopped so
-        /// that its title shows its final state.
+        /// that its title shows its final state, and Add, Remove and Play are offered again.
         /// </summary>
         private void _backgroundWorker_RunWorkerCompleted( object sender, RunWorkerCompletedEventArgs e )
         {
@@ -140,6 +140,10 @@ namespace LordeVan.Timers
                 }
             }
             _timersListView.EndUpdate();
+
+            _addToolStripButton.Enabled = true;
+            _removeToolStripButton.Enabled = _timersListView.SelectedItems.Count > 0;
+            _playToolStripButton.Enabled = nAvailableTimers > 0;
         }
 
         private void _backgroundWorker_DoWork( object sender, DoWorkEventArgs e )
@@ -316,13 +320,13 @@ namespace LordeVan.Timers
 
         private void _pauseToolStripButton_Click( object sender, EventArgs e )
         {
-            // Only requests cancellation. Timers are actually stopped in RunWorkerCompleted once
-            // the loop exits.
+            // Only requests cancellation. Timers are actually stopped, and Add, Remove and Play
+            // offered again, in RunWorkerCompleted once the loop exits.
             _backgroundWorker.CancelAsync();
 
-            _addToolStripButton.Enabled = true;
-            _removeToolStripButton.Enabled = _timersListView.SelectedItems.Count > 0;
-            _playToolStripButton.Enabled = nAvailableTimers > 0;
+            _addToolStripButton.Enabled = !_backgroundWorker.IsBusy;
+            _removeToolStripButton.Enabled = _timersListView.SelectedItems.Count > 0 && !_backgroundWorker.IsBusy;
+            _playToolStripButton.Enabled = nAvailableTimers > 0 && !_backgroundWorker.IsBusy;
             _pauseToolStripButton.Enabled = false;
             _timersPropertyGrid.Enabled = true;
         }
@@ -453,10 +457,11 @@ namespace LordeVan.Timers
 
             // The Pause button being enabled stands for "worker running". Play needs at least one
             // checked timer and no run in progress.
-            _playToolStripButton.Enabled = nAvailableTimers > 0 && !_pauseToolStripButton.Enabled;
+            _playToolStripButton.Enabled = nAvailableTimers > 0 && !_pauseToolStripButton.Enabled && !_backgroundWorker.IsBusy;
 
-            // Started is true only for an active timer while a run is in progress.
-            timer.Started = timer.Active && _pauseToolStripButton.Enabled;
+            // Started is true only for an active timer that has not reached its stop, while a run
+            // is in progress.
+            timer.Started = timer.Active && _pauseToolStripButton.Enabled && !timer.IsStopped;
             _timersListView.Items[e.Index].SubItems[2].Text = timer.Started.ToString();
         }
 
