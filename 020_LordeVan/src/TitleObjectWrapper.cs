@@ -284,7 +284,7 @@ namespace LordeVan
             {
                 _isStopped = true;
                 baseTime += StartEvent.GetTime(mode);
-                sysTime.AddSeconds(StartEvent.GetTime(mode));
+                sysTime = sysTime.AddSeconds(StartEvent.GetTime(mode));
 
                 IEnumerator enumerator = GetElementsEnumerator();
                 enumerator.Reset();
@@ -307,7 +307,7 @@ namespace LordeVan
 
                 // Aborted first so the title plays again from the beginning.
                 _titleObjects[(int)mode].Abort(0);
-                _titleObjects[(int)mode].Start(baseTime + StartEvent.GetTime(mode), 0);
+                _titleObjects[(int)mode].Start(baseTime, 0);
                 enumerator.Reset();
 
                 while (enumerator.MoveNext())
