@@ -980,7 +980,8 @@ namespace LordeVan
         public TitlesTemplate Add(string name)
         {
             TitlesTemplate tml = new TitlesTemplate(_layer, name);
-            _titlesTemplates.Add(tml);
+            lock (_titlesTemplates)
+                _titlesTemplates.Add(tml);
             return tml;
         }
         /// <summary>
@@ -988,13 +989,17 @@ namespace LordeVan
         /// </summary>
         public void Remove(TitlesTemplate tml)
         {
-            _titlesTemplates.Remove(tml);
+            lock (_titlesTemplates)
+                _titlesTemplates.Remove(tml);
             if (MainForm.Project.SelectedTemplate == tml)
                 MainForm.Project.SelectedTemplate = null;
         }
         public IEnumerator<TitlesTemplate> GetEnumerator()
         {
-            return _titlesTemplates.GetEnumerator();
+            // A copy, so the layer's checking thread can enumerate while templates are added or
+            // removed.
+            lock (_titlesTemplates)
+                return new List<TitlesTemplate>(_titlesTemplates).GetEnumerator();
         }
         public bool Contains(TitlesTemplate tml)
         {

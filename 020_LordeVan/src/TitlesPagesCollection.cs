@@ -24,21 +24,24 @@ namespace LordeVan {
         }
 
         public void Add( TitlesPage page ) {
-            _titlesPages.Add(page);
+            lock (_titlesPages)
+                _titlesPages.Add(page);
         }
 
         /// <summary>
         /// index must be between 0 and Count.
         /// </summary>
         public void Insert(int index, TitlesPage page) {
-            _titlesPages.Insert(index, page); 
+            lock (_titlesPages)
+                _titlesPages.Insert(index, page); 
         }
         public void Remove(TitlesPage page) {
             // Stops the page on both preview and broadcast before dropping it. The stops run even
             // if the page is not in this collection.
             page.Stop(ViewMode.Preview);
             page.Stop(ViewMode.Broadcast);
-            _titlesPages.Remove(page);
+            lock (_titlesPages)
+                _titlesPages.Remove(page);
         }
 
         public int Count {
@@ -48,7 +51,10 @@ namespace LordeVan {
         }
 
         public IEnumerator<TitlesPage> GetEnumerator() {
-            return _titlesPages.GetEnumerator();
+            // A copy, so the layer's checking thread can enumerate while pages are added or
+            // removed.
+            lock (_titlesPages)
+                return new List<TitlesPage>(_titlesPages).GetEnumerator();
         }
 
         public bool Contains( TitlesPage page ) {
