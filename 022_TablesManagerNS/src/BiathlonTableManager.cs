@@ -135,9 +135,9 @@ namespace TablesManagerNS
 
       public void LoadRenameInfo()
       {
-         // The set is cleared first so that ReadXml does not merge into rows from an earlier load.
-         // FillRenameDictionary then rebuilds the dictionary from scratch.
-         _renameDataSet.Clear();
+         // The set is reset first, dropping the table of an earlier load, so that ReadXml builds a
+         // fresh table. FillRenameDictionary then rebuilds the dictionary from scratch.
+         _renameDataSet.Reset();
 
          string renameTable = this._dataBaseMgr.executeSelectCommand(string.Format("SELECT * FROM {0}", RenameTableName));
          if(string.IsNullOrEmpty(renameTable))

@@ -123,6 +123,7 @@ namespace TablesManagerNS.Tests
             var manager = new BiathlonTableManager { DataBaseAddress = DataBaseServer.Address(_server.Port) };
             manager.CreateDatabaseMgr();
             manager.LoadRenameInfo();
+            manager.LoadRenameInfo();   // a reload replaces the table
             Assert.Equal("Country", manager.RenameDict["Nation"]);
             manager.LoadDataBase();
 
