@@ -339,8 +339,13 @@ namespace TablesManagerNS
 
             lock (_playersDataSet)
             {
-                // Unlike the other readers, this one does not check Tables.Count. It throws before
+                // Like the other readers, this one checks Tables.Count. It returns nothing before
                 // any players have been loaded.
+                if (_playersDataSet.Tables.Count == 0)
+                {
+                    return;
+                }
+
                 foreach (DataRow dr in _playersDataSet.Tables[0].Rows)
                 {
                     // try add if we didn't
@@ -397,8 +402,13 @@ namespace TablesManagerNS
 
             lock (_teamsDataSet)
             {
-                // Like the name and id lookups below, this assumes LoadTeamInfo has already filled
-                // the set.
+                // Like the name and id lookups below, this returns nothing until LoadTeamInfo has
+                // filled the set.
+                if (_teamsDataSet.Tables.Count == 0)
+                {
+                    return;
+                }
+
                 DataTable dataTable = _teamsDataSet.Tables[0];
                 foreach (DataRow dr in dataTable.Rows)
                 {
@@ -446,6 +456,11 @@ namespace TablesManagerNS
 
             lock(_teamsDataSet)
             {
+                if (_teamsDataSet.Tables.Count == 0)
+                {
+                    return false;
+                }
+
                 DataTable dataTable = _teamsDataSet.Tables[0];
                 foreach (DataRow dr in dataTable.Rows)
                 {
@@ -496,6 +511,11 @@ namespace TablesManagerNS
 
             lock (_teamsDataSet)
             {
+                if (_teamsDataSet.Tables.Count == 0)
+                {
+                    return false;
+                }
+
                 DataTable dataTable = _teamsDataSet.Tables[0];
                 foreach (DataRow dr in dataTable.Rows)
                 {
@@ -528,35 +548,38 @@ namespace TablesManagerNS
             {
                 if (_dataBaseMgr != null)
                 {
-                    // The field is replaced before the lock is taken, so readers that already hold
-                    // the old set keep seeing the old data. If the load throws, the set left
-                    // behind is empty or unchecked.
-                    _teamsDataSet = new DataSet();
-
+                    // Holding the old set keeps readers that already locked it waiting until the
+                    // new set is filled. If the load throws, the set left behind is empty or
+                    // unchecked.
                     lock (_teamsDataSet)
                     {
-                        string teamsDataSetXML = _dataBaseMgr.executeSelectCommand($"SELECT * FROM {s_teamsTableName}");
-                        if (string.IsNullOrEmpty(teamsDataSetXML))
+                        _teamsDataSet = new DataSet();
+
+                        lock (_teamsDataSet)
                         {
-                            throw new InvalidDataException($"Wrong database file. Unable to SELECT * FROM {s_teamsTableName}. Please reconfigure and restart hockey database service.");
+                            string teamsDataSetXML = _dataBaseMgr.executeSelectCommand($"SELECT * FROM {s_teamsTableName}");
+                            if (string.IsNullOrEmpty(teamsDataSetXML))
+                            {
+                                throw new InvalidDataException($"Wrong database file. Unable to SELECT * FROM {s_teamsTableName}. Please reconfigure and restart hockey database service.");
+                            }
+
+                            StringReader stringReader = new StringReader(teamsDataSetXML);
+                            _teamsDataSet.ReadXml(stringReader);
+
+                            if (_teamsDataSet.Tables.Count == 0)
+                            {
+                                throw new InvalidDataException($"Wrong database file. No one column in table {s_teamsTableName}. Please reconfigure and restart hockey database service.");
+                            }
+
+                            if (!CheckTeamTableFormat(_teamsDataSet.Tables[0]))
+                            {
+                                throw new InvalidDataException($"Wrong database file. Team table {s_teamsTableName} must have columns: {GetTeamTableNecessaryColumns()}");
+                            }
+
+                            // The table name from the XML is replaced so that later code can rely on
+                            // the Teams name.
+                            _teamsDataSet.Tables[0].TableName = s_teamsTableName;
                         }
-
-                        StringReader stringReader = new StringReader(teamsDataSetXML);
-                        _teamsDataSet.ReadXml(stringReader);
-
-                        if (_teamsDataSet.Tables.Count == 0)
-                        {
-                            throw new InvalidDataException($"Wrong database file. No one column in table {s_teamsTableName}. Please reconfigure and restart hockey database service.");
-                        }
-
-                        if (!CheckTeamTableFormat(_teamsDataSet.Tables[0]))
-                        {
-                            throw new InvalidDataException($"Wrong database file. Team table {s_teamsTableName} must have columns: {GetTeamTableNecessaryColumns()}");
-                        }
-
-                        // The table name from the XML is replaced so that later code can rely on
-                        // the Teams name.
-                        _teamsDataSet.Tables[0].TableName = s_teamsTableName;
                     }
                 }
             }
@@ -568,12 +591,17 @@ namespace TablesManagerNS
             {
                 if (_dataBaseMgr != null)
                 {
-                    _playersDataSet = new DataSet();
-
+                    // Holding the old set keeps readers that already locked it waiting until the
+                    // new set is filled.
                     lock (_playersDataSet)
                     {
-                        string playersDataSetXML = _dataBaseMgr.executeSelectCommand($"SELECT * FROM {s_playersTableName}");
-                        LoadPlayersFromXml(playersDataSetXML);
+                        _playersDataSet = new DataSet();
+
+                        lock (_playersDataSet)
+                        {
+                            string playersDataSetXML = _dataBaseMgr.executeSelectCommand($"SELECT * FROM {s_playersTableName}");
+                            LoadPlayersFromXml(playersDataSetXML);
+                        }
                     }
                 }
             }
@@ -593,12 +621,15 @@ namespace TablesManagerNS
             {
                 if (_dataBaseMgr != null)
                 {
-                    _playersDataSet = new DataSet();
-
                     lock (_playersDataSet)
                     {
-                        string playersDataSetXML = _dataBaseMgr.executeSelectCommand($"SELECT * FROM {s_playersTableName} WHERE Players.TeamID = {parsedTeamId}");
-                        LoadPlayersFromXml(playersDataSetXML);
+                        _playersDataSet = new DataSet();
+
+                        lock (_playersDataSet)
+                        {
+                            string playersDataSetXML = _dataBaseMgr.executeSelectCommand($"SELECT * FROM {s_playersTableName} WHERE Players.TeamID = {parsedTeamId}");
+                            LoadPlayersFromXml(playersDataSetXML);
+                        }
                     }
 
                 }
@@ -708,6 +739,7 @@ namespace TablesManagerNS
                             if (string.Compare(TeamName, dr[s_nameColumnName]?.ToString(), true) == 0)
                             {
                                 TeamID = dr[s_idColumnName]?.ToString();
+                                TeamShortName = dr[s_shortNameColumnName]?.ToString();
                                 TeamCity = dr[s_cityColumnName]?.ToString();
                                 return;
                             }
@@ -833,13 +865,16 @@ namespace TablesManagerNS
             {
                 if (_dataBaseMgr != null)
                 {
-                    _playersDataSet = new DataSet();
-
                     lock (_playersDataSet)
                     {
-                        // TeamID goes straight into the SQL text. With the default it is "0".
-                        string playersDataSetXML = _dataBaseMgr.executeSelectCommand($"SELECT * FROM {s_playersTableName} WHERE Players.TeamID = {TeamID}");
-                        LoadPlayersFromXml(playersDataSetXML);
+                        _playersDataSet = new DataSet();
+
+                        lock (_playersDataSet)
+                        {
+                            // TeamID goes straight into the SQL text. With the default it is "0".
+                            string playersDataSetXML = _dataBaseMgr.executeSelectCommand($"SELECT * FROM {s_playersTableName} WHERE Players.TeamID = {TeamID}");
+                            LoadPlayersFromXml(playersDataSetXML);
+                        }
                     }
                 }
             }
