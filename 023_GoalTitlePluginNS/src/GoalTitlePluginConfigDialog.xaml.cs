@@ -171,10 +171,8 @@ namespace GoalTitlePluginNS
                     // with forward slashes is converted before it is used as the preselected file
                     // name.
                     dlg.FileName = XamlFile.Replace(System.IO.Path.AltDirectorySeparatorChar, System.IO.Path.DirectorySeparatorChar);
-                    // GetDirectoryName returns null for a bare root such as "C:\", and GetFullPath
-                    // throws on null; the outer try turns that into a message box instead of a
-                    // crash.
-                    dlg.InitialDirectory = System.IO.Path.GetFullPath(System.IO.Path.GetDirectoryName(XamlFile));
+                    // A relative stored path is resolved against the current working directory.
+                    dlg.InitialDirectory = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(XamlFile));
                 }
                 if (dlg.ShowDialog() == true)
                 {
@@ -222,7 +220,7 @@ namespace GoalTitlePluginNS
                 // Unlike the XAML browse handler, this one has no try/catch, so an exception from
                 // GetFullPath or GetDirectoryName on an unusual stored path propagates out of the
                 // click handler.
-                dlg.InitialDirectory = System.IO.Path.GetFullPath(System.IO.Path.GetDirectoryName(GroupsFile));
+                dlg.InitialDirectory = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(GroupsFile));
             }
             if (dlg.ShowDialog() == true)
             {
@@ -251,7 +249,7 @@ namespace GoalTitlePluginNS
             if (!string.IsNullOrEmpty(SQLConfigFile))
             {
                 dlg.FileName = SQLConfigFile.Replace(System.IO.Path.AltDirectorySeparatorChar, System.IO.Path.DirectorySeparatorChar);
-                dlg.InitialDirectory = System.IO.Path.GetFullPath(System.IO.Path.GetDirectoryName(SQLConfigFile));
+                dlg.InitialDirectory = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(SQLConfigFile));
             }
             if (dlg.ShowDialog() == true)
             {
