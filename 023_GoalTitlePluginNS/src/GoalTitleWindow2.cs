@@ -392,10 +392,15 @@ namespace GoalTitlePluginNS
                 string text, path;
                 if (player != null)
                 {
-                    // The suffix must exist as a key in the player's KeyValueDict. The dictionary
-                    // indexer throws KeyNotFoundException for a control whose suffix has no field.
-                    text = player.KeyValueDict[suffix];
-                    path = _titlePlugin.GetFullPath(text);
+                    // A control whose suffix has no key in the player's KeyValueDict is cleared
+                    // with empty text and path.
+                    if (player.KeyValueDict.TryGetValue(suffix, out text))
+                        path = _titlePlugin.GetFullPath(text);
+                    else
+                    {
+                        text = "";
+                        path = "";
+                    }
                 }
                 else
                 {
