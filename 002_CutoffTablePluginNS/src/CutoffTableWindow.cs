@@ -90,7 +90,7 @@ namespace CutoffTablePluginNS
         {
             // The null-conditional keeps this a no-op before a template is loaded or after
             // ResetCtrlsInternal has cleared the storyboards.
-            appearanceSB?.Begin(mainCanvas);
+            appearanceSB?.Begin(mainCanvas, true);
         }
 
         /// <summary>

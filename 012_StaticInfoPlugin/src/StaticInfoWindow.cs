@@ -83,7 +83,7 @@ namespace StaticInfoPlugin
         public void StartPreviewAnimation()
         {
             if (_appearanceSB.Sb != null)
-                _appearanceSB.Sb.Begin(mainCanvas, HandoffBehavior.SnapshotAndReplace);
+                _appearanceSB.Sb.Begin(mainCanvas, HandoffBehavior.SnapshotAndReplace, true);
         }
 
         public void StopPreviewAnimation()
@@ -118,7 +118,7 @@ namespace StaticInfoPlugin
             }
 
             var sbDesc = _nextSbs.Find(s => s.EqualsTo(TitleWindowStoryboardTypes.NextSb, nextSbIndex));
-            sbDesc?.Sb?.Begin(mainCanvas, HandoffBehavior.SnapshotAndReplace);
+            sbDesc?.Sb?.Begin(mainCanvas, HandoffBehavior.SnapshotAndReplace, true);
         }
 
         void EnumAllPeriodTextBlocks()

@@ -102,13 +102,13 @@ namespace PlayerShotsPlugin
         public void StartPreviewAnimation()
         {
             if (_appearanceSB.Sb != null)
-                _appearanceSB.Sb.Begin(mainCanvas, HandoffBehavior.SnapshotAndReplace);
+                _appearanceSB.Sb.Begin(mainCanvas, HandoffBehavior.SnapshotAndReplace, true);
         }
 
         public void StopPreviewAnimation()
         {
             if (_appearanceSB.Sb != null)
-                _appearanceSB.Sb.Stop();
+                _appearanceSB.Sb.Stop(mainCanvas);
         }
 
         /// <summary>
