@@ -148,7 +148,7 @@ namespace PlayerShotsPlugin
                 }
                 else if (name.Value == s_made)
                 {
-                    shot.IsMade = (data.Value == "0");
+                    shot.IsMade = (data.Value == "1");
                     count++;
                 }
             }

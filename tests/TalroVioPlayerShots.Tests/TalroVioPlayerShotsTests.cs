@@ -69,7 +69,7 @@ namespace TalroVioPlayerShots.Tests
                 loader.LoadStatistic(file);
 
                 var shots = loader.GetPlayerShots("1", "7");
-                Assert.Equal(new[] { (10, 20, true), (30, 5, false) }, shots.Select(s => (s.X, s.Y, s.IsMade)));
+                Assert.Equal(new[] { (10, 20, false), (30, 5, true) }, shots.Select(s => (s.X, s.Y, s.IsMade)));
                 Assert.Equal(3, loader.GetTeamShots("1").Count);
                 Assert.Single(loader.GetTeamShots("2"));
             }
