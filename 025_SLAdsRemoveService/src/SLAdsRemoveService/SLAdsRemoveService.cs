@@ -184,6 +184,7 @@ namespace SLAdsRemoveService
                 Player ThePlayer = FindPlayer(szPlayerID);
                 if (ThePlayer != null)
                 {
+                    lock (m_Players)
                     lock (ThePlayer)
                     { // Mutex-2
                         if (ThePlayer.ChangeConfig(szConfig))
