@@ -420,7 +420,6 @@ namespace SLAdsRemoveService
         return false;
       }
 
-      SetCfgError("");
       m_bInited = true;
       return true;
     }
