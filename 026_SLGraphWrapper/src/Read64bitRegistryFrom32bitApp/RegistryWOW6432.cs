@@ -49,8 +49,7 @@ namespace Read64bitRegistryFrom32bitApp
 
         /// <summary>
         /// Opens the key with query access (1) OR'd with the chosen view flag, so one routine
-        /// serves both views. The inHive argument is not used: the key is always opened under
-        /// HKEY_LOCAL_MACHINE.
+        /// serves both views. The key is opened under the root key given by inHive.
         /// </summary>
         public static string GetRegKey64(UIntPtr inHive, String inKeyName, RegSAM in32or64key, String inPropertyName)
         {
@@ -60,7 +59,7 @@ namespace Read64bitRegistryFrom32bitApp
             {
                 // Any nonzero result means the key could not be opened, and the caller gets null
                 // rather than an empty string.
-                uint lResult = RegOpenKeyEx(RegHive.HKEY_LOCAL_MACHINE, inKeyName, 0, 1 | (int)in32or64key, out hkResult);
+                uint lResult = RegOpenKeyEx(inHive, inKeyName, 0, 1 | (int)in32or64key, out hkResult);
                 if (lResult != 0)
                 {
                     return null;
@@ -103,8 +102,8 @@ namespace Read64bitRegistryFrom32bitApp
             try
             {
                 // Creates the key if absent, with set-value access (2) plus the view flag; like
-                // the reader it ignores inHive.
-                int lResult = RegCreateKeyEx(RegHive.HKEY_LOCAL_MACHINE, inKeyName, 0, null, 0, 2 | (int)in32or64key, null, out hkResult, out dispResult);
+                // the reader it uses inHive as the root key.
+                int lResult = RegCreateKeyEx(inHive, inKeyName, 0, null, 0, 2 | (int)in32or64key, null, out hkResult, out dispResult);
 
                 if (lResult != 0)
                 {
