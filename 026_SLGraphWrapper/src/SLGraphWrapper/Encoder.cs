@@ -24,8 +24,7 @@ namespace SLGraphWrapper
 
         /// <summary>
         /// Builds the encoder from an "Encoder" XML node, or with a new GUID id when createNew is
-        /// set. Any failure inside the try is swallowed, so the object can be left with null types
-        /// or presets.
+        /// set. Any failure inside the try is passed on to the caller.
         /// </summary>
         public Encoder(Graph graph, XmlNode xmlEncoder, bool createNew)
         {
@@ -128,6 +127,7 @@ namespace SLGraphWrapper
             }
             catch
             {
+                throw;
             }
         }
 
@@ -282,7 +282,7 @@ namespace SLGraphWrapper
 
         /// <summary>
         /// All types and presets are checked before any field changes, so a rejected request leaves
-        /// the configuration untouched; unlike the constructor, errors here propagate to the
+        /// the configuration untouched; as in the constructor, errors here propagate to the
         /// caller.
         /// </summary>
         private bool SetConfiguration(XmlNode xmlRequest)
