@@ -1294,7 +1294,7 @@ namespace SLGraphWrapper
                                                 XmlDocument xmlConfig = new XmlDocument();
                                                 xmlConfig.LoadXml(encoderConfig);
                                                 // import a copy of the element into the current document
-                                                xmlSubstream.OwnerDocument.ImportNode(xmlConfig.DocumentElement, true);
+                                                xmlSubstream.AppendChild(xmlSubstream.OwnerDocument.ImportNode(xmlConfig.DocumentElement, true));
                                             }
                                         }
                                         catch (Exception ex)
