@@ -372,12 +372,12 @@ namespace SLGraphWrapper
                         {
                             if (_type == ((int)type).ToString(CultureInfo.InvariantCulture))
                             {
-                                // This test is stricter than the constructor's: with the extended
-                                // interface a subtype must be configured and equal, so an empty
-                                // _subtype never matches such a device here. The default
-                                // STD_CAPTURE_ASI only stands in when the device has no extended
-                                // interface, and then it is not compared.
-                                if ((pInputEx == null) || ((string.IsNullOrEmpty(_subtype) == false) && (_subtype == ((int)subtype).ToString(CultureInfo.InvariantCulture))))
+                                // As in the constructor: with the extended interface the subtype
+                                // must be equal when one is configured, and an empty _subtype
+                                // accepts any subtype. The default STD_CAPTURE_ASI only stands in
+                                // when the device has no extended interface, and then it is not
+                                // compared.
+                                if ((pInputEx == null) || (string.IsNullOrEmpty(_subtype) == true) || (_subtype == ((int)subtype).ToString(CultureInfo.InvariantCulture)))
                                 {
                                     try
                                     {
@@ -628,8 +628,13 @@ namespace SLGraphWrapper
         bool RemoveProgram(XmlNode xmlRequest, XmlNode xmlResult)
         {
             // Obtem o progId a remover atravez do request 
-            String progId = XmlHelper.GetAttributeByName(xmlRequest, "Id").Value;
+            XmlAttribute attrId = XmlHelper.GetAttributeByName(xmlRequest, "Id");
+            if (attrId == null)
+                return false;
+            String progId = attrId.Value;
             InputProgram inputProgram = GetProgramById(progId);
+            if (inputProgram == null)
+                return false;
             // Remove todos os link com os output devices(off e online) associados
             inputProgram.RemoveOutputProgramsLocal();
             _programs.Remove(inputProgram);
