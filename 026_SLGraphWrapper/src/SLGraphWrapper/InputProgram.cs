@@ -134,7 +134,9 @@ namespace SLGraphWrapper
                     if (XmlHelper.GetUintAttribute(xmlSubtream, "PID", out pid) && XmlHelper.GetUintAttribute(xmlSubtream, "StreamInfo", out streamInfo))
                     {
                         XmlHelper.GetUintAttribute(xmlSubtream, "AvrBitRate", out bitRate);
-                        language = XmlHelper.GetAttributeByName(xmlSubtream, "Language").Value;
+                        XmlAttribute langAttr = XmlHelper.GetAttributeByName(xmlSubtream, "Language");
+                        if (langAttr != null)
+                            language = langAttr.Value;
                         // Unsigned values are cast to int without a range check. For example, a
                         // StreamInfo of 3000000000 becomes a negative int.
                         stream.Substreams.Add(new ProgramSubstream(pid, (int)streamInfo, language, (int)bitRate, settingsXml));
