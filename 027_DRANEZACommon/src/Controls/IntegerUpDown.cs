@@ -33,9 +33,12 @@ namespace DRANEZA.Common.Controls
             }
 
             // Typed text that matches RegExString is marked handled and so rejected; the pattern
-            // lists what to block.
-            Regex r = new Regex(RegExString);
-            e.Handled = r.IsMatch(e.Text);
+            // lists what to block, and an empty one blocks nothing.
+            if (!string.IsNullOrEmpty(RegExString))
+            {
+                Regex r = new Regex(RegExString);
+                e.Handled = r.IsMatch(e.Text);
+            }
         }
     }
 }
