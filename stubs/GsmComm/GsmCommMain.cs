@@ -34,7 +34,12 @@ namespace GsmComm.GsmCommunication
             lock (Phones)
             {
                 AttachPhone(portName);
-                Phones[portName].Add(new DecodedShortMessage(Storage, new SmsDeliverPdu(originatingAddress, text)));
+                // Each SMS is stored at the lowest free index, from 1, as on a SIM.
+                List<DecodedShortMessage> messages = Phones[portName];
+                int index = 1;
+                while (messages.Exists(m => m.Index == index))
+                    index++;
+                messages.Add(new DecodedShortMessage(index, Storage, new SmsDeliverPdu(originatingAddress, text)));
             }
         }
 
@@ -90,6 +95,12 @@ namespace GsmComm.GsmCommunication
         {
             lock (Phones)
                 Messages(storage).Clear();
+        }
+
+        public void DeleteMessage(int index, string storage)
+        {
+            lock (Phones)
+                Messages(storage).RemoveAll(m => m.Index == index);
         }
 
         private List<DecodedShortMessage> Messages(string storage)

@@ -29,12 +29,14 @@ namespace GsmComm.GsmCommunication
 
     public class DecodedShortMessage
     {
-        public DecodedShortMessage(string storage, SmsPdu data)
+        public DecodedShortMessage(int index, string storage, SmsPdu data)
         {
+            Index = index;
             Storage = storage;
             Data = data;
         }
 
+        public int Index { get; private set; }
         public string Storage { get; private set; }
         public SmsPdu Data { get; private set; }
     }

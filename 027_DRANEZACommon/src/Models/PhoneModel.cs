@@ -277,7 +277,7 @@ namespace DRANEZA.Common.Models
         }
 
         /// <summary>
-        /// Reads and then deletes each storage in turn, so a message is returned only once. Returns
+        /// Reads each storage in turn and deletes the messages read, so a message is returned only once. Returns
         /// null, not an empty list, when there is no connection or nothing was stored.
         /// MessageStorages is filled by the PhoneConnected handler, so nothing is read until the
         /// phone reports in. Exceptions from reading or deleting reach the caller.
@@ -295,7 +295,9 @@ namespace DRANEZA.Common.Models
                     foreach (string storage in this.MessageStorages)
                     {
                         var messages = _gsmComm.ReadMessages(PhoneMessageStatus.All, storage);
-                        _gsmComm.DeleteMessages(DeleteScope.All, storage);
+                        if (messages != null)
+                            foreach (DecodedShortMessage message in messages)
+                                _gsmComm.DeleteMessage(message.Index, storage);
 
                         if (messages != null && messages.Length > 0)
                         {
