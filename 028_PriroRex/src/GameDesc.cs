@@ -339,8 +339,9 @@ namespace PriroRex
 			}
 			catch
 			{
-				// The count, title and flags parsed before the error keep their new values. Only
-				// the period data is cleared.
+				// The title and flags parsed before the error keep their new values. The period
+				// count and data are cleared.
+				_nPeriodCount = 0;
 				_periodsDuration = null;
 				_periodsName = null;
 				_periodsShortName = null;

@@ -42,6 +42,7 @@ namespace RenraLio.Tests
             File.Delete(bad);
             Assert.False(desc.Exist);
             Assert.Equal(desc.DefaultPeriodDuration, desc.PeriodDuration(0));
+            Assert.DoesNotContain("Период", desc.ToString());
         }
 
         [Fact]
@@ -107,13 +108,14 @@ namespace RenraLio.Tests
             gpi.Start();
             try
             {
-                // The first edge only sets the baseline; the next rising edge is a click.
+                // The first poll reads the zero count as the baseline; each rising edge is a click.
+                Thread.Sleep(700);
                 foreach (bool up in new[] { true, false, true })
                 {
                     SLGPIMgr.SetInput("GPI In 3", up);
                     Thread.Sleep(700);
                 }
-                Assert.Equal(1, started);
+                Assert.Equal(2, started);
             }
             finally
             {
