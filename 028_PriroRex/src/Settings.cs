@@ -53,7 +53,10 @@ namespace PriroRex
 			{
 				if (key != null)
 				{
-					key.SetValue("Name", Name, RegistryValueKind.String);
+					if (Name != null)
+						key.SetValue("Name", Name, RegistryValueKind.String);
+					else
+						key.DeleteValue("Name", false);
 					key.SetValue("OnUp", OnUp, RegistryValueKind.DWord);
 				}
 			}
@@ -192,6 +195,11 @@ namespace PriroRex
 					if(!bool.TryParse(key.GetValue(_cUseBoardsGoals, bool.FalseString).ToString(), out bUseBoardsGoals))
 						bUseBoardsGoals = false;
 					UseBoardsGoals = bUseBoardsGoals;
+
+					bool bUseBoardsFouls;
+					if(!bool.TryParse(key.GetValue(_cUseBoardsFouls, bool.FalseString).ToString(), out bUseBoardsFouls))
+						bUseBoardsFouls = false;
+					UseBoardsFouls = bUseBoardsFouls;
 					
 				
 					bool bUseBoardPenatlies;
@@ -217,6 +225,7 @@ namespace PriroRex
 		
 		private const string _cUseBoard = "UseBoard";
 		private const string _cUseBoardsGoals = "UseBoardsGoals";
+		private const string _cUseBoardsFouls = "UseBoardsFouls";
 		private const string _cUseBoardPenalties = "UseBoardPenalties";
 		private const string _cUsePenaltyID = "UsePenaltyID";
 		private const string _cVhlInfoAddr = "VhlInfoAddr";
@@ -236,6 +245,7 @@ namespace PriroRex
 					// Saved as "True"/"False" text to match the parsing in Load.
 					key.SetValue(_cUseBoard, UseBoard.ToString(), RegistryValueKind.String);
 					key.SetValue(_cUseBoardsGoals, UseBoardsGoals.ToString(), RegistryValueKind.String);
+					key.SetValue(_cUseBoardsFouls, UseBoardsFouls.ToString(), RegistryValueKind.String);
 					key.SetValue(_cUseBoardPenalties, UseBoardPenalties.ToString(), RegistryValueKind.String);
 					key.SetValue(_cUsePenaltyID, UsePenaltyID.ToString(), RegistryValueKind.String);
 				}

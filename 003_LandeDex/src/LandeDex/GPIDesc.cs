@@ -50,7 +50,7 @@ namespace LandeDex
         #region Save()
 
         /// <summary>
-        /// CreateSubKey opens the key or creates it. A null Name would make SetValue throw.
+        /// CreateSubKey opens the key or creates it. A null Name removes the stored name.
         /// </summary>
         public void Save(string subFolder)
         {
@@ -64,7 +64,14 @@ namespace LandeDex
             {
                 if (tmpKey != null)
                 {
-                    tmpKey.SetValue("Name", Name, RegistryValueKind.String);
+                    if (Name != null)
+                    {
+                        tmpKey.SetValue("Name", Name, RegistryValueKind.String);
+                    }
+                    else
+                    {
+                        tmpKey.DeleteValue("Name", false);
+                    }
                     tmpKey.SetValue("OnUp", OnUp, RegistryValueKind.DWord);
                 }
             }
