@@ -64,7 +64,8 @@ namespace PriroRex
 		{
             if (_dataBaseMgr != null)
             {
-                _timeMgr.PauseTimeUpdate();
+                if (_timeMgr != null)
+                    _timeMgr.PauseTimeUpdate();
                 _dataBaseMgr.StatusChanged -= new DatabaseMgr.StatusChangedHandler(_dataBaseMgr_StatusChanged);
             }
         }
@@ -92,7 +93,7 @@ namespace PriroRex
                 foreach (var v in arGameDataInfo)
                 {
                     string content = GameDataInfo.GetStrDesc(v.Type);
-                    if (bInterval || ( v.Type == EnumGameDataType.Interval && _timeMgr.VhlInfoInternal.GameCurSection != EnumGameDataSection.Unknown))
+                    if (bInterval || ( v.Type == EnumGameDataType.Interval && _timeMgr != null && _timeMgr.VhlInfoInternal.GameCurSection != EnumGameDataSection.Unknown))
                     {
                         _strPeriodSignPrefix += (_strPeriodSignPrefix.Length > 0 ? ", " : "") + content;
                         bInterval = true;
@@ -105,7 +106,7 @@ namespace PriroRex
                 }
                 // While the current section is unknown, nothing is offered, not even the leading
                 // empty entry.
-                if (_timeMgr.VhlInfoInternal.GameCurSection == EnumGameDataSection.Unknown)
+                if (_timeMgr == null || _timeMgr.VhlInfoInternal.GameCurSection == EnumGameDataSection.Unknown)
                     cbMinInputSign.Items.Clear();
             }
 
@@ -214,7 +215,7 @@ namespace PriroRex
             var item = cbMinInputSign.SelectedItem as ComboBoxItem;
             var info = item != null ? item.Tag as GameDataInfo : null;
 
-            if (info != null)
+            if (info != null && VhlInfo != null)
             {
                 var cur = VhlInfo.GameCurSection;
                 if ( ((info.Type == EnumGameDataType.Overtime || info.Type == EnumGameDataType.Shootout) && cur < EnumGameDataSection.Overtime)
