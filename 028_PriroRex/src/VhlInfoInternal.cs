@@ -344,7 +344,8 @@ namespace PriroRex
             {
                 bool bPlayerExist = false;
                 // With bUseTable, a player already penalised on the same side has the first
-                // matching entry in each list given the new, unrounded time, and nothing is added.
+                // matching entry in each list restarted from the new, unrounded time, and nothing
+                // is added.
                 // Without it the same player can hold several penalties.
                 if (bUseTable)
                 {
@@ -354,6 +355,8 @@ namespace PriroRex
                         if (p.IsOwn == bIsOwn && p.PlayerNumber == playerNumber)
                         {
                             p.CurrentPenaltyTime = penaltyTime;    // Update time if player exist
+                            p.StartPenaltyTime = penaltyTime;
+                            p.StartTime = Math.Round(startTime);
                             bPlayerExist = true;
                             break;
                         }
