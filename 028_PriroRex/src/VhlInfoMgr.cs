@@ -143,6 +143,7 @@ namespace PriroRex
                 return;
             }
             lock (vhlInfoInternal)
+            lock (_wcfLock)
             {
                 // Nothing is packed while no channel exists, and _vhlInfo keeps whatever was
                 // packed last.
@@ -253,7 +254,7 @@ namespace PriroRex
         {
             // Any failure to connect drops the channel and returns. The next call tries again,
             // which is how sending resumes after failures.
-            lock (this)
+            lock (_wcfLock)
             {
                 try
                 {
