@@ -524,7 +524,7 @@ namespace BriviTor
                             }
                             if (bReturn == false) break;
                         } while (icount-- > 0);
-                        if (icount == 0) throw new IOException("Can't delete old file.");
+                        if (bReturn) throw new IOException("Can't delete old file.");
 
                         // File.Move refuses to overwrite an existing file, which is why the old
                         // file is deleted first.
