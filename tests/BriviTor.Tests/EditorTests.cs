@@ -109,4 +109,17 @@ public class EditorTests : Watched
             Assert.Equal("PTS", ((TypeOfColumn)gi.Columns["dgvGameInfo "].Tag).Sourcer);
         }
     }
+
+    [Fact]
+    public void CsvRowWithMoreFieldsThanHeaderOpens()
+    {
+        string file = Path.Combine(TempDir(), "TeamInfo.csv");
+        File.WriteAllText(file, "s:Name,s:City\r\nLions,Riga,\r\n");   // a trailing comma gives the row a third field
+        using (var f = new Form1("DataBaseFileName", false, false))
+        {
+            var ti = Grid(f, "dgvFTeamInfo");
+            Assert.True((bool)Call(f, "ReadCSV", file, ti));
+            Assert.Equal("Riga", ti["dgvFTeamInfoCity", 0].Value);
+        }
+    }
 }

@@ -319,7 +319,7 @@ namespace BriviTor
                         col.Name = dgv.Name + c;
                         col.AutoSizeMode = DataGridViewAutoSizeColumnMode.DisplayedCells;
                         col.HeaderText = c;
-                        col.Tag = reader.Fields[1];
+                        col.Tag = reader.FieldCount < 2 ? "" : reader.Fields[1];
                         dgv.Columns.Add(col);
                         Array.Resize(ref v, v.Length + 1);
                         v[v.Length - 1] = reader.FieldCount < 2 ? "" : reader.Fields[1];
@@ -498,7 +498,7 @@ namespace BriviTor
                             dgv[2, dgv.RowCount - 1].Value = dgvSTeamPlayers.RowCount;
                         }
 
-                        for (int i = 0; i < reader.FieldCount && i < dgv.Columns.Count; i++)
+                        for (int i = 0; i < reader.FieldCount && i + (dgv.Name.EndsWith("TeamPlayers") ? 3 : 1) < dgv.Columns.Count; i++)
                         {
                             // Field i lands after the fixed leading columns. Other grids have one
                             // hidden ID column; player grids have ID, TeamID and "#". So field 0
