@@ -58,8 +58,16 @@ namespace BriviTor {
                     // load XML
                     FileStream f = new FileStream(FibaLogFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     XmlDocument doc = new XmlDocument();
-                    doc.Load(f);
-                    f.Close();
+                    try {
+                        doc.Load(f);
+                    } catch (XmlException) {
+                        // The log is still being written; it is read again on the next pass.
+                        dt = DateTime.MinValue;
+                        Thread.Sleep(500);
+                        continue;
+                    } finally {
+                        f.Close();
+                    }
 
                     using (SqliteConnection SQLConnection = new SqliteConnection(string.Format("Version=3, uri=file:{0}", _dbf))) {
                         // Open is repeated until the connection reports Open.
@@ -168,6 +176,8 @@ namespace BriviTor {
                     if (!string.IsNullOrEmpty(ss) && !ss.Equals(oldJson, StringComparison.CurrentCulture)) {
                         oldJson = ss;
                         var root = Newtonsoft.Json.Linq.JToken.Parse(ss);
+                        // The grids are filled on the UI thread.
+                        Invoke(new Action(() => {
 
                         //GameInfo	
                         var game = root["game"];
@@ -244,6 +254,7 @@ namespace BriviTor {
                                 }
                             }
                         }
+                        }));
                         // Each changed body is saved through the save handler, run on the UI
                         // thread.
                         if (InvokeRequired) {
