@@ -244,9 +244,9 @@ namespace BriviTor
 							using (var sqliteCommand2 = (SqliteCommand)SC.CreateCommand())
 							{
 								var text5 = text4 + "(";
-								// The parameter count comes from the commas in the first row, and
+								// The parameter count comes from the values of the first row, and
 								// every later row is bound by splitting it the same way.
-								var num4 = array4[0].Count(s => s == ',') + 1;
+								var num4 = SplitValues(array4[0]).Length;
 								for (var j = 0; j < num4; j++)
 								{
 									text5 += $"@p{j}" + (j < num4 - 1 ? ", " : ")");
@@ -257,7 +257,7 @@ namespace BriviTor
 								foreach (var text6 in array4)
 								{
 									var num5 = 0;
-									var array5 = text6.Split(',');
+									var array5 = SplitValues(text6);
 									foreach (var text7 in array5)
 									{
 										// Quotes are trimmed from both ends and every value is
@@ -284,6 +284,33 @@ namespace BriviTor
 					}
 				}
 			}
+		}
+
+		private static string[] SplitValues(string row)
+		{
+			// Commas inside single-quoted text do not separate values; there a backslash
+			// escapes the next character.
+			var parts = new List<string>();
+			var start = 0;
+			var quoted = false;
+			for (var i = 0; i < row.Length; i++)
+			{
+				if (quoted && row[i] == '\\')
+				{
+					i++;
+				}
+				else if (row[i] == '\'')
+				{
+					quoted = !quoted;
+				}
+				else if (!quoted && row[i] == ',')
+				{
+					parts.Add(row.Substring(start, i - start));
+					start = i + 1;
+				}
+			}
+			parts.Add(row.Substring(start));
+			return parts.ToArray();
 		}
 
 		private void FillDB()
@@ -691,10 +718,14 @@ namespace BriviTor
 		private void toolStripButton1_Click(object sender, EventArgs e)
 		{
 			// The stored file name is cleared and the in-memory database discarded before
-			// reloading.
+			// reloading; the team list and the grids are then filled again.
 			dbOradFN = "";
+			iDTeamSelect.Items.Clear();
+			dgvTeams.Columns.Clear();
+			dgvPlayers.Columns.Clear();
 			SC.Close();
 			OpenOrad();
+			FillDB();
 		}
 
 		private void ImportOrad_Shown(object sender, EventArgs e)
