@@ -12,7 +12,8 @@ namespace TitlePluginsInterfaces
         #region Private members
         /// <summary>
         /// The lock for Initialize, Deinitialize and Reset. The per-buffer methods lock the queues
-        /// themselves instead, so these two groups of calls do not exclude each other.
+        /// themselves instead. Reset also takes the queue locks; Initialize and Deinitialize do
+        /// not.
         /// </summary>
         private readonly object _frameBuffLock = new object();
         /// <summary>
@@ -232,6 +233,9 @@ namespace TitlePluginsInterfaces
         public void Reset(int globalFrame)
         {
             lock (_frameBuffLock)
+            lock (_pendingBuffersList)
+            lock (_readyBuffersQueue)
+            lock (_freeBuffersQueue)
             {
                 _readyBuffersQueue.Clear();
                 _pendingBuffersList.Clear();
