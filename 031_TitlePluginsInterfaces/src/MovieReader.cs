@@ -243,8 +243,8 @@ namespace TitlePluginsInterfaces
                         {
                             // Starts one line later, width*pixelSize bytes further on, to shift
                             // the field order. The source must therefore hold one line more than
-                            // width*height. ToInt32 limits the address to 32 bits.
-                            Marshal.Copy(new IntPtr(pPixel.ToInt32() + width*pixelSize),
+                            // width*height.
+                            Marshal.Copy(new IntPtr(pPixel.ToInt64() + width*pixelSize),
                                 freeBuffer, 0, allocatedDataSize);
                             // add one line - swap fields
                         }
