@@ -103,9 +103,8 @@ namespace TitlePluginsInterfaces
         public void Reset()
         {
             _lastValidFrame = 0;
-            // After a reset the boundary is the full buffer size, not half of it as in Initialize,
-            // so the first release happens later.
-            _boundaryFrame = _buffSize;
+            // After a reset the boundary is half the buffer size, as in Initialize.
+            _boundaryFrame = _buffSize / 2;
             _lastDecodedFrame = 0;
         }
 
@@ -122,7 +121,7 @@ namespace TitlePluginsInterfaces
             int localDecodedFrameNum = (localLastDecodedFrame + 1) % _buffSize; // range 0 - 23
 
             // the buffer is full
-            if ((localLastDecodedFrame == _buffSize - 1 && localLastValidFrame == 0) || // circled buffer
+            while ((localLastDecodedFrame == _buffSize - 1 && localLastValidFrame == 0) || // circled buffer
                 (localLastDecodedFrame == localLastValidFrame - 1)) // almost all frames are decoded
             {
                 WaitHandle[] waitHandles = new WaitHandle[] { HasFreeEvent, stopDecodingEvent };
@@ -140,6 +139,7 @@ namespace TitlePluginsInterfaces
                 }
                 if (waitResult != 0)
                     return;
+                localLastValidFrame = _lastValidFrame % _buffSize;
                 
             }
 
