@@ -375,7 +375,8 @@ namespace TitlePluginsInterfaces
                     for (int i = 0; i < m_titleWndsCount; ++i)
                     {
                         // Only missing slots get a thread; a slot is cleared again only by Abort,
-                        // so a second Start without Abort starts no new threads.
+                        // so a second Start without Abort starts no new threads and counts the
+                        // existing ones at once.
                         if (_animationThreads[i] == null)
                         {
                             int threadNum = i;
@@ -388,6 +389,8 @@ namespace TitlePluginsInterfaces
                             _animationThreads[i].SetApartmentState(ApartmentState.STA);
                             _animationThreads[i].Start();
                         }
+                        else
+                            countdown.Signal();
                     }
                     WaitForFifoInitialization();
                     WaitForAnimationThreadStarted(countdown);
