@@ -792,6 +792,13 @@ namespace TitlePluginsInterfaces
                 throw new ArgumentNullException("fifoPlayer");
             }
             FifoPlayer = fifoPlayer;
+            lock (_fifoLock)
+            {
+                if (m_regionFifo != null)
+                {
+                    FifoPlayer.SetFifo(m_regionFifo);
+                }
+            }
             try
             {
                 // The countdown starts at one per rendering window, and each animation thread
