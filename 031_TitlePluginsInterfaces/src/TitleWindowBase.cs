@@ -166,7 +166,7 @@ namespace TitlePluginsInterfaces
                 return;
 
             img = ctrl.FindName(name) as Image;
-            if (img != null)
+            if (img != null && !double.IsNaN(img.Width) && !double.IsNaN(img.Height))
             {
                 // The size comes from the element's Width and Height, cast to int, at 96 dpi in
                 // Bgr32 format. The bitmap becomes the image's Source, so frames written to it
