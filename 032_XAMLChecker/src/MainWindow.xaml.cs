@@ -20,7 +20,7 @@ namespace XAMLChecker
       get { return (string)GetValue(InputFileNameProperty); }
       set { SetValue(InputFileNameProperty, value); }
     }
-    public readonly DependencyProperty InputFileNameProperty =
+    public static readonly DependencyProperty InputFileNameProperty =
       DependencyProperty.Register("InputFileName", typeof(string), typeof(MainWindow), new PropertyMetadata(""));
 
     public string OutputFileName
@@ -28,7 +28,7 @@ namespace XAMLChecker
       get { return (string)GetValue(OutputFileNameProperty); }
       set { SetValue(OutputFileNameProperty, value); }
     }
-    public readonly DependencyProperty OutputFileNameProperty =
+    public static readonly DependencyProperty OutputFileNameProperty =
       DependencyProperty.Register("OutputFileName", typeof(string), typeof(MainWindow), new PropertyMetadata(""));
 
     private void btnInputBrowse_Click(object sender, RoutedEventArgs e)
