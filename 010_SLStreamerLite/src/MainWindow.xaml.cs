@@ -20,7 +20,7 @@ namespace SLStreamerLite
     public partial class MainWindow : Window
     {
         private SLGScheduler scheduler;
-        private SelreNix server;
+        private SLGServer server;
         private SLGGraphTemplate[] presets;
         private GraphControl cfgGraphControl;
         private GraphPanel cfgCanvas;
@@ -94,7 +94,7 @@ namespace SLStreamerLite
             servers.Reset();
             while (servers.MoveNext())
             {
-                SelreNix current = servers.Current as SelreNix;
+                SLGServer current = servers.Current as SLGServer;
                 if (current != null && current.Address == "localhost")
                 {
                     current.UpdateLicences();

@@ -27,7 +27,7 @@ namespace DradaTia
 		/// <summary>
 		/// Offers every input device type the server reports and preselects the first one.
 		/// </summary>
-		public AddInputDeviceWindow(SelreNix server)
+		public AddInputDeviceWindow(SLGServer server)
 		{
 			InitializeComponent();
 

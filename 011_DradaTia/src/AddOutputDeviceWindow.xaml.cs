@@ -26,7 +26,7 @@ namespace DradaTia
 		/// <summary>
 		/// Offers every output device type, with no data-type filter.
 		/// </summary>
-		public AddOutputDeviceWindow(SelreNix server)
+		public AddOutputDeviceWindow(SLGServer server)
 		{
 			InitializeComponent();
 
@@ -46,7 +46,7 @@ namespace DradaTia
 		/// Offers a type when its data type shares any bit with dataType. A combined value
 		/// therefore admits types of any included kind, and zero admits none.
 		/// </summary>
-		public AddOutputDeviceWindow(SelreNix server, eDataType dataType)
+		public AddOutputDeviceWindow(SLGServer server, eDataType dataType)
 		{
 			InitializeComponent();
 

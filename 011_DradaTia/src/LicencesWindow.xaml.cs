@@ -9,7 +9,7 @@ namespace DradaTia
 	/// </summary>
 	public partial class LicencesWindow : Window
 	{
-		public LicencesWindow(SelreNix server)
+		public LicencesWindow(SLGServer server)
 		{
 			InitializeComponent();
 

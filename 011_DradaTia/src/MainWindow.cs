@@ -95,7 +95,7 @@ namespace DradaTia
 				servers.Reset();
 				while (servers.MoveNext())
 				{
-					SelreNix server = servers.Current as SelreNix;
+					SLGServer server = servers.Current as SLGServer;
 					server.UpdateLicences();
 					server.UpdateInputDevices();
 					server.UpdateOutputDevices();
@@ -231,7 +231,7 @@ namespace DradaTia
 
 		private void UpdateServer(ServerTreeViewItem serverItem)
 		{
-			SelreNix server = serverItem.Server;
+			SLGServer server = serverItem.Server;
 			serverItem.Update();
 			server.UpdateGraphs();
 			IEnumerator<SLGGraph> graphs = server.GetGraphsEnumerator();
@@ -464,7 +464,7 @@ namespace DradaTia
 
 		#region Server menu
 
-		private SelreNix SelectedServer
+		private SLGServer SelectedServer
 		{
 			get
 			{
@@ -483,7 +483,7 @@ namespace DradaTia
 		/// <summary>
 		/// A new graph gets a task of the same name when the user agrees, so it can be scheduled.
 		/// </summary>
-		private void AddGraph(SelreNix server, string name, SLGGraphTemplate template)
+		private void AddGraph(SLGServer server, string name, SLGGraphTemplate template)
 		{
 			SLGGraph graph;
 			if (server.GetGraphByName(name, out graph) == 0)
@@ -561,7 +561,7 @@ namespace DradaTia
 
 		private void _loadGraphMenuItem_Click(object sender, RoutedEventArgs e)
 		{
-			SelreNix server = SelectedServer;
+			SLGServer server = SelectedServer;
 			OpenFileDialog dialog = new OpenFileDialog();
 			dialog.Filter = StringResources.XmlFilter;
 			dialog.Title = StringResources.SelectFileCap;
@@ -653,7 +653,7 @@ namespace DradaTia
 		private void _deleteOtherGraphMenuItem_Click(object sender, RoutedEventArgs e)
 		{
 			OtherGraphTreeViewItem otherItem = _treeView.SelectedItem as OtherGraphTreeViewItem;
-			SelreNix server = SelectedServer;
+			SLGServer server = SelectedServer;
 			if (otherItem == null || MessageBox.Show(this, StringResources.DeleteGraphMsg, StringResources.DeleteGraphCap, MessageBoxButton.OKCancel, MessageBoxImage.Question) != MessageBoxResult.OK)
 			{
 				return;

@@ -9,14 +9,14 @@ namespace DradaTia
     /// </summary>
     class ServerTreeViewItem: UpdatableTreeViewItem
     {
-        private SLGraphClient.SelreNix _server;
+        private SLGraphClient.SLGServer _server;
         private MenuItem _createMenuItem;
         private MenuItem _createFromTemplateMenuItem;
         private MenuItem _loadMenuItem;
         private MenuItem _licencesMenuItem;
         private Panel _graphsPanel;
 
-        public ServerTreeViewItem(SLGraphClient.SelreNix server, Panel graphsPanel)
+        public ServerTreeViewItem(SLGraphClient.SLGServer server, Panel graphsPanel)
         {
             _server = server;
             _graphsPanel = graphsPanel;
@@ -40,7 +40,7 @@ namespace DradaTia
             ContextMenu.Items.Add(new Separator());
             ContextMenu.Items.Add(_licencesMenuItem);
         }
-        public SLGraphClient.SelreNix Server
+        public SLGraphClient.SLGServer Server
         {
             get
             {

@@ -77,12 +77,12 @@ namespace TelvaVo
                 return Resources.Err_NoScheduleName;
             if (name.Contains(GraphOperationHelper.SpecSymbol) || name.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) >= 0)
                 return Resources.Err_Graph_InvalidChar;
-            SelreNix selreNix;
+            SLGServer slgServer;
             SLGGraph graph = null;
-            if (!Editing && Scheduler != null && Scheduler.GetServer(server, out selreNix) == HR.S_OK && selreNix != null)
+            if (!Editing && Scheduler != null && Scheduler.GetServer(server, out slgServer) == HR.S_OK && slgServer != null)
             {
-                selreNix.UpdateGraphs();
-                selreNix.GetGraphByName(Prefix + name, out graph);
+                slgServer.UpdateGraphs();
+                slgServer.GetGraphByName(Prefix + name, out graph);
             }
             return graph != null ? Resources.Err_ScheduleExist : null;
         }

@@ -109,7 +109,7 @@ namespace TelvaVo
 
             int hr = HR.S_OK;
 
-            SelreNix server;
+            SLGServer server;
             // A failed lookup that still returned a server passes on its HR. A null server
             // always gives E_FAIL, even when GetServer returned S_OK.
             if ((hr = Scheduler.GetServer(Server, out server)) != HR.S_OK || server == null)
@@ -168,7 +168,7 @@ namespace TelvaVo
             m_outputDevicesDict.Clear();
             m_outputDevicesDefaultDict.Clear();
 
-            SelreNix server;
+            SLGServer server;
 
             int hr = HR.S_OK;
 

@@ -21,11 +21,11 @@ namespace TelvaVo
         public static string[] ValidOutputFilters { get; } = { Properties.Resources.FilterName };
 
         private readonly SLGScheduler m_scheduler;
-        private readonly SelreNix m_server;
+        private readonly SLGServer m_server;
         private readonly SLGGraph m_baseGraph;
         private readonly IWin32Window m_owner;
 
-        public GraphOperationHelper(SLGScheduler scheduler, SelreNix server, SLGGraph baseGraph, IWin32Window owner)
+        public GraphOperationHelper(SLGScheduler scheduler, SLGServer server, SLGGraph baseGraph, IWin32Window owner)
         {
             m_scheduler = scheduler;
             m_server = server;

@@ -721,7 +721,7 @@ namespace TelvaVo
 				lock (m_scheduler)
 				{
 					StringBuilder unregisteredComputerList = new StringBuilder();
-					foreach (SelreNix server in m_scheduler.EnumerateServers())
+					foreach (SLGServer server in m_scheduler.EnumerateServers())
 					{
 						if (!checkSoftwareID(server.Address))
 							unregisteredComputerList.AppendLine(server.Address);
@@ -762,13 +762,13 @@ namespace TelvaVo
 				{
 					// Graphs are refreshed on every server before the task list and schedule.
 					// Devices and each graph's details come next, and tabs are built last.
-					foreach (SelreNix server in m_scheduler.EnumerateServers())
+					foreach (SLGServer server in m_scheduler.EnumerateServers())
 					{
 						server.UpdateGraphs();
 					}
 					m_scheduler.UpdateTaskList();
 					m_scheduler.Schedule.Update();
-					foreach (SelreNix server in m_scheduler.EnumerateServers())
+					foreach (SLGServer server in m_scheduler.EnumerateServers())
 					{
 						server.UpdateInputDevices();
 						server.UpdateOutputDevices();
@@ -806,7 +806,7 @@ namespace TelvaVo
 		/// <summary>
 		/// Only base graphs get a tab. Sub-graphs created for tasks are skipped.
 		/// </summary>
-		private void processGraph(SelreNix server, SLGGraph graph)
+		private void processGraph(SLGServer server, SLGGraph graph)
 		{
 			if (isBaseGraph(graph.Name))
 			{
@@ -814,7 +814,7 @@ namespace TelvaVo
 			}
 		}
 
-		private void processBaseGraph(SelreNix server, SLGGraph graph)
+		private void processBaseGraph(SLGServer server, SLGGraph graph)
 		{
 			// A graph that already has a tab is skipped, compared case-insensitively.
 			if (containsBaseGraph(graph.Name))
@@ -1155,7 +1155,7 @@ namespace TelvaVo
 			lock (m_scheduler)
 			{
 				SLGGraph baseGraph;
-				SelreNix server;
+				SLGServer server;
 
 				if (0 != (result = m_scheduler.GetServer(serverName, out server)))
 				{
@@ -1204,7 +1204,7 @@ namespace TelvaVo
 			}
 
 			int result = 0;
-			SelreNix server;
+			SLGServer server;
 
 			if (0 != (result = m_scheduler.GetServer(serverName, out server)))
 			{
@@ -1393,7 +1393,7 @@ namespace TelvaVo
 
 			lock (m_scheduler)
 			{
-				SelreNix server;
+				SLGServer server;
 				if (0 != (result = m_scheduler.GetServer(serverName, out server)))
 				{
 					return result;
@@ -1478,7 +1478,7 @@ namespace TelvaVo
 		/// file name, and wraps it in a task of the same name. On most failures the new graph and
 		/// task are deleted.
 		/// </summary>
-		public int createSubGraph(SelreNix server, SLGGraph baseGraph, string fileName, out SLGGraph subGraph)
+		public int createSubGraph(SLGServer server, SLGGraph baseGraph, string fileName, out SLGGraph subGraph)
 		{
 			subGraph = null;
 
@@ -1555,7 +1555,7 @@ namespace TelvaVo
 			return result;
 		}
 
-		public int createSubGraph(SelreNix server, SLGGraph baseGraph, string fileName, int templateType, string timeTemplate, out SLGGraph subGraph)
+		public int createSubGraph(SLGServer server, SLGGraph baseGraph, string fileName, int templateType, string timeTemplate, out SLGGraph subGraph)
 		{
 			subGraph = null;
 
@@ -1648,7 +1648,7 @@ namespace TelvaVo
 					return;
 				}
 
-				SelreNix server;
+				SLGServer server;
 				m_scheduler.GetServer(dlgAdd.Server, out server);
 				// An unregistered server only triggers a warning. The graph is still shown.
 				if (!checkSoftwareID(server.Address))
@@ -1669,7 +1669,7 @@ namespace TelvaVo
 					var scheduleCtrl = schedulesTabCtrl.SelectedTab.Controls[0] as ScheduleCtrl;
 					if (scheduleCtrl != null)
 					{
-						SelreNix server;
+						SLGServer server;
 						m_scheduler.GetServer(scheduleCtrl.ServerName, out server);
 						if (!checkSoftwareID(server.Address))
 							MessageBox.Show(this, String.Format(Properties.Resources.Err_No_Registration, scheduleCtrl.ServerName),
@@ -1762,7 +1762,7 @@ namespace TelvaVo
 				{
 					lock (m_scheduler)
 					{
-						SelreNix server;
+						SLGServer server;
 						if (0 != m_scheduler.GetServer(schedule.ServerName, out server))
 						{
 							throw new Exception(String.Format(Properties.Resources.Err_Server_Get, schedule.ServerName));
@@ -1904,7 +1904,7 @@ namespace TelvaVo
 						return;
 					}
 
-					SelreNix server;
+					SLGServer server;
 					if (0 != m_scheduler.GetServer(schedule.ServerName, out server) || null == server)
 					{
 						throw new Exception(String.Format(Properties.Resources.Err_Server_Get, schedule.ServerName));
@@ -2004,7 +2004,7 @@ namespace TelvaVo
 						return;
 					}
 
-					SelreNix server;
+					SLGServer server;
 					if (0 != m_scheduler.GetServer(schedule.ServerName, out server))
 					{
 						MessageBox.Show(this, String.Format(Properties.Resources.Err_Server_Get, schedule.ServerName),
@@ -2099,7 +2099,7 @@ namespace TelvaVo
 					return;
 				}
 
-				SelreNix server;
+				SLGServer server;
 				if (0 != m_scheduler.GetServer(schedule.ServerName, out server))
 				{
 					MessageBox.Show(this, String.Format(Properties.Resources.Err_Server_Get, schedule.ServerName),
@@ -2158,7 +2158,7 @@ namespace TelvaVo
 					EnableTaskMenuItems(scheduleCtrl.ScheduleView.SelectedItems.Count != 0, scheduleCtrl.ScheduleView.Items.Count != 0);
 
 					// update log UI
-					SelreNix server;
+					SLGServer server;
 					m_scheduler.GetServer(scheduleCtrl.ServerName, out server);
 					if (null != server)
 					{
@@ -2344,7 +2344,7 @@ namespace TelvaVo
 		private void toolBtnLoadGraph_Click(object sender, EventArgs e)
 		{
 			string dlgtitle = "Select file";
-			SelreNix server;
+			SLGServer server;
 			SLGGraph graph;
 
 			try
@@ -2413,7 +2413,7 @@ namespace TelvaVo
 				if (null == schedule)
 					return; // no tab selected
 
-				SelreNix server;
+				SLGServer server;
 				m_scheduler.GetServer(schedule.ServerName, out server);
 				SLGGraph graph;
 				if (0 != server.GetGraphByName(schedule.GraphName, out graph))
@@ -2504,7 +2504,7 @@ namespace TelvaVo
 					// Load tasks from a file and make sure the server is connected
 					ScheduleTaskCollection taskCollection = ScheduleTaskCollection.FromXElement(XDocument.Load(dlg.FileName).Descendants(XmlTags.Schedule).First());
 
-					SelreNix server;
+					SLGServer server;
 					if (0 != m_scheduler.GetServer(schedule.ServerName, out server) || null == server)
 					{
 						throw new Exception(String.Format(Properties.Resources.Err_Server_Get, schedule.ServerName));
@@ -2613,7 +2613,7 @@ namespace TelvaVo
 					}
 					lock (m_scheduler)
 					{
-						SelreNix server;
+						SLGServer server;
 						if (0 != m_scheduler.GetServer(schedule.ServerName, out server))
 						{
 							throw new Exception(String.Format(Properties.Resources.Err_Server_Get, schedule.ServerName));
@@ -2661,7 +2661,7 @@ namespace TelvaVo
 		/// Returns null when no schedule entry has this Id. The file name comes from the
 		/// sub-graph's output filter.
 		/// </summary>
-		private ScheduleTask CreateScheduleTask(SelreNix server, ScheduleTaskInfo taskInfo)
+		private ScheduleTask CreateScheduleTask(SLGServer server, ScheduleTaskInfo taskInfo)
 		{
 			var scheduleTask = m_scheduler.Schedule.EnumerateTasks().Where(task => task.Id == taskInfo.Id).FirstOrDefault();
 			if (null == scheduleTask)
@@ -2709,7 +2709,7 @@ namespace TelvaVo
 					}
 					lock (m_scheduler)
 					{
-						SelreNix server;
+						SLGServer server;
 						if (0 != m_scheduler.GetServer(schedule.ServerName, out server))
 						{
 							throw new Exception(String.Format(Properties.Resources.Err_Server_Get, schedule.ServerName));

@@ -24,13 +24,13 @@ namespace TelvaVo
         private System.Windows.Forms.Timer m_timer = new System.Windows.Forms.Timer();
         private string m_baseGraphName = null;
         private MainForm m_mainForm = null;
-        private SLGraphClient.SelreNix m_server = null;
+        private SLGraphClient.SLGServer m_server = null;
 
         private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.Button btnCancel;
         private System.Windows.Forms.ProgressBar progressBar;
 
-        public RemoveGraphProgressForm(MainForm mainForm, SelreNix server, string baseGraphName)
+        public RemoveGraphProgressForm(MainForm mainForm, SLGServer server, string baseGraphName)
         {
             InitializeComponent();
 

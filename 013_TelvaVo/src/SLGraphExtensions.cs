@@ -11,7 +11,7 @@ namespace TelvaVo
     /// </summary>
     public static class SLGraphExtensions
     {
-        public static System.Collections.Generic.IEnumerable<SLG.SLGGraph> EnumerateGraphs(this SLG.SelreNix from)
+        public static System.Collections.Generic.IEnumerable<SLG.SLGGraph> EnumerateGraphs(this SLG.SLGServer from)
         {
             return new GraphEnumerable(from);
         }
@@ -30,24 +30,24 @@ namespace TelvaVo
         /// Device types the server offers for input, as opposed to the input devices placed in a
         /// graph.
         /// </summary>
-        public static System.Collections.Generic.IEnumerable<SLG.SLGDeviceType> EnumerateInputDevices(this SLG.SelreNix from)
+        public static System.Collections.Generic.IEnumerable<SLG.SLGDeviceType> EnumerateInputDevices(this SLG.SLGServer from)
         {
             return new InputDeviceTypesEnumerable(from);
         }
         
-        public static System.Collections.Generic.IEnumerable<SLG.SLGDeviceType> EnumerateOutputDevices(this SLG.SelreNix from)
+        public static System.Collections.Generic.IEnumerable<SLG.SLGDeviceType> EnumerateOutputDevices(this SLG.SLGServer from)
         {
             return new OutputDeviceTypesEnumerable(from);
         }
 
-        public static System.Collections.Generic.IEnumerable<SLG.SelreNix> EnumerateServers(this SLG.SLGScheduler _this)
+        public static System.Collections.Generic.IEnumerable<SLG.SLGServer> EnumerateServers(this SLG.SLGScheduler _this)
         {
             return new ServerEnumerable(_this);
         }
 
         /// <summary>
         /// Input devices placed in this graph; this overload is chosen by the SLGGraph receiver,
-        /// while the SelreNix overload lists device types.
+        /// while the SLGServer overload lists device types.
         /// </summary>
         public static System.Collections.Generic.IEnumerable<SLG.SLGInputDevice>
             EnumerateInputDevices(this SLG.SLGGraph from)
@@ -64,12 +64,12 @@ namespace TelvaVo
         class GraphEnumerable
             : System.Collections.Generic.IEnumerable<SLG.SLGGraph>
         {
-            public GraphEnumerable(SLG.SelreNix from)
+            public GraphEnumerable(SLG.SLGServer from)
             {
                 From = from;
             }
 
-            public SLG.SelreNix From { get; }
+            public SLG.SLGServer From { get; }
 
             public System.Collections.Generic.IEnumerator<SLG.SLGGraph> GetEnumerator()
             {
@@ -131,12 +131,12 @@ namespace TelvaVo
         class InputDeviceTypesEnumerable
             : System.Collections.Generic.IEnumerable<SLG.SLGDeviceType>
         {
-            public InputDeviceTypesEnumerable(SLG.SelreNix from)
+            public InputDeviceTypesEnumerable(SLG.SLGServer from)
             {
                 From = from;
             }
 
-            public SLG.SelreNix From { get; }
+            public SLG.SLGServer From { get; }
 
             public System.Collections.Generic.IEnumerator<SLG.SLGDeviceType> GetEnumerator()
             {
@@ -162,11 +162,11 @@ namespace TelvaVo
         class OutputDeviceTypesEnumerable
             : System.Collections.Generic.IEnumerable<SLG.SLGDeviceType>
         {
-            public OutputDeviceTypesEnumerable(SLGraphClient.SelreNix from) {
+            public OutputDeviceTypesEnumerable(SLGraphClient.SLGServer from) {
                 From = from;
             }
 
-            public SLG.SelreNix From { get; }
+            public SLG.SLGServer From { get; }
 
             public System.Collections.Generic.IEnumerator<SLG.SLGDeviceType> GetEnumerator()
             {
@@ -185,7 +185,7 @@ namespace TelvaVo
 
         class ServerEnumerable
             :
-         System.Collections.Generic.IEnumerable<SLG.SelreNix>
+         System.Collections.Generic.IEnumerable<SLG.SLGServer>
          {
             public ServerEnumerable(SLG.SLGScheduler scheduler)
             {
@@ -194,17 +194,17 @@ namespace TelvaVo
 
             public SLG.SLGScheduler Scheduler { get; }
 
-            public System.Collections.Generic.IEnumerator<SLG.SelreNix> GetEnumerator()
+            public System.Collections.Generic.IEnumerator<SLG.SLGServer> GetEnumerator()
             {
-                // Yields only non-null SelreNix items from the checked scheduler enumerator;
+                // Yields only non-null SLGServer items from the checked scheduler enumerator;
                 // anything else is skipped. The COMException from a failed GetServersEnumerator
                 // surfaces on the first MoveNext of this sequence, not when EnumerateServers is
                 // called, because this is an iterator.
                 var e = ((x.IEnumerable)this).GetEnumerator();
                 e.Reset();
                 while (e.MoveNext())
-                    if (e.Current != null && e.Current is SLG.SelreNix)
-                    yield return e.Current as SLG.SelreNix;
+                    if (e.Current != null && e.Current is SLG.SLGServer)
+                    yield return e.Current as SLG.SLGServer;
             }
 
             x.IEnumerator x.IEnumerable.GetEnumerator()

@@ -183,7 +183,7 @@ namespace TelvaVo
                 taskInfo = getSelectedListViewItemTag();
                 if (taskInfo != null)
                 {
-                    SelreNix server;
+                    SLGServer server;
                     if (Scheduler.GetServer(ServerName, out server) != 0)
                         return false;
 
@@ -333,7 +333,7 @@ namespace TelvaVo
                  }
 
                  // get owning server
-                 SelreNix server;
+                 SLGServer server;
                  if ((Scheduler.GetServer(ServerName, out server) != 0) || (server == null))
                  {
                      System.Windows.Forms.MessageBox.Show(String.Format(TelvaVo.Properties.Resources.Err_Server_Get, ServerName), Text, MessageBoxButtons.OK, MessageBoxIcon.Error);

@@ -12,7 +12,7 @@ namespace SLGraphClient
     [InterfaceType(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
     public interface ISLGGraph
     {
-        SelreNix Server
+        SLGServer Server
         {
             get;
         }

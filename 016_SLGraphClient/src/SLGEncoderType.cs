@@ -18,7 +18,7 @@ namespace SLGraphClient
     private string _id = null;
     private string _name = null;
     private string _dataType = null;
-    private SelreNix _server = null;
+    private SLGServer _server = null;
     private string _configuration = null;
     private ComponentConfigurator _configurator = null;
     private List<SLGEncoderPreset> _presets = new List<SLGEncoderPreset>();
@@ -27,7 +27,7 @@ namespace SLGraphClient
     /// Makes server calls for the encoder config and again for each preset, so construction costs
     /// several round trips.
     /// </summary>
-    internal SLGEncoderType(SelreNix server, XmlNode xmlEncoder) {
+    internal SLGEncoderType(SLGServer server, XmlNode xmlEncoder) {
       _server = server;
       _id = XmlHelper.GetAttributeByName(xmlEncoder, XmlTags.Id).Value;
       _dataType = XmlHelper.GetAttributeByName(xmlEncoder, XmlTags.Type).Value;
@@ -85,7 +85,7 @@ namespace SLGraphClient
       get { return _dataType; }
     }
 
-    internal SelreNix Server
+    internal SLGServer Server
     {
       get { return _server; }
     }

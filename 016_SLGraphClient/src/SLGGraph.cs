@@ -32,7 +32,7 @@ namespace SLGraphClient
         private bool _noLogReceived = true;
 
         private SLGScheduler _scheduler;
-        private SelreNix _server;
+        private SLGServer _server;
         private SLGGraphState _state = SLGGraphState.Stopped;
         private string _name;
         private string _log = "";
@@ -43,7 +43,7 @@ namespace SLGraphClient
 
         // cTor
 
-        internal SLGGraph(XmlNode xmlGraph, SLGScheduler scheduler, SelreNix server)
+        internal SLGGraph(XmlNode xmlGraph, SLGScheduler scheduler, SLGServer server)
         {
             _server = server;
             _scheduler = scheduler;
@@ -105,7 +105,7 @@ namespace SLGraphClient
             get { return _scheduler; }
         }
 
-        public SelreNix Server
+        public SLGServer Server
         {
             get { return _server; }
         }

@@ -27,7 +27,7 @@ namespace SLGraphClient
         private const int           SecondsToDeath = 60;
         private SLGraphSchedulerClient _graphScheduler;
         private Guid                _sessionId = Guid.Empty;
-        private List<SelreNix>     _servers = new List<SelreNix>();
+        private List<SLGServer>     _servers = new List<SLGServer>();
         private List<SLGTask>       _tasks = new List<SLGTask>();
         private SLGSchedule         _schedule;
         private Thread              _checkingThread;
@@ -371,7 +371,7 @@ namespace SLGraphClient
                                     XmlAttribute addressAttr = XmlHelper.GetAttributeByName(serverNode, XmlTags.Address);
                                     if(nameAttr != null && addressAttr != null)
                                     {
-                                        _servers.Add(new SelreNix(nameAttr.Value, addressAttr.Value, this));
+                                        _servers.Add(new SLGServer(nameAttr.Value, addressAttr.Value, this));
                                     }
                                 }
                             }
@@ -463,7 +463,7 @@ namespace SLGraphClient
                                     XmlAttribute addressAttr = XmlHelper.GetAttributeByName(serverNode, XmlTags.Address);
                                     if (nameAttr != null && addressAttr != null)
                                     {
-                                        _servers.Add(new SelreNix(nameAttr.Value, addressAttr.Value, this));
+                                        _servers.Add(new SLGServer(nameAttr.Value, addressAttr.Value, this));
                                     }
                                 }
                             }
@@ -500,12 +500,12 @@ namespace SLGraphClient
             return HR.S_OK;
         }
 
-        public int GetServer(string serverName, out SelreNix server)
+        public int GetServer(string serverName, out SLGServer server)
         {
             server = null;
             try
             {
-                foreach(SelreNix s in _servers)
+                foreach(SLGServer s in _servers)
                 {
                     if(s.Name == serverName)
                     {

@@ -42,7 +42,7 @@ namespace SLGraphClient
 				if(xeGraph.NodeType == XmlNodeType.Element && String.Compare(xeGraph.Name, XmlTags.Graph, true) == 0)
 				{
 	                XmlAttribute xa1 = XmlHelper.GetAttributeByName(xeGraph, XmlTags.Server);
-	                SelreNix server;
+	                SLGServer server;
 	                SLGGraph graph;
 	                if(xa1 != null && scheduler.GetServer(xa1.Value, out  server) == 0 && 
 	                    server.GetGraphByName(XmlHelper.GetAttributeByName(xeGraph, XmlTags.Name).Value, out graph) == 0)
@@ -172,7 +172,7 @@ namespace SLGraphClient
                     if (xn.NodeType == XmlNodeType.Element && String.Compare(xn.Name, XmlTags.Graph, true) == 0)
                     {
                         XmlAttribute xa = XmlHelper.GetAttributeByName(xn, XmlTags.Server);
-                        SelreNix server;
+                        SLGServer server;
                         SLGGraph graph;
                         if (xa != null && _scheduler.GetServer(xa.Value, out server) == 0 && 
                             server.GetGraphByName(XmlHelper.GetAttributeByName(xn, XmlTags.Name).Value, out graph) == 0)

@@ -73,7 +73,7 @@ namespace SLGraphClient {
 			_configuration = XmlHelper.GetChildsXml( xmlTitleEnigne, XmlTags.Settings );
 			if ( string.IsNullOrEmpty( _configuration ) ) {
 				// title engine don't have configuration
-				// we will use the one from the SelreNix
+				// we will use the one from the SLGServer
 				_configuration = graph.Server.TitleEngineConfiguration;
 
 				// As written, _isInitialized is set only when the server configuration is empty

@@ -26,7 +26,7 @@ namespace SLGraphClient
         int Connect(string address);
         int Disconnect();
         int GetServersEnumerator(out IEnumerator serversEnum);
-        int GetServer(string serverName, out SelreNix server);
+        int GetServer(string serverName, out SLGServer server);
         int UpdateTaskList();
         int CreateTask(string taskName, out SLGTask task);
         int DeleteTask(string taskName);

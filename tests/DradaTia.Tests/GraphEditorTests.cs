@@ -64,7 +64,7 @@ namespace DradaTia.Tests
                 SLGScheduler scheduler = new SLGScheduler();
                 scheduler.Initialize(1033);
                 Assert.Equal(0, scheduler.ConnectWithException(address));
-                SelreNix server;
+                SLGServer server;
                 Assert.Equal(0, scheduler.GetServer("localhost", out server));
                 SLGGraph graph;
                 Assert.Equal(0, server.CreateGraph("FromTemplate", template, out graph));

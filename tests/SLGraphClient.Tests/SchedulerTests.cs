@@ -32,7 +32,7 @@ namespace SLGraphClient.Tests
 
     public class SchedulerTests : IClassFixture<StandIn>
     {
-        static SLGScheduler Connect(out SelreNix server)
+        static SLGScheduler Connect(out SLGServer server)
         {
             SLGScheduler s = new SLGScheduler();
             Assert.Equal(0, s.Initialize(1033));
@@ -48,7 +48,7 @@ namespace SLGraphClient.Tests
         [Fact]
         public void ConnectListsServerAndDisconnects()
         {
-            SelreNix server;
+            SLGServer server;
             SLGScheduler s = Connect(out server);
             Assert.True(s.IsConnected);
             Assert.Equal(StandIn.Address, server.Address);
@@ -79,7 +79,7 @@ namespace SLGraphClient.Tests
         [Fact]
         public void ServerListsNoFreeLicences()
         {
-            SelreNix server;
+            SLGServer server;
             SLGScheduler s = Connect(out server);
             Assert.Equal(0, server.UpdateLicences());
             Assert.Empty(All(server.GetLicencesEnumerator()));
@@ -89,7 +89,7 @@ namespace SLGraphClient.Tests
         [Fact]
         public void GraphsCreateRenameSaveLoadConfigureAndDelete()
         {
-            SelreNix server;
+            SLGServer server;
             SLGScheduler s = Connect(out server);
             string name = Unique("g"), renamed = Unique("r");
             SLGGraph graph;
@@ -137,7 +137,7 @@ namespace SLGraphClient.Tests
         [Fact]
         public void DevicesAndComponentsAddConfigureAndRemove()
         {
-            SelreNix server;
+            SLGServer server;
             SLGScheduler s = Connect(out server);
             SLGGraph graph;
             Assert.Equal(0, server.CreateGraph(Unique("d"), out graph));
@@ -200,7 +200,7 @@ namespace SLGraphClient.Tests
         [Fact]
         public void TasksAndSchedulesRunGraphs()
         {
-            SelreNix server;
+            SLGServer server;
             SLGScheduler s = Connect(out server);
             SLGGraph g1, g2;
             string runnable = Unique("a");
@@ -254,7 +254,7 @@ namespace SLGraphClient.Tests
         [Fact]
         public void RenamedTaskTakesGraphs()
         {
-            SelreNix server;
+            SLGServer server;
             SLGScheduler s = Connect(out server);
             string name = Unique("task");
             SLGTask task; SLGGraph graph;
@@ -274,7 +274,7 @@ namespace SLGraphClient.Tests
         [Fact]
         public void RunningGraphIsReadFromWrapper()
         {
-            SelreNix server;
+            SLGServer server;
             SLGScheduler s = Connect(out server);
             string name = Unique("run"), taskName = Unique("rt");
             SLGGraph graph;
@@ -320,7 +320,7 @@ namespace SLGraphClient.Tests
         [Fact]
         public void ComponentsAddedWhileConfiguringKeepTheirChanges()
         {
-            SelreNix server;
+            SLGServer server;
             SLGScheduler s = Connect(out server);
             SLGGraph graph;
             Assert.Equal(0, server.LoadGraph("<Graph Name=\"c\"><InputDevice Id=\"in\" FilterName=\"SLNetSource\" TypeDevice=\"4\" /></Graph>", out graph));
@@ -369,7 +369,7 @@ namespace SLGraphClient.Tests
         [Fact]
         public void RemultiplexerGraphsAreMade()
         {
-            SelreNix server;
+            SLGServer server;
             SLGScheduler s = Connect(out server);
             Assert.Equal(0, server.UpdateInputDevices());
             Assert.Equal(0, server.UpdateOutputDevices());
@@ -430,7 +430,7 @@ namespace SLGraphClient.Tests
         [Fact]
         public void DeviceAndEncoderListsAndPresets()
         {
-            SelreNix server;
+            SLGServer server;
             SLGScheduler s = Connect(out server);
             Assert.Equal(0, server.UpdateInputDevices());
             Assert.Equal(0, server.UpdateOutputDevices());

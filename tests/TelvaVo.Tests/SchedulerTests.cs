@@ -89,7 +89,7 @@ namespace TelvaVo.Tests
             using (var form = new MainForm())
             {
                 SLGScheduler scheduler = Connect(form);
-                SelreNix server = scheduler.EnumerateServers().Single();
+                SLGServer server = scheduler.EnumerateServers().Single();
                 SLGGraph baseGraph, subGraph;
                 SLGScheduleTask entry;
                 Assert.Equal(0, server.LoadGraph(BaseGraph.Replace(BaseName, baseName), out baseGraph));
@@ -180,7 +180,7 @@ namespace TelvaVo.Tests
             using (var form = new MainForm())
             {
                 SLGScheduler scheduler = Connect(form);
-                SelreNix server = scheduler.EnumerateServers().Single();
+                SLGServer server = scheduler.EnumerateServers().Single();
                 Func<string[]> graphs = () => { server.UpdateGraphs(); return server.EnumerateGraphs().Select(g => g.Name).Where(n => n.StartsWith(baseName)).ToArray(); };
                 Assert.Equal(2, graphs().Length);
                 scheduler.UpdateTaskList(); // as the tab's list and the polling thread keep it
@@ -214,7 +214,7 @@ namespace TelvaVo.Tests
             using (var form = new MainForm())
             {
                 SLGScheduler scheduler = Connect(form);
-                SelreNix server = scheduler.EnumerateServers().Single();
+                SLGServer server = scheduler.EnumerateServers().Single();
                 SLGGraph baseGraph, subGraph;
                 Assert.Equal(0, server.LoadGraph(BaseGraph, out baseGraph));
                 Assert.Equal("SLWMEWriter", GraphOperationHelper.FindOutputFilterName(baseGraph));

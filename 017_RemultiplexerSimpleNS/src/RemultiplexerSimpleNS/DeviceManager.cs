@@ -434,7 +434,7 @@ namespace RemultiplexerSimpleNS
                 {
                     _schedulerDesc.Scheduler.UpdateTaskList();
                     _schedulerDesc.Scheduler.Schedule.Update();
-                    SelreNix server;
+                    SLGServer server;
                     _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
                     if (server != null)
                     {
@@ -536,7 +536,7 @@ namespace RemultiplexerSimpleNS
         {
             graph = null;
             CheckOperationValidity();
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -682,7 +682,7 @@ namespace RemultiplexerSimpleNS
             string vpGraph = string.Format("{0}{1}{2}{3}", _cGraphPrefix, App.s_remuxerInd, _cVPPrefix, pid);
             string spGraph = string.Format("{0}{1}{2}{3}", _cGraphPrefix, App.s_remuxerInd, _cSplicerPrefix, pid);
             bSplicing = false;
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -756,7 +756,7 @@ namespace RemultiplexerSimpleNS
                 uint.TryParse(propString, out outputProgramPid);
             }
             string splicerGraphName = string.Format("{0}{1}{2}{3}", _cGraphPrefix, App.s_remuxerInd, _cSplicerPrefix, pid);
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -863,7 +863,7 @@ namespace RemultiplexerSimpleNS
             }
 
             string nrGraphName = string.Format("{0}{1}{2}{3}", _cGraphPrefix, App.s_remuxerInd, _cNRPrefix, pid);
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -948,7 +948,7 @@ namespace RemultiplexerSimpleNS
             }
 
             string vpGraphName = string.Format("{0}{1}{2}{3}", _cGraphPrefix, App.s_remuxerInd, _cVPPrefix, pid);
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -1022,7 +1022,7 @@ namespace RemultiplexerSimpleNS
             int audioStreamsCount = 0;
             uint outputProgramPid = 0;
             string thisPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -1230,7 +1230,7 @@ namespace RemultiplexerSimpleNS
             outputProgramPid = 0;
             string graphName = string.Format("{0}{1}{2}{3}", _cGraphPrefix, App.s_remuxerInd, _cNRPrefix, pid);
             string thisPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -1373,7 +1373,7 @@ namespace RemultiplexerSimpleNS
             }
             string graphName = string.Format("{0}{1}{2}{3}", _cGraphPrefix, App.s_remuxerInd, _cVPPrefix, pid);
             string thisPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -1618,7 +1618,7 @@ namespace RemultiplexerSimpleNS
             string nrGraph = string.Format("{0}{1}{2}{3}", _cGraphPrefix, App.s_remuxerInd, _cNRPrefix, pid);
             string vpGraph = string.Format("{0}{1}{2}{3}", _cGraphPrefix, App.s_remuxerInd, _cVPPrefix, pid);
             string spGraph = string.Format("{0}{1}{2}{3}", _cGraphPrefix, App.s_remuxerInd, _cSplicerPrefix, pid);
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -1634,7 +1634,7 @@ namespace RemultiplexerSimpleNS
         /// that name exists yet, and an orphan task is removed again if the graph cannot be
         /// attached.
         /// </summary>
-        private void CreateProcessingTaskInternal(SelreNix server, string taskName)
+        private void CreateProcessingTaskInternal(SLGServer server, string taskName)
         {
             if (server == null || string.IsNullOrEmpty(taskName))
             {
@@ -1667,7 +1667,7 @@ namespace RemultiplexerSimpleNS
             string nrGraph = string.Format("{0}{1}{2}{3}", _cGraphPrefix, App.s_remuxerInd, _cNRPrefix, pid);
             string vpGraph = string.Format("{0}{1}{2}{3}", _cGraphPrefix, App.s_remuxerInd, _cVPPrefix, pid);
             string spGraph = string.Format("{0}{1}{2}{3}", _cGraphPrefix, App.s_remuxerInd, _cSplicerPrefix, pid);
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -1688,7 +1688,7 @@ namespace RemultiplexerSimpleNS
         /// Stops all three processing tasks for the pid, not only the one named here, before
         /// deleting this task.
         /// </summary>
-        private void DeleteProcessingTaskInternal(SelreNix server, uint pid, string graphName)
+        private void DeleteProcessingTaskInternal(SLGServer server, uint pid, string graphName)
         {
             if (server == null || string.IsNullOrEmpty(graphName))
             {
@@ -1712,7 +1712,7 @@ namespace RemultiplexerSimpleNS
             string vpGraph = string.Format("{0}{1}{2}{3}", _cGraphPrefix, App.s_remuxerInd, _cVPPrefix, pid);
             string spGraph = string.Format("{0}{1}{2}{3}", _cGraphPrefix, App.s_remuxerInd, _cSplicerPrefix, pid);
 
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -1733,7 +1733,7 @@ namespace RemultiplexerSimpleNS
             {
                 throw new InvalidOperationException("string.IsNullOrEmpty(this.WorkingServerName)");
             }
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -1995,7 +1995,7 @@ namespace RemultiplexerSimpleNS
             outputDeviceConfiguration = string.Empty;
             // spl
             string splGraph = string.Format("{0}{1}{2}{3}", _cGraphPrefix, App.s_remuxerInd, _cSplicerPrefix, pid);
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -2187,7 +2187,7 @@ namespace RemultiplexerSimpleNS
         public string ConfigureProcessingVPGraph(uint pid)
         {
             string vpGraph = string.Format("{0}{1}{2}{3}", _cGraphPrefix, App.s_remuxerInd, _cVPPrefix, pid);
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -2334,7 +2334,7 @@ namespace RemultiplexerSimpleNS
         public string ConfigureProcessingNRGraph(uint pid)
         {
             string nrGraph = string.Format("{0}{1}{2}{3}", _cGraphPrefix, App.s_remuxerInd, _cNRPrefix, pid);
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -2613,7 +2613,7 @@ namespace RemultiplexerSimpleNS
             CheckOperationValidity();
             if (!IsEditMode)
             {
-                SelreNix server;
+                SLGServer server;
                 _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
                 if (server != null)
                 {
@@ -2766,7 +2766,7 @@ namespace RemultiplexerSimpleNS
                 schedulerEnum.Reset();
                 while (schedulerEnum.MoveNext())
                 {
-                    SelreNix server = schedulerEnum.Current as SelreNix;
+                    SLGServer server = schedulerEnum.Current as SLGServer;
                     if (server != null)
                     {
                         _serverNames.Add(server.Name);
@@ -2778,7 +2778,7 @@ namespace RemultiplexerSimpleNS
         public void CreateWorkingTask()
         {
             CheckOperationValidity();
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -2806,7 +2806,7 @@ namespace RemultiplexerSimpleNS
         public void DeleteWorkingTask()
         {
             CheckOperationValidity();
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -2830,7 +2830,7 @@ namespace RemultiplexerSimpleNS
         private void StartTaskInternal(string taskName)
         {
             CheckOperationValidity();
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -2882,7 +2882,7 @@ namespace RemultiplexerSimpleNS
             {
                 throw new InvalidOperationException("string.IsNullOrEmpty(this.WorkingServerName)");
             }
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -2950,7 +2950,7 @@ namespace RemultiplexerSimpleNS
             {
                 throw new InvalidOperationException();
             }
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -3038,7 +3038,7 @@ namespace RemultiplexerSimpleNS
         {
             CheckOperationValidity();
             SLGGraph graph;
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server == null)
             {
@@ -3071,7 +3071,7 @@ namespace RemultiplexerSimpleNS
         {
             CheckOperationValidity();
             DeleteWorkingTask();
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -3090,7 +3090,7 @@ namespace RemultiplexerSimpleNS
             {
                 return false;
             }
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -3360,7 +3360,7 @@ namespace RemultiplexerSimpleNS
         {
             device = null;
             CheckOperationValidity();
-            SelreNix server;
+            SLGServer server;
             this.SchedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -3391,7 +3391,7 @@ namespace RemultiplexerSimpleNS
         {
             device = null;
             CheckOperationValidity();
-            SelreNix server;
+            SLGServer server;
             this.SchedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -3451,7 +3451,7 @@ namespace RemultiplexerSimpleNS
                 return;
             }
             _inputDeviceTypes.Clear();
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -3572,7 +3572,7 @@ namespace RemultiplexerSimpleNS
             CheckOperationValidity();
             _programs.Clear();
             SLGGraph graphObj;
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server == null)
             {
@@ -3793,7 +3793,7 @@ namespace RemultiplexerSimpleNS
                 return;
             }
             _outputDeviceTypes.Clear();
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server != null)
             {
@@ -3984,7 +3984,7 @@ namespace RemultiplexerSimpleNS
         {
             string splGraphName = string.Format("{0}{1}{2}{3}", _cGraphPrefix, App.s_remuxerInd, _cSplicerPrefix, pid);
             SLGGraph graphObj;
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server == null)
             {
@@ -4067,7 +4067,7 @@ namespace RemultiplexerSimpleNS
         {
             string nrGraphName = string.Format("{0}{1}{2}{3}", _cGraphPrefix, App.s_remuxerInd, _cNRPrefix, pid);
             SLGGraph graphObj;
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server == null)
             {
@@ -4156,7 +4156,7 @@ namespace RemultiplexerSimpleNS
         {
             string vpGraphName = string.Format("{0}{1}{2}{3}", _cGraphPrefix, App.s_remuxerInd, _cVPPrefix, pid);
             SLGGraph graphObj;
-            SelreNix server;
+            SLGServer server;
             _schedulerDesc.Scheduler.GetServer(WorkingServerName, out server);
             if (server == null)
             {

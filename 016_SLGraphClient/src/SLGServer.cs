@@ -16,7 +16,7 @@ namespace SLGraphClient
     [ClassInterface(ClassInterfaceType.None)]
     [Guid("51BCD1FE-CB1E-4D32-B8D1-CB0E11A4890D")]
     [ProgId("SLGraphClient.SelreNix")]
-    public class SelreNix : ISelreNix, ISLGSupportErrorInfo
+    public class SLGServer : ISLGServer, ISLGSupportErrorInfo
     {
         private SLGScheduler _scheduler = null;
         private string _xmlObjString = null;
@@ -34,7 +34,7 @@ namespace SLGraphClient
 
         private ErrorInfo _errorInfo = new ErrorInfo();
 
-        internal SelreNix(string name, string address, SLGScheduler scheduler)
+        internal SLGServer(string name, string address, SLGScheduler scheduler)
         {
             _name = name;
             _address = address;

@@ -9,7 +9,7 @@ namespace SLGraphClient
     /// </summary>
     [Guid("D073EA32-C199-4a3e-B152-4D24492A0E16")]
     [InterfaceType(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
-    public interface ISelreNix
+    public interface ISLGServer
     {
         string Name
         {
