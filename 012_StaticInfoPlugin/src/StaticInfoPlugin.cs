@@ -819,7 +819,7 @@ namespace StaticInfoPlugin
         {
             _dynInfoSrcMgr = new DynamicInfoSourceManager();
             _dynInfoSrcMgr.InfoLoaded += _dynInfoSrcMgr_InfoLoaded;
-            _dynInfoSrcMgr.RegisterSource(new RalleNiaTimeDynamicInfoSource(), false);
+            _dynInfoSrcMgr.RegisterSource(new SLSportTimeDynamicInfoSource(), false);
             
             _vhlInfoSrc = new VHLInfoDynamicInfoSource();
             _vhlInfoSrc.SetVHLInfoObject(SportTime);

@@ -345,7 +345,7 @@ namespace PlayerShotsPlugin
 		{
 			_dynInfoSrcMgr = new DynamicInfoSourceManager();
 			_dynInfoSrcMgr.InfoLoaded += _dynInfoSrcMgr_InfoLoaded;
-			_dynInfoSrcMgr.RegisterSource(new RalleNiaTimeDynamicInfoSource(), false);
+			_dynInfoSrcMgr.RegisterSource(new SLSportTimeDynamicInfoSource(), false);
 
 			_vhlInfoSrc = new VHLInfoDynamicInfoSource();
 			_vhlInfoSrc.SetVHLInfoObject(SportTime);

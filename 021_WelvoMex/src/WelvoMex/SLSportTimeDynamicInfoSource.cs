@@ -10,9 +10,9 @@ namespace WelvoMex
 {
     /// <summary>
     /// Polls the scoreboard COM object and mirrors its values into GameRuntimeInfo; every access to
-    /// the COM object and to the mirror happens under _ralleNiaPlayerInfoLock.
+    /// the COM object and to the mirror happens under _sportPlayerInfoLock.
     /// </summary>
-    public class RalleNiaTimeDynamicInfoSource : IDynamicInfoSource<DynamicInfo>
+    public class SLSportTimeDynamicInfoSource : IDynamicInfoSource<DynamicInfo>
     {
         //------------------------------------------------------------------------
         public const int s_team1Id = 0;
@@ -22,12 +22,12 @@ namespace WelvoMex
         public const string s_team2IdStr = "1";
 
         //------------------------------------------------------------------------
-        private ISLSportPlayerInfo _ralleNiaPlayerInfo;
+        private ISLSportPlayerInfo _sportPlayerInfo;
         /// <summary>
         /// Guards the COM reference and _gameRTInfo together, so Infos never sees a half-applied
         /// update.
         /// </summary>
-        private readonly object _ralleNiaPlayerInfoLock = new object();
+        private readonly object _sportPlayerInfoLock = new object();
 
         private readonly GameRuntimeInfo _gameRTInfo = new GameRuntimeInfo();
 
@@ -40,18 +40,18 @@ namespace WelvoMex
         {
             try
             {
-                lock (_ralleNiaPlayerInfoLock)
+                lock (_sportPlayerInfoLock)
                 {
                     // Creates the COM object only once; an existing instance is kept.
-                    _ralleNiaPlayerInfo = _ralleNiaPlayerInfo ?? new SLSportTime();
-                    if (_ralleNiaPlayerInfo != null)
+                    _sportPlayerInfo = _sportPlayerInfo ?? new SLSportTime();
+                    if (_sportPlayerInfo != null)
                     {
-                        _ralleNiaPlayerInfo.GetMaxNumPlayers(out int x);
+                        _sportPlayerInfo.GetMaxNumPlayers(out int maxPlayers);
 
                         // A reported maximum of 0 players is treated as no usable source, so later
                         // loads and updates return at once.
-                        if(x == 0)
-                            _ralleNiaPlayerInfo = null;
+                        if(maxPlayers == 0)
+                            _sportPlayerInfo = null;
                     }
                 }
             }
@@ -59,7 +59,7 @@ namespace WelvoMex
             {
                 // Any failure to create or query the COM object leaves the source absent rather
                 // than propagating.
-                _ralleNiaPlayerInfo = null;
+                _sportPlayerInfo = null;
                 return;
             }
         }
@@ -67,18 +67,18 @@ namespace WelvoMex
         //------------------------------------------------------------------------
         private void DeinitSportPlayerInfo()
         {
-            lock (_ralleNiaPlayerInfoLock)
+            lock (_sportPlayerInfoLock)
             {
-                _ralleNiaPlayerInfo = null;
+                _sportPlayerInfo = null;
             }
         }
 
         //------------------------------------------------------------------------
         private void UpdateGameRuntimeInformation(bool bLoad = false)
         {
-            lock (_ralleNiaPlayerInfoLock)
+            lock (_sportPlayerInfoLock)
             {
-                if (_ralleNiaPlayerInfo == null)
+                if (_sportPlayerInfo == null)
                 {
                     return;
                 }
@@ -86,91 +86,91 @@ namespace WelvoMex
                 uint uiScoreVersion;
                 uint uiFoulsVersion;
 
-                int p1;
-                int s1;
-                int f1out;
-                int f1outTotal;
+                int player;
+                int score;
+                int periodFouls;
+                int totalFouls;
 
                 // Holds the player id of the most recent change, which becomes the id of the
                 // raised change.
-                int _lastCall = 0;
+                int lastPlayer = 0;
 
                 // Each of the four blocks compares the source's version counter with the stored
                 // one and reads the last changed player only on a mismatch.
-                _ralleNiaPlayerInfo.GetScoreInfoVersion(0, out uiScoreVersion);
+                _sportPlayerInfo.GetScoreInfoVersion(0, out uiScoreVersion);
                 if (_gameRTInfo.Team1ScoresInfoVersion != uiScoreVersion)
                 {
                     // The version returned with the value replaces the one read a moment earlier,
                     // so a change between the two calls is not read twice.
-                    _ralleNiaPlayerInfo.GetLastPlayerScore(0, out p1, out s1, out uiScoreVersion);
-                    _gameRTInfo.SetTeam1PlayerScore(p1, s1);
+                    _sportPlayerInfo.GetLastPlayerScore(0, out player, out score, out uiScoreVersion);
+                    _gameRTInfo.SetTeam1PlayerScore(player, score);
                     // Throws for an id beyond the loaded player count, and that exception leaves
                     // this method under the lock; in the polling loop it also ends the loop.
-                    _gameRTInfo.SetLastPlayer(0, p1);
+                    _gameRTInfo.SetLastPlayer(0, player);
                     _gameRTInfo.Team1ScoresInfoVersion = uiScoreVersion;
 
-                    _lastCall = p1;
+                    lastPlayer = player;
 
                     // During a load the values are only stored and a single InfoLoaded is raised
                     // at the end instead of per-value changes.
                     if (!bLoad)
                     {
-                        OnInfoChanged(new PlayerDynamicInfo(s_team1IdStr, _lastCall.ToString(),GameRuntimeInfo.s_score, s1.ToString()));
+                        OnInfoChanged(new PlayerDynamicInfo(s_team1IdStr, lastPlayer.ToString(),GameRuntimeInfo.s_score, score.ToString()));
                     }
                 }
 
-                _ralleNiaPlayerInfo.GetScoreInfoVersion(1, out uiScoreVersion);
+                _sportPlayerInfo.GetScoreInfoVersion(1, out uiScoreVersion);
                 if (_gameRTInfo.Team2ScoresInfoVersion != uiScoreVersion)
                 {
-                    _ralleNiaPlayerInfo.GetLastPlayerScore(1, out p1, out s1, out uiScoreVersion);     
-                    _gameRTInfo.SetTeam2PlayerScore(p1, s1);
-                    _gameRTInfo.SetLastPlayer(1, p1);
+                    _sportPlayerInfo.GetLastPlayerScore(1, out player, out score, out uiScoreVersion);     
+                    _gameRTInfo.SetTeam2PlayerScore(player, score);
+                    _gameRTInfo.SetLastPlayer(1, player);
                     _gameRTInfo.Team2ScoresInfoVersion = uiScoreVersion;
 
-                    _lastCall = p1;
+                    lastPlayer = player;
 
                     if (!bLoad)
                     {
-                        OnInfoChanged(new PlayerDynamicInfo(s_team2IdStr, _lastCall.ToString(), GameRuntimeInfo.s_score, s1.ToString()));
+                        OnInfoChanged(new PlayerDynamicInfo(s_team2IdStr, lastPlayer.ToString(), GameRuntimeInfo.s_score, score.ToString()));
                     }
                 }
 
-                _ralleNiaPlayerInfo.GetFoulsInfoVersion(0, out uiFoulsVersion);
+                _sportPlayerInfo.GetFoulsInfoVersion(0, out uiFoulsVersion);
                 if (_gameRTInfo.Team1FoulsInfoVersion != uiFoulsVersion)
                 {
-                    _ralleNiaPlayerInfo.GetLastPlayerFoulsPeriod(0, out p1, out f1out, out uiFoulsVersion);
+                    _sportPlayerInfo.GetLastPlayerFoulsPeriod(0, out player, out periodFouls, out uiFoulsVersion);
                     // The period fouls call gives only the period count, so the total is fetched
                     // separately for the same player.
-                    _ralleNiaPlayerInfo.GetPlayerFoulsTotal(0, p1, out f1outTotal);
-                    _gameRTInfo.SetTeam1PlayerFoul(p1, f1out, f1outTotal);
-                    _gameRTInfo.SetLastPlayer(0, p1);
+                    _sportPlayerInfo.GetPlayerFoulsTotal(0, player, out totalFouls);
+                    _gameRTInfo.SetTeam1PlayerFoul(player, periodFouls, totalFouls);
+                    _gameRTInfo.SetLastPlayer(0, player);
                     _gameRTInfo.Team1FoulsInfoVersion = uiFoulsVersion;
 
-                    _lastCall = p1;
+                    lastPlayer = player;
 
                     if (!bLoad)
                     {
-                        OnInfoChanged(new PlayerDynamicInfo(s_team1IdStr, _lastCall.ToString(), GameRuntimeInfo.s_foulsPeriod, f1out.ToString()));
-                        OnInfoChanged(new PlayerDynamicInfo(s_team1IdStr, _lastCall.ToString(), GameRuntimeInfo.s_foulsTotal, f1outTotal.ToString()));
+                        OnInfoChanged(new PlayerDynamicInfo(s_team1IdStr, lastPlayer.ToString(), GameRuntimeInfo.s_foulsPeriod, periodFouls.ToString()));
+                        OnInfoChanged(new PlayerDynamicInfo(s_team1IdStr, lastPlayer.ToString(), GameRuntimeInfo.s_foulsTotal, totalFouls.ToString()));
                     }
 
                 }
 
-                _ralleNiaPlayerInfo.GetFoulsInfoVersion(1, out uiFoulsVersion);
+                _sportPlayerInfo.GetFoulsInfoVersion(1, out uiFoulsVersion);
                 if (_gameRTInfo.Team2FoulsInfoVersion != uiFoulsVersion)
                 {
-                    _ralleNiaPlayerInfo.GetLastPlayerFoulsPeriod(1, out p1, out f1out, out uiFoulsVersion);
-                    _ralleNiaPlayerInfo.GetPlayerFoulsTotal(1, p1, out f1outTotal);
-                    _gameRTInfo.SetTeam2PlayerFoul(p1, f1out, f1outTotal);
-                    _gameRTInfo.SetLastPlayer(1, p1);
+                    _sportPlayerInfo.GetLastPlayerFoulsPeriod(1, out player, out periodFouls, out uiFoulsVersion);
+                    _sportPlayerInfo.GetPlayerFoulsTotal(1, player, out totalFouls);
+                    _gameRTInfo.SetTeam2PlayerFoul(player, periodFouls, totalFouls);
+                    _gameRTInfo.SetLastPlayer(1, player);
                     _gameRTInfo.Team2FoulsInfoVersion = uiFoulsVersion;
 
-                    _lastCall = p1;
+                    lastPlayer = player;
 
                     if (!bLoad)
                     {
-                        OnInfoChanged(new PlayerDynamicInfo(s_team2IdStr, _lastCall.ToString(), GameRuntimeInfo.s_foulsPeriod, f1out.ToString()));
-                        OnInfoChanged(new PlayerDynamicInfo(s_team2IdStr, _lastCall.ToString(), GameRuntimeInfo.s_foulsTotal, f1outTotal.ToString()));
+                        OnInfoChanged(new PlayerDynamicInfo(s_team2IdStr, lastPlayer.ToString(), GameRuntimeInfo.s_foulsPeriod, periodFouls.ToString()));
+                        OnInfoChanged(new PlayerDynamicInfo(s_team2IdStr, lastPlayer.ToString(), GameRuntimeInfo.s_foulsTotal, totalFouls.ToString()));
                     }
                 }
 
@@ -184,36 +184,36 @@ namespace WelvoMex
         //------------------------------------------------------------------------
         private void LoadGameRuntimeInformation()
         {
-            lock (_ralleNiaPlayerInfoLock)
+            lock (_sportPlayerInfoLock)
             {
-                if (_ralleNiaPlayerInfo == null)
+                if (_sportPlayerInfo == null)
                 {
                     return;
                 }
 
                 // Resizes the arrays to the source's maximum before filling them, which also
                 // clears any earlier values.
-                _ralleNiaPlayerInfo.GetMaxNumPlayers(out int maxPlayers);
+                _sportPlayerInfo.GetMaxNumPlayers(out int maxPlayers);
                 _gameRTInfo.SetPlayersNumber(maxPlayers);
 
                 for (int i = 0; i < maxPlayers; i++)
                 {
-                    int f1TotalOut;
-                    int f1out;
-                    int s1out;
+                    int totalFouls;
+                    int periodFouls;
+                    int score;
 
-                    _ralleNiaPlayerInfo.GetPlayerFoulsTotal(s_team1Id, i, out f1TotalOut);
-                    _ralleNiaPlayerInfo.GetPlayerFoulsPeriod(s_team1Id, i, out f1out);
-                    _ralleNiaPlayerInfo.GetPlayerScore(s_team1Id, i, out s1out);   
-                    _gameRTInfo.SetTeam1PlayerFoul(i, f1out, f1TotalOut);
-                    _gameRTInfo.SetTeam1PlayerScore(i, s1out);
+                    _sportPlayerInfo.GetPlayerFoulsTotal(s_team1Id, i, out totalFouls);
+                    _sportPlayerInfo.GetPlayerFoulsPeriod(s_team1Id, i, out periodFouls);
+                    _sportPlayerInfo.GetPlayerScore(s_team1Id, i, out score);   
+                    _gameRTInfo.SetTeam1PlayerFoul(i, periodFouls, totalFouls);
+                    _gameRTInfo.SetTeam1PlayerScore(i, score);
                     
 
-                    _ralleNiaPlayerInfo.GetPlayerFoulsTotal(s_team2Id, i, out f1TotalOut);
-                    _ralleNiaPlayerInfo.GetPlayerFoulsPeriod(s_team2Id, i, out f1out);
-                    _ralleNiaPlayerInfo.GetPlayerScore(s_team2Id, i, out s1out);
-                    _gameRTInfo.SetTeam2PlayerFoul(i, f1out, f1TotalOut);
-                    _gameRTInfo.SetTeam2PlayerScore(i, s1out);
+                    _sportPlayerInfo.GetPlayerFoulsTotal(s_team2Id, i, out totalFouls);
+                    _sportPlayerInfo.GetPlayerFoulsPeriod(s_team2Id, i, out periodFouls);
+                    _sportPlayerInfo.GetPlayerScore(s_team2Id, i, out score);
+                    _gameRTInfo.SetTeam2PlayerFoul(i, periodFouls, totalFouls);
+                    _gameRTInfo.SetTeam2PlayerScore(i, score);
                 }
             }
         }
@@ -239,7 +239,7 @@ namespace WelvoMex
         public IReadOnlyList<DynamicInfo> Infos
         {
             // Returns a fresh snapshot list taken under the lock.
-            get { lock (_ralleNiaPlayerInfoLock) { return _gameRTInfo.CreateDynamicInfo(); } }
+            get { lock (_sportPlayerInfoLock) { return _gameRTInfo.CreateDynamicInfo(); } }
         }
 
         public event EventHandler<DynamicInfoChangedEventArgs<DynamicInfo>> InfoChanged;
@@ -261,7 +261,7 @@ namespace WelvoMex
         {
             // When the source is already present, only the version-driven refresh runs, without a
             // full reload.
-            if(_ralleNiaPlayerInfo == null)
+            if(_sportPlayerInfo == null)
             {
                 InitSportPlayerInfo();
                 LoadGameRuntimeInformation();

@@ -5,14 +5,14 @@ using Xunit;
 namespace DynamicInfoSources.Tests
 {
     /// <summary>021 reading per-player scores and fouls from the scoreboard (sport-time stand-in).</summary>
-    public class RalleNiaTimeDynamicInfoSourceTests
+    public class SLSportTimeDynamicInfoSourceTests
     {
         [Fact]
         public void PublishesPlayerScoresAndPollsFouls()
         {
             new SLSportTime().Reset(0);
             SLSportTime.SetPlayerScore(1, 3, 4);
-            var source = new RalleNiaTimeDynamicInfoSource();
+            var source = new SLSportTimeDynamicInfoSource();
             var recorder = new Recorder(source);
             source.Start();
             try

@@ -12,7 +12,7 @@ namespace DalvaVia
     [Guid("B87D5201-B61D-4DEE-8F79-1102FEB272CA")]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     [TypeIdentifier]
-    public interface IRalleNiaPlayerInfo
+    public interface ISLSportPlayerInfo
     {
         [MethodImpl(MethodImplOptions.InternalCall)]
         void GetMaxNumPlayers(out int pnMaxPlayers);
