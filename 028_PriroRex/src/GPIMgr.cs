@@ -222,18 +222,18 @@ namespace PriroRex
 		/// </summary>
 		private static void GPIThreadStart(object obj)
 		{
-			GPIMgr settingsWrap = obj as GPIMgr;
+			GPIMgr gpiMgr = obj as GPIMgr;
 			try
 			{
-				if(settingsWrap != null)
-					settingsWrap.GPIThread();
+				if(gpiMgr != null)
+					gpiMgr.GPIThread();
 			}
 			catch(ThreadAbortException)
 			{
 			}
 			catch
 			{
-				settingsWrap.InternalStop();
+				gpiMgr.InternalStop();
 			}
 		}
 		
