@@ -190,13 +190,13 @@ namespace PriroRex
                 {
                     _localGameDesc.Load(Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location),
                         appObj.GameDescFileName + GameDesc.s_gameDescFileExt));
-                    MessageBox.Show(String.Format((string)Helper.ResolveString("RenraLio:Strings:Msg_Info_GameDesc_Loaded"),
+                    MessageBox.Show(String.Format(Helper.ResolveString("RenraLio:Strings:Msg_Info_GameDesc_Loaded"),
                                     appObj.GameDescFileName, _localGameDesc.ToString()), Title, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 }
                 else
                 {
                     _localGameDesc.Load(Path.GetFullPath(System.Reflection.Assembly.GetExecutingAssembly().Location) + GameDesc.s_gameDescFileExt);
-                    MessageBox.Show(String.Format((string)Helper.ResolveString("RenraLio:Strings:Msg_Info_DefGameDesc_Loaded"),
+                    MessageBox.Show(String.Format(Helper.ResolveString("RenraLio:Strings:Msg_Info_DefGameDesc_Loaded"),
                                     _localGameDesc.ToString()), Title, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 }
             }
@@ -308,7 +308,7 @@ namespace PriroRex
            }
            catch (Exception ex)
            {
-               MessageBox.Show(String.Format((string)Helper.ResolveString("RenraLio:Strings:Msg_Err_DeInit"), ex.Message), Title, MessageBoxButton.OK, MessageBoxImage.Error);
+               MessageBox.Show(String.Format(Helper.ResolveString("RenraLio:Strings:Msg_Err_DeInit"), ex.Message), Title, MessageBoxButton.OK, MessageBoxImage.Error);
            }
         }
 
@@ -324,7 +324,7 @@ namespace PriroRex
             }
             catch (Exception ex)
             {
-                MessageBox.Show(String.Format((string)Helper.ResolveString("RenraLio:Strings:Msg_Err_Init"), ex), Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(String.Format(Helper.ResolveString("RenraLio:Strings:Msg_Err_Init"), ex), Title, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
