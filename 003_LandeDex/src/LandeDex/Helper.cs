@@ -98,8 +98,7 @@ namespace LandeDex
       {
         string locStr;
         LocExtension locExt = new LocExtension(locExtString);
-        bool res = locExt.ResolveLocalizedValue(out locStr);
-        if (!res) 
+        if (!locExt.ResolveLocalizedValue(out locStr))
           locStr = string.Empty;
         return locStr;
       }

@@ -81,8 +81,7 @@ namespace LngsGenerator
                         return false;
 
                     // Unparsable input resets the number to 0, so the loop asks again.
-                    bool flag = Int32.TryParse(localizationNumberString, out localizationNumber);
-                    if (!flag)
+                    if (!Int32.TryParse(localizationNumberString, out localizationNumber))
                         localizationNumber = 0;
                 }
             }
