@@ -30,10 +30,10 @@ namespace ExtSQLDynamicInfoSource
         /// </summary>
         public void UpdateInfo(string name, string value, bool update)
         {
-            string tmp;
+            string oldValue;
             // A key that is new or has a changed value is stored and traced; writing an equal
             // value again never raises an event.
-            if ( !_pairs.TryGetValue(name, out tmp) || tmp != value )
+            if ( !_pairs.TryGetValue(name, out oldValue) || oldValue != value )
             {
                 _pairs[name] = value;
                 Trace.WriteLine("+++++++++++++++ ExtSQL::SQL DATA[" + name + "]='" + value + "' +++++++++++++++");
