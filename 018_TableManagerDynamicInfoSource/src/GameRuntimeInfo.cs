@@ -166,10 +166,9 @@ namespace TableManagerDynamicInfoSource
             // three times; for "3_5_2" the total is 10 and the current period score is 2.
             Team1TotalScore = scoreList.Sum();
             Team1ScoreInPeriod = scoreList.LastOrDefault();
-            List<int> scoreList2 = scoreList.ToList();
             // Assigned last because the setter recomputes periods won, which needs both period
             // lists in their new state.
-            Team1PeriodsScore = scoreList2;
+            Team1PeriodsScore = scoreList.ToList();
         }
 
         public void SetTeam2Score(string scoreStr)
@@ -182,8 +181,7 @@ namespace TableManagerDynamicInfoSource
 
             Team2TotalScore = scoreList.Sum();
             Team2ScoreInPeriod = scoreList.LastOrDefault();
-            List<int> scoreList2 = scoreList.ToList();
-            Team2PeriodsScore = scoreList2;
+            Team2PeriodsScore = scoreList.ToList();
         }
 
         public List<DynamicInfo> CreateDynamicInfo()
