@@ -64,7 +64,7 @@ namespace TablesManagerNS
         return 0;
 
       // Position in _rankings is the order key; only the first match for each id and lap is kept.
-      int iiterator = 0;
+      int position = 0;
       int place = -1;
       int place2 = -1;
       foreach (var rank in _rankings)
@@ -72,12 +72,12 @@ namespace TablesManagerNS
         // detect pace of participant1
         if ((place == -1) && (string.Compare(rank.EventID, rankId, true) == 0))
           if (string.Compare(rank.Lap.ToString(), rankLap, true) == 0)
-            place = iiterator;
+            place = position;
         // detect pace of participant2
         if ((place2 == -1) && (string.Compare(rank.EventID, rankId2, true) == 0))
           if (string.Compare(rank.Lap.ToString(), rankLap2, true) == 0)
-            place2 = iiterator;
-        iiterator++;
+            place2 = position;
+        position++;
       }
 
       // A ranking not found keeps -1, so it sorts before any found one; two missing ones compare
