@@ -115,11 +115,7 @@ namespace TitlePluginsInterfaces
 					// against mainCanvas.
 					sb.Begin(this.mainCanvas, this._sbStates[index].Behavior, true);
 				}
-				Storyboard sb2 = this._sbStates[index].Sb;
-				if (sb2 != null)
-				{
-					sb2.Pause(this.mainCanvas);
-				}
+				this._sbStates[index].Sb?.Pause(this.mainCanvas);
 			}
 			// Frames are seeked one by one from zero up to the target rather than jumping, so each
 			// intermediate frame is applied. With a target frame of 5, that is six seeks at 0 to 5
@@ -127,12 +123,8 @@ namespace TitlePluginsInterfaces
 			this._sbStates[index].CurrFrame = sbState.CurrFrame;
 			for (int i = 0; i <= this._sbStates[index].CurrFrame; i++)
 			{
-				Storyboard sb3 = this._sbStates[index].Sb;
-				if (sb3 != null)
-				{
-					// Frame i maps to i * s_frameDuration milliseconds from the start.
-					sb3.SeekAlignedToLastTick(this.mainCanvas, new TimeSpan(0, 0, 0, 0, i * Constants.s_frameDuration), TimeSeekOrigin.BeginTime);
-				}
+				// Frame i maps to i * s_frameDuration milliseconds from the start.
+				this._sbStates[index].Sb?.SeekAlignedToLastTick(this.mainCanvas, new TimeSpan(0, 0, 0, 0, i * Constants.s_frameDuration), TimeSeekOrigin.BeginTime);
 			}
 			this.SetAnimationFrameInternal(index, sbState);
 		}
@@ -151,8 +143,8 @@ namespace TitlePluginsInterfaces
 			if (null != this._sbStates[index].Sb)
 			{
 				// Integer division drops a partial final frame.
-				int num = (int)this.GetStoryboardDuration(this._sbStates[index].SbType, this._sbStates[index].Tag).TotalMilliseconds / Constants.s_frameDuration;
-				for (int i = this._sbStates[index].CurrFrame; i <= num; i++)
+				int lastFrame = (int)this.GetStoryboardDuration(this._sbStates[index].SbType, this._sbStates[index].Tag).TotalMilliseconds / Constants.s_frameDuration;
+				for (int i = this._sbStates[index].CurrFrame; i <= lastFrame; i++)
 				{
 					this._sbStates[index].Sb.SeekAlignedToLastTick(this.mainCanvas, new TimeSpan(0, 0, 0, 0, i * Constants.s_frameDuration), TimeSeekOrigin.BeginTime);
 				}
@@ -330,17 +322,17 @@ namespace TitlePluginsInterfaces
 		/// </summary>
 		private void ProcessRegexStoryboard(string name, string old_value, string new_value)
 		{
-			Storyboard regexStoryboardForValue = this.GetRegexStoryboardForValue(name, old_value);
-			Storyboard regexStoryboardForValue2 = this.GetRegexStoryboardForValue(name, new_value);
-			if (null != regexStoryboardForValue && regexStoryboardForValue != regexStoryboardForValue2)
+			Storyboard old_sb = this.GetRegexStoryboardForValue(name, old_value);
+			Storyboard new_sb = this.GetRegexStoryboardForValue(name, new_value);
+			if (null != old_sb && old_sb != new_sb)
 			{
-				regexStoryboardForValue.Stop(this.mainCanvas);
+				old_sb.Stop(this.mainCanvas);
 			}
-			if (null != regexStoryboardForValue2 && regexStoryboardForValue != regexStoryboardForValue2)
+			if (null != new_sb && old_sb != new_sb)
 			{
-				regexStoryboardForValue2.Begin(this.mainCanvas, HandoffBehavior.Compose, true);
-				regexStoryboardForValue2.Pause(this.mainCanvas);
-				regexStoryboardForValue2.SeekAlignedToLastTick(this.mainCanvas, regexStoryboardForValue2.Duration.TimeSpan, TimeSeekOrigin.BeginTime);
+				new_sb.Begin(this.mainCanvas, HandoffBehavior.Compose, true);
+				new_sb.Pause(this.mainCanvas);
+				new_sb.SeekAlignedToLastTick(this.mainCanvas, new_sb.Duration.TimeSpan, TimeSeekOrigin.BeginTime);
 			}
 		}
 
@@ -351,30 +343,30 @@ namespace TitlePluginsInterfaces
 		/// </summary>
 		private Storyboard GetRegexStoryboardForValue(string name, string value)
 		{
-			Dictionary<string, Storyboard> dictionary;
-			if (this._textBlocksValueStoryboards.TryGetValue(name, out dictionary) && null != dictionary)
+			Dictionary<string, Storyboard> sbRegex;
+			if (this._textBlocksValueStoryboards.TryGetValue(name, out sbRegex) && null != sbRegex)
 			{
-				using (Dictionary<string, Storyboard>.KeyCollection.Enumerator enumerator = dictionary.Keys.GetEnumerator())
+				using (Dictionary<string, Storyboard>.KeyCollection.Enumerator enumerator = sbRegex.Keys.GetEnumerator())
 				{
 					while (enumerator.MoveNext())
 					{
-						string text = enumerator.Current;
-						if (string.Compare(text, TitleWindowBase<S>.s_defaultRegexSbName, true) != 0)
+						string pattern = enumerator.Current;
+						if (string.Compare(pattern, TitleWindowBase<S>.s_defaultRegexSbName, true) != 0)
 						{
-							Regex regex = new Regex(text);
+							Regex regex = new Regex(pattern);
 							Match match = regex.Match(value);
 							if (match.Success && match.ToString() == value)
 							{
-								Storyboard result;
-								dictionary.TryGetValue(text, out result);
-								return result;
+								Storyboard sb;
+								sbRegex.TryGetValue(pattern, out sb);
+								return sb;
 							}
 						}
 					}
 				}
-				Storyboard result2;
-				dictionary.TryGetValue(TitleWindowBase<S>.s_defaultRegexSbName, out result2);
-				return result2;
+				Storyboard defaultSb;
+				sbRegex.TryGetValue(TitleWindowBase<S>.s_defaultRegexSbName, out defaultSb);
+				return defaultSb;
 			}
 			return null;
 		}
@@ -721,10 +713,10 @@ namespace TitlePluginsInterfaces
 				if (dictionaryEntry.Value is SolidColorBrush)
 				{
 					SolidColorBrush solidColorBrush = dictionaryEntry.Value as SolidColorBrush;
-					string text = dictionaryEntry.Key.ToString();
-					if (!string.IsNullOrEmpty(text) && null != solidColorBrush && !this._colorBrushes.ContainsKey(text))
+					string key = dictionaryEntry.Key.ToString();
+					if (!string.IsNullOrEmpty(key) && null != solidColorBrush && !this._colorBrushes.ContainsKey(key))
 					{
-						this._colorBrushes.Add(text, solidColorBrush);
+						this._colorBrushes.Add(key, solidColorBrush);
 					}
 				}
 			}
@@ -742,10 +734,10 @@ namespace TitlePluginsInterfaces
 				if (dictionaryEntry.Value is ImageBrush)
 				{
 					ImageBrush imageBrush = dictionaryEntry.Value as ImageBrush;
-					string text = dictionaryEntry.Key.ToString();
-					if (!string.IsNullOrEmpty(text) && null != imageBrush && !this._imageBrushes.ContainsKey(text))
+					string key = dictionaryEntry.Key.ToString();
+					if (!string.IsNullOrEmpty(key) && null != imageBrush && !this._imageBrushes.ContainsKey(key))
 					{
-						this._imageBrushes.Add(text, imageBrush);
+						this._imageBrushes.Add(key, imageBrush);
 					}
 				}
 			}
@@ -779,9 +771,9 @@ namespace TitlePluginsInterfaces
 
 		private void LoadStoryboards(UserControl ctrl)
 		{
-			List<object> list = new List<object>();
-			TitleWindowHelper.LoadStoryboards(ctrl, this, list);
-			this._sbs.AddRange(from sbDesc in list.OfType<StoryboardDesc<S>>()
+			List<object> storyboards = new List<object>();
+			TitleWindowHelper.LoadStoryboards(ctrl, this, storyboards);
+			this._sbs.AddRange(from sbDesc in storyboards.OfType<StoryboardDesc<S>>()
 			select sbDesc);
 		}
 
@@ -797,29 +789,27 @@ namespace TitlePluginsInterfaces
 				return;
 			}
 			this._textBlocksValueStoryboards.Remove(name);
-			Dictionary<string, Storyboard> dictionary = new Dictionary<string, Storyboard>();
-			string str = name;
-			char s_regexStoryBoardNameDelimeter = TitleWindowBase<S>.s_regexStoryBoardNameDelimeter;
-			string text = str + s_regexStoryBoardNameDelimeter.ToString();
-			foreach (object obj in ctrl.Resources.Keys)
+			Dictionary<string, Storyboard> sbList = new Dictionary<string, Storyboard>();
+			string searchFor = name + TitleWindowBase<S>.s_regexStoryBoardNameDelimeter.ToString();
+			foreach (object resourceKey in ctrl.Resources.Keys)
 			{
-				string text2 = obj.ToString();
-				if (text2.StartsWith(text))
+				string key = resourceKey.ToString();
+				if (key.StartsWith(searchFor))
 				{
-					Storyboard storyboard = ctrl.Resources[obj] as Storyboard;
+					Storyboard storyboard = ctrl.Resources[resourceKey] as Storyboard;
 					if (storyboard != null && storyboard.Duration.HasTimeSpan)
 					{
-						string key = text2.Substring(text.Length);
-						if (!dictionary.ContainsKey(key))
+						string pattern = key.Substring(searchFor.Length);
+						if (!sbList.ContainsKey(pattern))
 						{
-							dictionary.Add(key, storyboard);
+							sbList.Add(pattern, storyboard);
 						}
 					}
 				}
 			}
-			if (dictionary.Count > 0 && dictionary.ContainsKey(TitleWindowBase<S>.s_defaultRegexSbName))
+			if (sbList.Count > 0 && sbList.ContainsKey(TitleWindowBase<S>.s_defaultRegexSbName))
 			{
-				this._textBlocksValueStoryboards.Add(name, dictionary);
+				this._textBlocksValueStoryboards.Add(name, sbList);
 			}
 		}
 
