@@ -334,9 +334,9 @@ namespace TitlePluginsInterfaces
                     if (sb != null)
                         if (sb.Duration.HasTimeSpan)
                         {
-                            string key2 = key.Substring(searchFor.Length);
-                            if (!sbList.ContainsKey(key2))
-                                sbList.Add(key2, sb);
+                            string pattern = key.Substring(searchFor.Length);
+                            if (!sbList.ContainsKey(pattern))
+                                sbList.Add(pattern, sb);
                         }
                 }
             }
