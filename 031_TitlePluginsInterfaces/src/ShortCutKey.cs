@@ -120,12 +120,12 @@ namespace TitlePluginsInterfaces
                 throw new ArgumentNullException("element");
             }
 
-            int num = 0;
+            int value = 0;
             // A missing or unparsable attribute yields 0, which is Key.None and ModifierKeys.None.
-            int.TryParse(element.GetAttribute(s_xmlFieldShortcutKey), out num);
-            this.Key = (Key)num;
-            int.TryParse(element.GetAttribute(s_xmlFieldShortcutModifiers), out num);
-            this.Modifier = (ModifierKeys)num;
+            int.TryParse(element.GetAttribute(s_xmlFieldShortcutKey), out value);
+            this.Key = (Key)value;
+            int.TryParse(element.GetAttribute(s_xmlFieldShortcutModifiers), out value);
+            this.Modifier = (ModifierKeys)value;
         }
 
         public object Clone()
