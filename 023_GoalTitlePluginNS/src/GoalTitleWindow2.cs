@@ -645,7 +645,7 @@ namespace GoalTitlePluginNS
                 // Frame count of the storyboard, rounded to the nearest whole frame. With a frame
                 // of 40 ms, 1000 ms gives 25.0 + 0.499, so 25 frames, and 1030 ms gives 25.75 +
                 // 0.499, so 26 frames.
-                numFrame = (int)((double)sbDuration.TotalMilliseconds / Constants.s_frameDuration + 0.499);
+                numFrame = (int)(sbDuration.TotalMilliseconds / Constants.s_frameDuration + 0.499);
                 // Seeks step by step from the last frame shown up to the final frame, so the
                 // outgoing storyboard ends in its final state before it is stopped. Jumping
                 // straight to the end would skip every intermediate tick.
@@ -845,7 +845,7 @@ namespace GoalTitlePluginNS
             {
                 // если СБ-шка выполнялась, то окончательно ее выполним
                 TimeSpan sbDuration = GetStoryboardDuration4LP(_currSbType4LP);
-                int numFrame = (int)((double)sbDuration.TotalMilliseconds / Constants.s_frameDuration + 0.499);
+                int numFrame = (int)(sbDuration.TotalMilliseconds / Constants.s_frameDuration + 0.499);
                 for (int j = _currSBFrame4LP; j <= numFrame; j++)
                     _currSB4LP?.SeekAlignedToLastTick(mainCanvas, TimeSpan.FromMilliseconds(j * Constants.s_frameDuration), System.Windows.Media.Animation.TimeSeekOrigin.BeginTime);
 

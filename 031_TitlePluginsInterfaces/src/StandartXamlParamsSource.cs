@@ -23,7 +23,7 @@ namespace TitlePluginsInterfaces
 
         public StandartXamlParamsSource(TablesManager tableManager, IPathManager pathMgr)
         {
-            if ((object)tableManager == null)
+            if (tableManager == null)
             {
                 throw new ArgumentNullException("tableManager");
             }

@@ -138,7 +138,7 @@ namespace ShootoutPluginNS
 
             Dictionary<String, String> dicParams = new Dictionary<String, String>();
 
-            _paramsSource.LoadAndPrepareParams(_titleWnds[0], (String)null, dicParams);
+            _paramsSource.LoadAndPrepareParams(_titleWnds[0], null, dicParams);
 
             SetXamlParams(dicParams);
 
