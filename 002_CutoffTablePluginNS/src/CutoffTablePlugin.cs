@@ -179,13 +179,13 @@ namespace CutoffTablePluginNS
                     if (_tableManager != null && _tableManager.RenameDict != null && _tableManager.RenameDict.ContainsKey(category))
                         category = _tableManager.RenameDict[category];
 
-                    for (int num = 0; num < _titleWnds.Length; num++)
+                    for (int wndIndex = 0; wndIndex < _titleWnds.Length; wndIndex++)
                     {
-                        if (_titleWnds[num] != null)
+                        if (_titleWnds[wndIndex] != null)
                         {
-                            if (!String.IsNullOrEmpty(participantVal)) _titleWnds[num].SetTextBlockText(name, participantVal);
-                            else if (!String.IsNullOrEmpty(raceVal)) _titleWnds[num].SetTextBlockText(name, raceVal);
-                            else _titleWnds[num].SetTextBlockText(name, category);
+                            if (!String.IsNullOrEmpty(participantVal)) _titleWnds[wndIndex].SetTextBlockText(name, participantVal);
+                            else if (!String.IsNullOrEmpty(raceVal)) _titleWnds[wndIndex].SetTextBlockText(name, raceVal);
+                            else _titleWnds[wndIndex].SetTextBlockText(name, category);
                         }
                     }
                     if (_previewWnd != null)
@@ -256,12 +256,12 @@ namespace CutoffTablePluginNS
                     string categoryVal;
                     _skTableManager.GetRankingParamStatic(_skRaceId, _skRankId, _skRankLap, name, out categoryVal);
 
-                    for (int num = 0; num < _titleWnds.Length; num++)
+                    for (int wndIndex = 0; wndIndex < _titleWnds.Length; wndIndex++)
                     {
-                        if (_titleWnds[num] != null)
+                        if (_titleWnds[wndIndex] != null)
                         {
-                            if (!String.IsNullOrEmpty(raceVal)) _titleWnds[num].SetTextBlockText(name, raceVal);
-                            else if (!String.IsNullOrEmpty(categoryVal)) _titleWnds[num].SetTextBlockText(name, categoryVal);
+                            if (!String.IsNullOrEmpty(raceVal)) _titleWnds[wndIndex].SetTextBlockText(name, raceVal);
+                            else if (!String.IsNullOrEmpty(categoryVal)) _titleWnds[wndIndex].SetTextBlockText(name, categoryVal);
                         }
                     }
                     if (_previewWnd != null)
@@ -332,13 +332,13 @@ namespace CutoffTablePluginNS
                     string participantVal;
                     _skTableManager.GetTeamParam(_skRaceId, _participantBib.ToString(), name, out participantVal);
 
-                    for (int num = 0; num < _titleWnds.Length; num++)
+                    for (int wndIndex = 0; wndIndex < _titleWnds.Length; wndIndex++)
                     {
-                        if (_titleWnds[num] != null)
+                        if (_titleWnds[wndIndex] != null)
                         {
-                            if (!String.IsNullOrEmpty(raceVal)) _titleWnds[num].SetTextBlockText(name, raceVal);
-                            else if (!String.IsNullOrEmpty(category)) _titleWnds[num].SetTextBlockText(name, category);
-                            else _titleWnds[num].SetTextBlockText(name, participantVal);
+                            if (!String.IsNullOrEmpty(raceVal)) _titleWnds[wndIndex].SetTextBlockText(name, raceVal);
+                            else if (!String.IsNullOrEmpty(category)) _titleWnds[wndIndex].SetTextBlockText(name, category);
+                            else _titleWnds[wndIndex].SetTextBlockText(name, participantVal);
                         }
                     }
                     if (_previewWnd != null)
@@ -414,12 +414,12 @@ namespace CutoffTablePluginNS
                     string categoryVal;
                     _skTableManager.GetRankingParamStatic(_skRaceId, _skRankId, _skRankLap, name, out categoryVal);
 
-                    for (int num = 0; num < _titleWnds.Length; num++)
+                    for (int wndIndex = 0; wndIndex < _titleWnds.Length; wndIndex++)
                     {
-                        if (_titleWnds[num] != null)
+                        if (_titleWnds[wndIndex] != null)
                         {
-                            if (!String.IsNullOrEmpty(raceVal)) _titleWnds[num].SetTextBlockText(name, raceVal);
-                            else _titleWnds[num].SetTextBlockText(name, categoryVal);
+                            if (!String.IsNullOrEmpty(raceVal)) _titleWnds[wndIndex].SetTextBlockText(name, raceVal);
+                            else _titleWnds[wndIndex].SetTextBlockText(name, categoryVal);
                         }
                     }
                     if (_previewWnd != null)
@@ -645,11 +645,11 @@ namespace CutoffTablePluginNS
                 {
                     string val = xamlParams[name];
 
-                    for (int num = 0; num < _titleWnds.Length; num++)
+                    for (int wndIndex = 0; wndIndex < _titleWnds.Length; wndIndex++)
                     {
-                        if (_titleWnds[num] != null)
+                        if (_titleWnds[wndIndex] != null)
                         {
-                            _titleWnds[num].SetTextBlockText(name, val);
+                            _titleWnds[wndIndex].SetTextBlockText(name, val);
                         }
                     }
                     if (_previewWnd != null)
@@ -925,9 +925,9 @@ namespace CutoffTablePluginNS
             {
                 var participantsNum = _rankingParticipants.Count;
 
-                for (int num = 0; num < _titleWnds.Length; num++)
+                for (int wndIndex = 0; wndIndex < _titleWnds.Length; wndIndex++)
                 {
-                    FillTitleWindow(_titleWnds[num], _startPartIndex);
+                    FillTitleWindow(_titleWnds[wndIndex], _startPartIndex);
                 }
                 FillTitleWindow(_previewWnd, _startPartIndexPreview);
             }
@@ -1854,11 +1854,11 @@ namespace CutoffTablePluginNS
         {
             if (dataObj != null)
             {
-                var obj = dataObj as IGeneralDataObject;
-                if (obj != null)
+                var generalDataObject = dataObj as IGeneralDataObject;
+                if (generalDataObject != null)
                 {
                     var newXamlParams = new Dictionary<string, string>();
-                    obj.GetData(newXamlParams);
+                    generalDataObject.GetData(newXamlParams);
                     if (newXamlParams.ContainsKey(CutoffTablePlugin.s_xmlFieldSkiAddress))
                     {
                         _skiAddress = newXamlParams[CutoffTablePlugin.s_xmlFieldSkiAddress];
