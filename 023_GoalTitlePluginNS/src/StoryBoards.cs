@@ -28,7 +28,6 @@ namespace GoalTitlePluginNS
         Delete2Team2,
 
         // Исчезновниеие удалений
-        // Bug 7204
         DisappearanceDelete1Team1,
         DisappearanceDelete1Team2,
         DisappearanceDelete2Team1,
@@ -63,7 +62,7 @@ namespace GoalTitlePluginNS
         NonStopPlayDisappearance
     };
 
-    // Bug 16025 [Лого.Голы] Вывод Big Number для рекордсменов турнира в подлоге
+    // Вывод Big Number для рекордсменов турнира в подлоге
     // Storyboard области RPS4LP
     internal enum TitleWindowStoryboardTypes4LP
     {
