@@ -68,15 +68,13 @@ namespace Read64bitRegistryFrom32bitApp
                 // The buffer size is passed in bytes but the builder holds 1024 chars; a value
                 // that does not fit makes the query fail, and the builder is returned unchanged.
                 uint lpcbData = 1024;
-                StringBuilder AgeBuffer = new StringBuilder(1024);
+                StringBuilder valueBuffer = new StringBuilder(1024);
 
                 // The return code is ignored, so a missing value name yields whatever the builder
                 // holds, normally an empty string.
-                RegQueryValueEx(hkResult, inPropertyName, 0, ref lpType, AgeBuffer, ref lpcbData);
+                RegQueryValueEx(hkResult, inPropertyName, 0, ref lpType, valueBuffer, ref lpcbData);
 
-                string strBuf;
-                strBuf = AgeBuffer.ToString();
-                return strBuf;
+                return valueBuffer.ToString();
             }
             catch
             {
@@ -110,11 +108,11 @@ namespace Read64bitRegistryFrom32bitApp
                     return;
                 }
 
-                StringBuilder AgeBuffer = new StringBuilder(propertyVal);
+                StringBuilder valueBuffer = new StringBuilder(propertyVal);
 
                 // Type 1 is a string value; cbData is the char count, not the byte count of the
                 // terminated wide string.
-                RegSetValueEx(hkResult, inPropertyName, (int)0, 1, AgeBuffer, (uint)AgeBuffer.Length);
+                RegSetValueEx(hkResult, inPropertyName, 0, 1, valueBuffer, (uint)valueBuffer.Length);
             }
             finally
             {
