@@ -52,7 +52,7 @@ namespace DradaTia
                     // programs.
                     if ((type & curType) != 0)
                     {
-                        bool flag = false;
+                        bool hasProgram = false;
                         // The program enumerator is shared across all devices, so it is rewound
                         // before each scan.
                         outputProgramEnum.Reset();
@@ -60,11 +60,11 @@ namespace DradaTia
                         {
                             if (outputProgramEnum.Current.Device == deviceEnum.Current)
                             {
-                                flag = true;
+                                hasProgram = true;
                                 break;
                             }
                         }
-                        if (!flag)
+                        if (!hasProgram)
                             _deviceComboBox.Items.Add(deviceEnum.Current);
                     }
                 }

@@ -202,9 +202,9 @@ namespace DradaTia
         {
             // The separator is hidden together with Delete so the menu never ends with a dangling
             // separator outside configuring mode.
-            var flag = (_panel.IsConfiguring ? Visibility.Visible : Visibility.Collapsed);
-            _separator1.Visibility = flag;
-            _deleteMenuItem.Visibility = flag;
+            var visibility = (_panel.IsConfiguring ? Visibility.Visible : Visibility.Collapsed);
+            _separator1.Visibility = visibility;
+            _deleteMenuItem.Visibility = visibility;
         }
 
         #endregion

@@ -466,12 +466,12 @@ namespace SLGraphClient
 
                 while(streamEnumerator.MoveNext())
                 {
-                    bool flag = false;
+                    bool use = false;
                     for(int i = 0; i < pids.Length; i++)
                     {
                         if(pids[i] == streamEnumerator.Current.PID)
                         {
-                            flag = usageFlags[i];
+                            use = usageFlags[i];
                             break;
                         }
                     }
@@ -480,7 +480,7 @@ namespace SLGraphClient
                     XmlHelper.AppendAttribute(xmlStream, XmlTags.PID,           streamEnumerator.Current.PID.ToString());
                     if(streamEnumerator.Current.MajorType != null)
                         XmlHelper.AppendAttribute(xmlStream, XmlTags.Type,          streamEnumerator.Current.MajorType);
-                    XmlHelper.AppendAttribute(xmlStream, XmlTags.Use,           flag ? "1" : "0");
+                    XmlHelper.AppendAttribute(xmlStream, XmlTags.Use,           use ? "1" : "0");
                     XmlHelper.AppendAttribute(xmlStream, XmlTags.Name,          streamEnumerator.Current.Name);
                     XmlHelper.AppendAttribute(xmlStream, XmlTags.IsScrambled,   streamEnumerator.Current.IsScrambled.ToString());
                     XmlHelper.AppendAttribute(xmlStream, XmlTags.IsRunning,     streamEnumerator.Current.IsRunning.ToString());

@@ -102,14 +102,14 @@ namespace SLAdsRemover
                 }
                 index++;
             }
-            var item1 = new ChannelItem {
+            var channelItem = new ChannelItem {
                 Server = (ServerConnection)process.Server,
                 Process = process,
                 Margin = new System.Windows.Thickness(20, 0, 0, 0)
             };
-            item1.Tick();
-            listChannels.Items.Insert(index, item1);
-            return item1;
+            channelItem.Tick();
+            listChannels.Items.Insert(index, channelItem);
+            return channelItem;
         }
 
         /// <summary>

@@ -332,36 +332,36 @@ namespace LanvaRex
                     this.BtnStartColor = (Color)ColorConverter.ConvertFromString(element.GetAttribute(s_xmlFieldStart).ToString());
                     this.BtnNextColor = (Color)ColorConverter.ConvertFromString(element.GetAttribute(s_xmlFieldNext).ToString());
 
-                    bool b = false;
+                    bool enabled = false;
 
-                    // TryParse sets b to false when it fails, so an absent or unparsable flag
+                    // TryParse sets enabled to false when it fails, so an absent or unparsable flag
                     // turns the setting off rather than keeping its current value.
-                    bool.TryParse(element.GetAttribute(s_xmlFieldF9).ToString(), out b);
-                    this.UseF9 = b;
+                    bool.TryParse(element.GetAttribute(s_xmlFieldF9).ToString(), out enabled);
+                    this.UseF9 = enabled;
 
-                    bool.TryParse(element.GetAttribute(s_xmlFieldF10).ToString(), out b);
-                    this.UseF10 = b;
+                    bool.TryParse(element.GetAttribute(s_xmlFieldF10).ToString(), out enabled);
+                    this.UseF10 = enabled;
 
-                    bool.TryParse(element.GetAttribute(s_xmlFieldF11).ToString(), out b);
-                    this.UseF11 = b;
+                    bool.TryParse(element.GetAttribute(s_xmlFieldF11).ToString(), out enabled);
+                    this.UseF11 = enabled;
 
-                    bool.TryParse(element.GetAttribute(s_xmlFieldF12).ToString(), out b);
-                    this.UseF12 = b;
+                    bool.TryParse(element.GetAttribute(s_xmlFieldF12).ToString(), out enabled);
+                    this.UseF12 = enabled;
 
-                    bool.TryParse(element.GetAttribute(s_xmlFieldSF9).ToString(), out b);
-                    this.UseSF9 = b;
+                    bool.TryParse(element.GetAttribute(s_xmlFieldSF9).ToString(), out enabled);
+                    this.UseSF9 = enabled;
 
-                    bool.TryParse(element.GetAttribute(s_xmlFieldSF10).ToString(), out b);
-                    this.UseSF10 = b;
+                    bool.TryParse(element.GetAttribute(s_xmlFieldSF10).ToString(), out enabled);
+                    this.UseSF10 = enabled;
 
-                    bool.TryParse(element.GetAttribute(s_xmlFieldSF11).ToString(), out b);
-                    this.UseSF11 = b;
+                    bool.TryParse(element.GetAttribute(s_xmlFieldSF11).ToString(), out enabled);
+                    this.UseSF11 = enabled;
 
-                    bool.TryParse(element.GetAttribute(s_xmlFieldSF12).ToString(), out b);
-                    this.UseSF12 = b;
+                    bool.TryParse(element.GetAttribute(s_xmlFieldSF12).ToString(), out enabled);
+                    this.UseSF12 = enabled;
 
-                    bool.TryParse(element.GetAttribute(s_xmlFieldUseDblClick).ToString(), out b);
-                    this.UseDblClick = b;
+                    bool.TryParse(element.GetAttribute(s_xmlFieldUseDblClick).ToString(), out enabled);
+                    this.UseDblClick = enabled;
                 }
                 catch
                 {
