@@ -30,9 +30,9 @@ namespace BriviTor
 		/// </summary>
 		private static int langselect = -1;
 
-		private DataGridView tm;
+		private DataGridView teamGrid;
 
-		private DataGridView pl;
+		private DataGridView playersGrid;
 
 		private IContainer components;
 
@@ -74,9 +74,9 @@ namespace BriviTor
 
 		private string photoNet = "";
 
-		private string ps = "";
+		private string password = "";
 
-		private string lg = "";
+		private string login = "";
 
 		public string PathToPhoto { get; set; }
 
@@ -119,8 +119,8 @@ namespace BriviTor
 			// and the roster CSV.
 			pathToTitleDB = Path.GetDirectoryName(PathToTitleDB);
 			pathToLogo = PathToLogo;
-			tm = SelectTeam;
-			pl = SelectPlayers;
+			teamGrid = SelectTeam;
+			playersGrid = SelectPlayers;
 		}
 
 		private void ImportOrad_Load(object sender, EventArgs e)
@@ -136,38 +136,38 @@ namespace BriviTor
 
 		private void OpenOrad()
 		{
-			var flag = false;
-			var num = 0;
-			var array = new string[0];
-			var array2 = LoadFile.Decode();
-			var flag2 = true;
-			if (array2[0].EndsWith(".xml", StringComparison.CurrentCultureIgnoreCase))
+			var inOradDatabase = false;
+			var statementKind = 0;
+			var dumpLines = new string[0];
+			var source = LoadFile.Decode();
+			var isXml = true;
+			if (source[0].EndsWith(".xml", StringComparison.CurrentCultureIgnoreCase))
 			{
-				array = LoadFile.GetDump(array2[0], array2[1], array2[2]);
+				dumpLines = LoadFile.GetDump(source[0], source[1], source[2]);
 			}
 			else
 			{
 				// A location not ending in ".sql" gets "orad.sql" appended, adding "/" if needed:
 				// "dir" becomes "dir/orad.sql".
-				array = LoadFile.GetDump(array2[0] + (array2[0].EndsWith(".sql", StringComparison.CurrentCultureIgnoreCase) ? "" : (array2[0].EndsWith("/") ? "" : "/") + "orad.sql"),
-					array2[1],
-					array2[2]);
-				flag2 = false;
+				dumpLines = LoadFile.GetDump(source[0] + (source[0].EndsWith(".sql", StringComparison.CurrentCultureIgnoreCase) ? "" : (source[0].EndsWith("/") ? "" : "/") + "orad.sql"),
+					source[1],
+					source[2]);
+				isXml = false;
 			}
 
-			if (!array2[0].StartsWith("file://"))
+			if (!source[0].StartsWith("file://"))
 			{
-				photoNet = array2[0] + "/" + array2[3] + "/";
-				lg = array2[1];
-				ps = array2[2];
+				photoNet = source[0] + "/" + source[3] + "/";
+				login = source[1];
+				password = source[2];
 			}
 
-			if (flag2)
+			if (isXml)
 			{
 				var stringBuilder = new StringBuilder();
-				foreach (var text in array)
+				foreach (var line in dumpLines)
 				{
-					stringBuilder.AppendLine(text);
+					stringBuilder.AppendLine(line);
 				}
 
 				var xmlDocument = new System.Xml.XmlDocument();
@@ -175,112 +175,110 @@ namespace BriviTor
 			}
 			else
 			{
-				var text2 = "";
-				var array3 = array;
-				foreach (var text3 in array3)
+				var statement = "";
+				foreach (var line in dumpLines)
 				{
 					// Nothing is imported until a comment line containing "Database: orad" (at an
 					// index above 0) opens the connection. Without that marker SC stays closed.
-					if (text3.StartsWith("--"))
+					if (line.StartsWith("--"))
 					{
-						if (text3.IndexOf("Database: orad") > 0)
+						if (line.IndexOf("Database: orad") > 0)
 						{
 							SC.Open();
-							flag = true;
+							inOradDatabase = true;
 						}
 					}
-					else if (!text3.StartsWith("/*") && flag)
+					else if (!line.StartsWith("/*") && inOradDatabase)
 					{
 						// 0 means idle, 1 an open CREATE TABLE and 2 an open INSERT INTO. The kind
 						// is only set while idle, so continuation lines keep the statement's kind.
-						num = num == 0 ? text3.StartsWith("CREATE TABLE") ? 1 : text3.StartsWith("INSERT INTO") ? 2 : num : num;
-						if (num == 0)
+						statementKind = statementKind == 0 ? line.StartsWith("CREATE TABLE") ? 1 : line.StartsWith("INSERT INTO") ? 2 : statementKind : statementKind;
+						if (statementKind == 0)
 						{
 							continue;
 						}
 
 						// Lines are joined with no separator until the statement's end marker
 						// appears.
-						text2 += text3;
-						// A CREATE ends at ") ENGINE" and an INSERT at ");". Substring(0, num2 +
+						statement += line;
+						// A CREATE ends at ") ENGINE" and an INSERT at ");". Substring(0, endIndex +
 						// 2) keeps ") " for a CREATE, dropping the table options that follow, and
 						// keeps ");" for an INSERT.
-						var num2 = text2.StartsWith("CREATE") ? text2.IndexOf(") ENGINE") : text2.IndexOf(");");
-						if (num2 <= -1)
+						var endIndex = statement.StartsWith("CREATE") ? statement.IndexOf(") ENGINE") : statement.IndexOf(");");
+						if (endIndex <= -1)
 						{
 							continue;
 						}
 
 						// Statements for the `schedule` table are dropped entirely.
-						if (text2.IndexOf(" `schedule`") > 0)
+						if (statement.IndexOf(" `schedule`") > 0)
 						{
-							text2 = "";
-							num = 0;
+							statement = "";
+							statementKind = 0;
 							continue;
 						}
 
-						text2 = text2.Substring(0, num2 + 2);
-						if (num == 1)
+						statement = statement.Substring(0, endIndex + 2);
+						if (statementKind == 1)
 						{
-							using (var sqliteCommand = (SqliteCommand)SC.CreateCommand())
+							using (var createCommand = SC.CreateCommand())
 							{
-								sqliteCommand.CommandText = text2;
-								sqliteCommand.ExecuteNonQuery();
+								createCommand.CommandText = statement;
+								createCommand.ExecuteNonQuery();
 							}
 						}
 
-						if (num == 2)
+						if (statementKind == 2)
 						{
 							// The +7 skips "VALUES " including its space. For "INSERT INTO `t`
 							// VALUES (1,'a'),(2,'b');" the head is "INSERT INTO `t` VALUES " and
 							// the rows are "1,'a'" and "2,'b'".
-							var num3 = text2.IndexOf("VALUES") + 7;
-							var text4 = text2.Substring(0, num3);
-							text2 = text2.Substring(num3).Trim(" ();".ToCharArray());
-							var array4 = text2.Split(new[]
+							var valuesStart = statement.IndexOf("VALUES") + 7;
+							var insertHead = statement.Substring(0, valuesStart);
+							statement = statement.Substring(valuesStart).Trim(" ();".ToCharArray());
+							var rows = statement.Split(new[]
 							{
 								"),("
 							}, StringSplitOptions.RemoveEmptyEntries);
-							using (var sqliteCommand2 = (SqliteCommand)SC.CreateCommand())
+							using (var insertCommand = SC.CreateCommand())
 							{
-								var text5 = text4 + "(";
+								var commandText = insertHead + "(";
 								// The parameter count comes from the values of the first row, and
 								// every later row is bound by splitting it the same way.
-								var num4 = SplitValues(array4[0]).Length;
-								for (var j = 0; j < num4; j++)
+								var valueCount = SplitValues(rows[0]).Length;
+								for (var j = 0; j < valueCount; j++)
 								{
-									text5 += $"@p{j}" + (j < num4 - 1 ? ", " : ")");
-									sqliteCommand2.Parameters.Add(new SqliteParameter($"@p{j}", DbType.AnsiString));
+									commandText += $"@p{j}" + (j < valueCount - 1 ? ", " : ")");
+									insertCommand.Parameters.Add(new SqliteParameter($"@p{j}", DbType.AnsiString));
 								}
 
-								sqliteCommand2.CommandText = text5;
-								foreach (var text6 in array4)
+								insertCommand.CommandText = commandText;
+								foreach (var row in rows)
 								{
-									var num5 = 0;
-									var array5 = SplitValues(text6);
-									foreach (var text7 in array5)
+									var valueIndex = 0;
+									foreach (var value in SplitValues(row))
 									{
 										// Quotes are trimmed from both ends and every value is
 										// bound as AnsiString text.
-										sqliteCommand2.Parameters[$"@p{num5++}"].Value = text7.Trim('\'');
+										insertCommand.Parameters[$"@p{valueIndex++}"].Value = value.Trim('\'');
 									}
 
 									// A failing row is reported and the loop goes on with the next
 									// row.
 									try
 									{
-										sqliteCommand2.ExecuteNonQuery();
+										insertCommand.ExecuteNonQuery();
 									}
 									catch (Exception ex)
 									{
-										MessageBox.Show(this, ex.Message + "\r\n" + sqliteCommand2.CommandText);
+										MessageBox.Show(this, ex.Message + "\r\n" + insertCommand.CommandText);
 									}
 								}
 							}
 						}
 
-						text2 = "";
-						num = 0;
+						statement = "";
+						statementKind = 0;
 					}
 				}
 			}
@@ -315,63 +313,63 @@ namespace BriviTor
 
 		private void FillDB()
 		{
-			using (var sqliteCommand = (SqliteCommand)SC.CreateCommand())
+			using (var command = SC.CreateCommand())
 			{
 				// LIMIT 1 is used only to read column names. Columns are named "fldP" plus the
 				// field name, which button1_Click looks up, for example "fldPid".
-				sqliteCommand.CommandText = "SELECT * FROM players LIMIT 1";
+				command.CommandText = "SELECT * FROM players LIMIT 1";
 				try
 				{
-					var sqliteDataReader = sqliteCommand.ExecuteReader();
-					for (var i = 0; i < sqliteDataReader.FieldCount; i++)
+					var reader = command.ExecuteReader();
+					for (var i = 0; i < reader.FieldCount; i++)
 					{
-						var dataGridViewTextBoxColumn = new DataGridViewTextBoxColumn();
-						dataGridViewTextBoxColumn.Name = "fldP" + sqliteDataReader.GetName(i);
-						dataGridViewTextBoxColumn.HeaderText = sqliteDataReader.GetName(i);
-						dataGridViewTextBoxColumn.ReadOnly = true;
-						dataGridViewTextBoxColumn.AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
-						dgvPlayers.Columns.Add(dataGridViewTextBoxColumn);
+						var playerColumn = new DataGridViewTextBoxColumn();
+						playerColumn.Name = "fldP" + reader.GetName(i);
+						playerColumn.HeaderText = reader.GetName(i);
+						playerColumn.ReadOnly = true;
+						playerColumn.AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
+						dgvPlayers.Columns.Add(playerColumn);
 					}
 
-					sqliteDataReader.Close();
+					reader.Close();
 					// Distinct team ids from both tables. The leading "" entry at index 0 stands
 					// for all players.
-					sqliteCommand.CommandText = "SELECT team_id FROM (SELECT team_id FROM Players UNION ALL SELECT id as team_id FROM Teams) as t GROUP BY team_id ORDER BY team_id";
-					sqliteDataReader = sqliteCommand.ExecuteReader();
+					command.CommandText = "SELECT team_id FROM (SELECT team_id FROM Players UNION ALL SELECT id as team_id FROM Teams) as t GROUP BY team_id ORDER BY team_id";
+					reader = command.ExecuteReader();
 					iDTeamSelect.Items.Add("");
-					if (sqliteDataReader.HasRows)
+					if (reader.HasRows)
 					{
-						while (sqliteDataReader.Read())
+						while (reader.Read())
 						{
-							iDTeamSelect.Items.Add(sqliteDataReader["team_id"]);
+							iDTeamSelect.Items.Add(reader["team_id"]);
 						}
 					}
 
 					// Team columns are created only when rows exist. They are named "fldT" plus
 					// the field name, which dgvTeams_RowEnter relies on ("fldTid").
-					sqliteCommand.CommandText = "SELECT * FROM teams ORDER BY name";
-					sqliteDataReader = sqliteCommand.ExecuteReader();
-					if (sqliteDataReader.HasRows)
+					command.CommandText = "SELECT * FROM teams ORDER BY name";
+					reader = command.ExecuteReader();
+					if (reader.HasRows)
 					{
-						for (var j = 0; j < sqliteDataReader.FieldCount; j++)
+						for (var j = 0; j < reader.FieldCount; j++)
 						{
-							var dataGridViewTextBoxColumn2 = new DataGridViewTextBoxColumn();
-							dataGridViewTextBoxColumn2.Name = "fldT" + sqliteDataReader.GetName(j);
-							dataGridViewTextBoxColumn2.HeaderText = sqliteDataReader.GetName(j);
-							dataGridViewTextBoxColumn2.ReadOnly = true;
-							dataGridViewTextBoxColumn2.AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
-							dgvTeams.Columns.Add(dataGridViewTextBoxColumn2);
+							var teamColumn = new DataGridViewTextBoxColumn();
+							teamColumn.Name = "fldT" + reader.GetName(j);
+							teamColumn.HeaderText = reader.GetName(j);
+							teamColumn.ReadOnly = true;
+							teamColumn.AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
+							dgvTeams.Columns.Add(teamColumn);
 						}
 
-						while (sqliteDataReader.Read())
+						while (reader.Read())
 						{
-							var array = new object[sqliteDataReader.FieldCount];
-							sqliteDataReader.GetValues(array);
-							dgvTeams.Rows.Add(array);
+							var values = new object[reader.FieldCount];
+							reader.GetValues(values);
+							dgvTeams.Rows.Add(values);
 						}
 					}
 
-					sqliteDataReader.Close();
+					reader.Close();
 				}
 				catch (Exception ex)
 				{
@@ -389,8 +387,8 @@ namespace BriviTor
 				// Mono raises RowEnter while Rows.Add has not filled the row yet, and its IndexOf
 				// throws on null: such a row counts as no match.
 				var id = dgvTeams["fldTid", e.RowIndex].Value;
-				var num = id == null ? -1 : iDTeamSelect.Items.IndexOf(id);
-				iDTeamSelect.SelectedIndex = num < 0 ? 0 : num;
+				var index = id == null ? -1 : iDTeamSelect.Items.IndexOf(id);
+				iDTeamSelect.SelectedIndex = index < 0 ? 0 : index;
 			}
 		}
 
@@ -400,115 +398,114 @@ namespace BriviTor
 		/// </summary>
 		private Dictionary<long, string> GetImgById()
 		{
-			var dictionary = new Dictionary<long, string>();
+			var imgById = new Dictionary<long, string>();
 			try
 			{
 				using (var csvReader = new CsvReader(Path.Combine(pathToTitleDB, "BASE\\Logo\\logo.csv")))
 				{
 					while (csvReader.ReadNextRecord())
 					{
-						dictionary.Add(Convert.ToInt64(csvReader.Fields[0]), csvReader.Fields[1]);
+						imgById.Add(Convert.ToInt64(csvReader.Fields[0]), csvReader.Fields[1]);
 					}
 				}
 			}
 			catch
 			{
-				dictionary.Add(1L, "14.png");
-				dictionary.Add(2L, "08.png");
-				dictionary.Add(7L, "24.png");
-				dictionary.Add(19L, "27.png");
-				dictionary.Add(24L, "22.png");
-				dictionary.Add(25L, "26.png");
-				dictionary.Add(26L, "25.png");
-				dictionary.Add(29L, "21.png");
-				dictionary.Add(31L, "17.png");
-				dictionary.Add(34L, "05.png");
-				dictionary.Add(37L, "16.png");
-				dictionary.Add(38L, "19.png");
-				dictionary.Add(53L, "02.png");
-				dictionary.Add(54L, "03.png");
-				dictionary.Add(56L, "20.png");
-				dictionary.Add(71L, "18.png");
-				dictionary.Add(190L, "06.png");
-				dictionary.Add(198L, "07.png");
-				dictionary.Add(206L, "04.png");
-				dictionary.Add(207L, "10.png");
-				dictionary.Add(208L, "12.png");
-				dictionary.Add(213L, "28.png");
-				dictionary.Add(246L, "23.png");
-				dictionary.Add(279L, "11.png");
-				dictionary.Add(317L, "09.png");
-				dictionary.Add(359L, "13.png");
-				dictionary.Add(418L, "01.png");
-				dictionary.Add(419L, "15.png");
+				imgById.Add(1L, "14.png");
+				imgById.Add(2L, "08.png");
+				imgById.Add(7L, "24.png");
+				imgById.Add(19L, "27.png");
+				imgById.Add(24L, "22.png");
+				imgById.Add(25L, "26.png");
+				imgById.Add(26L, "25.png");
+				imgById.Add(29L, "21.png");
+				imgById.Add(31L, "17.png");
+				imgById.Add(34L, "05.png");
+				imgById.Add(37L, "16.png");
+				imgById.Add(38L, "19.png");
+				imgById.Add(53L, "02.png");
+				imgById.Add(54L, "03.png");
+				imgById.Add(56L, "20.png");
+				imgById.Add(71L, "18.png");
+				imgById.Add(190L, "06.png");
+				imgById.Add(198L, "07.png");
+				imgById.Add(206L, "04.png");
+				imgById.Add(207L, "10.png");
+				imgById.Add(208L, "12.png");
+				imgById.Add(213L, "28.png");
+				imgById.Add(246L, "23.png");
+				imgById.Add(279L, "11.png");
+				imgById.Add(317L, "09.png");
+				imgById.Add(359L, "13.png");
+				imgById.Add(418L, "01.png");
+				imgById.Add(419L, "15.png");
 			}
 
-			return dictionary;
+			return imgById;
 		}
 
 		private void button1_Click(object sender, EventArgs e)
 		{
 			var imgById = GetImgById();
-			if (tm != null && pl != null && dgvTeams.SelectedRows.Count != 0)
+			if (teamGrid != null && playersGrid != null && dgvTeams.SelectedRows.Count != 0)
 			{
-				var empty = pathToTitleDB;
-				pl.Rows.Clear();
-				for (var i = 0; i < tm.ColumnCount; i++)
+				playersGrid.Rows.Clear();
+				for (var i = 0; i < teamGrid.ColumnCount; i++)
 				{
-					tm[i, 0].Value = DBNull.Value;
+					teamGrid[i, 0].Value = DBNull.Value;
 				}
 
-				tm[0, 0].Value = !tm.Name.StartsWith("dgvFTeam", StringComparison.InvariantCulture) ? 1 : 0;
+				teamGrid[0, 0].Value = !teamGrid.Name.StartsWith("dgvFTeam", StringComparison.InvariantCulture) ? 1 : 0;
 				try
 				{
 					// The cell must hold a boxed int for this cast. An unknown id records the id
 					// with an empty file name and rewrites logo.csv, so the id is listed there.
-					tm[tm.Name + "Logo", 0].Value = "BASE\\Logo\\LogosSmall\\" + imgById[(long)(int)dgvTeams.SelectedRows[0].Cells["fldtID"].Value];
+					teamGrid[teamGrid.Name + "Logo", 0].Value = "BASE\\Logo\\LogosSmall\\" + imgById[(long)(int)dgvTeams.SelectedRows[0].Cells["fldtID"].Value];
 				}
 				catch
 				{
-					tm[tm.Name + "Logo", 0].Value = "";
+					teamGrid[teamGrid.Name + "Logo", 0].Value = "";
 					imgById.Add((long)(int)dgvTeams.SelectedRows[0].Cells["fldtID"].Value, "");
-					var csvFile = new CsvFile();
-					foreach (var num in imgById.Keys)
+					var logoFile = new CsvFile();
+					foreach (var id in imgById.Keys)
 					{
-						var csvRecord = new CsvRecord();
-						csvRecord.Fields.Add(num.ToString());
-						csvRecord.Fields.Add(imgById[num]);
-						csvFile.Records.Add(csvRecord);
+						var logoRecord = new CsvRecord();
+						logoRecord.Fields.Add(id.ToString());
+						logoRecord.Fields.Add(imgById[id]);
+						logoFile.Records.Add(logoRecord);
 					}
 
 					using (var csvWriter = new CsvWriter())
 					{
-						csvWriter.WriteCsv(csvFile, Path.Combine(pathToTitleDB, "BASE\\Logo\\logo.csv"));
+						csvWriter.WriteCsv(logoFile, Path.Combine(pathToTitleDB, "BASE\\Logo\\logo.csv"));
 					}
 				}
 
 				// Always the Russian short name, whatever the language. It names the team folder
 				// and the roster CSV.
 				teamName = dgvTeams.SelectedRows[0].Cells["fldTshort_name"].Value.ToString();
-				tm[tm.Name + "Name", 0].Value = dgvTeams.SelectedRows[0].Cells[Lng.SelectedIndex == 0 ? "fldTshort_name" : "fldTshort_name_en"].Value.ToString().ToUpper();
-				tm[tm.Name + "City", 0].Value = dgvTeams.SelectedRows[0].Cells[Lng.SelectedIndex == 0 ? "fldTCity" : "fldTCity_en"].Value.ToString().ToUpper();
+				teamGrid[teamGrid.Name + "Name", 0].Value = dgvTeams.SelectedRows[0].Cells[Lng.SelectedIndex == 0 ? "fldTshort_name" : "fldTshort_name_en"].Value.ToString().ToUpper();
+				teamGrid[teamGrid.Name + "City", 0].Value = dgvTeams.SelectedRows[0].Cells[Lng.SelectedIndex == 0 ? "fldTCity" : "fldTCity_en"].Value.ToString().ToUpper();
 				// Falls back from the language's prefix column to "fldTprefix", then to empty
 				// text.
 				try
 				{
-					tm[tm.Name + "ShortName", 0].Value = dgvTeams.SelectedRows[0].Cells[Lng.SelectedIndex == 0 ? "fldTprefix_ru" : "fldTprefix"].Value.ToString().ToUpper();
+					teamGrid[teamGrid.Name + "ShortName", 0].Value = dgvTeams.SelectedRows[0].Cells[Lng.SelectedIndex == 0 ? "fldTprefix_ru" : "fldTprefix"].Value.ToString().ToUpper();
 				}
 				catch
 				{
 					try
 					{
-						tm[tm.Name + "ShortName", 0].Value = dgvTeams.SelectedRows[0].Cells["fldTprefix"].Value.ToString().ToUpper();
+						teamGrid[teamGrid.Name + "ShortName", 0].Value = dgvTeams.SelectedRows[0].Cells["fldTprefix"].Value.ToString().ToUpper();
 					}
 					catch
 					{
-						tm[tm.Name + "ShortName", 0].Value = "";
+						teamGrid[teamGrid.Name + "ShortName", 0].Value = "";
 					}
 				}
 
-				var text = "BASE\\PhotoPLAYERS";
-				PathToPhoto = Path.Combine(empty, text);
+				var photoFolder = "BASE\\PhotoPLAYERS";
+				PathToPhoto = Path.Combine(pathToTitleDB, photoFolder);
 				if (!Directory.Exists(PathToPhoto))
 				{
 					Directory.CreateDirectory(PathToPhoto);
@@ -518,21 +515,21 @@ namespace BriviTor
 				progressBar1.Value = 0;
 				progressBar1.Maximum = dgvPlayers.RowCount;
 				progressBar1.Visible = true;
-				var array = LoadFile.Decode();
-				array[0] += "/players/";
-				var num2 = 1;
-				var csvFile2 = new CsvFile();
-				foreach (DataGridViewRow dataGridViewRow in dgvPlayers.Rows)
+				var source = LoadFile.Decode();
+				source[0] += "/players/";
+				var order = 1;
+				var rosterFile = new CsvFile();
+				foreach (DataGridViewRow playerRow in dgvPlayers.Rows)
 				{
 					progressBar1.Value++;
 					Refresh();
-					pl.Rows.Add();
-					var dataGridViewRow2 = pl.Rows[pl.RowCount - 1];
+					playersGrid.Rows.Add();
+					var rosterRow = playersGrid.Rows[playersGrid.RowCount - 1];
 					// Each field has its own try, so a column missing in either grid skips only
 					// that field.
 					try
 					{
-						dataGridViewRow2.Cells[pl.Name + "ROrd"].Value = num2++;
+						rosterRow.Cells[playersGrid.Name + "ROrd"].Value = order++;
 					}
 					catch
 					{
@@ -540,7 +537,7 @@ namespace BriviTor
 
 					try
 					{
-						dataGridViewRow2.Cells[pl.Name + "Id"].Value = dataGridViewRow.Cells["fldPid"].Value;
+						rosterRow.Cells[playersGrid.Name + "Id"].Value = playerRow.Cells["fldPid"].Value;
 					}
 					catch
 					{
@@ -548,7 +545,7 @@ namespace BriviTor
 
 					try
 					{
-						dataGridViewRow2.Cells[pl.Name + "Number"].Value = dataGridViewRow.Cells["fldPjn"].Value;
+						rosterRow.Cells[playersGrid.Name + "Number"].Value = playerRow.Cells["fldPjn"].Value;
 					}
 					catch
 					{
@@ -556,7 +553,7 @@ namespace BriviTor
 
 					try
 					{
-						dataGridViewRow2.Cells[pl.Name + "Name"].Value = dataGridViewRow.Cells[Lng.SelectedIndex == 0 ? "fldPname" : "fldPname_en"].Value.ToString().ToUpper();
+						rosterRow.Cells[playersGrid.Name + "Name"].Value = playerRow.Cells[Lng.SelectedIndex == 0 ? "fldPname" : "fldPname_en"].Value.ToString().ToUpper();
 					}
 					catch
 					{
@@ -564,13 +561,13 @@ namespace BriviTor
 
 					// Splits at the first space into at most two parts: "AAA BBB CCC" gives
 					// surname "AAA", first name "BBB CCC" and short name "AAA B.".
-					var array2 = dataGridViewRow2.Cells[pl.Name + "Name"].Value.ToString().Split(new[]
+					var nameParts = rosterRow.Cells[playersGrid.Name + "Name"].Value.ToString().Split(new[]
 					{
 						' '
 					}, 2, StringSplitOptions.RemoveEmptyEntries);
 					try
 					{
-						dataGridViewRow2.Cells[pl.Name + "ShortName"].Value = array2[0] + (array2.Length > 1 ? " " + array2[1].Substring(0, 1) + "." : "");
+						rosterRow.Cells[playersGrid.Name + "ShortName"].Value = nameParts[0] + (nameParts.Length > 1 ? " " + nameParts[1].Substring(0, 1) + "." : "");
 					}
 					catch
 					{
@@ -578,7 +575,7 @@ namespace BriviTor
 
 					try
 					{
-						dataGridViewRow2.Cells[pl.Name + "FirstName"].Value = array2.Length > 1 ? array2[1] : "";
+						rosterRow.Cells[playersGrid.Name + "FirstName"].Value = nameParts.Length > 1 ? nameParts[1] : "";
 					}
 					catch
 					{
@@ -586,7 +583,7 @@ namespace BriviTor
 
 					try
 					{
-						dataGridViewRow2.Cells[pl.Name + "Surname"].Value = array2[0];
+						rosterRow.Cells[playersGrid.Name + "Surname"].Value = nameParts[0];
 					}
 					catch
 					{
@@ -594,7 +591,7 @@ namespace BriviTor
 
 					try
 					{
-						dataGridViewRow2.Cells[pl.Name + "PlayerHeight"].Value = dataGridViewRow.Cells["fldPheight"].Value;
+						rosterRow.Cells[playersGrid.Name + "PlayerHeight"].Value = playerRow.Cells["fldPheight"].Value;
 					}
 					catch
 					{
@@ -602,7 +599,7 @@ namespace BriviTor
 
 					try
 					{
-						dataGridViewRow2.Cells[pl.Name + "PlayerWeight"].Value = dataGridViewRow.Cells["fldPweight"].Value;
+						rosterRow.Cells[playersGrid.Name + "PlayerWeight"].Value = playerRow.Cells["fldPweight"].Value;
 					}
 					catch
 					{
@@ -610,7 +607,7 @@ namespace BriviTor
 
 					try
 					{
-						dataGridViewRow2.Cells[pl.Name + "PlayerShoots"].Value = dataGridViewRow.Cells["fldPstick"].Value.ToString().ToUpper() == "L" ? Lng.SelectedIndex == 0 ? "Л" : "L" : Lng.SelectedIndex == 0 ? "П" : "R";
+						rosterRow.Cells[playersGrid.Name + "PlayerShoots"].Value = playerRow.Cells["fldPstick"].Value.ToString().ToUpper() == "L" ? Lng.SelectedIndex == 0 ? "Л" : "L" : Lng.SelectedIndex == 0 ? "П" : "R";
 					}
 					catch
 					{
@@ -618,24 +615,24 @@ namespace BriviTor
 
 					// Year difference minus one if this year's birthday is still ahead. Born month
 					// 6, day 15, checked on month 6, day 14: difference minus 1.
-					var date = Convert.ToDateTime(dataGridViewRow.Cells["fldPbirthdate"].Value).Date;
-					var num3 = DateTime.Now.Year - date.Year;
+					var date = Convert.ToDateTime(playerRow.Cells["fldPbirthdate"].Value).Date;
+					var age = DateTime.Now.Year - date.Year;
 					if (date.Month > DateTime.Now.Month || date.Month == DateTime.Now.Month && date.Day > DateTime.Now.Day)
 					{
-						num3--;
+						age--;
 					}
 
-					dataGridViewRow2.Cells[pl.Name + "PlayerAge"].Value = num3;
+					rosterRow.Cells[playersGrid.Name + "PlayerAge"].Value = age;
 					// Codes "в", "з" and "н" map to 1, 2 and 3. Any other code gives 0 and empty
 					// roles.
-					dataGridViewRow2.Cells[pl.Name + "Pos"].Value = dataGridViewRow.Cells["fldPpos"].Value.ToString() == "в" ? 1 : dataGridViewRow.Cells["fldPpos"].Value.ToString() == "з" ? 2 : dataGridViewRow.Cells["fldPpos"].Value.ToString() == "н" ? 3 : 0;
-					dataGridViewRow2.Cells[pl.Name + "Role"].Value = dataGridViewRow.Cells["fldPpos"].Value.ToString() == "в" ? Lng.SelectedIndex == 0 ? "ВРАТАРЬ" : "GOALTENDER" : dataGridViewRow.Cells["fldPpos"].Value.ToString() == "з" ? Lng.SelectedIndex == 0 ? "ЗАЩИТНИК" : "DEFENSEMEN" : dataGridViewRow.Cells["fldPpos"].Value.ToString() == "н" ? Lng.SelectedIndex == 0 ? "НАПАДАЮЩИЙ" : "FORWARD" : "";
-					dataGridViewRow2.Cells[pl.Name + "ShortRole"].Value = dataGridViewRow.Cells["fldPpos"].Value.ToString() == "в" ? Lng.SelectedIndex == 0 ? "В" : "G" : dataGridViewRow.Cells["fldPpos"].Value.ToString() == "з" ? Lng.SelectedIndex == 0 ? "З" : "D" : dataGridViewRow.Cells["fldPpos"].Value.ToString() == "н" ? Lng.SelectedIndex == 0 ? "Н" : "F" : "";
-					dataGridViewRow2.Cells[pl.Name + "Flag"].Value = "BASE\\Flags\\" + dataGridViewRow.Cells["fldPcountry_id"].Value.ToString() + ".png";
-					var text2 = "";
-					var text3 = "";
-					var value = dataGridViewRow.Cells["fldPid"].Value.ToString();
-					var array3 = new[]
+					rosterRow.Cells[playersGrid.Name + "Pos"].Value = playerRow.Cells["fldPpos"].Value.ToString() == "в" ? 1 : playerRow.Cells["fldPpos"].Value.ToString() == "з" ? 2 : playerRow.Cells["fldPpos"].Value.ToString() == "н" ? 3 : 0;
+					rosterRow.Cells[playersGrid.Name + "Role"].Value = playerRow.Cells["fldPpos"].Value.ToString() == "в" ? Lng.SelectedIndex == 0 ? "ВРАТАРЬ" : "GOALTENDER" : playerRow.Cells["fldPpos"].Value.ToString() == "з" ? Lng.SelectedIndex == 0 ? "ЗАЩИТНИК" : "DEFENSEMEN" : playerRow.Cells["fldPpos"].Value.ToString() == "н" ? Lng.SelectedIndex == 0 ? "НАПАДАЮЩИЙ" : "FORWARD" : "";
+					rosterRow.Cells[playersGrid.Name + "ShortRole"].Value = playerRow.Cells["fldPpos"].Value.ToString() == "в" ? Lng.SelectedIndex == 0 ? "В" : "G" : playerRow.Cells["fldPpos"].Value.ToString() == "з" ? Lng.SelectedIndex == 0 ? "З" : "D" : playerRow.Cells["fldPpos"].Value.ToString() == "н" ? Lng.SelectedIndex == 0 ? "Н" : "F" : "";
+					rosterRow.Cells[playersGrid.Name + "Flag"].Value = "BASE\\Flags\\" + playerRow.Cells["fldPcountry_id"].Value.ToString() + ".png";
+					var photoPath = "";
+					var photoFile = "";
+					var playerId = playerRow.Cells["fldPid"].Value.ToString();
+					var photoExtensions = new[]
 					{
 						".png",
 						".jpg",
@@ -644,28 +641,28 @@ namespace BriviTor
 					};
 					// An id that would resolve outside the photo folder is neither looked up nor
 					// downloaded, so it gets the placeholder photo.
-					var photoInFolder = IsInsideFolder(PathToPhoto, Path.Combine(PathToPhoto, value + array3[0]));
+					var photoInFolder = IsInsideFolder(PathToPhoto, Path.Combine(PathToPhoto, playerId + photoExtensions[0]));
 					// Extensions are tried in order png, jpg, bmp, tga; the first existing file
 					// wins. The stored path is relative: BASE\PhotoPLAYERS\<id>.<ext>.
-					for (var j = 0; photoInFolder && j < array3.Length; j++)
+					for (var j = 0; photoInFolder && j < photoExtensions.Length; j++)
 					{
-						if (File.Exists(Path.Combine(PathToPhoto, value + array3[j])))
+						if (File.Exists(Path.Combine(PathToPhoto, playerId + photoExtensions[j])))
 						{
-							text2 = Path.Combine(text, value + array3[j]);
+							photoPath = Path.Combine(photoFolder, playerId + photoExtensions[j]);
 							break;
 						}
 					}
 
-					if (photoInFolder && string.IsNullOrEmpty(text2) && !string.IsNullOrEmpty(photoNet))
+					if (photoInFolder && string.IsNullOrEmpty(photoPath) && !string.IsNullOrEmpty(photoNet))
 					{
 						// The first extension that downloads successfully wins.
-						for (var k = 0; k < array3.Length; k++)
+						for (var k = 0; k < photoExtensions.Length; k++)
 						{
-							text3 = Path.Combine(PathToPhoto, value + array3[k]);
+							photoFile = Path.Combine(PathToPhoto, playerId + photoExtensions[k]);
 							var msgerr = "";
-							if (LoadFile.GetFile(photoNet + value + array3[k], text3, lg, ps, out msgerr))
+							if (LoadFile.GetFile(photoNet + playerId + photoExtensions[k], photoFile, login, password, out msgerr))
 							{
-								text2 = Path.Combine(text, value + array3[k]);
+								photoPath = Path.Combine(photoFolder, playerId + photoExtensions[k]);
 								break;
 							}
 						}
@@ -673,21 +670,21 @@ namespace BriviTor
 
 					// The roster record always carries both the Russian and English names,
 					// uppercased, plus the team short name.
-					var csvRecord2 = new CsvRecord();
-					csvRecord2.Fields.Add(value);
-					csvRecord2.Fields.Add(dataGridViewRow.Cells["fldPjn"].Value.ToString());
-					csvRecord2.Fields.Add(dataGridViewRow.Cells["fldPname"].Value.ToString().ToUpper());
-					csvRecord2.Fields.Add(dataGridViewRow.Cells["fldPname_en"].Value.ToString().ToUpper());
-					csvRecord2.Fields.Add(teamName);
-					csvFile2.Records.Add(csvRecord2);
-					dataGridViewRow2.Cells[pl.Name + "Photo"].Value = string.IsNullOrEmpty(text2) ? "BASE\\PlayerNoPhoto.png" : text2;
-					dataGridViewRow2.Cells[pl.Name + "PlayerGames"].Value = dataGridViewRow.Cells["fldPgp"].Value;
+					var rosterRecord = new CsvRecord();
+					rosterRecord.Fields.Add(playerId);
+					rosterRecord.Fields.Add(playerRow.Cells["fldPjn"].Value.ToString());
+					rosterRecord.Fields.Add(playerRow.Cells["fldPname"].Value.ToString().ToUpper());
+					rosterRecord.Fields.Add(playerRow.Cells["fldPname_en"].Value.ToString().ToUpper());
+					rosterRecord.Fields.Add(teamName);
+					rosterFile.Records.Add(rosterRecord);
+					rosterRow.Cells[playersGrid.Name + "Photo"].Value = string.IsNullOrEmpty(photoPath) ? "BASE\\PlayerNoPhoto.png" : photoPath;
+					rosterRow.Cells[playersGrid.Name + "PlayerGames"].Value = playerRow.Cells["fldPgp"].Value;
 					// For goaltenders ("в") these columns take sv_pct, gaa, gaa and so instead of
 					// g, a, pts and pm.
-					dataGridViewRow2.Cells[pl.Name + "PlayerGoals"].Value = dataGridViewRow.Cells[dataGridViewRow.Cells["fldPpos"].Value.ToString() == "в" ? "fldPsv_pct" : "fldPg"].Value;
-					dataGridViewRow2.Cells[pl.Name + "PlayerAssists"].Value = dataGridViewRow.Cells[dataGridViewRow.Cells["fldPpos"].Value.ToString() == "в" ? "fldPgaa" : "fldPa"].Value;
-					dataGridViewRow2.Cells[pl.Name + "PlayerPoints"].Value = dataGridViewRow.Cells[dataGridViewRow.Cells["fldPpos"].Value.ToString() == "в" ? "fldPgaa" : "fldPpts"].Value;
-					dataGridViewRow2.Cells[pl.Name + "PlayerPlus"].Value = dataGridViewRow.Cells[dataGridViewRow.Cells["fldPpos"].Value.ToString() == "в" ? "fldPso" : "fldPpm"].Value;
+					rosterRow.Cells[playersGrid.Name + "PlayerGoals"].Value = playerRow.Cells[playerRow.Cells["fldPpos"].Value.ToString() == "в" ? "fldPsv_pct" : "fldPg"].Value;
+					rosterRow.Cells[playersGrid.Name + "PlayerAssists"].Value = playerRow.Cells[playerRow.Cells["fldPpos"].Value.ToString() == "в" ? "fldPgaa" : "fldPa"].Value;
+					rosterRow.Cells[playersGrid.Name + "PlayerPoints"].Value = playerRow.Cells[playerRow.Cells["fldPpos"].Value.ToString() == "в" ? "fldPgaa" : "fldPpts"].Value;
+					rosterRow.Cells[playersGrid.Name + "PlayerPlus"].Value = playerRow.Cells[playerRow.Cells["fldPpos"].Value.ToString() == "в" ? "fldPso" : "fldPpm"].Value;
 				}
 
 				// The roster is written only if the team name keeps the path inside the title
@@ -695,9 +692,9 @@ namespace BriviTor
 				var rosterPath = Path.Combine(pathToTitleDB, teamName + ".csv");
 				if (IsInsideFolder(pathToTitleDB, rosterPath))
 				{
-					using (var csvWriter2 = new CsvWriter())
+					using (var rosterWriter = new CsvWriter())
 					{
-						csvWriter2.WriteCsv(csvFile2, rosterPath, Encoding.UTF8);
+						rosterWriter.WriteCsv(rosterFile, rosterPath, Encoding.UTF8);
 					}
 				}
 
@@ -748,24 +745,24 @@ namespace BriviTor
 
 		private void iDTeamSelect_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			using (var sqliteCommand = (SqliteCommand)SC.CreateCommand())
+			using (var command = SC.CreateCommand())
 			{
 				// Index 0, the "" entry, lists all players. Otherwise the team id is bound as
 				// text.
-				sqliteCommand.CommandText = $"SELECT * FROM players {(iDTeamSelect.SelectedIndex == 0 ? "" : "WHERE team_id=@team_id ")}ORDER BY name";
+				command.CommandText = $"SELECT * FROM players {(iDTeamSelect.SelectedIndex == 0 ? "" : "WHERE team_id=@team_id ")}ORDER BY name";
 				if (iDTeamSelect.SelectedIndex != 0)
 				{
 					var teamParameter = new SqliteParameter("@team_id", DbType.AnsiString);
 					teamParameter.Value = Convert.ToString(iDTeamSelect.SelectedItem);
-					sqliteCommand.Parameters.Add(teamParameter);
+					command.Parameters.Add(teamParameter);
 				}
 				dgvPlayers.Rows.Clear();
-				var sqliteDataReader = sqliteCommand.ExecuteReader();
-				while (sqliteDataReader.Read())
+				var reader = command.ExecuteReader();
+				while (reader.Read())
 				{
-					var array = new object[sqliteDataReader.FieldCount];
-					sqliteDataReader.GetValues(array);
-					dgvPlayers.Rows.Add(array);
+					var values = new object[reader.FieldCount];
+					reader.GetValues(values);
+					dgvPlayers.Rows.Add(values);
 				}
 			}
 		}
