@@ -82,7 +82,7 @@ namespace BriviTor
                     {
                         oldcon.Open();
 
-                        using (var cmd = (SqliteCommand)oldcon.CreateCommand())
+                        using (var cmd = oldcon.CreateCommand())
                         {
                             SqliteDataReader reader = null;
                             try
@@ -156,7 +156,7 @@ namespace BriviTor
                     {
                         var teamInsertScript = "INSERT INTO Teams VALUES (@id, ";
                         var playerInsertScript = "INSERT INTO Players VALUES (@id, @teamid, ";
-                        using (var cmd = (SqliteCommand)conn.CreateCommand())
+                        using (var cmd = conn.CreateCommand())
                         {
                             // The temp file may be new or left over from an earlier attempt, so
                             // dropping a missing table is not an error.
@@ -172,7 +172,7 @@ namespace BriviTor
                             }
                         }
 
-                        using (var cmd = (SqliteCommand)conn.CreateCommand())
+                        using (var cmd = conn.CreateCommand())
                         {
                             // Without an old schema, the table is built from the grid: HeaderText
                             // is the column name and Tag is the type.
@@ -200,7 +200,7 @@ namespace BriviTor
                             }
                         }
 
-                        using (var cmd = (SqliteCommand)conn.CreateCommand())
+                        using (var cmd = conn.CreateCommand())
                         {
                             // Rows are inserted only when both the header and at least one old row
                             // were read.
@@ -227,7 +227,7 @@ namespace BriviTor
                             }
                         }
 
-                        using (var cmd = (SqliteCommand)conn.CreateCommand())
+                        using (var cmd = conn.CreateCommand())
                         {
                             cmd.CommandText = "DROP TABLE GameInfo";
                             try
@@ -244,7 +244,7 @@ namespace BriviTor
                             cmd.ExecuteNonQuery();
                         }
 
-                        using (var cmd = (SqliteCommand)conn.CreateCommand())
+                        using (var cmd = conn.CreateCommand())
                         {
                             cmd.CommandText = "DROP TABLE Teams";
                             try
@@ -256,7 +256,7 @@ namespace BriviTor
 
                             }
                         }
-                        using (var cmd = (SqliteCommand)conn.CreateCommand())
+                        using (var cmd = conn.CreateCommand())
                         {
                             // The Teams schema comes only from the first team's grid. The second
                             // team is inserted with the same statement, so both grids need the
@@ -293,7 +293,7 @@ namespace BriviTor
                             cmd.ExecuteNonQuery();
                         }
 
-                        using (var cmd = (SqliteCommand)conn.CreateCommand())
+                        using (var cmd = conn.CreateCommand())
                         {
                             if (dgvFTeamInfo.Tag != null &&
                                 dgvFTeamInfo.Tag.GetType().Equals(typeof(string)) &&
@@ -313,7 +313,7 @@ namespace BriviTor
                             }
                         }
 
-                        using (var cmd = (SqliteCommand)conn.CreateCommand())
+                        using (var cmd = conn.CreateCommand())
                         {
                             cmd.CommandText = "DROP TABLE Players";
                             try
@@ -326,7 +326,7 @@ namespace BriviTor
                             }
                         }
 
-                        using (var cmd = (SqliteCommand)conn.CreateCommand())
+                        using (var cmd = conn.CreateCommand())
                         {
                             // Both teams share one Players table, so ID alone is not unique. The
                             // key is (ID, TeamID), and the index below serves lookups by team.
@@ -350,13 +350,13 @@ namespace BriviTor
                             cmd.ExecuteNonQuery();
                         }
 
-                        using (var cmd = (SqliteCommand)conn.CreateCommand())
+                        using (var cmd = conn.CreateCommand())
                         {
                             cmd.CommandText = "CREATE INDEX pl_team ON Players(TeamID);";
                             cmd.ExecuteNonQuery();
                         }
 
-                        using (var cmd = (SqliteCommand)conn.CreateCommand())
+                        using (var cmd = conn.CreateCommand())
                         {
                             if (dgvFTeamPlayers.Tag != null &&
                                 dgvFTeamPlayers.Tag.GetType().Equals(typeof(string)) &&
@@ -374,7 +374,7 @@ namespace BriviTor
                             }
                         }
 
-                        using (var cmd = (SqliteCommand)conn.CreateCommand())
+                        using (var cmd = conn.CreateCommand())
                         {
                             cmd.CommandText = "INSERT INTO GameInfo VALUES (@id, @key, @value)";
                             cmd.Parameters.Add(new SqliteParameter("@id", DbType.Int64));
@@ -402,7 +402,7 @@ namespace BriviTor
                             }
                         }
 
-                        using (var cmd = (SqliteCommand)conn.CreateCommand())
+                        using (var cmd = conn.CreateCommand())
                         {
                             cmd.CommandText = teamInsertScript;
                             cmd.Parameters.Add(new SqliteParameter("@id", DbType.Int64));
@@ -428,7 +428,7 @@ namespace BriviTor
                             cmd.ExecuteNonQuery();
                         }
 
-                        using (var cmd = (SqliteCommand)conn.CreateCommand())
+                        using (var cmd = conn.CreateCommand())
                         {
                             cmd.CommandText = playerInsertScript;
                             cmd.Parameters.Add(new SqliteParameter("@id", DbType.Int64));

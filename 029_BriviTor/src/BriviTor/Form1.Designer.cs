@@ -321,8 +321,7 @@ namespace BriviTor
                     "Version=3, uri=file:{0}", fileDB)))
                 {
                     sqlc.Open();
-                    using (Community.CsharpSqlite.SQLiteClient.SqliteCommand cmd = (Community.CsharpSqlite.SQLiteClient.SqliteCommand)
-                        sqlc.CreateCommand())
+                    using (Community.CsharpSqlite.SQLiteClient.SqliteCommand cmd = sqlc.CreateCommand())
                     {
                         cmd.CommandText = "SELECT * FROM GameEvent ORDER BY id";
                         dgvGameEvent.Rows.Clear();

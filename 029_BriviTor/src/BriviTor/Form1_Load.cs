@@ -470,7 +470,7 @@ namespace BriviTor {
                             }
                         }
                         if (!res) {
-                            using (SqliteCommand cmd = (SqliteCommand)SQLConnection.CreateCommand()) {
+                            using (SqliteCommand cmd = SQLConnection.CreateCommand()) {
                                 try {
                                     cmd.CommandText = "SELECT sql FROM sqlite_master WHERE type=\"table\" and name=\"GameEvent\"";
                                     tbl = cmd.ExecuteScalar().ToString();
@@ -479,7 +479,7 @@ namespace BriviTor {
                                 }
                             }
                         }
-                        using (SqliteCommand cmd = (SqliteCommand)SQLConnection.CreateCommand()) {
+                        using (SqliteCommand cmd = SQLConnection.CreateCommand()) {
                             cmd.CommandText = "DROP TABLE GameEvent";
                             // The drop fails when the table doesn't exist yet, and that is ignored
                             // so the create still runs.
