@@ -11,7 +11,7 @@ namespace LordeVan
 	{
 		private TemplateTitleElement _titleElement;
 
-		private IContainer components = (IContainer)null;
+		private IContainer components = null;
 
 		private TableLayoutPanel _tableLayoutPanel1;
 
@@ -35,25 +35,25 @@ namespace LordeVan
 		{
 			this.InitializeComponent();
 			this._titleElement = titleElement;
-			ArrayList arrayList = new ArrayList();
+			ArrayList sourceItems = new ArrayList();
 			// Index 0 is a "<None>" entry with a null source, so the list is never empty and the
 			// user can unlink the field.
-			arrayList.Add((object)new SelectDataSourceForm.LocalData((DataSource)null));
-			DataSource dataSource = (DataSource)null;
-			foreach (DataSource dataSource2 in (IEnumerable)MainForm.Project.DataSources)
+			sourceItems.Add(new SelectDataSourceForm.LocalData(null));
+			DataSource currentSource = null;
+			foreach (DataSource source in MainForm.Project.DataSources)
 			{
-				arrayList.Add((object)new SelectDataSourceForm.LocalData(dataSource2));
-				if (dataSource2 == this._titleElement.DataSource)
-					dataSource = dataSource2;
+				sourceItems.Add(new SelectDataSourceForm.LocalData(source));
+				if (source == this._titleElement.DataSource)
+					currentSource = source;
 			}
 			// DisplayMember and ValueMember name the LocalData properties Name and Value.
-			this._sourceComboBox.DataSource = (object)arrayList;
+			this._sourceComboBox.DataSource = sourceItems;
 			this._sourceComboBox.DisplayMember = "Name";
 			this._sourceComboBox.ValueMember = "Value";
 			// If the element's current source is not among the project's sources, this falls back
 			// to index 0, the "<None>" entry.
-			if (arrayList.Count != 0 && dataSource != null)
-				this._sourceComboBox.SelectedValue = (object)dataSource;
+			if (sourceItems.Count != 0 && currentSource != null)
+				this._sourceComboBox.SelectedValue = currentSource;
 			else
 				this._sourceComboBox.SelectedIndex = 0;
 		}
@@ -77,7 +77,7 @@ namespace LordeVan
 			{
 				int headersCount = selectedValue.GetHeadersCount();
 				for (int index = 0; index < headersCount; ++index)
-					this._columnComboBox.Items.Add((object)selectedValue.GetColumnDescription(index).Header);
+					this._columnComboBox.Items.Add(selectedValue.GetColumnDescription(index).Header);
 				if (this._titleElement.DataSource == selectedValue)
 				{
 					// A stored column outside the current header range falls back to the first
@@ -121,47 +121,47 @@ namespace LordeVan
 			this._tableLayoutPanel2.SuspendLayout();
 			this._dataSourceTableLayoutPanel.SuspendLayout();
 			this.SuspendLayout();
-			resources.ApplyResources((object)this._tableLayoutPanel1, "_tableLayoutPanel1");
-			this._tableLayoutPanel1.Controls.Add((Control)this._tableLayoutPanel2, 0, 1);
-			this._tableLayoutPanel1.Controls.Add((Control)this._dataSourceTableLayoutPanel, 0, 0);
+			resources.ApplyResources(this._tableLayoutPanel1, "_tableLayoutPanel1");
+			this._tableLayoutPanel1.Controls.Add(this._tableLayoutPanel2, 0, 1);
+			this._tableLayoutPanel1.Controls.Add(this._dataSourceTableLayoutPanel, 0, 0);
 			this._tableLayoutPanel1.Name = "_tableLayoutPanel1";
-			resources.ApplyResources((object)this._tableLayoutPanel2, "_tableLayoutPanel2");
-			this._tableLayoutPanel2.Controls.Add((Control)this._okButton, 1, 0);
-			this._tableLayoutPanel2.Controls.Add((Control)this._cancelButton, 2, 0);
+			resources.ApplyResources(this._tableLayoutPanel2, "_tableLayoutPanel2");
+			this._tableLayoutPanel2.Controls.Add(this._okButton, 1, 0);
+			this._tableLayoutPanel2.Controls.Add(this._cancelButton, 2, 0);
 			this._tableLayoutPanel2.Name = "_tableLayoutPanel2";
-			resources.ApplyResources((object)this._okButton, "_okButton");
+			resources.ApplyResources(this._okButton, "_okButton");
 			this._okButton.DialogResult = DialogResult.OK;
 			this._okButton.Name = "_okButton";
 			this._okButton.UseVisualStyleBackColor = true;
 			this._okButton.Click += new EventHandler(this.onOK);
-			resources.ApplyResources((object)this._cancelButton, "_cancelButton");
+			resources.ApplyResources(this._cancelButton, "_cancelButton");
 			this._cancelButton.DialogResult = DialogResult.Cancel;
 			this._cancelButton.Name = "_cancelButton";
 			this._cancelButton.UseVisualStyleBackColor = true;
-			resources.ApplyResources((object)this._dataSourceTableLayoutPanel, "_dataSourceTableLayoutPanel");
-			this._dataSourceTableLayoutPanel.Controls.Add((Control)this._dataSourceLabel, 0, 0);
-			this._dataSourceTableLayoutPanel.Controls.Add((Control)this._columnComboBox, 1, 1);
-			this._dataSourceTableLayoutPanel.Controls.Add((Control)this._columnLabel, 0, 1);
-			this._dataSourceTableLayoutPanel.Controls.Add((Control)this._sourceComboBox, 1, 0);
+			resources.ApplyResources(this._dataSourceTableLayoutPanel, "_dataSourceTableLayoutPanel");
+			this._dataSourceTableLayoutPanel.Controls.Add(this._dataSourceLabel, 0, 0);
+			this._dataSourceTableLayoutPanel.Controls.Add(this._columnComboBox, 1, 1);
+			this._dataSourceTableLayoutPanel.Controls.Add(this._columnLabel, 0, 1);
+			this._dataSourceTableLayoutPanel.Controls.Add(this._sourceComboBox, 1, 0);
 			this._dataSourceTableLayoutPanel.Name = "_dataSourceTableLayoutPanel";
-			resources.ApplyResources((object)this._dataSourceLabel, "_dataSourceLabel");
+			resources.ApplyResources(this._dataSourceLabel, "_dataSourceLabel");
 			this._dataSourceLabel.Name = "_dataSourceLabel";
-			resources.ApplyResources((object)this._columnComboBox, "_columnComboBox");
+			resources.ApplyResources(this._columnComboBox, "_columnComboBox");
 			this._columnComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
 			this._columnComboBox.FormattingEnabled = true;
 			this._columnComboBox.Name = "_columnComboBox";
-			resources.ApplyResources((object)this._columnLabel, "_columnLabel");
+			resources.ApplyResources(this._columnLabel, "_columnLabel");
 			this._columnLabel.Name = "_columnLabel";
-			resources.ApplyResources((object)this._sourceComboBox, "_sourceComboBox");
+			resources.ApplyResources(this._sourceComboBox, "_sourceComboBox");
 			this._sourceComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
 			this._sourceComboBox.FormattingEnabled = true;
 			this._sourceComboBox.Name = "_sourceComboBox";
 			this._sourceComboBox.SelectedValueChanged += new EventHandler(this._sourceComboBox_SelectedValueChanged);
-			this.AcceptButton = (IButtonControl)this._okButton;
-			resources.ApplyResources((object)this, "$this");
+			this.AcceptButton = this._okButton;
+			resources.ApplyResources(this, "$this");
 			this.AutoScaleMode = AutoScaleMode.Font;
-			this.CancelButton = (IButtonControl)this._cancelButton;
-			this.Controls.Add((Control)this._tableLayoutPanel1);
+			this.CancelButton = this._cancelButton;
+			this.Controls.Add(this._tableLayoutPanel1);
 			this.FormBorderStyle = FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
 			this.Name = nameof(SelectDataSourceForm);

@@ -20,7 +20,7 @@ namespace LordeVan
 		/// </summary>
 		private static SelectObjectsFrom Current;
 
-		private IContainer components = (IContainer)null;
+		private IContainer components = null;
 		private TitlesTemplate _titleTemplate;
 
 		private SelectObjectsListFrom _selectObjectsListFrom;
@@ -75,11 +75,11 @@ namespace LordeVan
 			// the right.
 			if (!FormSerializer.LoadDockPanel(Program.SLRegistryKey + "\\SelectObjectsFrom\\DockPanel", this._dockPanel, new DeserializeDockContent(GetDockContent)))
 			{
-				this._tableLayoutPanel1.Controls.Remove((Control)this._dockPanel);
+				this._tableLayoutPanel1.Controls.Remove(this._dockPanel);
 				this._dockPanel = new DockPanel();
 				this._dockPanel.Theme = new PlainTheme();
-				this._tableLayoutPanel1.Controls.Add((Control)this._dockPanel, 0, 0);
-				this._dockPanel.ActiveAutoHideContent = (IDockContent)null;
+				this._tableLayoutPanel1.Controls.Add(this._dockPanel, 0, 0);
+				this._dockPanel.ActiveAutoHideContent = null;
 				this._dockPanel.Dock = DockStyle.Fill;
 				this._dockPanel.DocumentStyle = DocumentStyle.DockingWindow;
 				this._dockPanel.Location = new Point(3, 3);
@@ -129,10 +129,10 @@ namespace LordeVan
 					return;
 				this._selectedTitleObject = value;
 				// The element selection is reset without raising SelectedTitleElementChanged.
-				this._selectedTitleElement = (TitleRegionBase)null;
+				this._selectedTitleElement = null;
 				if (this.SelectedTitleObjectChanged == null)
 					return;
-				this.SelectedTitleObjectChanged((object)this, (EventArgs)null);
+				this.SelectedTitleObjectChanged(this, null);
 			}
 		}
 
@@ -149,7 +149,7 @@ namespace LordeVan
 				this._selectedTitleElement = value;
 				if (this.SelectedTitleElementChanged == null)
 					return;
-				this.SelectedTitleElementChanged((object)this, (EventArgs)null);
+				this.SelectedTitleElementChanged(this, null);
 			}
 		}
 
@@ -200,25 +200,25 @@ namespace LordeVan
 			this._tableLayoutPanel1.SuspendLayout();
 			this.tableLayoutPanel2.SuspendLayout();
 			this.SuspendLayout();
-			resources.ApplyResources((object)this._tableLayoutPanel1, "_tableLayoutPanel1");
-			this._tableLayoutPanel1.Controls.Add((Control)this.tableLayoutPanel2, 0, 1);
-			this._tableLayoutPanel1.Controls.Add((Control)this._dockPanel, 0, 0);
+			resources.ApplyResources(this._tableLayoutPanel1, "_tableLayoutPanel1");
+			this._tableLayoutPanel1.Controls.Add(this.tableLayoutPanel2, 0, 1);
+			this._tableLayoutPanel1.Controls.Add(this._dockPanel, 0, 0);
 			this._tableLayoutPanel1.Name = "_tableLayoutPanel1";
-			resources.ApplyResources((object)this.tableLayoutPanel2, "tableLayoutPanel2");
-			this.tableLayoutPanel2.Controls.Add((Control)this._okButton, 1, 0);
-			this.tableLayoutPanel2.Controls.Add((Control)this._cancelButton, 2, 0);
+			resources.ApplyResources(this.tableLayoutPanel2, "tableLayoutPanel2");
+			this.tableLayoutPanel2.Controls.Add(this._okButton, 1, 0);
+			this.tableLayoutPanel2.Controls.Add(this._cancelButton, 2, 0);
 			this.tableLayoutPanel2.Name = "tableLayoutPanel2";
-			resources.ApplyResources((object)this._okButton, "_okButton");
+			resources.ApplyResources(this._okButton, "_okButton");
 			this._okButton.DialogResult = DialogResult.OK;
 			this._okButton.Name = "_okButton";
 			this._okButton.UseVisualStyleBackColor = true;
 			this._okButton.Click += new EventHandler(this.onOK);
-			resources.ApplyResources((object)this._cancelButton, "_cancelButton");
+			resources.ApplyResources(this._cancelButton, "_cancelButton");
 			this._cancelButton.DialogResult = DialogResult.Cancel;
 			this._cancelButton.Name = "_cancelButton";
 			this._cancelButton.UseVisualStyleBackColor = true;
-			this._dockPanel.ActiveAutoHideContent = (IDockContent)null;
-			resources.ApplyResources((object)this._dockPanel, "_dockPanel");
+			this._dockPanel.ActiveAutoHideContent = null;
+			resources.ApplyResources(this._dockPanel, "_dockPanel");
 			this._dockPanel.DockBackColor = SystemColors.Control;
 			this._dockPanel.DocumentStyle = DocumentStyle.DockingWindow;
 			this._dockPanel.Name = "_dockPanel";
@@ -268,11 +268,11 @@ namespace LordeVan
 			dockPaneStripSkin.ToolWindowGradient = windowGradient;
 			dockPanelSkin.DockPaneStripSkin = dockPaneStripSkin;
 			this._dockPanel.Theme = new PlainTheme();
-			this.AcceptButton = (IButtonControl)this._okButton;
-			resources.ApplyResources((object)this, "$this");
+			this.AcceptButton = this._okButton;
+			resources.ApplyResources(this, "$this");
 			this.AutoScaleMode = AutoScaleMode.Font;
-			this.CancelButton = (IButtonControl)this._cancelButton;
-			this.Controls.Add((Control)this._tableLayoutPanel1);
+			this.CancelButton = this._cancelButton;
+			this.Controls.Add(this._tableLayoutPanel1);
 			this.Name = "SelectObjectsFrom";
 			this.ShowIcon = false;
 			this.ShowInTaskbar = false;

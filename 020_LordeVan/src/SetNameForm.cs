@@ -9,7 +9,7 @@ namespace LordeVan
 {
 	internal class SetNameForm : Form
 	{
-		private IContainer components = (IContainer)null;
+		private IContainer components = null;
 
 		private Button _okButton;
 
@@ -26,13 +26,13 @@ namespace LordeVan
 			this.InitializeComponent();
 			// InitializeComponent sets an error text from resources, so the dialog opens with the
 			// error cleared.
-			this.errorProvider1.SetError((Control)this._nameTextBox, string.Empty);
+			this.errorProvider1.SetError(this._nameTextBox, string.Empty);
 			this.Text = caption;
 		}
 
 		private void onLoad(object sender, EventArgs e)
 		{
-			this.errorProvider1.SetError((Control)this._nameTextBox, string.Empty);
+			this.errorProvider1.SetError(this._nameTextBox, string.Empty);
 			this._nameTextBox.Select();
 		}
 
@@ -59,12 +59,12 @@ namespace LordeVan
 			// The caller must set ObjectList first. Without it, OK never closes the dialog.
 			if (this.ObjectList == null)
 			{
-				this.errorProvider1.SetError((Control)this._nameTextBox, "Internal error: Not defined list view.");
+				this.errorProvider1.SetError(this._nameTextBox, "Internal error: Not defined list view.");
 				this.DialogResult = DialogResult.None;
 			}
 			else if (string.IsNullOrEmpty(this._nameTextBox.Text))
 			{
-				this.errorProvider1.SetError((Control)this._nameTextBox, Messages.NameEmpty);
+				this.errorProvider1.SetError(this._nameTextBox, Messages.NameEmpty);
 				this.DialogResult = DialogResult.None;
 			}
 			else
@@ -75,7 +75,7 @@ namespace LordeVan
 					this.DialogResult = DialogResult.OK;
 					return;
 				}
-				this.errorProvider1.SetError((Control)this._nameTextBox, string.Format(Messages.DuplicateName, (object)this._nameTextBox.Text));
+				this.errorProvider1.SetError(this._nameTextBox, string.Format(Messages.DuplicateName, this._nameTextBox.Text));
 				this.DialogResult = DialogResult.None;
 			}
 		}
@@ -85,7 +85,7 @@ namespace LordeVan
 		/// </summary>
 		private void _nameTextBox_TextChanged(object sender, EventArgs e)
 		{
-			this.errorProvider1.SetError((Control)this._nameTextBox, string.Empty);
+			this.errorProvider1.SetError(this._nameTextBox, string.Empty);
 		}
 
 		protected override void Dispose(bool disposing)
@@ -97,7 +97,7 @@ namespace LordeVan
 
 		private void InitializeComponent()
 		{
-			this.components = (IContainer)new Container();
+			this.components = new Container();
 			ComponentResourceManager resources = new ComponentResourceManager(typeof(SetNameForm));
 			this._okButton = new Button();
 			this._directoryLabel = new Label();
@@ -106,30 +106,30 @@ namespace LordeVan
 			this.errorProvider1 = new ErrorProvider(this.components);
 			((ISupportInitialize)this.errorProvider1).BeginInit();
 			this.SuspendLayout();
-			resources.ApplyResources((object)this._okButton, "_okButton");
+			resources.ApplyResources(this._okButton, "_okButton");
 			this._okButton.Name = "_okButton";
 			this._okButton.UseVisualStyleBackColor = true;
 			this._okButton.Click += new EventHandler(this.onOK);
-			resources.ApplyResources((object)this._directoryLabel, "_directoryLabel");
+			resources.ApplyResources(this._directoryLabel, "_directoryLabel");
 			this._directoryLabel.Name = "_directoryLabel";
-			this.errorProvider1.SetError((Control)this._nameTextBox, resources.GetString("_nameTextBox.Error"));
-			this.errorProvider1.SetIconPadding((Control)this._nameTextBox, (int)resources.GetObject("_nameTextBox.IconPadding"));
-			resources.ApplyResources((object)this._nameTextBox, "_nameTextBox");
+			this.errorProvider1.SetError(this._nameTextBox, resources.GetString("_nameTextBox.Error"));
+			this.errorProvider1.SetIconPadding(this._nameTextBox, (int)resources.GetObject("_nameTextBox.IconPadding"));
+			resources.ApplyResources(this._nameTextBox, "_nameTextBox");
 			this._nameTextBox.Name = "_nameTextBox";
 			this._nameTextBox.TextChanged += new EventHandler(this._nameTextBox_TextChanged);
-			resources.ApplyResources((object)this._cancelButton, "_cancelButton");
+			resources.ApplyResources(this._cancelButton, "_cancelButton");
 			this._cancelButton.DialogResult = DialogResult.Cancel;
 			this._cancelButton.Name = "_cancelButton";
 			this._cancelButton.UseVisualStyleBackColor = true;
-			this.errorProvider1.ContainerControl = (ContainerControl)this;
-			this.AcceptButton = (IButtonControl)this._okButton;
-			resources.ApplyResources((object)this, "$this");
+			this.errorProvider1.ContainerControl = this;
+			this.AcceptButton = this._okButton;
+			resources.ApplyResources(this, "$this");
 			this.AutoScaleMode = AutoScaleMode.Font;
-			this.CancelButton = (IButtonControl)this._cancelButton;
-			this.Controls.Add((Control)this._cancelButton);
-			this.Controls.Add((Control)this._okButton);
-			this.Controls.Add((Control)this._nameTextBox);
-			this.Controls.Add((Control)this._directoryLabel);
+			this.CancelButton = this._cancelButton;
+			this.Controls.Add(this._cancelButton);
+			this.Controls.Add(this._okButton);
+			this.Controls.Add(this._nameTextBox);
+			this.Controls.Add(this._directoryLabel);
 			this.FormBorderStyle = FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
