@@ -58,8 +58,7 @@ namespace AxSLTitlePreviewActiveXLib
             {
                 throw new AxHost.InvalidActiveXStateException("GetTitleEngine", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            object ret = ocx.GetTitleEngine();
-            return ret;
+            return ocx.GetTitleEngine();
         }
         
         public virtual void SetBkColor(byte r1, byte g1, byte b1, byte r2, byte g2, byte b2)
@@ -87,8 +86,7 @@ namespace AxSLTitlePreviewActiveXLib
             {
                 throw new AxHost.InvalidActiveXStateException("GetState", AxHost.ActiveXInvokeKind.MethodInvoke);
             }
-            SLTitlePreviewActiveXLib.AXState ret = ocx.GetState();
-            return ret;
+            return ocx.GetState();
         }
         
         /// <summary>
