@@ -507,7 +507,12 @@ namespace ShootoutPluginNS
         /// </summary>
         protected override void StartInternal()
         {
-            _storyboardQueue.Clear();
+            // The update thread is already polling, so the queue is cleared under the FIFO lock
+            // that it enqueues under.
+            lock (m_regionFifo)
+            {
+                _storyboardQueue.Clear();
+            }
 
             if (_titleWnds[0] != null) 
             {
@@ -568,7 +573,11 @@ namespace ShootoutPluginNS
                 }
                 catch
                 {
-
+                    // A failed poll waits out the same 100 ms before the next try.
+                    if (_updateThreadStopEvent.WaitOne(100))
+                    {
+                        break;
+                    }
                 }
             }
             while (true);
