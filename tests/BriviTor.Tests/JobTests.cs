@@ -167,6 +167,30 @@ public class JobTests : Watched
     }
 
     [Fact]
+    public void GameEventsLoadByColumnName()
+    {
+        using (var f = Opened(out string db))
+        {
+            // A GameEvent table kept from an older layout: the same columns as GameEvent.csv, in another order.
+            using (var c = new Community.CsharpSqlite.SQLiteClient.SqliteConnection("Version=3, uri=file:" + db))
+            {
+                c.Open();
+                using (var cmd = c.CreateCommand())
+                {
+                    cmd.CommandText = "DROP TABLE IF EXISTS GameEvent; CREATE TABLE GameEvent (ID INTEGER PRIMARY KEY, Event VARCHAR(100), Period INTEGER, Time VARCHAR(10), TeamID INTEGER, PlayerID INTEGER);" +
+                        "INSERT INTO GameEvent VALUES (1, 'Goal', 2, '12:34', 0, 5)";
+                    cmd.ExecuteNonQuery();
+                }
+            }
+            Call(f, "OpenDB", db);
+            var ev = Grid(f, "dgvGameEvent");
+            Assert.Equal("Goal", Convert.ToString(ev["Event", 0].Value));
+            Assert.Equal("12:34", Convert.ToString(ev["Time", 0].Value));
+            Assert.Equal("2", Convert.ToString(ev["Period", 0].Value));
+        }
+    }
+
+    [Fact]
     public void RosterInsertAndDeleteKeepOrder()
     {
         using (var f = Opened(out string db))
@@ -337,8 +361,8 @@ public class JobTests : Watched
         }
     }
 
-    [Fact]
-    public void ImportTeamFromArchiveDump()
+    /// <summary>A folder with an archive dump (orad.sql) of one team, Lions (short name Lauvas), and its two players.</summary>
+    static string OradArchive()
     {
         string arch = Path.Combine(Path.GetTempPath(), "brivitor-arch-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(arch);
@@ -351,6 +375,13 @@ public class JobTests : Watched
             "  `height` int(11),", "  `weight` int(11),", "  `stick` varchar(1),", "  `birthdate` varchar(10),", "  `pos` varchar(2),", "  `country_id` int(11),",
             "  `gp` int(11),", "  `g` int(11),", "  `a` int(11),", "  `pts` int(11),", "  `pm` int(11),", "  `sv_pct` int(11),", "  `gaa` int(11),", "  `so` int(11)", ") ENGINE=InnoDB;",
             "INSERT INTO `players` VALUES (501,7,17,'Ozols Ivans','Ozols Ivan',185,90,'L','1995-03-01','н',3,40,10,12,22,5,0,0,0),(502,7,30,'Liepa Janis','Liepa Janis',190,88,'R','1999-07-09','в',3,20,0,0,0,0,91,2,1);"));
+        return arch;
+    }
+
+    [Fact]
+    public void ImportTeamFromArchiveDump()
+    {
+        string arch = OradArchive();
         string saved = (string)Settings["PathToLog"];
         using (var f = Opened(out string db))
         {
@@ -382,6 +413,69 @@ public class JobTests : Watched
             finally
             {
                 Settings["PathToLog"] = saved;
+                Settings.Save();
+            }
+        }
+    }
+
+    [Fact]
+    public void ImportSecondTeamWritesTeamFolder()
+    {
+        string arch = OradArchive();
+        string saved = (string)Settings["PathToLog"];
+        using (var f = Opened(out string db))
+        {
+            try
+            {
+                LoadFile.Encode(new Uri(arch + "/").AbsoluteUri, "", "", "players");
+                Answering(() => Call(f, "toolStripButton2_Click", null, EventArgs.Empty), d =>
+                {
+                    if (!(d is ImportOrad)) { d.Close(); return true; }
+                    var teams = Get<DataGridView>(d, "dgvTeams");
+                    if (teams.RowCount == 0) return false;
+                    teams.CurrentCell = teams[0, 0];
+                    teams.Rows[0].Selected = true;
+                    try { Get<Button>(d, "button1").PerformClick(); } finally { if (d.DialogResult == DialogResult.None) d.Close(); }
+                    return true;
+                });
+                Assert.Equal("LIONS", Grid(f, "dgvSTeamInfo")["dgvSTeamInfoName", 0].Value);
+                // The second team's files go to its own folder under BASE, as the first team's do.
+                string team = Path.Combine(Path.GetDirectoryName(db), "BASE", "Lauvas");
+                Assert.True(File.Exists(Path.Combine(team, "TeamInfo.csv")));
+                Assert.True(File.Exists(Path.Combine(team, "TeamPlayers.csv")));
+            }
+            finally
+            {
+                Settings["PathToLog"] = saved;
+                Settings.Save();
+            }
+        }
+    }
+
+    [Fact]
+    public void ArchiveSettingsKeepLoginAndPassword()
+    {
+        string saved = (string)Settings["PathToLog"], photo = (string)Settings["PhotoFolder"];
+        using (var f = Opened(out _))
+        {
+            try
+            {
+                Answering(() => Call(f, "settingsToolStripMenuItem_Click", null, EventArgs.Empty), d =>
+                {
+                    Get<TextBox>(d, "path").Text = "http://127.0.0.1/arch/";
+                    Get<TextBox>(d, "login").Text = "user";
+                    Get<TextBox>(d, "password").Text = "secret";
+                    d.DialogResult = DialogResult.OK;
+                    return true;
+                });
+                Assert.Equal("http://127.0.0.1/arch/", Get<string>(f, "KHLInputPath"));
+                Assert.Equal("user", Get<string>(f, "KHLInputLogin"));
+                Assert.Equal("secret", Get<string>(f, "KHLInputPassword"));
+            }
+            finally
+            {
+                Settings["PathToLog"] = saved;
+                Settings["PhotoFolder"] = photo;
                 Settings.Save();
             }
         }

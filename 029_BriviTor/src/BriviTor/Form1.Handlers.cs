@@ -332,10 +332,10 @@ namespace BriviTor
                             while (dr.Read())
                             {
                                 object[] values = new object[dgvGameEvent.ColumnCount];
+                                dr.GetValues(values);
                                 for (int i = 0; i < values.Length; ++i)
                                 {
                                     values[i] = dr[dgvGameEvent.Columns[i].HeaderText];
-                                    dr.GetValues(values);
                                 }
                                 dgvGameEvent.Rows.Add(values);
                             }
@@ -492,7 +492,8 @@ namespace BriviTor
             ImportOrad impOrd = new ImportOrad("", _dbf, Properties.Settings.Default.PathToLog, dgvSTeamInfo, dgvSTeamPlayers);
             if (impOrd.ShowDialog(this) == System.Windows.Forms.DialogResult.OK)
             {
-                string path = impOrd.PathToPhoto;
+                string path = impOrd.PathToTeamFolder;
+                if (!System.IO.Directory.Exists(path)) System.IO.Directory.CreateDirectory(path);
                 WriteCSV(System.IO.Path.Combine(path, @"TeamInfo.csv"), dgvSTeamInfo);
                 WriteCSV(System.IO.Path.Combine(path, @"TeamPlayers.csv"), dgvSTeamPlayers);
                 Changed = true;
@@ -526,8 +527,8 @@ namespace BriviTor
                     if (dlg.ShowDialog(this) == DialogResult.OK)
                     {
                         KHLInputPath = dlg.Sourcer;
-                        KHLInputLogin = dlg.Sourcer;
-                        KHLInputPassword = dlg.Sourcer;
+                        KHLInputLogin = dlg.Login;
+                        KHLInputPassword = dlg.Password;
                     }
                 }
             }

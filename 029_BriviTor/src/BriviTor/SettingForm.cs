@@ -25,5 +25,7 @@ namespace BriviTor
         }
 
         public string Sourcer => path.Text;
+        public string Login => login.Text;
+        public string Password => password.Text;
     }
 }
