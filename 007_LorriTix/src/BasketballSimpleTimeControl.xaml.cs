@@ -261,14 +261,11 @@ namespace LorriTix
 
         private void btnCorrectScore_Click(object sender, RoutedEventArgs e)
         {
-            lock (_timeMgr.VhlInfoInternal)
-            {
-                // The modal dialog runs inside the lock, so any other thread locking this object
-                // waits until the operator closes it.
-                var dlg = new CorrectScoreDlg(_timeMgr.VhlInfoInternal, _timeMgr.SomeIntelectWasUsed4Score);
-                dlg.Owner = Application.Current.MainWindow;
-                dlg.ShowDialog();
-            }
+            // The modal dialog locks the info object only while it reads and writes the scores,
+            // so other threads locking it go on while the operator edits.
+            var dlg = new CorrectScoreDlg(_timeMgr.VhlInfoInternal, _timeMgr.SomeIntelectWasUsed4Score);
+            dlg.Owner = Application.Current.MainWindow;
+            dlg.ShowDialog();
         }
 
         private void btnTeam2AddScore_Click(object sender, RoutedEventArgs e)

@@ -23,33 +23,41 @@ namespace LorriTix
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            int count = _vhlInfoInternal.Period - (_someIntelectWasUsed ? 0 : 1);
-            for (int i = 0; i < count && i < _vhlInfoInternal.Team1PeriodsScore.Count && i < _vhlInfoInternal.Team2PeriodsScore.Count; i++)
+            lock (_vhlInfoInternal)
             {
-                mainGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-                var periodScoreControl = new PeriodScoreControl
+                int count = _vhlInfoInternal.Period - (_someIntelectWasUsed ? 0 : 1);
+                for (int i = 0; i < count && i < _vhlInfoInternal.Team1PeriodsScore.Count && i < _vhlInfoInternal.Team2PeriodsScore.Count; i++)
                 {
-                    PeriodName = string.Format(Helper.ResolveString("SLBasketballFIBAReferee:Strings:Text_GroupBox_Period"), i + 1),
-                    Team1Score = (uint)_vhlInfoInternal.Team1PeriodsScore[i],
-                    Team2Score = (uint)_vhlInfoInternal.Team2PeriodsScore[i]
-                };
-                Grid.SetRow(periodScoreControl, i);
-                mainGrid.Children.Add(periodScoreControl);
-                _periodScoreCtrls.Add(periodScoreControl);
+                    mainGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                    var periodScoreControl = new PeriodScoreControl
+                    {
+                        PeriodName = string.Format(Helper.ResolveString("SLBasketballFIBAReferee:Strings:Text_GroupBox_Period"), i + 1),
+                        Team1Score = (uint)_vhlInfoInternal.Team1PeriodsScore[i],
+                        Team2Score = (uint)_vhlInfoInternal.Team2PeriodsScore[i]
+                    };
+                    Grid.SetRow(periodScoreControl, i);
+                    mainGrid.Children.Add(periodScoreControl);
+                    _periodScoreCtrls.Add(periodScoreControl);
+                }
             }
             Grid.SetRow(buttonsPanel, mainGrid.RowDefinitions.Count - 1);
         }
 
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
-            var team1Scores = new List<int>(_vhlInfoInternal.Team1PeriodsScore);
-            var team2Scores = new List<int>(_vhlInfoInternal.Team2PeriodsScore);
-            for (int i = 0; i < _periodScoreCtrls.Count; i++)
+            lock (_vhlInfoInternal)
             {
-                team1Scores[i] = (int)_periodScoreCtrls[i].Team1Score;
-                team2Scores[i] = (int)_periodScoreCtrls[i].Team2Score;
+                var team1Scores = new List<int>(_vhlInfoInternal.Team1PeriodsScore);
+                var team2Scores = new List<int>(_vhlInfoInternal.Team2PeriodsScore);
+                // The period may have been lowered while the dialog was open, which drops the later
+                // periods' scores; their edits are dropped with them.
+                for (int i = 0; i < _periodScoreCtrls.Count && i < team1Scores.Count && i < team2Scores.Count; i++)
+                {
+                    team1Scores[i] = (int)_periodScoreCtrls[i].Team1Score;
+                    team2Scores[i] = (int)_periodScoreCtrls[i].Team2Score;
+                }
+                _vhlInfoInternal.CorrectTeamsPeriodsScores(team1Scores, team2Scores);
             }
-            _vhlInfoInternal.CorrectTeamsPeriodsScores(team1Scores, team2Scores);
             DialogResult = true;
         }
     }

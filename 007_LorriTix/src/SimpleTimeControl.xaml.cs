@@ -347,13 +347,10 @@ namespace LorriTix
 
         private void btnCorrectScore_Click(object sender, RoutedEventArgs e)
         {
-            lock (_timeMgr.VhlInfoInternal)
-            {
-                // The lock is held for the whole modal dialog, so other threads locking the info
-                // object wait until it closes.
-                var dlg = new CorrectScoreDlg(_timeMgr.VhlInfoInternal, false) { Owner = Application.Current.MainWindow };
-                dlg.ShowDialog();
-            }
+            // The dialog locks the info object only while it reads and writes the scores, so
+            // other threads locking it go on while it is open.
+            var dlg = new CorrectScoreDlg(_timeMgr.VhlInfoInternal, false) { Owner = Application.Current.MainWindow };
+            dlg.ShowDialog();
         }
 
         private void upDownTeam1Score_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)

@@ -269,19 +269,16 @@ namespace LorriTix
         }
 
         /// <summary>
-        /// The dialog is modal and the game info stays locked for as long as it is open, so other
-        /// threads that lock it wait until it closes.
+        /// The dialog is modal; it locks the game info only while it reads and writes the scores,
+        /// so the clock thread goes on while it is open.
         /// </summary>
         private void btnCorrectScore_Click(object sender, RoutedEventArgs e)
         {
-            lock (_timeMgr.VhlInfoInternal)
+            var dlg = new CorrectScoreDlg(_timeMgr.VhlInfoInternal, false)
             {
-                var dlg = new CorrectScoreDlg(_timeMgr.VhlInfoInternal, false)
-                {
-                    Owner = Application.Current.MainWindow
-                };
-                dlg.ShowDialog();
-            }
+                Owner = Application.Current.MainWindow
+            };
+            dlg.ShowDialog();
         }
 
         /// <summary>
