@@ -95,6 +95,37 @@ namespace CallaTo.Tests
         }
 
         [Fact]
+        public void CommunicatorLoadedFromConfigurationQueriesFromItsOwnQueue()
+        {
+            SLMSErrorCode error; int result; object q;
+            new SLMSConnection().CreateQueue(out error, out result, "FDOnAir8", 0, 0, 0, 0, out q);
+            ISLMSQueue onAir = (ISLMSQueue)q;
+            XmlDocument doc = new XmlDocument();
+            XmlElement element = doc.CreateElement("OnAir");
+            XmlElement info = doc.CreateElement("OnAirInfo");
+            info.SetAttribute("Id", "1");
+            info.SetAttribute("Alias", "Studio");
+            info.SetAttribute("HostName", "localhost");
+            info.SetAttribute("OnAirNumber", "8");
+            element.AppendChild(info);
+            Dispatcher ui = Dispatcher.CurrentDispatcher;
+            OnAirCommunicator comm = new OnAirCommunicator();
+            Assert.True(comm.Load(element));
+            comm.addRequest("Setting.MirrorListen\nSetting.MirrorListenDisable\nShedule.Pause");
+            Assert.True(comm.run());
+            try
+            {
+                string body, from;
+                Assert.True(Receive(onAir, "OnAir1.MirrorQuery", out body, out from));
+                Assert.Equal(comm.OnAirSettings.QueueName, from);
+            }
+            finally
+            {
+                comm.stop();
+            }
+        }
+
+        [Fact]
         public void MissingOnAirQueueIsReported()
         {
             OnAirCommunicator comm = Start("99");

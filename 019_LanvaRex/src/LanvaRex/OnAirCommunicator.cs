@@ -317,8 +317,8 @@ namespace LanvaRex
                 _lastResultCode = 0;
                 return false;
             }
-            // Compares against the new QueueName. Load creates its queue from OnAirQueueName
-            // instead.
+            // Compares against the new QueueName, the name the local queue is created with here
+            // and in Load.
             if (string.Compare(_onAirSettings.QueueName, onAirSettings.QueueName, true) == 0 && Initialized)
             {
                 _onAirSettings.Copy(onAirSettings);
@@ -720,12 +720,12 @@ namespace LanvaRex
                 _msConnecton = null;
                 return false;
             }    
-            if (!createNewQueue(this._onAirSettings.OnAirQueueName))
+            if (!createNewQueue(this._onAirSettings.QueueName))
             {
                 if (Marshal.IsComObject(_msConnecton))
                     Marshal.ReleaseComObject(_msConnecton);
                 _msConnecton = null;
-                string err = string.Format(Helper.ResolveString("CallaTo:Strings:Err_Queue_CreationFail"), _onAirSettings.OnAirQueueName);
+                string err = string.Format(Helper.ResolveString("CallaTo:Strings:Err_Queue_CreationFail"), _onAirSettings.QueueName);
                 this.ErrorStateStr = err;
                 return false;
             }

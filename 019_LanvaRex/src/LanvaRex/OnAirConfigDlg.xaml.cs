@@ -131,7 +131,7 @@ namespace LanvaRex
                 _settings = settings;
                 OnAirAlias = settings.Alias;
                 HostName = settings.HostName;
-                OnAirNumber = settings.OnAirNumber;
+                OnAirNumber = int.TryParse(settings.OnAirNumber, out int number) ? number : 0;
             }
         }
 
