@@ -103,16 +103,22 @@ namespace Read64bitRegistryFrom32bitApp
                 // the reader it uses inHive as the root key.
                 int lResult = RegCreateKeyEx(inHive, inKeyName, 0, null, 0, 2 | (int)in32or64key, null, out hkResult, out dispResult);
 
+                // A failed create or write throws with the Win32 error code, so the caller does not
+                // take the value as stored.
                 if (lResult != 0)
                 {
-                    return;
+                    throw new System.ComponentModel.Win32Exception(lResult);
                 }
 
                 StringBuilder valueBuffer = new StringBuilder(propertyVal);
 
                 // Type 1 is a string value; cbData is the char count, not the byte count of the
                 // terminated wide string.
-                RegSetValueEx(hkResult, inPropertyName, 0, 1, valueBuffer, (uint)valueBuffer.Length);
+                lResult = RegSetValueEx(hkResult, inPropertyName, 0, 1, valueBuffer, (uint)valueBuffer.Length);
+                if (lResult != 0)
+                {
+                    throw new System.ComponentModel.Win32Exception(lResult);
+                }
             }
             finally
             {
