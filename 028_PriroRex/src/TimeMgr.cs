@@ -622,6 +622,10 @@ namespace PriroRex
 
 				// The index -1 means that no period has been played yet.
 				_nLastValidPeriodIndex = -1;
+				// A finished game is played again; GameFinish also paused the board reading.
+				_bFinished = false;
+				if (_settings.UseBoard)
+					_bPaused = false;
 				_vhlInfoInternal.Period = 1;
 				_vhlInfoInternal.StartTime = DateTime.Now;
 				_vhlInfoInternal.StartVhlTime = 0;
@@ -765,11 +769,9 @@ namespace PriroRex
 													nRequestPeriodNum = 1;
 													// With nTimeDir 0, or -1 together with reverse time,
 													// the clock counts down, so a reset shows the full
-													// first period. It is taken from PeriodDuration(0)
-													// without the conversion to seconds that
-													// GetPeriodDuration applies.
+													// first period in seconds.
 													fSecondTime = (nTimeDir == 0 || (nTimeDir == -1 && _vhlInfoInternal.IsReverseTime))
-														? _localGameDesc.PeriodDuration(0)
+														? GetPeriodDuration(0)
 														: 0.0; //= сбросим время на конец первого периода при обратном времени, иначе на 0
 													break;
 												}
@@ -790,7 +792,7 @@ namespace PriroRex
 													nRequestPeriodNum = (uint) (1 + ((_nLastValidPeriodIndex < 0) ? 0 : _nLastValidPeriodIndex));
 													fSecondTime = (nTimeDir == 0 || (nTimeDir == -1 && _vhlInfoInternal.IsReverseTime))
 														? 0.0
-														: _localGameDesc.PeriodDuration(_nLastValidPeriodIndex);
+														: GetPeriodDuration(_nLastValidPeriodIndex);
 													break;
 												}
 											case 'O':
@@ -806,7 +808,7 @@ namespace PriroRex
 													nRequestPeriodNum = (uint) _localGameDesc.PeriodsCount;
 													fSecondTime = (nTimeDir == 0 || (nTimeDir == -1 && _vhlInfoInternal.IsReverseTime))
 														? 0.0
-														: _localGameDesc.PeriodDuration(_localGameDesc.PeriodsCount - 1);
+														: GetPeriodDuration(_localGameDesc.PeriodsCount - 1);
 													break;
 												}
 										}

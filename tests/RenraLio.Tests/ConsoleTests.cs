@@ -118,6 +118,11 @@ namespace RenraLio.Tests
 
                 timeMgr.GameFinish();
                 WaitFor(() => { _board.GetPlayTime(out uint period, out double t, out int r); return period == 4 && r == 0; });
+
+                // Restarting a finished game runs the clock again.
+                timeMgr.Reset();
+                timeMgr.UnpauseTimeUpdate();
+                WaitFor(() => info.Time > 0);
             }
             finally
             {
@@ -155,6 +160,8 @@ namespace RenraLio.Tests
 
                 timeMgr.Reset();
                 WaitFor(() => info.Period == 1 && info.PenaltiesInternal.Count == 0);
+                // The reset board ('X') on a countdown clock shows all 20 minutes of period 1 left.
+                WaitFor(() => info.Time == 1200 && info.ForwardTime == 0);
             }
             finally
             {
