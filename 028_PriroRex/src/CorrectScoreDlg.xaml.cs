@@ -54,13 +54,16 @@ namespace PriroRex {
 
         private void btnOk_Click(object sender, RoutedEventArgs e) {
             int i = 0;
-            foreach (PeriodScoreControl periodScoreCtrl in _periodScoreCtrls) {
-                // Controls and score lists share one index, so the order they were built in must
-                // be kept.
-                if (i >= _vhlInfoInternal.Team1PeriodsScore.Count) break;
-                _vhlInfoInternal.Team1PeriodsScore[i] = (int)periodScoreCtrl.Team1Score;
-                _vhlInfoInternal.Team2PeriodsScore[i] = (int)periodScoreCtrl.Team2Score;
-                i++;
+            // The scores are written under the info's lock, which the clock thread takes too.
+            lock (_vhlInfoInternal) {
+                foreach (PeriodScoreControl periodScoreCtrl in _periodScoreCtrls) {
+                    // Controls and score lists share one index, so the order they were built in must
+                    // be kept.
+                    if (i >= _vhlInfoInternal.Team1PeriodsScore.Count) break;
+                    _vhlInfoInternal.Team1PeriodsScore[i] = (int)periodScoreCtrl.Team1Score;
+                    _vhlInfoInternal.Team2PeriodsScore[i] = (int)periodScoreCtrl.Team2Score;
+                    i++;
+                }
             }
 
             DialogResult = true;
@@ -77,7 +80,9 @@ namespace PriroRex {
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e) {
-            CreateLayout();
+            // The scores are read under the info's lock, which the clock thread takes too.
+            lock (_vhlInfoInternal)
+                CreateLayout();
         }
     }
 }

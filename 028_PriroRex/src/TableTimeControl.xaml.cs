@@ -270,19 +270,16 @@ namespace PriroRex
         #region EventHandlers
         private void btnCorrectScore_Click(object sender, RoutedEventArgs e)
         {
-            // The lock is held while the modal dialog is open, so background updates wait on this
-            // lock until it closes.
-            lock (_timeMgr.VhlInfoInternal)
+            // The dialog locks the info only while it reads and writes the scores, so background
+            // updates go on while it is open.
+            var dlg = new CorrectScoreDlg(_timeMgr.VhlInfoInternal)
             {
-                var dlg = new CorrectScoreDlg(_timeMgr.VhlInfoInternal)
-                {
-                    Owner = Application.Current.MainWindow
-                };
+                Owner = Application.Current.MainWindow
+            };
 
-                var res = dlg.ShowDialog();
-                if (res.HasValue && res.Value)
-                {
-                }
+            var res = dlg.ShowDialog();
+            if (res.HasValue && res.Value)
+            {
             }
         }
 

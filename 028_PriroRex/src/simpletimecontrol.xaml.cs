@@ -288,18 +288,15 @@ namespace PriroRex
         }
 
         /// <summary>
-        /// The lock stays held for the whole modal dialog; any other thread that locks the same
-        /// game data waits until the dialog closes. Unlike the other handlers, _timeMgr is not
+        /// The dialog locks the game data only while it reads and writes the scores, so other
+        /// threads that lock it go on while it is open. Unlike the other handlers, _timeMgr is not
         /// checked for null.
         /// </summary>
         private void btnCorrectScore_Click(object sender, RoutedEventArgs e)
         {
-            lock (_timeMgr.VhlInfoInternal)
-            {
-                CorrectScoreDlg dlg = new CorrectScoreDlg(_timeMgr.VhlInfoInternal);
-                dlg.Owner = System.Windows.Application.Current.MainWindow;
-                dlg.ShowDialog();
-            }
+            CorrectScoreDlg dlg = new CorrectScoreDlg(_timeMgr.VhlInfoInternal);
+            dlg.Owner = System.Windows.Application.Current.MainWindow;
+            dlg.ShowDialog();
         }
 
         /// <summary>

@@ -69,21 +69,25 @@ namespace LandeDex
 
         /// <summary>
         /// Controls were added in period order, so index n writes back period n. The last period is
-        /// never edited and keeps its stored score.
+        /// never edited and keeps its stored score. The scores are written under the info's lock,
+        /// which the clock thread takes too.
         /// </summary>
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
             int cPeriod = 0;
 
-            foreach (PeriodScoreControl periodScoreCtrl in _periodScoreCtrls)
+            lock (_vhlInfoInternal)
             {
-                if (cPeriod >= _vhlInfoInternal.Team1PeriodsScore.Count)
-                    break;
+                foreach (PeriodScoreControl periodScoreCtrl in _periodScoreCtrls)
+                {
+                    if (cPeriod >= _vhlInfoInternal.Team1PeriodsScore.Count)
+                        break;
 
-                _vhlInfoInternal.Team1PeriodsScore[cPeriod] = (int)periodScoreCtrl.Team1Score;
-                _vhlInfoInternal.Team2PeriodsScore[cPeriod] = (int)periodScoreCtrl.Team2Score;
+                    _vhlInfoInternal.Team1PeriodsScore[cPeriod] = (int)periodScoreCtrl.Team1Score;
+                    _vhlInfoInternal.Team2PeriodsScore[cPeriod] = (int)periodScoreCtrl.Team2Score;
 
-                cPeriod++;
+                    cPeriod++;
+                }
             }
 
             DialogResult = true;
@@ -102,7 +106,9 @@ namespace LandeDex
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            CreateLayout();
+            // The scores are read under the info's lock, which the clock thread takes too.
+            lock (_vhlInfoInternal)
+                CreateLayout();
         }
     }
 }

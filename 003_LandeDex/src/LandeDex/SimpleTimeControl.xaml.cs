@@ -278,17 +278,14 @@ namespace LandeDex
 
 
 		/// <summary>
-		/// The lock is held while the modal dialog runs. Other threads that lock VhlInfoInternal
-		/// wait until it closes.
+		/// The dialog locks VhlInfoInternal only while it reads and writes the scores, so other
+		/// threads that lock it go on while it is open.
 		/// </summary>
 		private void btnCorrectScore_Click(object sender, RoutedEventArgs e)
 		{
-			lock (_timeMgr.VhlInfoInternal)
-			{
-				CorrectScoreDlg dlg = new CorrectScoreDlg(_timeMgr.VhlInfoInternal);
-				dlg.Owner = Application.Current.MainWindow;
-				dlg.ShowDialog();
-			}
+			CorrectScoreDlg dlg = new CorrectScoreDlg(_timeMgr.VhlInfoInternal);
+			dlg.Owner = Application.Current.MainWindow;
+			dlg.ShowDialog();
 		}
 
 		private void upDownTeam1Score_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
