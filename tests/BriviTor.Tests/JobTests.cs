@@ -361,8 +361,8 @@ public class JobTests : Watched
         }
     }
 
-    /// <summary>A folder with an archive dump (orad.sql) of one team, Lions (short name Lauvas), and its two players.</summary>
-    static string OradArchive()
+    [Fact]
+    public void ImportTeamFromArchiveDump()
     {
         string arch = Path.Combine(Path.GetTempPath(), "brivitor-arch-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(arch);
@@ -375,20 +375,13 @@ public class JobTests : Watched
             "  `height` int(11),", "  `weight` int(11),", "  `stick` varchar(1),", "  `birthdate` varchar(10),", "  `pos` varchar(2),", "  `country_id` int(11),",
             "  `gp` int(11),", "  `g` int(11),", "  `a` int(11),", "  `pts` int(11),", "  `pm` int(11),", "  `sv_pct` int(11),", "  `gaa` int(11),", "  `so` int(11)", ") ENGINE=InnoDB;",
             "INSERT INTO `players` VALUES (501,7,17,'Ozols Ivans','Ozols Ivan',185,90,'L','1995-03-01','н',3,40,10,12,22,5,0,0,0),(502,7,30,'Liepa Janis','Liepa Janis',190,88,'R','1999-07-09','в',3,20,0,0,0,0,91,2,1);"));
-        return arch;
-    }
-
-    [Fact]
-    public void ImportTeamFromArchiveDump()
-    {
-        string arch = OradArchive();
         string saved = (string)Settings["PathToLog"];
         using (var f = Opened(out string db))
         {
             try
             {
                 LoadFile.Encode(new Uri(arch + "/").AbsoluteUri, "", "", "players");
-                Answering(() => Call(f, "toolStripButton1_Click", null, EventArgs.Empty), d =>
+                Func<Form, bool> importFirstListedTeam = d =>
                 {
                     if (!(d is ImportOrad)) { Console.WriteLine(d.Text + (d.GetType().GetField("msgbox_text", All)?.GetValue(d))); d.Close(); return true; }
                     var teams = Get<DataGridView>(d, "dgvTeams");
@@ -397,7 +390,8 @@ public class JobTests : Watched
                     teams.Rows[0].Selected = true;
                     try { Get<Button>(d, "button1").PerformClick(); } finally { if (d.DialogResult == DialogResult.None) d.Close(); }
                     return true;
-                });
+                };
+                Answering(() => Call(f, "toolStripButton1_Click", null, EventArgs.Empty), importFirstListedTeam);
                 var ti = Grid(f, "dgvFTeamInfo");
                 Assert.Equal("LIONS", ti["dgvFTeamInfoName", 0].Value);
                 Assert.Equal("RIGA", ti["dgvFTeamInfoCity", 0].Value);
@@ -409,38 +403,12 @@ public class JobTests : Watched
                 Assert.Equal(3, pl.RowCount);
                 Assert.True(Get<bool>(f, "_ch"));
                 Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(db), "Lauvas.csv")));
-            }
-            finally
-            {
-                Settings["PathToLog"] = saved;
-                Settings.Save();
-            }
-        }
-    }
 
-    [Fact]
-    public void ImportSecondTeamWritesTeamFolder()
-    {
-        string arch = OradArchive();
-        string saved = (string)Settings["PathToLog"];
-        using (var f = Opened(out string db))
-        {
-            try
-            {
-                LoadFile.Encode(new Uri(arch + "/").AbsoluteUri, "", "", "players");
-                Answering(() => Call(f, "toolStripButton2_Click", null, EventArgs.Empty), d =>
-                {
-                    if (!(d is ImportOrad)) { d.Close(); return true; }
-                    var teams = Get<DataGridView>(d, "dgvTeams");
-                    if (teams.RowCount == 0) return false;
-                    teams.CurrentCell = teams[0, 0];
-                    teams.Rows[0].Selected = true;
-                    try { Get<Button>(d, "button1").PerformClick(); } finally { if (d.DialogResult == DialogResult.None) d.Close(); }
-                    return true;
-                });
-                Assert.Equal("LIONS", Grid(f, "dgvSTeamInfo")["dgvSTeamInfoName", 0].Value);
                 // The second team's files go to its own folder under BASE, as the first team's do.
                 string team = Path.Combine(Path.GetDirectoryName(db), "BASE", "Lauvas");
+                Directory.Delete(team, true);
+                Answering(() => Call(f, "toolStripButton2_Click", null, EventArgs.Empty), importFirstListedTeam);
+                Assert.Equal("LIONS", Grid(f, "dgvSTeamInfo")["dgvSTeamInfoName", 0].Value);
                 Assert.True(File.Exists(Path.Combine(team, "TeamInfo.csv")));
                 Assert.True(File.Exists(Path.Combine(team, "TeamPlayers.csv")));
             }
